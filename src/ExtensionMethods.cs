@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using Davinci;
 using UnityEngine.Rendering.PostProcessing;
 
 public static class ExtensionMethods

@@ -1,4 +1,3 @@
-using HighlightPlus;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using System.Security.Cryptography;
 using System.Text;
-using static BestHTTP.SecureProtocol.Org.BouncyCastle.Crypto.Digests.SkeinEngine;
 
 public class RegisterMyCommand : MonoBehaviour
 {

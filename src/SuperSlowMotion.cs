@@ -1,4 +1,3 @@
-using EnoxSoftware.OpenCVForUnity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

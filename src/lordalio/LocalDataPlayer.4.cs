@@ -13,16 +13,9 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using OpenCVForUnity;
 
-using TRS.GifTool;
-using HttpElements;
-using DynamicPanelsSystem;
-using BasicElements;
-using BestHTTP.JSON;
 using BestHTTP.WebSocket;
 using BestHTTP;
 
-using RestAPI;
-using BannerImage;
 
 namespace lordalio
 {

@@ -6,9 +6,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Draverix;
-using Foundation.Components;
-using UnityEngine.Video;
-using Packets;
 
 namespace lordalio
 {

@@ -3,9 +3,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using EnoxSoftware.OpenCVForUnity;
 using lordalio;
-using UnityEngine.Timeline;
 using System.Linq;
 using System.Collections;
 

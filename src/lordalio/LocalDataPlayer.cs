@@ -1,5 +1,4 @@
 using DG.Tweening;
-using NormeLixTools;
 using Draverix;
 using LitJson;
 using System;
@@ -11,7 +10,6 @@ using UnityEngine;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 using UnityEngine.UI;
-using Scene0;
 namespace lordalio
 {
     public partial class LocalDataPlayer : MonoBehaviour
