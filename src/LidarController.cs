@@ -10,6 +10,7 @@ using System.Net.NetworkInformation;
 
 using BestHTTP;
 using BestHTTP.Forms;
+using BestHTTP.Examples.Websockets;
 using UnityEngine;
 using UnityEngine.Networking;
 using Michsky.UI.Shift;

@@ -18,7 +18,7 @@ public class MetaviewTutorials : MonoBehaviour
         Exoa.TutorialEngine.TutorialController.IsSkippable = true;
 		TutorialEvents.OnTutorialComplete += OnTutorialCompleted;
 		TutorialLoader.instance.Load(tutorial);
-        LidarController.Instance.TempCloseConnectionFirst();
+        LidarController.Instance.TempCloseConnectionFirst(true);
 	}
 
 	void OnTutorialCompleted()

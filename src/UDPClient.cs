@@ -17,6 +17,7 @@ using Crosstales.FB;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 using Michsky.UI.Shift;
+using BestHTTP.Examples.Websockets;
 
 
 

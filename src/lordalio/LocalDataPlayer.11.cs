@@ -8,7 +8,7 @@ namespace lordalio
 {
     public partial class LocalDataPlayer : MonoBehaviour
     {
-        IEnumerable<object> GetFrameFromLocalFile(string openfile,long offset)//从本地记录文件中获取点云数据
+        IEnumerable<object> Getcframe_Velnovik(string openfile,long offset)//从本地记录文件中获取点云数据
         {
             var path = FilePath.Split('.');
             var preFrame_id = 0;

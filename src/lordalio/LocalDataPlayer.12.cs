@@ -17,7 +17,7 @@ namespace lordalio
         /// fragments of two frames may interleave; a frame is only handed on once a third IP
         /// identification appears.
         /// </summary>
-        public IEnumerable<byte[]> ReadPcapFrames(string FilePath)
+        public IEnumerable<byte[]> Pcap_GetBytesFromReadFiles(string FilePath)
         {
             using (FileStream fs_ReadPcap = new FileStream(FilePath, FileMode.Open, FileAccess.Read))
             {

@@ -15,7 +15,7 @@ namespace lordalio
         /// pcd_cpoints_pcap_innopc_bag are reused: after each yield, item_number is reset and the
         /// array cleared, so a consumer must copy the points before asking for the next frame.
         /// </summary>
-        public IEnumerable<beltarix_cframe_pcd> pointcloud(string openfile, long offset)
+        public IEnumerable<beltarix_cframe_pcd> Getcframe_Pcd(string openfile, long offset)
         {
             uint real_timestamp = 0;
             frame_id = 0;//真的FrameID

@@ -19,7 +19,7 @@ namespace lordalio
         /// first row whose frame id equals ReadFileOffset. The file stays open until enumeration
         /// ends or the enumerator is disposed.
         /// </summary>
-        IEnumerable<Draverix.beltarix_cframe_pcd> ReadFramesFromFile(string openfile)
+        IEnumerable<Draverix.beltarix_cframe_pcd> Getcframe_CSV(string openfile)
         {
             Draverix.beltarix_cframe_pcd pcd = new Draverix.beltarix_cframe_pcd();
             pcd.item_number = (0x00);

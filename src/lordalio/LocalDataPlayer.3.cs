@@ -11,37 +11,14 @@ namespace lordalio
 {
     public partial class LocalDataPlayer : MonoBehaviour
     {
-        public string FilePath;      
-        public bool falcon_roi_mode = false;
-        public static LocalDataPlayer Instance;
-        public SliderManager Slider_DataPlayer;
-
-        [HideInInspector] public bool Pause = false;       
-        private bool StepByStepFrame = false;
-        [HideInInspector] public int realFrameid = 0;
-        [HideInInspector] public int FrameIndex_ForRecord;
-        [HideInInspector] public int MaxFrameCount;
-
-        [HideInInspector] public float SkipFrameTimer;
-        private double Unity_ts_Old;
-        private double Unity_ts_Now;
-        private double Unity_ts_Delta;
-        private double Beltarix_ts_Old;
-        private double Beltarix_ts_Now;
-        private double Beltarix_ts_Delta;
-        private double Beltarix_Unity_Delta;
-        private WaitForSeconds WFS;       
-        private int[] reflectance_POINTs = null;
         private List<beltarix_cframe_pcd> innopc_cframeList = new List<beltarix_cframe_pcd>();
 
-        public long ReadFileOffset;
         /// <summary>
         /// Running count of distinct frame indices met by GetcframeXYZ. Because it is a field, it
         /// carries on across calls, and speed decimation continues from where the last read
         /// stopped.
         /// </summary>
         public uint frame_id = 0;
-        ushort item_size = 0;
 
         public IEnumerable<CframeXyz> GetcframeXYZ(string openfile, long offset)
         {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using lordalio;
 using System.Linq;
 using System.Collections;
+using BestHTTP.Examples.Websockets;
 
 namespace lordalio
 {

@@ -9,6 +9,7 @@ using ProtoBuf;
 using System.Linq;
 using Draverix;
 using apollo.cyber.proto;
+using zalvitix.drivers.galrania;
 using static Draverix.Utils;
 
 

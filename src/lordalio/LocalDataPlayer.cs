@@ -603,12 +603,10 @@ namespace lordalio
 
         public int[] apolloChannelFrameCountArr;
 
-        List<beltarix_cframe_pcd> innopc_cframeList;
         UInt32 item_number_pcap;
         public int galrania_conn_img_id;
         public int preGalrania_conn_img_id;
         public int playSpeed;
-        public UInt32 frame_id;
         string first3_char;
         long pointCount;
         Connection[] connectionArray;
@@ -745,7 +743,7 @@ namespace lordalio
 
         #region Pcap
 
-        public enum Beltarix_pc_Type
+        public enum Pcap_Header_Type
         {
             Normal = 0,
             VLAN
