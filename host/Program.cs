@@ -24,6 +24,7 @@ public static class Program
         reader.IsBackground = true;
         reader.Start();
 
+        Engine.Reset();
         SceneBuilder.Build();
         Engine.Activate();
         while (!Engine.QuitRequested)

@@ -8,7 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-public static class SceneBuilder
+public static partial class SceneBuilder
 {
     // Scene objects in hierarchy order (Awake order): the settings and the registry wake first.
     static readonly Type[] SceneComponents =
@@ -67,6 +67,69 @@ public static class SceneBuilder
         {
             Wire(c, 0);
         }
+        Common();
+        ScenePlayback();
+        SceneLive();
+        SceneControl();
+        SceneView();
+        ScenePanels();
+        SceneFences();
+        ScenePaths();
+        SceneTerminal();
+    }
+
+    // Each job area's own scene data, in host/Scene.<Area>.cs.
+    static partial void ScenePlayback();
+    static partial void SceneLive();
+    static partial void SceneControl();
+    static partial void SceneView();
+    static partial void ScenePanels();
+    static partial void SceneFences();
+    static partial void ScenePaths();
+    static partial void SceneTerminal();
+
+    /// <summary>The scene's component of type T.</summary>
+    public static T Get<T>() where T : Component
+    {
+        return (T)Singletons[typeof(T)];
+    }
+
+    /// <summary>Gives t at least n children named name0, name1, ..., each with the components given.</summary>
+    public static void Children(Transform t, int n, string name, params Type[] components)
+    {
+        for (int i = t.childCount; i < n; i++)
+        {
+            GameObject go = new GameObject(name + i, components);
+            go.transform.SetParent(t, false);
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                if (!(c is Transform))
+                {
+                    Wire(c, 1);
+                }
+            }
+        }
+    }
+
+    /// <summary>A prefab: an active object kept under the inactive holder, wired like a scene object.</summary>
+    public static GameObject Prefab(string name, params Type[] components)
+    {
+        GameObject go = new GameObject(name, components);
+        go.transform.SetParent(prefabs, false);
+        foreach (Component c in go.GetComponents<Component>())
+        {
+            if (!(c is Transform))
+            {
+                Wire(c, 1);
+            }
+        }
+        return go;
+    }
+
+    /// <summary>Blank placeholder art (the project's textures are not here).</summary>
+    public static Texture2D Blank(int width, int height)
+    {
+        return new Texture2D(width, height);
     }
 
     static GameObject Root(string name, params Type[] components)

@@ -1,7 +1,7 @@
 // Stand-in only (Unity has no such class): the frame runner that does the Unity player's part. The host
 // and the tests call it; the program's code never does.
 //
-//   Engine.Reset()                 forget the whole scene and the static state (Time, Input, invokes,
+//   Engine.Reset()                 unload the scene (OnDisable, OnDestroy), forget it and the static state (Time, Input, invokes,
 //                                  PlayerPrefs cache, Application/Screen/Cursor/QualitySettings values,
 //                                  Application.logMessageReceived handlers, the persistentDataPath override);
 //                                  other stand-ins hook their own static state on Engine.Resetting.
@@ -68,6 +68,11 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            // The old scene is unloaded first (OnDisable, OnDestroy), as Unity does on a scene load.
+            foreach (Transform root in Roots.ToArray())
+            {
+                if (Object.IsAlive(root)) DestroyNow(root.gameObject);
+            }
             Roots.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();

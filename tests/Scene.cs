@@ -1,0 +1,85 @@
+// Test helper: starts the host's own scene on a fresh engine, with the settings file and the
+// PlayerPrefs folder the test chooses, and runs frames.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Scene
+{
+    static readonly string Prefs = Path.Combine(Path.GetTempPath(), "viewer-tests-" + Environment.ProcessId);
+    static string originalSettings;
+
+    /// <summary>
+    /// A fresh scene: the settings file holds the shipped values changed by settings ("Name=value"),
+    /// PlayerPrefs start empty unless keepPrefs, then Awake/Start and a few frames run.
+    /// </summary>
+    public static void Start(bool keepPrefs = false, params string[] settings)
+    {
+        Engine.Reset();
+        if (!keepPrefs && Directory.Exists(Prefs))
+        {
+            Directory.Delete(Prefs, true);
+        }
+        Application.SetPersistentDataPath(Prefs);
+        WriteSettings(settings);
+        SceneBuilder.Build();
+        Engine.Activate();
+        Frames(30);
+    }
+
+    /// <summary>Starts the scene again, keeping the settings file and PlayerPrefs as they are now.</summary>
+    public static void Restart()
+    {
+        Engine.Reset();
+        Application.SetPersistentDataPath(Prefs);
+        SceneBuilder.Build();
+        Engine.Activate();
+        Frames(30);
+    }
+
+    public static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+        {
+            Engine.Frame();
+        }
+    }
+
+    /// <summary>Runs frames (real time passes too) until done() or the time is up; returns done().</summary>
+    public static bool Until(Func<bool> done, double seconds = 10)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (!done() && DateTime.Now < end)
+        {
+            Engine.Frame();
+            System.Threading.Thread.Sleep(5);
+        }
+        return done();
+    }
+
+    public static string SettingsPath => Path.Combine(Application.streamingAssetsPath, SysConfig.FileName);
+
+    static void WriteSettings(string[] settings)
+    {
+        originalSettings ??= File.ReadAllText(SettingsPath);
+        List<string> lines = new List<string>(originalSettings.Replace("\r", "").Split('\n'));
+        foreach (string s in settings)
+        {
+            string name = s.Substring(0, s.IndexOf('=') + 1);
+            int i = lines.FindIndex(l => l.StartsWith(name));
+            if (i >= 0)
+            {
+                lines[i] = s;
+            }
+            else
+            {
+                lines.Add(s);
+            }
+        }
+        File.WriteAllText(SettingsPath, string.Join("\n", lines));
+    }
+}
