@@ -29,6 +29,8 @@ public static class Program
         Engine.Activate();
         while (!Engine.QuitRequested)
         {
+            Engine.Frame();
+            Thread.Sleep(15);
             while (lines.TryDequeue(out string line))
             {
                 if (line.Trim() == "quit")
@@ -42,8 +44,6 @@ public static class Program
             {
                 Application.Quit();
             }
-            Engine.Frame();
-            Thread.Sleep(15);
         }
         Engine.Frame();
     }

@@ -2,9 +2,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The main camera's view controller: it looks at focalPoint (Global tweens it to focus a point),
-/// goes back to its start pose with Reset, and keeps the moving objects (bounding boxes) of the
-/// frame shown. Disabled while the director plays or the editor camera has control.
+/// The main camera's view controller: the camera looks at focalPoint and moves with it when it
+/// changes (Global tweens it to focus a point, MouseRViz pans and moves it), so the focused point
+/// comes to the centre of the view; it goes back to its start pose with Reset, and keeps the
+/// moving objects (bounding boxes) of the frame shown. Disabled while the director plays or the
+/// editor camera has control.
 /// </summary>
 public class CameraRViz : MonoBehaviour
 {
@@ -20,12 +22,19 @@ public class CameraRViz : MonoBehaviour
     private Vector3 startFocalPoint;
     private Vector3 startPosition;
     private Quaternion startRotation;
+    private Vector3 lastFocalPoint;
 
     private void Awake()
     {
-        startFocalPoint = focalPoint;
+        lastFocalPoint = startFocalPoint = focalPoint;
         startPosition = transform.position;
         startRotation = transform.rotation;
+    }
+
+    private void LateUpdate()
+    {
+        transform.position += focalPoint - lastFocalPoint;
+        lastFocalPoint = focalPoint;
     }
 
     /// <summary>
@@ -33,7 +42,7 @@ public class CameraRViz : MonoBehaviour
     /// </summary>
     public void Reset()
     {
-        focalPoint = startFocalPoint;
+        lastFocalPoint = focalPoint = startFocalPoint;
         transform.position = startPosition;
         transform.rotation = startRotation;
     }

@@ -279,4 +279,16 @@ public class DebugMode : MonoBehaviour
         SysConfig.Instance.DebugUniversal = MinUniversal.text + "/" + MaxUniversal.text;
         SysConfig.Instance.RewriteConfig();
     }
+
+    /// <summary>
+    /// While a debug view (not the normal one) is chosen, only points inside the scanline (scan_id),
+    /// index (scan_idx) and axis-distance ranges are drawn; MeshesManager asks for each point.
+    /// </summary>
+    public bool IsPointShown(int scanline, int index, float distance)
+    {
+        return UseUniversalValue
+            || (scanline >= MinScanlineValue && scanline <= MaxScanlineValue
+                && index >= MinIndexValue && index <= MaxIndexValue
+                && distance >= MinAxisDistanceValue && distance <= MaxAxisDistanceValue);
+    }
 }

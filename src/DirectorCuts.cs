@@ -1655,9 +1655,7 @@ public class DirectorCuts : MonoBehaviour
                 {
                     if (SelectedPathManagers[i] == PathManagers[index])
                     {
-                        // The loop does not stop at the first success. Every later path with 2 or
-                        // more POIs is assigned in turn, so the last such path in order is the one
-                        // kept.
+                        // The first later path with 2 or more POIs is the one linked.
                         for (int j = i + 1; j < SelectedPathManagers.Count; j++)
                         {
                             if (SelectedPathManagers[j].pegasusManager.m_poiList.Count >= 2)
@@ -1666,7 +1664,7 @@ public class DirectorCuts : MonoBehaviour
                                     SelectedPathManagers[j].pegasusManager;
                                 Debug.Log(
                                     $"Link success, {SelectedPathManagers[i].PathManagerFatherObject.name} will play: {SelectedPathManagers[j].PathManagerFatherObject.name}");
-                                continue;
+                                break;
                             }
                             else
                             {
@@ -1851,12 +1849,12 @@ public class DirectorCuts : MonoBehaviour
         int index = PathManagerFrame.GetSiblingIndex();
         Debug.Log("开始保存路径数据" + index.ToString());
 
-        // The file name comes from the manager's object name. For example, "PegasusManager2"
-        // becomes "PathData2.json".
-        string filePath = PathManagers[index].pegasusManager.name.Replace("PegasusManager", "PathData") + ".json";
+        // The frame's own path is saved, and the file is named from the frame's position as Load
+        // names it. For example, the second frame saves "PathData1.json".
+        string filePath = "PathData" + index.ToString() + ".json";
         string jsonFilePath = Path.Combine(Application.streamingAssetsPath, filePath);
 
-        recordPegasusManager = new RecordPegasusManager(PathManagers[index].pegasusManager);
+        recordPegasusManager = new RecordPegasusManager(Array.Find(PathManagers, pm => pm.PathManagerFatherObject == PathManagerFrame).pegasusManager);
 
         // JsonUtility writes only the public serializable fields of RecordPegasusManager and
         // RecordPegasusPoi.
@@ -1927,6 +1925,12 @@ public class DirectorCuts : MonoBehaviour
         LoadPegasusManager(CurrentEditingPathManager.pegasusManager);
 
         CurrentEditingPathManager.pegasusManager.InitialiseFlythrough();
+        // The key slider and the two switches show the loaded path.
+        PathOverview_UpdateCurrentKeySlider(0);
+        CurrentEditingPathManager.SM_FlyType.isOn = recordPegasusManager.m_flythroughType == PegasusConstants.FlythroughType.Looped;
+        CurrentEditingPathManager.SM_FlyType.UpdateUI();
+        CurrentEditingPathManager.SM_FlyEnd.isOn = recordPegasusManager.m_flythroughEndAction == PegasusConstants.FlythroughEndAction.PlayNextPegasus;
+        CurrentEditingPathManager.SM_FlyEnd.UpdateUI();
         PathManager_UpdateAllPathInfo(CurrentEditingPathManager);
         KeyFrame_UpdateAllPOIInfo();
         PathOverview_UpdateScrubberSlider();

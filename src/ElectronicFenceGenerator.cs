@@ -601,8 +601,9 @@ public class ElectronicFenceGenerator : MonoBehaviour
     }
 
     /// <summary>
-    /// Re-sends every child of every drawer with its world position; child index j is used as the
-    /// point index and fence list index i as the fence index.
+    /// Re-sends every active child of every drawer (deleted points stay as inactive children) with
+    /// its world position; child index j is used as the point index and fence list index i as the
+    /// fence index.
     /// </summary>
     public void UpdateDataInWebConnection()
     {
@@ -610,6 +611,10 @@ public class ElectronicFenceGenerator : MonoBehaviour
         {
             for (int j = 0; j < ElectronicFenceSystem[i].ElectronicFenceDrawer.transform.childCount; j++)
             {
+                if (!ElectronicFenceSystem[i].ElectronicFenceDrawer.transform.GetChild(j).gameObject.activeSelf)
+                {
+                    continue;
+                }
                 float x = ElectronicFenceSystem[i].ElectronicFenceDrawer.transform.GetChild(j).position.x;
                 float y = ElectronicFenceSystem[i].ElectronicFenceDrawer.transform.GetChild(j).position.y;
                 float z = ElectronicFenceSystem[i].ElectronicFenceDrawer.transform.GetChild(j).position.z;
@@ -881,13 +886,13 @@ public class ElectronicFenceGenerator : MonoBehaviour
     //重命名
     public void Btn_UpdateEFNameByUI()
     {
-        // Rename changes the info label and the server record only; ElectronicFenceName and the
-        // GameObject name keep their old values.
+        // Rename changes the info label, the fence's name (sent with every later point) and its
+        // GameObject name (Global's selection matches fences by it), and the server record.
         if (CurrentEditingEFS.ElectronicFence != null)
         {
             if (!string.IsNullOrEmpty(UI_ReNameElectronicFence.text))
             {
-                CurrentEditingEFS.ElectronicFenceInfo.text = UI_ReNameElectronicFence.text;
+                CurrentEditingEFS.ElectronicFence.name = CurrentEditingEFS.ElectronicFenceName = CurrentEditingEFS.ElectronicFenceInfo.text = UI_ReNameElectronicFence.text;
                 WebConnection.Instance.EFInfoCheckAndRecord(CurrentEditingEFSIndex, UI_ReNameElectronicFence.text);
             }
         }

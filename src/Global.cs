@@ -129,7 +129,6 @@ public class Global : MonoBehaviour
         // starts hidden. Requires GlobalRef.Instance to exist already.
         ShowDeviceInfo();
 
-        // Start reads no stored TextLength64, so every run begins with it off.
         TextLength64 = false;
     }
 
@@ -325,9 +324,9 @@ public class Global : MonoBehaviour
     #region 测量组件针对选中物体加入显示
 
     /// <summary>
-    /// The gizmo's transform captured at drag start and compared at drag end.
+    /// The gizmo's position captured at drag start and compared at drag end.
     /// </summary>
-    private Transform originpos;
+    private Vector3 originpos;
 
     #endregion
 
@@ -369,9 +368,7 @@ public class Global : MonoBehaviour
             }
             LastShaderMode = ColorMode;
 
-            // Selector positions 1 and 2 are swapped relative to ColorMode in this branch: mode 1
-            // selects index 2 and mode 2 selects index 1. Modes 0, 3 and 4 map to themselves.
-            GlobalRef.Instance.ColorModeSelector.index = ColorMode == 1 ? 2 : ColorMode == 2 ? 1 : ColorMode;
+            GlobalRef.Instance.ColorModeSelector.index = ColorMode;
             GlobalRef.Instance.ColorModeSelector.UpdateUI();
             Color_ChangeColorMode(ColorMode);
 
@@ -401,6 +398,7 @@ public class Global : MonoBehaviour
             FontSize = FontSizeSet[FontSizeSetIndex];
             // Any value other than "0" means labels face forward.
             TextDirectionForword = SysConfig.Instance.AlignLabels != "0";
+            TextLength64 = SysConfig.Instance.TextLength64 == "1";
 
             // When a lock is "1", the recorded address wins at startup. When it is "0",
             // DataInitializationAfterStart later copies the socket's own value into the fields
@@ -426,10 +424,6 @@ public class Global : MonoBehaviour
             GlobalRef.Instance.DynamicPointsDecaySlider.mainSlider.value = float.Parse(SysConfig.Instance.DynamicDecay);
             GlobalRef.Instance.StaticPointsDecaySlider.mainSlider.value = float.Parse(SysConfig.Instance.StaticDecay);
             GlobalRef.Instance.PixelSizeSlider.mainSlider.value = float.Parse(SysConfig.Instance.PixelSize);
-
-
-            // This call rewrites the config file on every standalone start.
-            Advanced_HideLogoSwitch(SysConfig.Instance.NoLogo == "1");
         }
         else
         {
@@ -482,15 +476,9 @@ public class Global : MonoBehaviour
             FontSize = FontSizeSet[FontSizeSetIndex];
 
             TextDirectionForword = PlayerPrefs.GetInt("AlignLabels", 1) != 0;
-
-            // Advanced
-            float GrayScale = PlayerPrefs.GetFloat("CamerabackgroundColor", 0.0f);
-            // One grey value for r, g and b; 0 gives black.
-            UnityEngine.Camera.main.backgroundColor = new Color(GrayScale, GrayScale, GrayScale, 1.0f);
-            LowSpeedFlyValue = PlayerPrefs.GetInt("LowSpeedFlyValue", 200);
-            GlobalRef.Instance.SlowFlightLengthInputField.text = LowSpeedFlyValue.ToString();
-            HighSpeedFlyValue = PlayerPrefs.GetInt("HighSpeedFlyValue", 60);
-            GlobalRef.Instance.FastFlightLengthInputField.text = HighSpeedFlyValue.ToString();
+            TextLength64 = PlayerPrefs.GetInt("TextLength64", 0) != 0;
+            GlobalRef.Instance.IntensityRangeLimitSlider.mainSlider.value = PlayerPrefs.GetFloat("IntensityRangeLimit", 256);
+            GlobalRef.Instance.DistanceRangeLimitSlider.mainSlider.value = PlayerPrefs.GetFloat("DistanceRangeLimit", 100);
 
 
             // The chained assignment copies the stored value right to left into both input fields,
@@ -500,10 +488,22 @@ public class Global : MonoBehaviour
             GlobalRef.Instance.ZalvitixIPInputField.text = GlobalRef.Instance.WebSocket_Zalvitix.Ip = PlayerPrefs.GetString("LockValue_WebGLIP");
             GlobalRef.Instance.ZalvitixPortInputField.text = GlobalRef.Instance.WebSocket_Zalvitix.Port = PlayerPrefs.GetString("LockValue_WebGLPort");
 
-            GlobalRef.Instance.DynamicPointsDecaySlider.mainSlider.value = PlayerPrefs.GetInt("DynamicDecay", 0);
-            GlobalRef.Instance.StaticPointsDecaySlider.mainSlider.value = PlayerPrefs.GetInt("StaticDecay", 0);
+            GlobalRef.Instance.DynamicPointsDecaySlider.mainSlider.value = PlayerPrefs.GetFloat("DynimicDecay", 0);
+            GlobalRef.Instance.StaticPointsDecaySlider.mainSlider.value = PlayerPrefs.GetFloat("StaticDecay", 0);
             GlobalRef.Instance.PixelSizeSlider.mainSlider.value = PlayerPrefs.GetFloat("PixelSize", 3f);
         }
+        // The logo switch always saves to the config file, and the background grey and the flight
+        // lengths always to PlayerPrefs, so both storage branches read them from there.
+        // This call rewrites the config file on every start.
+        Advanced_HideLogoSwitch(SysConfig.Instance.NoLogo == "1");
+        float GrayScale = PlayerPrefs.GetFloat("CamerabackgroundColor", 0.0f);
+        // One grey value for r, g and b; 0 gives black.
+        UnityEngine.Camera.main.backgroundColor = new Color(GrayScale, GrayScale, GrayScale, 1.0f);
+        LowSpeedFlyValue = PlayerPrefs.GetInt("LowSpeedFlyValue", 200);
+        GlobalRef.Instance.SlowFlightLengthInputField.text = LowSpeedFlyValue.ToString();
+        HighSpeedFlyValue = PlayerPrefs.GetInt("HighSpeedFlyValue", 60);
+        GlobalRef.Instance.FastFlightLengthInputField.text = HighSpeedFlyValue.ToString();
+        aspectRatio = UnityEngine.Camera.main.aspect;
         // Pushes the restored decay and pixel-size sliders into the meshes for both storage
         // branches.
         Advanced_DynamicPointsDecay();
@@ -756,7 +756,7 @@ public class Global : MonoBehaviour
                 GlobalRef.Instance.Mode_CameraImage.SetActive(false);
                 GlobalRef.Instance.Mode_CustomMultiType.SetActive(false);
                 // Color_ChangePureColor also stores mode 1 as the saved colour mode.
-                Color_ChangePureColor((int)GlobalRef.Instance.Mode_FixedSingleColor.value);
+                Color_ChangePureColor(0);
                 Color_ChangeShaderMode(0);
 
                 if (RenderModeSwitchIgnore)
@@ -2241,6 +2241,7 @@ public class Global : MonoBehaviour
         float GrayScale = SM.mainSlider.value;
 
         UnityEngine.Camera.main.backgroundColor = new Color(GrayScale, GrayScale, GrayScale, 1.0f);
+        PlayerPrefs.SetFloat("CamerabackgroundColor", GrayScale);
     }
 
     /// <summary>
@@ -3647,7 +3648,7 @@ public class Global : MonoBehaviour
 
     public void OnDragStart(Gizmo gizmo)
     {
-        originpos = gizmo.transform;
+        originpos = gizmo.transform.position;
         Debug.Log("DragStart");
 
     }
@@ -3679,7 +3680,7 @@ public class Global : MonoBehaviour
         MouseRViz.Instance.ControlPause = false;
         ElectronicFenceGenerator.Instance.UpdateDataInWebConnection();
 
-        if (originpos != gizmo.transform)
+        if (originpos != gizmo.transform.position)
         {
             WebConnection.Instance.EFChanged = true;
             Debug.Log("EFChanged here!");

@@ -217,7 +217,7 @@ public class LidarController : MonoBehaviour
     //CURL Response
     void onCURLRequestFinished(HTTPRequest request, HTTPResponse response)
     {
-        getLidarReturnMsg.text = "No LiDAR Information For Now...\u200B\u200B";
+        getLidarReturnMsg.text = "No LiDAR Information For Now...\u200B";
         if (response != null)
         {
             getLidarReturnMsg.text = response.DataAsText;
@@ -281,9 +281,8 @@ public class LidarController : MonoBehaviour
                 Debug.Log("Append mode ,length: " + dataFragmentLength.ToString());
             }
         }
-        // The size display counts the whole buffer length, which can be more than the
-        // dataFragmentLength bytes actually written.
-        UpdateFileRecordState(dataFragment.Length);
+        // The size display counts the bytes written.
+        UpdateFileRecordState(dataFragmentLength);
 
         Debug.Log("Message response: " + response.Message);
         // Returning true tells BestHTTP the fragment buffer was handled here.
@@ -513,9 +512,9 @@ public class LidarController : MonoBehaviour
     //雷达工作模式控制
     public void SendWorkMode(int WorkMode)
     {
-        // UpdateUIOnly stops the loop that would otherwise happen when the dropdown is changed
-        // from code. The dropdown's change event calls back into this method, and the flag makes
-        // that one call only refresh the UI, then clear the flag.
+        // UpdateUIOnly makes one call only refresh the UI, then clear the flag. Restoring the
+        // dropdown from code (ChangeDropdownInfo) raises no event, so the refusal of "None" below
+        // does not set the flag: a flag left set would swallow the user's next choice.
         if(!UpdateUIOnly)
         {
             string Temp = "None";
@@ -550,8 +549,7 @@ public class LidarController : MonoBehaviour
             if (CheckURI())
             {
                 // Index 0 ("None") is never sent to the device. Instead, the last value that was
-                // sent is restored in the UI, and the flag is set so the resulting callback does
-                // not send it again.
+                // sent is restored in the UI.
                 if (WorkMode != 0)
                 {
                     // WorkModeRecord keeps the last mode that was sent, and that value is what
@@ -567,7 +565,6 @@ public class LidarController : MonoBehaviour
                 }
                 else
                 {
-                    UpdateUIOnly = true;
                     UpdateWorkModeUI(WorkModeRecord);
                     Global.Instance.Notifications("雷达配置", "请勿将工作模式设为None",
                         "Lidar", "Do not set work mode to None",
@@ -621,7 +618,6 @@ public class LidarController : MonoBehaviour
                 }
                 else
                 {
-                    UpdateUIOnly = true;
                     UpdateReflectanceModeUI(ReflectanceModeRecord);
                     Global.Instance.Notifications("雷达配置", "请勿将反射模式设为None",
                         "Lidar", "Do not set Reflectance to None",
@@ -677,7 +673,6 @@ public class LidarController : MonoBehaviour
                 }
                 else
                 {
-                    UpdateUIOnly = true;
                     UpdateReturnModeUI(ReturnModeRecord);
                     Global.Instance.Notifications("雷达配置", "请勿将返回模式设为None",
                         "Lidar", "Do not set Return Mode to None",

@@ -31,8 +31,8 @@ public class LidarMessage
     /// <summary>Header byte 15 of the last packet (0 EMX, 1 W1, 2 W1C, 3 EMX2, 4 EMX2V).</summary>
     public byte LidarType;
 
-    /// <summary>Angle table from beltarix_lidar_get_anglehv_table (allocated on connect).</summary>
-    public byte[] AngleHV_Table;
+    /// <summary>Angle table from beltarix_lidar_get_anglehv_table (the SDK writes into it, no size is passed).</summary>
+    public byte[] AngleHV_Table = new byte[300000];
     public bool HaveTable;
 
     public CancellationTokenSource tokenSource = new CancellationTokenSource();

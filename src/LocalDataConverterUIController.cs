@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -25,10 +27,51 @@ public class LocalDataConverterUIController : MonoSingleton<LocalDataConverterUI
     public string selectedTopic_img = "";
 
     /// <summary>
-    /// Called when the data packet of a frame is damaged and the frame is skipped.
+    /// Forgets the topics of the bag opened before, so that the next probe chooses the new bag's
+    /// first topics and fills the selectors again.
+    /// </summary>
+    public void ClearBagTopics()
+    {
+        selectedTopic = "";
+        selectedTopic_img = "";
+        bagTopicSelector.itemList.Clear();
+        bagTopicSelector.index = 0;
+        bagTopicSelector_img.itemList.Clear();
+        bagTopicSelector_img.index = 0;
+    }
+
+    /// <summary>
+    /// After a bag is probed: lists its image topics (the probe lists the point-cloud topics), and
+    /// makes a choice in either selector count the bag's frames again.
+    /// </summary>
+    public void ShowBagTopics(List<string> imageTopics)
+    {
+        if (bagTopicSelector_img.itemList.Count == 0 && imageTopics != null)
+        {
+            foreach (string topic in imageTopics)
+            {
+                bagTopicSelector_img.CreateNewItem(topic);
+            }
+        }
+        foreach (Michsky.UI.Shift.HorizontalSelector.Item item in bagTopicSelector.itemList.Concat(bagTopicSelector_img.itemList))
+        {
+            item.onValueChanged.RemoveListener(OnBagTopicChosen);
+            item.onValueChanged.AddListener(OnBagTopicChosen);
+        }
+    }
+
+    private void OnBagTopicChosen()
+    {
+        LocalDataController.Instance.Player_RecountFrames();
+    }
+
+    /// <summary>
+    /// Called when the data packet of a frame is damaged and the frame is skipped: the user is told
+    /// the file has a structure the player does not support.
     /// </summary>
     public void Error_BeltarixDatePacke_Tip(int frame)
     {
         Debug.LogWarning("Damaged data packet in frame " + frame + ".");
+        Global.Instance.Notifications("不支持的文件", "该文件存在不支持的结构", "Unsupported files", "There is an unsupported structure in the file", "지원되지 않는 파일", "이 파일에는 지원되지 않는 구조가 있습니다.", "サポートされていないファイル", "このファイルにはサポートされていない構造があります。", true);
     }
 }

@@ -167,6 +167,7 @@ public class MeshesManager : MonoBehaviour
 
         float limit = info.UpperLimit > 0 ? info.UpperLimit : 1;
         vertexBuffer.Clear();
+        int shown = 0;
         for (int i = 0; i < count; i++)
         {
             vertexBuffer.Add(info.Positions[i]);
@@ -175,7 +176,11 @@ public class MeshesManager : MonoBehaviour
             uv3Buffer[i] = new Vector2(info.Channel[i], info.ScanId[i]);
             uv4Buffer[i] = new Vector2(info.ScanIdx[i], info.Roi[i]);
             colorBuffer[i] = new Color(info.Facet[i], info.Is2ndReturn[i], info.Radius[i], i);
-            indexBuffer[i] = i;
+            // Points outside the debug panel's ranges are not drawn while a debug view is on.
+            if (DebugMode.Instance == null || DebugMode.Instance.IsPointShown(info.ScanId[i], info.ScanIdx[i], info.Positions[i].magnitude))
+            {
+                indexBuffer[shown++] = i;
+            }
         }
 
         Mesh mesh = slot.mesh;
@@ -186,7 +191,7 @@ public class MeshesManager : MonoBehaviour
         mesh.uv3 = uv3Buffer;
         mesh.uv4 = uv4Buffer;
         mesh.colors = colorBuffer;
-        mesh.SetIndices(indexBuffer, MeshTopology.Points, 0);
+        mesh.SetIndices(shown == count ? indexBuffer : indexBuffer[..shown], MeshTopology.Points, 0);
 
         if (!slot.gameObject.activeSelf)
         {

@@ -603,6 +603,8 @@ public class MultiLanguage: MonoBehaviour
                         languageInt = 1;
                         break;
                 }
+                SysConfig.Instance.FirstTimeStartUp = "0";
+                SysConfig.Instance.RewriteConfig();
             }
             //加载界面语言
             SwitchLanguage(languageInt);

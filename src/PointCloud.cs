@@ -159,8 +159,9 @@ public class PointCloud : MonoBehaviour
         {
             return;
         }
-        // The two sets of one frame add up to the frame's point count.
-        if (pmi.FrameId != detailsFrameId)
+        // The two sets of one frame add up to the frame's point count; set 0 comes first, so a
+        // frame shown again starts its count again.
+        if (pmi.FrameId != detailsFrameId || pmi.Set == 0)
         {
             detailsFrameId = pmi.FrameId;
             detailsPointCount = 0;

@@ -295,7 +295,7 @@ public class Recorder : MonoBehaviour
         switch (Index)
         {
             case 0:
-                videoPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/";
+                videoPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop, System.Environment.SpecialFolderOption.DoNotVerify) + "/";
 
                 Global.Instance.Notifications("视频录制", "保存路径为桌面路径",
                     "Video record", "File path is desktop path", "비디오 녹화", "저장 경로는 바탕화면 경로입니다.", "ビデオ録画", "保存パスはデスクトップパスです。");

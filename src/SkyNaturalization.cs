@@ -8,6 +8,11 @@ public class SkyNaturalization : MonoBehaviour
     public static SkyNaturalization Instance;
     public bool EnableSN;
     WaitForSeconds WFS = new WaitForSeconds(5);
+
+    private void Awake()
+    {
+        Instance = this;
+    }
     // Start is called before the first frame update
     void Start()
     {

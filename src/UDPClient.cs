@@ -312,7 +312,9 @@ public class UDPClient : MonoBehaviour
             }
             LM.cancellationToken = LM.tokenSource.Token;
             {
-                LM.ParseDataTask = Task.Run(() => ParseData(LM));
+                // Its own thread: the parse loop never returns while connected, so on the shared pool it
+                // would hold a worker that the ping and HTTP tasks of the next LiDAR wait for.
+                LM.ParseDataTask = Task.Factory.StartNew(() => ParseData(LM), TaskCreationOptions.LongRunning);
             }
 
             int lidarTypeBufferLength = 32;
@@ -365,7 +367,7 @@ public class UDPClient : MonoBehaviour
     }
     private void MultiLiDARStateSwitch(int state,LidarMessage LM = null)
     {
-        if(state == ws_script.Instance.ConnectionState)
+        if(LM == null && state == ws_script.Instance.ConnectionState)
         {
             return;
         }
@@ -374,7 +376,7 @@ public class UDPClient : MonoBehaviour
             ws_script.Instance.ConnectedInfo.SetActive(state == 2);
             ws_script.Instance.ConnectingInfo.SetActive(state == 1);
             ws_script.Instance.DisconnectedInfo.SetActive(state == 0);
-
+            return;
         }
         if(LM == lidarAMsg)
         {
@@ -1080,6 +1082,29 @@ public class UDPClient : MonoBehaviour
     }
 
 
+    /// <summary>
+    /// The WebSocket source (ws_script): one packet of LiDAR A's stream takes the way of the SDK's
+    /// data callback (convert, parse task, draw coroutine); the task and coroutine start with the
+    /// first packet and end with DisConnectLidarOpenLive.
+    /// </summary>
+    public unsafe void WebSocketPacket(byte[] packet)
+    {
+        if (packet.Length < 70 || Draverix.Utils.Instance.Beltarix_BitConvertToUint32(packet, 10) > packet.Length)
+        {
+            return;
+        }
+        if (!lidarAMsg.canRecvMsg)
+        {
+            lidarAMsg.canRecvMsg = true;
+            lidarAMsg.ParseDataTask = Task.Factory.StartNew(() => ParseData(lidarAMsg), TaskCreationOptions.LongRunning);
+            lidarAMsg.PlayCoroutine = StartCoroutine(PlayPointCloud(lidarAMsg));
+        }
+        fixed (byte* p = packet)
+        {
+            In_BeltarixDataPacketCallback(lidarAMsg.Handel_id, IntPtr.Zero, (IntPtr)p);
+        }
+    }
+
     public void SwitchNetTypeUI(bool UseWS)
     {
 
@@ -1212,15 +1237,15 @@ public class UDPClient : MonoBehaviour
         {
             return lidarAMsg;
         }
-        else if (lidar_handle == lidarBMsg.Handel_id)
+        else if (lidar_handle == lidarBMsg?.Handel_id)
         {
             return lidarBMsg;
         }
-        else if (lidar_handle == lidarCMsg.Handel_id)
+        else if (lidar_handle == lidarCMsg?.Handel_id)
         {
             return lidarCMsg;
         }
-        else if (lidar_handle == lidarDMsg.Handel_id)
+        else if (lidar_handle == lidarDMsg?.Handel_id)
         {
             return lidarDMsg;
         }

@@ -103,7 +103,7 @@ public class Velnovik_Cali : MonoBehaviour
             tempPoint3[i].z = posArr[i].z * 1000;
         }
 
-        MatOfPoint3f point3f = new MatOfPoint3f(tempPoint3);
+        MatOfPoint3f point3f = new MatOfPoint3f(tempPoint3[..posArr.Length]);
 
         MatOfPoint2f point2f = new MatOfPoint2f();
 

@@ -135,6 +135,10 @@ namespace BestHTTP.Examples.Websockets
                 else
                 {
                     CloseSocket();
+                    if (UDPClient.Instance != null)
+                    {
+                        UDPClient.Instance.DisConnectLidarOpenLive();
+                    }
                     SetConnectionState(0);
                 }
             }
@@ -241,14 +245,13 @@ namespace BestHTTP.Examples.Websockets
         }
 
         /// <summary>
-        /// One packet of the stream. Handing it to UDPClient's parser comes with the WebSocket
-        /// source job (issue 14); for now only the received bytes are counted.
+        /// One packet of the stream: the same packet the SDK hands to UDPClient, parsed and drawn there.
         /// </summary>
         private void HandlePacket(byte[] data)
         {
-            if (DataMonitor.Instance != null)
+            if (UDPClient.Instance != null)
             {
-                DataMonitor.Instance.Overall_FrameReceived += data.Length;
+                UDPClient.Instance.WebSocketPacket(data);
             }
         }
 

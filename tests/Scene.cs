@@ -13,6 +13,15 @@ public static class Scene
     static readonly string Prefs = Path.Combine(Path.GetTempPath(), "viewer-tests-" + Environment.ProcessId);
     static string originalSettings;
 
+    static Scene()
+    {
+        // The test host keeps two pool threads blocked (its message loop and the running test); on a
+        // two-core machine that leaves none for the ping and HTTP tasks until the pool adds threads,
+        // about half a second later, which is the whole time a connect coroutine waits for a ping.
+        System.Threading.ThreadPool.GetMinThreads(out int workers, out int ports);
+        System.Threading.ThreadPool.SetMinThreads(Math.Max(workers, 8), ports);
+    }
+
     /// <summary>
     /// A fresh scene: the settings file holds the shipped values changed by settings ("Name=value"),
     /// PlayerPrefs start empty unless keepPrefs, then Awake/Start and a few frames run.
@@ -49,14 +58,14 @@ public static class Scene
         }
     }
 
-    /// <summary>Runs frames (real time passes too) until done() or the time is up; returns done().</summary>
+    /// <summary>Runs frames at about 60 a second until done() or the time is up; returns done().</summary>
     public static bool Until(Func<bool> done, double seconds = 10)
     {
         DateTime end = DateTime.Now.AddSeconds(seconds);
         while (!done() && DateTime.Now < end)
         {
             Engine.Frame();
-            System.Threading.Thread.Sleep(5);
+            System.Threading.Thread.Sleep(15);
         }
         return done();
     }
@@ -65,7 +74,8 @@ public static class Scene
 
     static void WriteSettings(string[] settings)
     {
-        originalSettings ??= File.ReadAllText(SettingsPath);
+        // The shipped file, not the output copy that earlier tests rewrote.
+        originalSettings ??= File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SysConfig.shipped.txt"));
         List<string> lines = new List<string>(originalSettings.Replace("\r", "").Split('\n'));
         foreach (string s in settings)
         {

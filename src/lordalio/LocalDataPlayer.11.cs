@@ -422,6 +422,11 @@ namespace lordalio
                             }
 
                             frame_idx = (uint)(innodatapacketBytes[26] | innodatapacketBytes[27] << 8 | innodatapacketBytes[28] << 16 | innodatapacketBytes[29] << 24) | (ulong)(innodatapacketBytes[30] | innodatapacketBytes[31] << 8) << 32 | (ulong)(innodatapacketBytes[32] | innodatapacketBytes[33] << 8) << 48; //帧id
+                            // Frames before the start frame (the frame index in offset) are skipped.
+                            if (frame_idx < (ulong)offset)
+                            {
+                                continue;
+                            }
                             if (temppreFrame_idx == 18446744073709551615)
                             {
                                 CframeList[0].Enqueue(innodatapacketBytes);

@@ -93,6 +93,20 @@ namespace lordalio
                         }
                         canRead = false;
 
+                        // The two datagrams still held go first, so the last frame is not lost.
+                        if (lineID_1 != -1 && currentLength > 0 && currentLength <= usefullDataArrList[0].Length)
+                        {
+                            byte[] held = new byte[currentLength];
+                            Array.Copy(usefullDataArrList[0], 0, held, 0, currentLength);
+                            yield return held;
+                        }
+                        if (lineID_2 != -1 && nextLength > 0 && nextLength <= usefullDataArrList[1].Length)
+                        {
+                            byte[] held = new byte[nextLength];
+                            Array.Copy(usefullDataArrList[1], 0, held, 0, nextLength);
+                            yield return held;
+                        }
+
                         // The end packet reuses the first 70 bytes of the oldest buffer. Bytes
                         // 10–13 are the length field and 39–41 the count field, the same places
                         // the length fix-up below writes.

@@ -315,7 +315,6 @@ namespace lordalio
                         {
                             //一帧结束了：一个常规帧，数据序列化传送
                             cframe_pcd.pcd_cpoints = pcd_cpoints_pcap_innopc_bag;
-                            cframe_pcd.ts_us_start = point.ts_us_start;
                             yield return cframe_pcd;
 
                             cframe_pcd.item_number = 0;
@@ -387,7 +386,6 @@ namespace lordalio
                             {
                                 timespan += 0.1f;
                             }
-                            cframe_pcd.ts_us_start = eleIndex.timestampIndex == -1 ? timespan : point.ts_us_start;
                             cframe_pcd.pcd_cpoints = pcd_cpoints_pcap_innopc_bag;
                             yield return cframe_pcd;
 
@@ -396,6 +394,7 @@ namespace lordalio
                             real_timestamp = point.frame_id;
                         }
                         cframe_pcd.frame_id = point.frame_id;
+                        cframe_pcd.ts_us_start = eleIndex.timestampIndex == -1 ? timespan : point.ts_us_start;
                         // Logs the count reached when the shared array overflows, then rethrows so
                         // the iteration stops.
                         try

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -154,6 +155,35 @@ namespace lordalio
 
         #endregion
 
+        #region Frame count of the readers that keep none
+
+        /// <summary>
+        /// For the readers that do not count the frames they read (PCD, CSV, pcap, the beltarix_pc
+        /// types the SDK converts) or do not skip frames by speed (Apollo records):
+        /// keeps frame_id at the number in the file of the frame passed on, counted from the start
+        /// frame, and from 2x up passes on only the frames whose number is a multiple of the
+        /// speed, as the counting readers (beltarix_pc_xyz, bag) do. Readfiles shows that number
+        /// as progress from 2x up.
+        /// </summary>
+        private IEnumerable CountFrames(IEnumerable frames)
+        {
+            uint count = (uint)Math.Max(realFrameid - 1, 0);
+            foreach (object frame in frames)
+            {
+                if (frame != null)
+                {
+                    frame_id = ++count;
+                    if (LocalDataController.Instance.PlaySpeed >= 2 && count % LocalDataController.Instance.PlaySpeed != 0)
+                    {
+                        continue;
+                    }
+                }
+                yield return frame;
+            }
+        }
+
+        #endregion
+
         #region Start positions (ChioseStartFrameByType)
 
         /// <summary>Item types that start a point-cloud datagram in a capture.</summary>
@@ -171,6 +201,9 @@ namespace lordalio
         /// </summary>
         private long GetIDPPCDStartIndex(string openfile, int frame, int maxFrame)
         {
+            // Paused after the last frame, the next frame to read is past the end: the last
+            // frame is read again.
+            frame = maxFrame > 0 ? Math.Min(frame, maxFrame) : frame;
             if (frame <= 1 || LocalDataController.Instance.currentPlayingFilesType == PlayingFilesType.multiPcd || !File.Exists(openfile))
             {
                 return 0;
@@ -356,6 +389,7 @@ namespace lordalio
         /// </summary>
         private long GetIDPCSVStartIndex(string openfile, int frame, int maxFrame)
         {
+            frame = maxFrame > 0 ? Math.Min(frame, maxFrame) : frame;
             if (!File.Exists(openfile))
             {
                 return 0;
@@ -390,6 +424,7 @@ namespace lordalio
         /// </summary>
         private long GetIDPPCAPStartIndex(string openfile, int frame, int maxFrame)
         {
+            frame = maxFrame > 0 ? Math.Min(frame, maxFrame) : frame;
             if (!TryGetFirstPcapFrameId(openfile, out ulong firstId))
             {
                 return 0;
@@ -487,6 +522,7 @@ namespace lordalio
         /// </summary>
         private long GetIDPStartIndex(string openfile, int frame, int maxFrame)
         {
+            frame = maxFrame > 0 ? Math.Min(frame, maxFrame) : frame;
             if (frame <= 1 || !File.Exists(openfile))
             {
                 return 0;

@@ -23,6 +23,8 @@ namespace lordalio
         /// <returns></returns>
         public LocalFileMsg GetFileMsg_BAG(string openfile, bool isConvert)
         {
+            // The probe reads into the shared scratch arrays, which may not exist yet.
+            ResetBagMsgData();
             LocalFileMsg fileMessage = new LocalFileMsg();
             fileMessage.fullPath = openfile;
             Connection[] connections_beltarix = new Connection[1];

@@ -503,6 +503,11 @@ namespace lordalio
                 FilePath = files[i - 1];
                 foreach (beltarix_cframe_pcd N in Getcframe_Pcd(FilePath, ReadFileOffset))
                 {
+                    // The frame shown is kept for the single-frame export.
+                    beltarix_cframe_pcd shown = N;
+                    shown.pcd_cpoints = new beltarix_point_pcd[N.item_number];
+                    Array.Copy(N.pcd_cpoints, shown.pcd_cpoints, N.item_number);
+                    currentLocalFilesFrame = shown;
                     PointAttributes pointAttributes_IN = new PointAttributes(SysConfig.Instance.MAXPOINTS);
                     int num = (int)(N.item_number);
                     byte[] messages = new byte[num * 16];
@@ -556,8 +561,8 @@ namespace lordalio
                     {
                         Unity_ts_Now = (DateTime.Now.Ticks);
                         Unity_ts_Delta = (Unity_ts_Now - Unity_ts_Old) / 1000000000;
-                        // Speeds below 1 stretch the wait; for example, a 0.1 gap at speed 0.5
-                        // waits 0.2. Speeds of 1 or more wait the captured gap unchanged.
+                        // The speed scales the wait; for example, a 0.1 gap at speed 0.5 waits
+                        // 0.2 and at speed 2 waits 0.05.
                         if (LocalDataController.Instance.PlaySpeed < 1.0f)
                         {
                             // Time already spent since the previous frame was loaded is
@@ -566,7 +571,7 @@ namespace lordalio
                         }
                         else
                         {
-                            Beltarix_Unity_Delta = Beltarix_ts_Delta - Unity_ts_Delta;
+                            Beltarix_Unity_Delta = Beltarix_ts_Delta / LocalDataController.Instance.PlaySpeed - Unity_ts_Delta;
                         }
                         // A remainder of zero or less means playback is behind, so the frame is
                         // shown without waiting.

@@ -47,7 +47,6 @@ namespace lordalio
                         Array.Copy(frame.pcd_cpoints, 0, pts, 0, frame.item_number);
                         Draverix.beltarix_cframe_pcd new_frame = frame; new_frame.pcd_cpoints = pts;
 
-                        currentLocalFilesFrame = new_frame;
 
 
                         #region 倍速低于两倍>>跳帧加速<<
@@ -187,6 +186,8 @@ namespace lordalio
 
 
                                 #region 加载目标点云
+                                // Kept for the single-frame export once it is the frame shown.
+                                currentLocalFilesFrame = new_frame;
                                 if (target_idx_0 > 0)
                                 {
 
@@ -365,6 +366,8 @@ namespace lordalio
 
 
                             #region 加载目标点云
+                            // Kept for the single-frame export once it is the frame shown.
+                            currentLocalFilesFrame = new_frame;
                             if (target_idx_0 > 0)
                             {
                                 pointAttribute.timestamp = frame.ts_us_start;

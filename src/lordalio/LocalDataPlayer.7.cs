@@ -19,13 +19,13 @@ namespace lordalio
             switch (type)
             {
                 case "pcd":
-                    foreach(var c in Getcframe_Pcd(FilePath, ReadFileOffset))
+                    foreach(var c in CountFrames(Getcframe_Pcd(FilePath, ReadFileOffset)))
                     {
                         yield return c;
                     }
                     break;
                 case "csv":
-                    foreach (var c in Getcframe_CSV(FilePath))
+                    foreach (var c in CountFrames(Getcframe_CSV(FilePath)))
                     {
                         yield return c;
                     }
@@ -80,7 +80,7 @@ namespace lordalio
                     }
                     break;
                 case "pcap":
-                    foreach (var st in Set_Spherical_CoordinateValue())
+                    foreach (var st in CountFrames(Set_Spherical_CoordinateValue()))
                     {
                         yield return st;
                     }
@@ -89,7 +89,7 @@ namespace lordalio
                     if (JudgeFileIsApollo(FilePath))
                     {
                         GetFileMsg_Apollo(FilePath);
-                        foreach (var c in OpenApolloFileAndRead())
+                        foreach (var c in CountFrames(OpenApolloFileAndRead()))
                         {
                             yield return c;
                         }
@@ -107,13 +107,13 @@ namespace lordalio
                         }
                         break;
                     case Beltarix_pc_Type.En_beltarix_pc:
-                        foreach (var c in PlayBeltarix_PC(FilePath))
+                        foreach (var c in CountFrames(PlayBeltarix_PC(FilePath)))
                         {
                             yield return c;
                         }
                         break;
                     case Beltarix_pc_Type.Co_beltarix_pc:
-                        foreach (var c in PlayCo_Beltarix_PC(FilePath))
+                        foreach (var c in CountFrames(PlayCo_Beltarix_PC(FilePath)))
                         {
                             yield return c;
                         }
@@ -164,6 +164,8 @@ namespace lordalio
             UInt32 newFrameID = 0;
             UInt32 item_number = 0;
             innocframepcd = new beltarix_cframe_pcd();
+            // The frame before the start frame, so only a real gap reads as missing data.
+            preFrameID = ReadFileOffset - 1;
             bool fileIsBeltarixPC = FilePath.EndsWith(".beltarix_pc");
             bool GenericHVTableTip = true;
             foreach (var _out_ in Getcframe_Velnovik(FilePath, ReadFileOffset))
@@ -392,7 +394,7 @@ namespace lordalio
                         innocframepcd.frame_id = newFrameID;
                         UInt32 frame_total_item = (UInt32)((dstBytes[41] << 16) | (dstBytes[40] << 8) | (dstBytes[39]));
                         int item_size = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, 42);
-                        innocframepcd.ts_us_start = BitConverter.ToDouble(dstBytes, 16);
+                        innocframepcd.ts_us_start = BitConverter.ToDouble(dstBytes, 16) / 1000000;
                         innocframepcd.size += Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, 10);
                         int pcdByteOffset = 70;
                         if (BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_cartesian ||
@@ -523,7 +525,7 @@ namespace lordalio
                         beltarix_point_pcd beltarix_point_pcd;
                         UInt32 frame_total_item = (UInt32)((dstBytes[41] << 16) | (dstBytes[40] << 8) | (dstBytes[39]));
                         item_size = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, 42);
-                        innocframepcd.ts_us_start = BitConverter.ToDouble(dstBytes, 16);
+                        innocframepcd.ts_us_start = BitConverter.ToDouble(dstBytes, 16) / 1000000;
                         innocframepcd.size += Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, 10);
                         pcdByteOffset = 70;
                         if (BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_cartesian ||

@@ -141,7 +141,7 @@ public partial class LocalDataPlayer : MonoBehaviour
                     item_size = Draverix.Utils.Instance.Beltarix_BitConvertToUint16(xyz_frame, 42);
 
 
-                    innocframepcd.ts_us_start = BitConverter.ToDouble(xyz_frame, 16);//以XYZ檔為主
+                    innocframepcd.ts_us_start = BitConverter.ToDouble(xyz_frame, 16) / 1000000;//以XYZ檔為主
 
 
                     // Adds only the low 16 bits of each packet's length field.

@@ -598,6 +598,8 @@ namespace lordalio
                                     len = GetSectionLength(inputStream, headerLenArray);
 
                                     Header serialized = DeSerialize<Header>(inputStream, len);
+                                    // The record's start time, from nanoseconds.
+                                    localFileMsg.timesStamp = serialized.BeginTime / 1000000000;
 
                                     inputStream.Position += 2048 - len; // 跳过剩余的部分
 
@@ -633,7 +635,9 @@ namespace lordalio
                                     for (j = 0; j < messagesList.Count; j++)
                                     {
                                         Debug.Log(messagesList[j].ChannelName);
-                                        if (messagesList[j].ChannelName == msgChannelNameList[2])
+                                        // Frames are counted on the channel played: the one
+                                        // chosen, else the first point-cloud channel.
+                                        if (messagesList[j].ChannelName == (msgChannelNameList.Contains(selectChannelName_PointCloud) ? selectChannelName_PointCloud : msgChannelNameList[0]))
                                         {
                                             result++;
                                         }

@@ -134,7 +134,12 @@ namespace lordalio
             if (LocalDataController.Instance.currentPlayingFilesType != PlayingFilesType.multiRecord)
             {
                 Slider_DataPlayer.mainSlider.maxValue = (float)(MaxFrameCount = LocalDataController.Instance.selectedPointCloudFileDetails.PointCloudFrameCount);
-                FilePath = LocalDataController.Instance.selectedPointCloudFileDetails.PointCloudFileFullPath;
+                // Several PCD files keep the file shown (set by their reader), beside which the
+                // single-frame export is written.
+                if (LocalDataController.Instance.currentPlayingFilesType != PlayingFilesType.multiPcd)
+                {
+                    FilePath = LocalDataController.Instance.selectedPointCloudFileDetails.PointCloudFileFullPath;
+                }
                 Slider_DataPlayer.mainSlider.minValue = 1;
             }
             // Multi-record files are allowed to toggle even with MaxFrameCount 0, because that
@@ -185,7 +190,8 @@ namespace lordalio
                 {
                     mutipleFiles[i] = Path.Combine(LocalDataController.Instance.selectedPointCloudFileDetails.PointCloudFilePath.text, mutipleFiles[i]);
                 }
-                test0 = StartCoroutine(Readfile_MultiPcd_(mutipleFiles));
+                // Kept in ReadFile too, so Player_Pause and Stop end this reader as well.
+                ReadFile = test0 = StartCoroutine(Readfile_MultiPcd_(mutipleFiles));
                 Debug.Log($"+++++++++++++++++++++++");
             }
             else if (LocalDataController.Instance.currentPlayingFilesType == PlayingFilesType.multiRecord)
@@ -233,8 +239,7 @@ namespace lordalio
         {
             LocalDataController.Instance.PlayPause.sprite = LocalDataController.Instance.Play;
             Pause = true;
-            // ReadFile is null only if no single-file or multi-record reader was ever started. The
-            // multi-PCD reader is kept in test0, so pausing that mode logs instead of stopping.
+            // ReadFile is null only if no reader was ever started.
             if (ReadFile != null)
             {
                 StopAllCoroutines();
@@ -254,7 +259,7 @@ namespace lordalio
         {
             if (MaxFrameCount > 0)
             {
-                realFrameid = 1;
+                Slider_DataPlayer.mainSlider.value = realFrameid = FrameIndex_ForRecord = 1;
                 Player_Pause();
                 LocalDataController.Instance.Tip_PlayProgress.text = $"[ 1 / {MaxFrameCount} ]";
 
@@ -270,8 +275,9 @@ namespace lordalio
             if (MaxFrameCount > 0)
             {
                 // Stepping is clamped to 1 to MaxFrameCount, so stepping back at frame 1 replays
-                // frame 1.
-                realFrameid--;
+                // frame 1. Steps count from the frame shown: after playing, realFrameid is already
+                // the next frame to read.
+                realFrameid = FrameIndex_ForRecord - 1;
                 realFrameid = Mathf.Clamp(realFrameid, 1, MaxFrameCount);
                 Pause = false;//为了离线播放/xyz第一帧
                 StepByStepFrame = true;//逐帧
@@ -291,7 +297,7 @@ namespace lordalio
         {
             if (MaxFrameCount > 0)
             {
-                realFrameid++;
+                realFrameid = FrameIndex_ForRecord + 1;
                 realFrameid = Mathf.Clamp(realFrameid, 1, MaxFrameCount);
                 Pause = false;
                 StepByStepFrame = true;

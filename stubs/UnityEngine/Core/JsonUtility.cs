@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
@@ -87,12 +88,24 @@ namespace UnityEngine
             {
                 if (!objectType.IsPrimitive && !objectType.IsEnum && objectType != typeof(string) && objectType != typeof(decimal) &&
                     !objectType.IsArray && !Serialization.IsList(objectType) && !typeof(Object).IsAssignableFrom(objectType) &&
-                    (objectType.IsValueType ? Nullable.GetUnderlyingType(objectType) == null : Serialization.IsSerializableClass(objectType) || !IsFramework(objectType)))
+                    (objectType.IsValueType ? Nullable.GetUnderlyingType(objectType) == null : IsSerializableClass(objectType) || !IsFramework(objectType)))
                 {
-                    return CreateObjectContract(objectType);
+                    JsonObjectContract contract = CreateObjectContract(objectType);
+                    // Like Unity, a class without a parameterless constructor is made without running one.
+                    if (!objectType.IsValueType && objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                    {
+                        contract.DefaultCreator = () => RuntimeHelpers.GetUninitializedObject(objectType);
+                        contract.DefaultCreatorNonPublic = false;
+                    }
+                    return contract;
                 }
                 return base.CreateContract(objectType);
             }
+
+            // Unity serializes a [Serializable] plain class whatever constructors it has.
+            private static bool IsSerializableClass(Type t) =>
+                t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) &&
+                !typeof(Delegate).IsAssignableFrom(t) && !IsFramework(t) && !t.ContainsGenericParameters;
 
             private static bool IsFramework(Type t) => t.Namespace != null && t.Namespace.StartsWith("System", StringComparison.Ordinal);
 
@@ -103,7 +116,7 @@ namespace UnityEngine
                 if (depth == 0 && t.IsArray && t.GetArrayRank() == 1) return IsSerializableType(t.GetElementType(), 1);
                 if (depth == 0 && Serialization.IsList(t)) return IsSerializableType(t.GetGenericArguments()[0], 1);
                 if (t.IsValueType) return t.Namespace == "UnityEngine" || t.IsDefined(typeof(SerializableAttribute), false) && !IsFramework(t);
-                return Serialization.IsSerializableClass(t);
+                return IsSerializableClass(t);
             }
         }
 

@@ -1,6 +1,6 @@
-// Stand-in for Unity's UnityEngine.ImageConversion (engine not available here): PNG decode and
-// encode done here (8-bit grey/RGB/RGBA/grey+alpha, non-interlaced). JPEG is not decoded: LoadImage
-// returns false and leaves the texture as it was.
+// Stand-in for Unity's UnityEngine.ImageConversion (engine not available here): LoadImage hands on to
+// the StbImageSharp package (PNG, JPEG, BMP, TGA, GIF, PSD); a file it cannot read returns false and
+// leaves the texture as it was. EncodeToPNG writes 8-bit RGBA PNG here.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -15,92 +15,27 @@ namespace UnityEngine
 
         public static bool LoadImage(Texture2D tex, byte[] data, bool markNonReadable)
         {
-            if (tex == null || data == null || data.Length < 8) return false;
-            for (int i = 0; i < 8; i++) if (data[i] != s_PngSignature[i]) return false;
+            if (tex == null || data == null || data.Length == 0) return false;
+            StbImageSharp.ImageResult image;
             try
             {
-                return DecodePng(tex, data);
+                image = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
             }
             catch (Exception)
             {
                 return false;
             }
-        }
-
-        private static int ReadInt(byte[] b, int o) => (b[o] << 24) | (b[o + 1] << 16) | (b[o + 2] << 8) | b[o + 3];
-
-        private static bool DecodePng(Texture2D tex, byte[] data)
-        {
-            int pos = 8, w = 0, h = 0, colorType = 0, bitDepth = 0, interlace = 0;
-            var idat = new MemoryStream();
-            while (pos + 8 <= data.Length)
-            {
-                int len = ReadInt(data, pos);
-                string type = System.Text.Encoding.ASCII.GetString(data, pos + 4, 4);
-                int body = pos + 8;
-                if (type == "IHDR")
-                {
-                    w = ReadInt(data, body);
-                    h = ReadInt(data, body + 4);
-                    bitDepth = data[body + 8];
-                    colorType = data[body + 9];
-                    interlace = data[body + 12];
-                }
-                else if (type == "IDAT") idat.Write(data, body, len);
-                else if (type == "IEND") break;
-                pos = body + len + 4;
-            }
-            int channels = colorType == 0 ? 1 : colorType == 2 ? 3 : colorType == 4 ? 2 : colorType == 6 ? 4 : 0;
-            if (w <= 0 || h <= 0 || bitDepth != 8 || channels == 0 || interlace != 0) return false;
-
-            idat.Position = 0;
-            int stride = w * channels;
-            byte[] raw = new byte[(stride + 1) * h];
-            using (var z = new ZLibStream(idat, CompressionMode.Decompress))
-            {
-                int read = 0, n;
-                while (read < raw.Length && (n = z.Read(raw, read, raw.Length - read)) > 0) read += n;
-                if (read < raw.Length) return false;
-            }
-
-            byte[] prev = new byte[stride], cur = new byte[stride];
+            int w = image.Width, h = image.Height;
+            if (w <= 0 || h <= 0) return false;
             var pixels = new Color32[w * h];
             for (int row = 0; row < h; row++)
             {
-                int filter = raw[row * (stride + 1)];
-                Buffer.BlockCopy(raw, row * (stride + 1) + 1, cur, 0, stride);
-                for (int i = 0; i < stride; i++)
+                // Image rows run top to bottom; Unity's row 0 is the bottom.
+                int src = row * w * 4, dst = (h - 1 - row) * w;
+                for (int x = 0; x < w; x++, src += 4)
                 {
-                    int a = i >= channels ? cur[i - channels] : 0, b = prev[i], c = i >= channels ? prev[i - channels] : 0;
-                    int add;
-                    switch (filter)
-                    {
-                        case 0: add = 0; break;
-                        case 1: add = a; break;
-                        case 2: add = b; break;
-                        case 3: add = (a + b) >> 1; break;
-                        case 4:
-                            int p = a + b - c, pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c);
-                            add = pa <= pb && pa <= pc ? a : pb <= pc ? b : c;
-                            break;
-                        default: return false;
-                    }
-                    cur[i] = (byte)(cur[i] + add);
+                    pixels[dst + x] = new Color32(image.Data[src], image.Data[src + 1], image.Data[src + 2], image.Data[src + 3]);
                 }
-                // PNG rows run top to bottom; Unity's row 0 is the bottom.
-                int dst = (h - 1 - row) * w;
-                for (int x = 0; x < w; x++)
-                {
-                    int s = x * channels;
-                    switch (channels)
-                    {
-                        case 1: pixels[dst + x] = new Color32(cur[s], cur[s], cur[s], 255); break;
-                        case 2: pixels[dst + x] = new Color32(cur[s], cur[s], cur[s], cur[s + 1]); break;
-                        case 3: pixels[dst + x] = new Color32(cur[s], cur[s + 1], cur[s + 2], 255); break;
-                        default: pixels[dst + x] = new Color32(cur[s], cur[s + 1], cur[s + 2], cur[s + 3]); break;
-                    }
-                }
-                byte[] t = prev; prev = cur; cur = t;
             }
             tex.SetDecoded(w, h, pixels);
             return true;

@@ -1,0 +1,366 @@
+// J04, J05, J24, J25, J26: live LiDARs through the SDK stand-in and the LiDAR stand-in (stubs/Peers)
+// on loopback, as a user drives them in the host's scene: addresses typed, switches clicked,
+// recording, the password, ground repair, the WebSocket source.
+using System;
+using System.IO;
+using System.Linq;
+using BestHTTP.Examples.Websockets;
+using Michsky.UI.Shift;
+using Peers;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LiveTests
+{
+    static GlobalRef Ref => GlobalRef.Instance;
+
+    static int Points(int topic)
+    {
+        Mesh mesh = MeshesManager.Instance.GetMesh(topic, 0);
+        return mesh == null ? 0 : mesh.vertexCount;
+    }
+
+    static string LastNotification => Ref.UniversalNotification.description;
+
+    /// <summary>
+    /// Runs frames at the player's pace (60 a second of real time, so that game time keeps up with
+    /// the LiDAR and the ping) until done() or the time is up; returns done().
+    /// </summary>
+    static bool Live(Func<bool> done, double seconds = 10)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (!done() && DateTime.Now < end)
+        {
+            DateTime next = DateTime.Now.AddMilliseconds(1000.0 / 60);
+            Engine.Frame();
+            TimeSpan wait = next - DateTime.Now;
+            if (wait > TimeSpan.Zero)
+            {
+                System.Threading.Thread.Sleep(wait);
+            }
+        }
+        return done();
+    }
+
+    /// <summary>The user types into a field and leaves it.</summary>
+    static void Type(TMP_InputField field, string text)
+    {
+        field.text = text;
+        field.onEndEdit.Invoke(text);
+    }
+
+    static void Click(string name)
+    {
+        GameObject.Find(name).GetComponent<Button>().onClick.Invoke();
+    }
+
+    static SwitchManager Switch(string name) => GameObject.Find(name).GetComponent<SwitchManager>();
+
+    static bool Connected(Transform stateIcon) => stateIcon.GetChild(1).gameObject.activeSelf && !stateIcon.GetChild(0).gameObject.activeSelf;
+
+    /// <summary>Starts the scene and connects LiDAR A to the stand-in from the main network panel.</summary>
+    static void ConnectA(LidarPeer lidar)
+    {
+        Scene.Start();
+        Type(Ref.LiDARIPInputField, "127.0.0.1");
+        Type(Ref.LiDARPortInputField, lidar.Port.ToString());
+        Ref.NetSwitch.AnimateSwitch();
+        Assert.True(Live(() => Points(101) == LidarPeer.PointsPerFrame), "frames of LiDAR A drawn");
+    }
+
+    /// <summary>The user quits: the live connections are closed through the SDK.</summary>
+    static void Quit()
+    {
+        Application.Quit();
+        Engine.Frame();
+    }
+
+    [Fact]
+    public void LidarAConnectsDrawsItsFramesAndDisconnectClears()
+    {
+        using LidarPeer lidar = new LidarPeer(0);
+        try
+        {
+            ConnectA(lidar);
+            // Straight ahead (scan line 13, index 600) the beam meets the wall 40 m away.
+            PointMeshInfo frame = MeshesManager.Instance.GetPointInfo(101, 0);
+            int ahead = Enumerable.Range(0, frame.Count).First(i => frame.ScanId[i] == 13 && frame.ScanIdx[i] == 600);
+            Assert.Equal(40f, frame.Positions[ahead].z, 1);
+            Assert.Equal(0f, frame.Positions[ahead].x, 1);
+            Assert.True(DataMonitor.Instance.Overall_FrameReceived > LidarPeer.PointsPerFrame * 24);
+            Assert.True(DataMonitor.Instance.Overall_FrameProcessed > 0);
+            Assert.True(ws_script.Instance.ConnectedInfo.activeSelf);
+            Assert.True(Connected(UDPClient.Instance.LiDARAState));
+
+            Ref.NetSwitch.AnimateSwitch();
+            Scene.Frames(2);
+            Assert.Equal(0, Points(101));
+            Assert.False(Connected(UDPClient.Instance.LiDARAState));
+            Assert.True(Live(() => lidar.StreamClients == 0, 2));
+        }
+        finally
+        {
+            Quit();
+        }
+    }
+
+    [Fact]
+    public void LidarBStreamsAtTheSameTimeAndTheAddressesAreKept()
+    {
+        using LidarPeer a = new LidarPeer(0), b = new LidarPeer(0);
+        Scene.Start();
+        try
+        {
+            // The fusion panel: B's block is opened, both addresses typed, both switches clicked.
+            Click("LiDARBBlockButton");
+            Type(Ref.LiDARIP_A, "127.0.0.1");
+            Type(Ref.LiDARPort_A, a.Port.ToString());
+            Type(Ref.LiDARIP_B, "127.0.0.1");
+            Type(Ref.LiDARPort_B, b.Port.ToString());
+            Type(GameObject.Find("LiDARBTopic").GetComponent<TMP_InputField>(), "105");
+            Type(GameObject.Find("LiDARALimit").GetComponent<TMP_InputField>(), "4096");
+            Switch("NetSwitchA").AnimateSwitch();
+            Switch("NetSwitchB").AnimateSwitch();
+            Assert.True(Live(() => Points(101) == LidarPeer.PointsPerFrame && Points(105) == LidarPeer.PointsPerFrame));
+            Assert.Equal(4096, MeshesManager.Instance.GetPointInfo(101, 0).UpperLimit);
+            Assert.Equal(1, a.StreamClients);
+            Assert.Equal(1, b.StreamClients);
+            UDPClient udp = UDPClient.Instance;
+            Assert.True(Connected(udp.LiDARAState) && Connected(udp.LiDARBState));
+            Assert.False(Connected(udp.LiDARCState) || Connected(udp.LiDARDState));
+        }
+        finally
+        {
+            Quit();
+        }
+        Scene.Restart();
+        Click("LiDARBBlockButton");
+        Assert.Equal(a.Port.ToString(), Ref.LiDARPort_A.text);
+        Assert.Equal(b.Port.ToString(), Ref.LiDARPort_B.text);
+        Assert.Equal(b.Port.ToString(), UDPClient.Instance.lidarBMsg.LidarPort);
+    }
+
+    [Fact]
+    public void PauseDropsTheFrames()
+    {
+        using LidarPeer lidar = new LidarPeer(0);
+        try
+        {
+            ConnectA(lidar);
+            Click("PauseButton");
+            Live(() => false, 0.5);
+            int frame = PointCloud.Instance.CurrentFramePMI.FrameId;
+            long sent = lidar.FramesSent;
+            Live(() => lidar.FramesSent > sent + 3, 2);
+            Assert.Equal(frame, PointCloud.Instance.CurrentFramePMI.FrameId);
+
+            Click("PauseButton");
+            Assert.True(Live(() => PointCloud.Instance.CurrentFramePMI.FrameId != frame, 3));
+        }
+        finally
+        {
+            Quit();
+        }
+    }
+
+    [Fact]
+    public void BadAddressesShowTheirNotifications()
+    {
+        Scene.Start();
+        try
+        {
+            Type(Ref.LiDARIP_A, "127.0.0.300");
+            Assert.Equal("LiDAR A IP Invalid", LastNotification);
+            Type(Ref.LiDARPort_A, "70000");
+            Assert.Equal("LiDAR A Port Invalid", LastNotification);
+
+            // A port where no LiDAR answers: the SDK gets no model.
+            int port;
+            using (LidarPeer gone = new LidarPeer(0))
+            {
+                port = gone.Port;
+            }
+            Type(Ref.LiDARIP_A, "127.0.0.1");
+            Type(Ref.LiDARPort_A, port.ToString());
+            Switch("NetSwitchA").AnimateSwitch();
+            Assert.True(Live(() => LastNotification == "Please Check the port", 3), LastNotification);
+            Assert.False(ws_script.Instance.ConnectedInfo.activeSelf);
+        }
+        finally
+        {
+            Quit();
+        }
+    }
+
+    [Fact]
+    public void GroundRepairChangesTheLivePointsWhileOn()
+    {
+        using LidarPeer lidar = new LidarPeer(0);
+        try
+        {
+            ConnectA(lidar);
+            Vector3[] raw = MeshesManager.Instance.GetMesh(101, 0).vertices.ToArray();
+            CommandTerminal.Terminal.SubmitLine("Set_RELOptimization");
+            int frame = PointCloud.Instance.CurrentFramePMI.FrameId;
+            Assert.True(Live(() => PointCloud.Instance.CurrentFramePMI.FrameId > frame + 1 && Points(101) == LidarPeer.PointsPerFrame));
+            Vector3[] repaired = MeshesManager.Instance.GetMesh(101, 0).vertices.ToArray();
+            Assert.Contains(Enumerable.Range(0, raw.Length), i => repaired[i].x != raw[i].x || repaired[i].z != raw[i].z);
+            Assert.All(Enumerable.Range(0, raw.Length), i => Assert.Equal(raw[i].y, repaired[i].y));
+        }
+        finally
+        {
+            Quit();
+        }
+    }
+
+    /// <summary>
+    /// Open the recording and play it: its first full frame holds the points shown live.
+    /// </summary>
+    static void PlaysBackAs(string file, Vector3[] live)
+    {
+        Crosstales.FB.FileBrowser.EnqueuePick(file);
+        LocalDataController.Instance.UI_OpenLocalFile();
+        Scene.Frames(1);
+        lordalio.LocalDataPlayer.Instance.Player_PlayPause();
+        Assert.True(Live(() => Points(0) == LidarPeer.PointsPerFrame, 5));
+        Assert.Equal(live, MeshesManager.Instance.GetMesh(0, 0).vertices);
+    }
+
+    [Theory]
+    [InlineData(-1, "beltarix_pc", 2)] // the format shown at start, as a new user leaves it
+    [InlineData(1, "beltarix_pc_xyz", 1)]
+    public void SdkRecordingPlaysBackWithTheSamePoints(int formatItem, string extension, int seconds)
+    {
+        using LidarPeer lidar = new LidarPeer(0);
+        string file = Path.Combine(Application.streamingAssetsPath, "live-test-recording." + extension);
+        try
+        {
+            ConnectA(lidar);
+            Vector3[] live = MeshesManager.Instance.GetMesh(101, 0).vertices.ToArray();
+            LidarController lc = LidarController.Instance;
+            if (formatItem >= 0)
+            {
+                lc.SDKSaveFormatDropdown.GetComponent<Michsky.UI.ModernUIPack.CustomDropdown>().dropdownItems[formatItem].OnItemSelection.Invoke();
+            }
+            lc.FilePathDropdown.dropdownItems[1].OnItemSelection.Invoke();
+            Type(lc.RecordUnitIPF, seconds.ToString());
+            Type(lc.FileNameIPF, "live-test-recording");
+            lc.RecordButton.GetComponent<Button>().onClick.Invoke();
+            Assert.True(Live(() => UDPClient.Instance.fs_recordData != null, 2));
+            float started = Time.time;
+            Assert.True(Live(() => UDPClient.Instance.fs_recordData == null, seconds + 5));
+            Assert.InRange(Time.time - started, seconds - 0.1f, seconds + 0.2f);
+            Ref.NetSwitch.AnimateSwitch();
+
+            PlaysBackAs(file, live);
+        }
+        finally
+        {
+            Quit();
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void PcapRecordingAsksForThePasswordAndPlaysBack()
+    {
+        // sudo accepts any password here because CI runs as root; no real password is used.
+        using LidarPeer lidar = new LidarPeer(0);
+        string file = Path.Combine(Application.streamingAssetsPath, "live-test-capture.pcap");
+        try
+        {
+            ConnectA(lidar);
+            LidarController lc = LidarController.Instance;
+            lc.SDKSaveFormatDropdown.GetComponent<Michsky.UI.ModernUIPack.CustomDropdown>().dropdownItems[2].OnItemSelection.Invoke();
+            lc.FilePathDropdown.dropdownItems[1].OnItemSelection.Invoke();
+            Type(lc.RecordUnitIPF, "1");
+            Type(lc.FileNameIPF, "live-test-capture");
+            Button record = lc.RecordButton.GetComponent<Button>();
+            record.onClick.Invoke();
+            ModalWindowManager passwordWindow = Ref.ModalWindowsGroups.GetChild(8).GetComponent<ModalWindowManager>();
+            Assert.True(passwordWindow.isOn);
+
+            Type(Ref.PWInputField, "not-a-real-password");
+            Click("ShowPassword");
+            Assert.Equal("not-a-real-password", Ref.PWInputField.textComponent.text);
+            Click("HidePassword");
+            Click("Confirm");
+            Assert.False(passwordWindow.isOn);
+
+            record.onClick.Invoke();
+            Assert.NotNull(lc.recordPcap.p);
+            Assert.True(Live(() => lc.recordPcap.p == null, 6));
+            Vector3[] live = MeshesManager.Instance.GetMesh(101, 0).vertices.ToArray();
+            Ref.NetSwitch.AnimateSwitch();
+            PlaysBackAs(file, live);
+        }
+        finally
+        {
+            Quit();
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void WebSocketSourceDrawsPausesAndReconnectsToANewPort()
+    {
+        using LidarPeer first = new LidarPeer(0), second = new LidarPeer(0);
+        Scene.Start();
+        try
+        {
+            GameObject.Find("NetTypeSelector").GetComponent<HorizontalSelector>().PreviousClick();
+            Assert.True(Global.Instance.isWebSocketConnectLidar);
+            Type(Ref.LiDARIPInputField, "127.0.0.1");
+            Type(Ref.LiDARPortInputField, first.Port.ToString());
+            Ref.NetSwitch.AnimateSwitch();
+            Assert.True(Live(() => Points(101) == LidarPeer.PointsPerFrame));
+            Assert.True(ws_script.Instance.connected);
+            Assert.Equal(1, first.StreamClients);
+
+            Global.Instance.PointsPlayPause();
+            Live(() => false, 0.5);
+            int frame = PointCloud.Instance.CurrentFramePMI.FrameId;
+            Live(() => false, 0.5);
+            Assert.Equal(frame, PointCloud.Instance.CurrentFramePMI.FrameId);
+            Global.Instance.PointsPlayPause();
+            Assert.True(Live(() => PointCloud.Instance.CurrentFramePMI.FrameId != frame, 3));
+
+            // A blank address is ignored.
+            string shown = LastNotification;
+            Type(Ref.LiDARIPInputField, " ");
+            Assert.Equal("127.0.0.1", ws_script.Instance.ip);
+            Assert.Equal(shown, LastNotification);
+
+            // Another port: the connect-or-reconnect button moves the stream there.
+            Type(Ref.LiDARIPInputField, "127.0.0.1");
+            Type(Ref.LiDARPortInputField, second.Port.ToString());
+            Global.Instance.Advanced_ConnectOrReconnect();
+            Assert.True(Live(() => second.StreamClients == 1 && first.StreamClients == 0, 5));
+            frame = PointCloud.Instance.CurrentFramePMI.FrameId;
+            Assert.True(Live(() => PointCloud.Instance.CurrentFramePMI.FrameId != frame && Points(101) == LidarPeer.PointsPerFrame));
+        }
+        finally
+        {
+            Quit();
+        }
+        Scene.Restart();
+        Assert.Equal(second.Port.ToString(), ws_script.Instance.port);
+    }
+
+    [Fact]
+    public void WebSourceAddressAndBufferAreApplied()
+    {
+        Scene.Start();
+        Type(Ref.ZalvitixIPInputField, "127.0.0.1");
+        Type(Ref.ZalvitixPortInputField, "8021");
+        Assert.Equal("8021", Ref.WebSocket_Zalvitix.Port);
+        Type(Ref.PointCloudBufferInputField, "64");
+        Assert.Equal(64 * 1024 * 1024, ws_script.Instance.maxBufferSize);
+        Quit();
+        Scene.Restart();
+        Assert.Equal("8021", Ref.WebSocket_Zalvitix.Port);
+        Assert.Equal("8021", Ref.ZalvitixPortInputField.text);
+    }
+}

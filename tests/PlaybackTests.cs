@@ -1,0 +1,412 @@
+// J02/J03/J19: recorded files picked in the open dialog, played, paused, stepped, seeked, sped up
+// and exported as a user would, through the host's scene. The tests write their small files from
+// each format's layout. In every file point 0 of frame n (1-based) lies n metres from the sensor,
+// so the frame shown is read back from the mesh.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using lordalio;
+using UnityEngine;
+using Xunit;
+
+public class PlaybackTests
+{
+    static readonly string Dir = Path.Combine(Path.GetTempPath(), "viewer-playback-" + Environment.ProcessId);
+
+    static LocalDataPlayer Player => LocalDataPlayer.Instance;
+    static LocalDataController Controller => LocalDataController.Instance;
+    static string Progress => Controller.Tip_PlayProgress.text;
+    static List<(string title, string description)> Notes => GlobalRef.Instance.UniversalNotification.History;
+
+    static string NewFile(string name)
+    {
+        Directory.CreateDirectory(Dir);
+        return Path.Combine(Dir, name);
+    }
+
+    /// <summary>The user's pick in the open dialog.</summary>
+    static void Open(params string[] paths)
+    {
+        Crosstales.FB.FileBrowser.EnqueuePick(paths);
+        Click("OpenFileButton");
+        Scene.Frames(1);
+    }
+
+    static void Click(string button)
+    {
+        Controller.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+    }
+
+    /// <summary>The user drags the progress slider to frame.</summary>
+    static void Seek(int frame)
+    {
+        Player.Function_StartDragSlider();
+        Player.Slider_DataPlayer.mainSlider.value = frame;
+        Player.Function_InDragSlider();
+        Player.Function_EndDragSlider();
+    }
+
+    static Mesh PointMesh => MeshesManager.Instance.GetMesh(0, 0);
+    static int Points => PointMesh == null ? 0 : PointMesh.vertexCount;
+    /// <summary>The frame shown (point 0 of frame n is n metres away), 0 when none.</summary>
+    static int Shown => Points == 0 ? 0 : (int)Math.Round(PointMesh.vertices[0].magnitude);
+
+    static bool Until(Func<bool> done) => Scene.Until(done, 10);
+
+    // ---- files ---------------------------------------------------------------------------
+
+    const int Frames = 5, PointsPerFrame = 20;
+
+    static double Seconds(int frame) => 1700000000 + (frame - 1) * 0.1;
+
+    /// <summary>PCD, one frame per frame_id: point p of frame n is (n, p, 0).</summary>
+    static string Pcd(string name, bool binary, int firstFrame = 1, int frames = Frames)
+    {
+        string path = NewFile(name);
+        int n = frames * PointsPerFrame;
+        using BinaryWriter w = new BinaryWriter(File.Create(path));
+        w.Write(Encoding.ASCII.GetBytes("# .PCD v0.7\nVERSION 0.7\nFIELDS x y z intensity timestamp frame_id\nSIZE 4 4 4 2 8 4\n" +
+            $"TYPE F F F U F U\nCOUNT 1 1 1 1 1 1\nWIDTH {n}\nHEIGHT 1\nVIEWPOINT 0 0 0 1 0 0 0\nPOINTS {n}\nDATA " + (binary ? "binary\n" : "ascii\n")));
+        for (int f = firstFrame; f < firstFrame + frames; f++)
+        {
+            for (int p = 0; p < PointsPerFrame; p++)
+            {
+                if (binary)
+                {
+                    w.Write((float)f); w.Write((float)p); w.Write(0f); w.Write((ushort)(10 + p)); w.Write(Seconds(f)); w.Write((uint)f);
+                }
+                else
+                {
+                    w.Write(Encoding.ASCII.GetBytes(string.Format(CultureInfo.InvariantCulture, "{0} {1} 0 {2} {3} {0}\n", f, p, 10 + p, Seconds(f))));
+                }
+            }
+        }
+        return path;
+    }
+
+    static string Csv(string name)
+    {
+        StringBuilder sb = new StringBuilder("x,y,z,intensity,timestamp,frame_id\n");
+        for (int f = 1; f <= Frames; f++)
+        {
+            for (int p = 0; p < PointsPerFrame; p++)
+            {
+                sb.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},0,{2},{3},{0}\n", f, p, 10 + p, Seconds(f)));
+            }
+        }
+        string path = NewFile(name);
+        File.WriteAllText(path, sb.ToString());
+        return path;
+    }
+
+    /// <summary>
+    /// A packet: little-endian header (magic 6A 17, total length at 10, start time in us at 16,
+    /// frame index at 26, item type 38, count 39, stride 42, mode 48: reflectivity and radius not
+    /// halved), items after it.
+    /// </summary>
+    static byte[] Packet(int headerLength, byte type, int frame, int count, int stride)
+    {
+        byte[] b = new byte[headerLength + count * stride];
+        b[0] = 0x6A;
+        b[1] = 0x17;
+        b[2] = (byte)(headerLength == 70 ? 2 : 1);
+        BitConverter.GetBytes((uint)b.Length).CopyTo(b, 10);
+        BitConverter.GetBytes(Seconds(frame) * 1e6).CopyTo(b, 16);
+        BitConverter.GetBytes((ulong)(99 + frame)).CopyTo(b, 26);
+        b[38] = type;
+        b[39] = (byte)count;
+        BitConverter.GetBytes((ushort)stride).CopyTo(b, 42);
+        BitConverter.GetBytes((ushort)0x2002).CopyTo(b, 48);
+        return b;
+    }
+
+    /// <summary>
+    /// The packets of frames 1..Frames (frame indexes 100..), two packets of 10 points each:
+    /// type 6 XYZ items (30 bytes), type 1 spherical items (33 bytes: h angle, radius in cm in
+    /// channel 0), type 5 raw items of the SDK stand-in (24 bytes: radius in mm, azimuth).
+    /// </summary>
+    static IEnumerable<byte[]> Packets(byte type, int missingFrame = 0)
+    {
+        for (int f = 1; f <= Frames; f++)
+        {
+            for (int k = 0; k < 2; k++)
+            {
+                if (f == missingFrame)
+                {
+                    continue;
+                }
+                byte[] b;
+                switch (type)
+                {
+                    case 6:
+                        b = Packet(70, 6, f, 10, 30);
+                        for (int p = 0; p < 10; p++)
+                        {
+                            int o = 70 + p * 30;
+                            BitConverter.GetBytes((float)f).CopyTo(b, o);
+                            BitConverter.GetBytes((float)(k * 10 + p)).CopyTo(b, o + 4);
+                            BitConverter.GetBytes((float)Math.Sqrt(f * f + (k * 10 + p) * (k * 10 + p))).CopyTo(b, o + 12);
+                            BitConverter.GetBytes((ushort)50).CopyTo(b, o + 22);
+                        }
+                        break;
+                    case 1:
+                        b = Packet(54, 1, f, 10, 33);
+                        for (int p = 0; p < 10; p++)
+                        {
+                            int o = 54 + p * 33;
+                            BitConverter.GetBytes((short)((k * 10 + p) * 16)).CopyTo(b, o);
+                            BitConverter.GetBytes((uint)(f * 100 | 50 << 17)).CopyTo(b, o + 17);
+                        }
+                        break;
+                    default:
+                        b = Packet(70, 5, f, 10, 24);
+                        for (int p = 0; p < 10; p++)
+                        {
+                            int o = 70 + p * 24;
+                            BitConverter.GetBytes((ushort)50).CopyTo(b, o + 6);
+                            BitConverter.GetBytes((uint)(f * 1000)).CopyTo(b, o + 16);
+                            BitConverter.GetBytes((short)((k * 10 + p) * 100)).CopyTo(b, o + 20);
+                        }
+                        break;
+                }
+                yield return b;
+            }
+        }
+    }
+
+    static string Stream(string name, byte type)
+    {
+        string path = NewFile(name);
+        File.WriteAllBytes(path, Packets(type).SelectMany(p => p).ToArray());
+        return path;
+    }
+
+    /// <summary>A capture (Ethernet, IPv4, UDP) of the type 5 packets, one datagram each.</summary>
+    static string Pcap(string name, int missingFrame = 0)
+    {
+        string path = NewFile(name);
+        using BinaryWriter w = new BinaryWriter(File.Create(path));
+        w.Write(0xA1B2C3D4u); w.Write((ushort)2); w.Write((ushort)4); w.Write(0); w.Write(0); w.Write(65535); w.Write(1);
+        ushort id = 1;
+        foreach (byte[] payload in Packets(5, missingFrame))
+        {
+            int ip = 20 + 8 + payload.Length;
+            w.Write(0); w.Write(0); w.Write(14 + ip); w.Write(14 + ip);
+            w.Write(new byte[] { 1, 2, 3, 4, 5, 6, 0x10, 0x20, 0x30, 0x40, 0x50, 0x60, 8, 0 });
+            w.Write(new byte[] { 0x45, 0, (byte)(ip >> 8), (byte)ip, (byte)(id >> 8), (byte)id++, 0x40, 0, 64, 17, 0, 0, 127, 0, 0, 1, 127, 0, 0, 1 });
+            w.Write(new byte[] { 0x1F, 0x90, 0x1F, 0x90, (byte)((ip - 20) >> 8), (byte)(ip - 20), 0, 0 });
+            w.Write(payload);
+        }
+        return path;
+    }
+
+    // ---- jobs ----------------------------------------------------------------------------
+
+    [Fact]
+    public void PickedFileIsProbedAndPlaysToItsEndAndAgain()
+    {
+        Scene.Start();
+        Open(Pcd("frames.pcd", false));
+        Assert.Equal(Frames, Controller.selectedPointCloudFileDetails.PointCloudFrameCount);
+        Assert.Equal("frames.pcd", Controller.Tip_FileName_Player.text);
+        Assert.Equal(Dir, Controller.selectedPointCloudFileDetails.PointCloudFilePath.text);
+        Assert.Equal("[ 1 / 5 ]", Progress);
+
+        Click("PlayPauseButton");
+        Assert.Same(Controller.Pause, Controller.PlayPause.sprite);
+        Assert.True(Until(() => Shown == 1));
+        Assert.Equal(PointsPerFrame, Points);
+        Assert.True(Until(() => Shown == 5 && Progress == "[ 5 / 5 ]"), Progress);
+        Assert.True(Until(() => Shown == 1 && Progress == "[ 1 / 5 ]"), Progress);
+
+        Click("PlayPauseButton");
+        Assert.Same(Controller.Play, Controller.PlayPause.sprite);
+        Scene.Frames(30);
+        Assert.Equal("[ 1 / 5 ]", Progress);
+    }
+
+    [Fact]
+    public void PausedPlayerStepsSeeksStopsAndResumesAfterTheLastFrame()
+    {
+        Scene.Start();
+        Open(Csv("frames.csv"));
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 3));
+        Click("PlayPauseButton");
+
+        Click("PreviousFrameButton");
+        Assert.True(Until(() => Shown == 2 && Progress == "[ 2 / 5 ]"), Progress);
+        Click("NextFrameButton");
+        Assert.True(Until(() => Shown == 3 && Progress == "[ 3 / 5 ]"), Progress);
+        Scene.Frames(30);
+        Assert.Equal(3, Shown);
+
+        Seek(4);
+        Assert.True(Until(() => Shown == 4 && Progress == "[ 4 / 5 ]"), Progress);
+
+        Click("StopButton");
+        Assert.Equal(0, Points);
+        Assert.Equal("[ 1 / 5 ]", Progress);
+        Assert.Equal(1, Player.Slider_DataPlayer.mainSlider.value);
+
+        // Paused on the last frame, play goes on from there and round again.
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 5));
+        Click("PlayPauseButton");
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 1 && Progress == "[ 1 / 5 ]"), Progress);
+    }
+
+    [Fact]
+    public void DoubleSpeedShowsEverySecondFrame()
+    {
+        Scene.Start();
+        Open(Pcd("speed.pcd", true));
+        Click("PlaySpeed2xButton");
+        Assert.Equal(2f, Controller.PlaySpeed);
+        Click("PlayPauseButton");
+        HashSet<int> shown = new HashSet<int>();
+        Assert.True(Until(() => { shown.Add(Shown); return Progress == "[ 5 / 5 ]"; }), Progress);
+        Assert.True(Until(() => { shown.Add(Shown); return Shown == 2; }));
+        Assert.Equal(new[] { 2, 4 }, shown.OrderBy(n => n));
+    }
+
+    [Theory]
+    [InlineData("ascii.pcd")]
+    [InlineData("binary.pcd")]
+    [InlineData("frames.csv")]
+    [InlineData("frames.beltarix_pc_xyz")]
+    [InlineData("spherical.beltarix_pc")]
+    [InlineData("raw.beltarix_pc")]
+    [InlineData("capture.pcap")]
+    public void EachFormatPlaysAndSeeks(string name)
+    {
+        Scene.Start();
+        string path = name switch
+        {
+            "ascii.pcd" => Pcd(name, false),
+            "binary.pcd" => Pcd(name, true),
+            "frames.csv" => Csv(name),
+            "frames.beltarix_pc_xyz" => Stream(name, 6),
+            "spherical.beltarix_pc" => Stream(name, 1),
+            "raw.beltarix_pc" => Stream(name, 5),
+            _ => Pcap(name),
+        };
+        Open(path);
+        Assert.Equal(Frames, Controller.selectedPointCloudFileDetails.PointCloudFrameCount);
+
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 2 && Progress == "[ 2 / 5 ]"), Progress);
+        Assert.Equal(PointsPerFrame, Points);
+        Assert.Equal(Seconds(2).ToString("F2"), DetailsPanel.Instance.TimeStampValue.text);
+
+        Seek(4);
+        Assert.True(Until(() => Shown == 4 && Progress == "[ 4 / 5 ]"), Progress);
+        Assert.True(Until(() => Shown == 5));
+        Assert.DoesNotContain(Notes, n => n.description.Contains("missing") || n.description.Contains("unsupported"));
+    }
+
+    [Fact]
+    public void SeveralPcdFilesPlayAsOne()
+    {
+        Scene.Start();
+        Open(Pcd("part1.pcd", false, 1, 1), Pcd("part2.pcd", true, 2, 1), Pcd("part3.pcd", false, 3, 1));
+        Assert.Equal(PlayingFilesType.multiPcd, Controller.currentPlayingFilesType);
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 3 && Progress == "[ 3 / 3 ]" && Controller.Tip_FileName_Player.text == "part3.pcd"), Progress);
+        Assert.True(Until(() => Shown == 1 && Controller.Tip_FileName_Player.text == "part1.pcd"));
+
+        Seek(2);
+        Assert.True(Until(() => Shown == 2 && Controller.Tip_FileName_Player.text == "part2.pcd"));
+        Click("PlayPauseButton");
+        Click("OutputSinglePCDButton");
+        Assert.True(File.Exists(Path.Combine(Dir, "part2_Single_id1.pcd")));
+        Click("StopButton");
+        Scene.Frames(30);
+        Assert.Equal(0, Points);
+        Assert.Equal("[ 1 / 3 ]", Progress);
+    }
+
+    [Fact]
+    public void ShownFrameIsExportedAsPcdAndCsv()
+    {
+        Scene.Start();
+        string path = Stream("export.beltarix_pc_xyz", 6);
+        Open(path);
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 3));
+        Click("PlayPauseButton");
+        Vector3[] shownPoints = PointMesh.vertices;
+
+        Click("OutputSinglePCDButton");
+        string pcd = Directory.GetFiles(Dir, "export_Single_id*.pcd").Single();
+        Assert.Equal("Single frame PCD file has been exported to the same directory", Notes.Last().description);
+
+        CommandTerminal.Terminal.SubmitLine("Get_CurrentPoints");
+        string csv = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "CurrentPoints"), "Points_102_*.csv").Single();
+        Assert.Equal(PointsPerFrame + 1, File.ReadAllLines(csv).Length);
+
+        // The exported frame opens and plays in the player again.
+        Open(pcd);
+        Assert.Equal(1, Controller.selectedPointCloudFileDetails.PointCloudFrameCount);
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Points == PointsPerFrame && Shown == 3), Points + " " + Shown + " " + Progress + " " + string.Join(",", Notes.Select(n => n.description)));
+        Assert.Equal(shownPoints, PointMesh.vertices);
+        File.Delete(pcd);
+    }
+
+    [Fact]
+    public void DetailsPanelShowsTheFrameShown()
+    {
+        Scene.Start();
+        Open(Stream("details.beltarix_pc_xyz", 6));
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 3));
+        Click("PlayPauseButton");
+        Assert.Equal("102", DetailsPanel.Instance.FrameIndexValue.text);
+        Assert.Equal(PointsPerFrame.ToString(), DetailsPanel.Instance.PointCountValue.text);
+        Assert.Equal(Seconds(3).ToString("F2"), DetailsPanel.Instance.TimeStampValue.text);
+
+        // A step past the last frame shows the last frame again, with the same count.
+        Click("NextFrameButton");
+        Assert.True(Until(() => Shown == 4));
+        Click("NextFrameButton");
+        Assert.True(Until(() => Shown == 5));
+        Click("NextFrameButton");
+        Scene.Frames(30);
+        Assert.Equal("104", DetailsPanel.Instance.FrameIndexValue.text);
+        Assert.Equal(PointsPerFrame.ToString(), DetailsPanel.Instance.PointCountValue.text);
+
+        // Frames per second of the last full second (at 1x a frame lasts 0.1 s or a little more).
+        Click("PlayPauseButton");
+        Scene.Frames(130);
+        Assert.InRange(int.Parse(DetailsPanel.Instance.FrameRateValue.text), 6, 10);
+    }
+
+    // ---- error paths ---------------------------------------------------------------------
+
+    [Fact]
+    public void MissingFramesDamagedAndUnknownFilesAreReported()
+    {
+        Scene.Start();
+        Open(Pcap("gap.pcap", missingFrame: 3));
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Notes.Any(n => n.description == "This file has missing data at frame 103")));
+
+        string damaged = NewFile("damaged.beltarix_pc");
+        File.WriteAllBytes(damaged, new byte[500]);
+        Open(damaged);
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Notes.Last().description == "There is an unsupported structure in the file"));
+        Assert.Equal(0, Points);
+
+        string unknown = NewFile("notes.txt");
+        File.WriteAllText(unknown, string.Concat(Enumerable.Repeat("not a point cloud\n", 20)));
+        Open(unknown);
+        Assert.Equal("Unsupported file!", Notes.Last().description);
+        Assert.Equal("[ 0 / 0 ]", Progress);
+    }
+}
