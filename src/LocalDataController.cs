@@ -8,9 +8,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The local data player's panel: the file chosen to play, the play speed, the play/pause button,
-/// the progress and file name texts, the bag video image and the Apollo channel UI. The player
-/// (lordalio.LocalDataPlayer) reads and updates it.
+/// The local data player's panel: opening a recorded file (the open dialog and the probe), the file
+/// chosen to play, the play speed, the play/pause button, the progress and file name texts, the bag
+/// video image and the Apollo channel UI. The player (lordalio.LocalDataPlayer) reads and updates
+/// it; the transport buttons call the player's Player_* handlers.
 /// </summary>
 public class LocalDataController : MonoBehaviour
 {

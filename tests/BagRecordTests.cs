@@ -11,9 +11,17 @@ using lordalio;
 using UnityEngine;
 using Xunit;
 
-public class BagRecordTests
+public class BagRecordTests : IDisposable
 {
     static readonly string Dir = Path.Combine(Path.GetTempPath(), "viewer-bagrecord-" + Environment.ProcessId);
+
+    public void Dispose()
+    {
+        if (Directory.Exists(Dir))
+        {
+            Directory.Delete(Dir, true);
+        }
+    }
 
     static LocalDataPlayer Player => LocalDataPlayer.Instance;
     static LocalDataController Controller => LocalDataController.Instance;
@@ -160,7 +168,6 @@ public class BagRecordTests
         byte[] png = Png();
         File.WriteAllBytes(path, Bag.Write(f => f == 1 ? Bag.Picture(f, png) : null));
         Open(path);
-        Console.WriteLine("T " + DateTime.Now.ToString("ss.fff") + " " + "Open(path);" + " " + Progress + " " + Shown);
         Assert.Equal(Frames, Controller.selectedPointCloudFileDetails.PointCloudFrameCount);
         Assert.Equal("[ 1 / 5 ]", Progress);
         LocalDataConverterUIController topics = LocalDataConverterUIController.Instance;
@@ -170,45 +177,31 @@ public class BagRecordTests
         Controller.BagVideoPanel.WindowIn();
         Player.Player_PlayPause();
         Assert.True(Until(() => Shown == 2 && Progress == "[ 2 / 5 ]"), Progress);
-        Console.WriteLine("T " + DateTime.Now.ToString("ss.fff") + " " + "Assert.True(Until(() => Shown == 2 && Pr" + " " + Progress + " " + Shown);
         Assert.Equal(PointsPerFrame, Points);
         Assert.True(Until(() => Controller.VideoImage.texture != null && Controller.VideoImage.texture.width == 32));
-        Console.WriteLine("T " + DateTime.Now.ToString("ss.fff") + " " + "Assert.True(Until(() => Controller.Video" + " " + Progress + " " + Shown);
         Assert.Equal(24, Controller.VideoImage.texture.height);
 
         Seek(4);
         Assert.True(Until(() => Shown == 4 && Progress == "[ 4 / 5 ]"), Progress);
-        Console.WriteLine("T " + DateTime.Now.ToString("ss.fff") + " " + "Assert.True(Until(() => Shown == 4 && Pr" + " " + Progress + " " + Shown);
         Player.Player_PlayPause();
         Player.Player_PreviousFrame();
         Assert.True(Until(() => Shown == 3 && Progress == "[ 3 / 5 ]"), Progress);
-        Console.WriteLine("T " + DateTime.Now.ToString("ss.fff") + " " + "Assert.True(Until(() => Shown == 3 && Pr" + " " + Progress + " " + Shown);
 
         Controller.Player_ChangePlaySpeed(2);
         Player.Player_PlayPause();
         HashSet<int> shown = new HashSet<int>();
         Assert.True(Until(() => { shown.Add(Shown); return shown.Contains(2); }));
-        Console.WriteLine("T " + DateTime.Now.ToString("ss.fff") + " " + "Assert.True(Until(() => { shown.Add(Show" + " " + Progress + " " + Shown);
         Assert.True(Until(() => { shown.Add(Shown); return Shown == 4; }));
-        Console.WriteLine("T " + DateTime.Now.ToString("ss.fff") + " " + "Assert.True(Until(() => { shown.Add(Show" + " " + Progress + " " + Shown);
         Assert.DoesNotContain(5, shown);
 
         // The other point-cloud topic: its own frame count and points.
-        Console.WriteLine("A " + DateTime.Now.ToString("ss.fff"));
         topics.bagTopicSelector.ForwardClick();
-        Console.WriteLine("B " + DateTime.Now.ToString("ss.fff"));
         Assert.Equal("/points_far", topics.selectedTopic);
         Assert.Equal(3, Controller.selectedPointCloudFileDetails.PointCloudFrameCount);
         Assert.Equal("[ 1 / 3 ]", Progress);
         Controller.Player_ResetPlaySpeed();
-        Console.WriteLine("B1 " + DateTime.Now.ToString("ss.fff"));
-        Global.Instance.LocalData_CloseOnlineBeforeLocalPlay();
-        Console.WriteLine("B2 " + DateTime.Now.ToString("ss.fff"));
-        foreach (var o in (System.Collections.IEnumerable)typeof(LocalDataPlayer).GetMethod("SwitchFrameType").Invoke(Player, null)) { Console.WriteLine("B3 " + DateTime.Now.ToString("ss.fff")); break; }
         Player.Player_PlayPause();
-        Console.WriteLine("C " + DateTime.Now.ToString("ss.fff"));
-        int fr = 0; Assert.True(Until(() => { if (++fr % 20 == 0) Console.WriteLine("W " + DateTime.Now.ToString("ss.fff") + " " + Progress + " " + Shown + " rf=" + Player.realFrameid + " p=" + Player.Pause + " t=" + Time.time); return Shown == 12 && Progress == "[ 2 / 3 ]"; }), Progress);
-        Console.WriteLine("T " + DateTime.Now.ToString("ss.fff") + " " + "Assert.True(Until(() => Shown == 12 && P" + " " + Progress + " " + Shown);
+        Assert.True(Until(() => Shown == 12 && Progress == "[ 2 / 3 ]"), Progress);
     }
 
     // ---- Apollo cyber record -------------------------------------------------------------

@@ -12,9 +12,17 @@ using lordalio;
 using UnityEngine;
 using Xunit;
 
-public class PlaybackTests
+public class PlaybackTests : IDisposable
 {
     static readonly string Dir = Path.Combine(Path.GetTempPath(), "viewer-playback-" + Environment.ProcessId);
+
+    public void Dispose()
+    {
+        if (Directory.Exists(Dir))
+        {
+            Directory.Delete(Dir, true);
+        }
+    }
 
     static LocalDataPlayer Player => LocalDataPlayer.Instance;
     static LocalDataController Controller => LocalDataController.Instance;
@@ -334,8 +342,7 @@ public class PlaybackTests
     public void ShownFrameIsExportedAsPcdAndCsv()
     {
         Scene.Start();
-        string path = Stream("export.beltarix_pc_xyz", 6);
-        Open(path);
+        Open(Stream("export.beltarix_pc_xyz", 6));
         Click("PlayPauseButton");
         Assert.True(Until(() => Shown == 3));
         Click("PlayPauseButton");
@@ -353,9 +360,8 @@ public class PlaybackTests
         Open(pcd);
         Assert.Equal(1, Controller.selectedPointCloudFileDetails.PointCloudFrameCount);
         Click("PlayPauseButton");
-        Assert.True(Until(() => Points == PointsPerFrame && Shown == 3), Points + " " + Shown + " " + Progress + " " + string.Join(",", Notes.Select(n => n.description)));
+        Assert.True(Until(() => Points == PointsPerFrame && Shown == 3));
         Assert.Equal(shownPoints, PointMesh.vertices);
-        File.Delete(pcd);
     }
 
     [Fact]

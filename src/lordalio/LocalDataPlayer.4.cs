@@ -508,13 +508,15 @@ namespace lordalio
                                 fs.Read(imgByteArr, 0, imgByteLen);
                                 // The texture and the display coroutine are created only once, on
                                 // the first image, and later images just go into the queue. The
-                                // texture's width and height come from bytes inside the first
-                                // image's payload.
+                                // texture takes the first image's size from the image itself
+                                // (bytes at fixed offsets of the payload hold it only in some
+                                // JPEG layouts, and other values made huge textures).
                                 if (width == 0)
                                 {
-                                    width = Draverix.Utils.Instance.Beltarix_BitConvertToUint16(imgByteArr, 162);
-                                    height = Draverix.Utils.Instance.Beltarix_BitConvertToUint16(imgByteArr, 164);
-                                    texture = new Texture2D(height, width);
+                                    texture = new Texture2D(2, 2);
+                                    ImageConversion.LoadImage(texture, imgByteArr);
+                                    width = texture.width;
+                                    height = texture.height;
                                     StartCoroutine(PlayBagImageMsg(texture));
                                 }
                                 picByteArrQueue.Enqueue(imgByteArr);
