@@ -90,26 +90,4 @@ public class PanelState : MonoBehaviour
     {
         return panel == AnalysisEnum.DataMonitor && DataMonitorPanelOpened;
     }
-
-    /// <summary>
-    /// Called by the director panel's buttons when it opens or closes.
-    /// </summary>
-    public void SetPanelOpened(DirectorEnum panel, bool opened)
-    {
-        if (panel == DirectorEnum.Director)
-        {
-            DirectorPanelOpened = opened;
-        }
-    }
-
-    /// <summary>
-    /// Called by the analysis panel's buttons when it opens or closes.
-    /// </summary>
-    public void SetPanelOpened(AnalysisEnum panel, bool opened)
-    {
-        if (panel == AnalysisEnum.DataMonitor)
-        {
-            DataMonitorPanelOpened = opened;
-        }
-    }
 }

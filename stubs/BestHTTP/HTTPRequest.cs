@@ -69,15 +69,6 @@ namespace BestHTTP
             return this;
         }
 
-        public void Abort()
-        {
-            if (State == HTTPRequestStates.Processing || State == HTTPRequestStates.Initial)
-            {
-                State = HTTPRequestStates.Aborted;
-                cts?.Cancel();
-            }
-        }
-
         private async Task RunAsync(CancellationToken token)
         {
             HTTPResponse response = null;

@@ -1,6 +1,6 @@
 // Replacement for the CommandTerminal asset's Terminal (CommandTerminal): the in-app command terminal. It
 // keeps the log (Buffer) and the command shell (Shell, which registers every [RegisterCommand] method),
-// and knows whether its window is open (IsClosed; Open/Close/Toggle, or ToggleKey when one is set).
+// and knows whether its window is open (IsClosed; Toggle, or ToggleKey when one is set).
 // No window is drawn here: stand-in only, SubmitLine(line) is the user typing a line and pressing Enter,
 // and each new log line is also written to Echo (the console by default; null = silent). While a terminal
 // is in the scene, the program's Debug.Log messages are added to the log too.
@@ -91,16 +91,6 @@ namespace CommandTerminal
         private void Update()
         {
             if (ToggleKey != KeyCode.None && Input.GetKeyDown(ToggleKey)) Toggle();
-        }
-
-        public void Open()
-        {
-            isOpen = true;
-        }
-
-        public void Close()
-        {
-            isOpen = false;
         }
 
         public void Toggle()

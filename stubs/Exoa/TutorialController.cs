@@ -28,11 +28,6 @@ namespace Exoa.TutorialEngine
             };
         }
 
-        public static TutorialStep CurrentStep =>
-            IsRunning && CurrentStepIndex >= 0 && CurrentStepIndex < s_Steps.Count ? s_Steps[CurrentStepIndex] : null;
-
-        public static int StepCount => s_Steps.Count;
-
         internal static void Begin(string tutorialName, List<TutorialStep> steps)
         {
             CurrentTutorial = tutorialName;

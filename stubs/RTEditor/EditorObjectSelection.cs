@@ -1,5 +1,5 @@
 // Replacement for the Runtime Transform Gizmos (RTEditor) asset: EditorObjectSelection keeps the objects
-// the user selected and raises SelectionChanged. SetSelectedObjects/ClearSelection are the user's clicks.
+// the user selected and raises SelectionChanged. SetSelectedObjects is the user's click.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -59,11 +59,6 @@ namespace RTEditor
                 foreach (var l in Listeners(go)) l.OnSelected(new ObjectSelectEventArgs(go));
             }
             SelectionChanged?.Invoke(new ObjectSelectionChangedEventArgs(new List<GameObject>(selected)));
-        }
-
-        public void ClearSelection()
-        {
-            SetSelectedObjects(new GameObject[0]);
         }
 
         /// <summary>The selected objects are being deleted: the selection forgets them and SelectionChanged is raised.</summary>

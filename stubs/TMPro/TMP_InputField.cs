@@ -1,7 +1,7 @@
 // Stand-in for TextMesh Pro's TMPro.TMP_InputField (package not available here).
 // text: setting a different string invokes onValueChanged and refreshes the shown label
 // (textComponent, masked with '*' while inputType is Password). The scene builder (or a test)
-// plays the user finishing an edit with onEndEdit / onSubmit. Setting contentType applies its
+// plays the user finishing an edit with onEndEdit. Setting contentType applies its
 // input type; setting a different inputType makes the content type Custom, as in TextMesh Pro.
 using System;
 using UnityEngine;
@@ -16,11 +16,7 @@ namespace TMPro
         {
             Standard,
             Autocorrected,
-            IntegerNumber,
-            DecimalNumber,
             Alphanumeric,
-            Name,
-            EmailAddress,
             Password,
             Pin,
             Custom
@@ -48,11 +44,9 @@ namespace TMPro
         [SerializeField] private ContentType m_ContentType = ContentType.Standard;
         [SerializeField] private InputType m_InputType = InputType.Standard;
         [SerializeField] private bool m_ReadOnly;
-        private int m_CaretPosition;
 
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public SubmitEvent onSubmit = new SubmitEvent();
 
         /// <summary>The text component that shows the text.</summary>
         public TMP_Text textComponent
@@ -67,28 +61,15 @@ namespace TMPro
             set { SetText(value, true); }
         }
 
-        public void SetTextWithoutNotify(string input)
-        {
-            SetText(input, false);
-        }
-
         public bool readOnly
         {
             get { return m_ReadOnly; }
             set { m_ReadOnly = value; }
         }
 
-        /// <summary>Caret index in text (nothing is typed here; only MoveTextStart moves it).</summary>
-        public int caretPosition
-        {
-            get { return m_CaretPosition; }
-            set { m_CaretPosition = value < 0 ? 0 : (value > m_Text.Length ? m_Text.Length : value); }
-        }
-
         /// <summary>Moves the caret to the start of the text (a selection, extended with shift, is not modelled).</summary>
         public void MoveTextStart(bool shift)
         {
-            m_CaretPosition = 0;
         }
 
         public ContentType contentType

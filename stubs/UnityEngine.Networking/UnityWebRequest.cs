@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Networking.UnityWebRequest (engine not available here).
 // SendWebRequest hands the request on to HttpClient on a worker thread; the returned
-// operation turns isDone when the response (or failure) is in, with result, error,
-// responseCode and the body in downloadHandler set before that.
+// operation turns isDone when the response (or failure) is in, with result, error
+// and the body in downloadHandler set before that.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,8 +18,7 @@ namespace UnityEngine.Networking
             InProgress,
             Success,
             ConnectionError,
-            ProtocolError,
-            DataProcessingError
+            ProtocolError
         }
 
         private static readonly HttpClient Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
@@ -30,17 +29,6 @@ namespace UnityEngine.Networking
         private volatile bool aborted;
         private volatile string m_Error;
         private volatile int m_Result;
-        private long m_ResponseCode;
-
-        public UnityWebRequest()
-        {
-            method = "GET";
-        }
-
-        public UnityWebRequest(string url) : this()
-        {
-            this.url = url;
-        }
 
         public UnityWebRequest(string url, string method)
         {
@@ -69,16 +57,6 @@ namespace UnityEngine.Networking
         public string error
         {
             get { return m_Error; }
-        }
-
-        public long responseCode
-        {
-            get { return Interlocked.Read(ref m_ResponseCode); }
-        }
-
-        public bool isDone
-        {
-            get { return operation != null && operation.isDone; }
         }
 
         public void SetRequestHeader(string name, string value)
@@ -144,7 +122,6 @@ namespace UnityEngine.Networking
 
                     using (HttpResponseMessage response = await Client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, token))
                     {
-                        Interlocked.Exchange(ref m_ResponseCode, (long)response.StatusCode);
                         long? length = response.Content.Headers.ContentLength;
                         var body = new MemoryStream();
                         using (Stream stream = await response.Content.ReadAsStreamAsync(token))

@@ -1,14 +1,7 @@
-// Stand-in for Unity's legacy UnityEngine.UI.Text (engine not available here). Keeps its string.
+// Stand-in for Unity's legacy UnityEngine.UI.Text (engine not available here).
 namespace UnityEngine.UI
 {
     public class Text : MaskableGraphic
     {
-        [SerializeField] private string m_Text = "";
-
-        public virtual string text
-        {
-            get { return m_Text; }
-            set { m_Text = value ?? ""; }
-        }
     }
 }

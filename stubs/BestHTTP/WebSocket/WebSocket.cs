@@ -34,7 +34,6 @@ namespace BestHTTP.WebSocket
 
         public Uri Uri { get; }
         public WebSocketStates State { get; private set; } = WebSocketStates.Unknown;
-        public bool IsOpen => State == WebSocketStates.Open;
         /// <summary>Send keep-alive pings every PingFrequency milliseconds.</summary>
         public bool StartPingThread { get; set; }
         public int PingFrequency { get; set; } = 1000;
@@ -63,11 +62,6 @@ namespace BestHTTP.WebSocket
             State = WebSocketStates.Connecting;
             closedRaised = false;
             Task.Run(RunAsync);
-        }
-
-        public void Send(string message)
-        {
-            if (message != null) SendAsync(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text);
         }
 
         public void Send(byte[] buffer)

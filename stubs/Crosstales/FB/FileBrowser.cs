@@ -55,28 +55,10 @@ namespace Crosstales.FB
             }
         }
 
-        public string OpenSingleFile(string title, string directory, string defaultName, params ExtensionFilter[] extensions)
-        {
-            string[] pick = NextPick();
-            return pick.Length > 0 ? pick[0] : "";
-        }
-
         public string[] OpenFiles(string title, string directory, string defaultName, bool multiselect, params ExtensionFilter[] extensions)
         {
             string[] pick = NextPick();
             return multiselect || pick.Length == 0 ? pick : new[] { pick[0] };
-        }
-
-        public string OpenSingleFolder(string title, string directory)
-        {
-            string[] pick = NextPick();
-            return pick.Length > 0 ? pick[0] : "";
-        }
-
-        public string SaveFile(string title, string directory, string defaultName, params ExtensionFilter[] extensions)
-        {
-            string[] pick = NextPick();
-            return pick.Length > 0 ? pick[0] : "";
         }
 
         public void OpenSingleFileAsync(string title, string directory, string defaultName, params ExtensionFilter[] extensions)
@@ -90,19 +72,6 @@ namespace Crosstales.FB
         {
             string[] pick = OpenFiles(title, directory, defaultName, multiselect, extensions);
             Engine.RunOnMainThread(() => OnOpenFilesComplete?.Invoke(pick.Length > 0, pick.Length > 0 ? pick[0] : "", pick));
-        }
-
-        public void OpenFoldersAsync(string title, string directory, bool multiselect)
-        {
-            string[] pick = NextPick();
-            if (!multiselect && pick.Length > 1) pick = new[] { pick[0] };
-            Engine.RunOnMainThread(() => OnOpenFoldersComplete?.Invoke(pick.Length > 0, pick.Length > 0 ? pick[0] : "", pick));
-        }
-
-        public void SaveFileAsync(string title, string directory, string defaultName, params ExtensionFilter[] extensions)
-        {
-            string file = SaveFile(title, directory, defaultName, extensions);
-            Engine.RunOnMainThread(() => OnSaveFileComplete?.Invoke(file.Length > 0, file));
         }
 
         /// <summary>Would show the folder in the file manager; here it is only recorded and logged.</summary>

@@ -1,5 +1,5 @@
 // Replacement for the Modern UI Pack asset's RangeSlider (Michsky.UI.ModernUIPack): a low/high pair of UI
-// sliders sharing one range (minValue..maxValue).
+// sliders sharing one range.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,7 +9,6 @@ namespace Michsky.UI.ModernUIPack
     {
         public Slider minSlider;
         public Slider maxSlider;
-        public float minValue;
         public float maxValue = 1f;
     }
 }

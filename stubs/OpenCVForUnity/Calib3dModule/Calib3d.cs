@@ -9,8 +9,6 @@ namespace OpenCVForUnity.Calib3dModule
 {
     public static class Calib3d
     {
-        public const int SOLVEPNP_ITERATIVE = 0;
-        public const int SOLVEPNP_EPNP = 1;
         public const int SOLVEPNP_P3P = 2;
 
         /// <summary>Projects 3-D points with the pose (rvec, tvec), the camera matrix and distortion.</summary>

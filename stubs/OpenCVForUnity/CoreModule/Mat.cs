@@ -28,7 +28,6 @@ namespace OpenCVForUnity.CoreModule
 
         public int rows() => _rows;
         public int cols() => _cols;
-        public int type() => _type;
         public int channels() => CvType.channels(_type);
         public long total() => (long)_rows * _cols;
         public bool empty() => total() == 0;
@@ -71,8 +70,6 @@ namespace OpenCVForUnity.CoreModule
 
     public class MatOfDouble : Mat
     {
-        public MatOfDouble() : base(0, 1, CvType.CV_64FC1) { }
-
         public MatOfDouble(params double[] values) : base(values?.Length ?? 0, 1, CvType.CV_64FC1)
         {
             if (values != null) Array.Copy(values, _data, values.Length);
@@ -113,8 +110,6 @@ namespace OpenCVForUnity.CoreModule
 
     public class MatOfPoint3f : Mat
     {
-        public MatOfPoint3f() : base(0, 1, CvType.CV_32FC3) { }
-
         public MatOfPoint3f(params Point3[] points) : base(0, 1, CvType.CV_32FC3)
         {
             fromArray(points);

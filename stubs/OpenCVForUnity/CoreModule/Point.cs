@@ -6,8 +6,6 @@ namespace OpenCVForUnity.CoreModule
         public double x;
         public double y;
 
-        public Point() { }
-
         public Point(double x, double y)
         {
             this.x = x;

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Application (engine not available here): the paths (under the output
 // folder: StreamingAssets/, PersistentData/, and dataPath = <output>/Data so that its parent is the
 // program's folder as in a Unity player), Quit (sets Engine.QuitRequested), frame-rate settings, the
-// platform, the system language (from the current UI culture) and the log callbacks.
+// system language (from the current UI culture) and the log callbacks.
 // Stand-in only: SetPersistentDataPath(string) points persistentDataPath (and PlayerPrefs) elsewhere.
 using System;
 using System.Globalization;
@@ -31,39 +31,17 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath
-        {
-            get
-            {
-                string p = Path.Combine(Path.GetTempPath(), "Viewer");
-                Directory.CreateDirectory(p);
-                return p;
-            }
-        }
-
         public static void SetPersistentDataPath(string path)
         {
             s_PersistentDataPath = path;
             PlayerPrefs.Reset();
         }
 
-        public static bool isPlaying => true;
-
-        public static bool isEditor => false;
-
-        public static bool isFocused => true;
-
         public static bool IsPlaying(Object obj) => true;
 
         public static int targetFrameRate { get; set; } = -1;
 
         public static bool runInBackground { get; set; }
-
-        public static string version => "1.0";
-
-        public static RuntimePlatform platform =>
-            OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer :
-            OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 
         public static SystemLanguage systemLanguage
         {
@@ -101,8 +79,6 @@ namespace UnityEngine
 
         public static void Quit() => Engine.QuitRequested = true;
 
-        public static void Quit(int exitCode) => Engine.QuitRequested = true;
-
         internal static void Reset()
         {
             s_PersistentDataPath = null;
@@ -113,58 +89,18 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
-    }
-
     public enum SystemLanguage
     {
-        Afrikaans = 0,
-        Arabic = 1,
-        Basque = 2,
-        Belarusian = 3,
-        Bulgarian = 4,
-        Catalan = 5,
         Chinese = 6,
-        Czech = 7,
-        Danish = 8,
-        Dutch = 9,
         English = 10,
-        Estonian = 11,
-        Faroese = 12,
-        Finnish = 13,
         French = 14,
         German = 15,
-        Greek = 16,
-        Hebrew = 17,
-        Hungarian = 18,
-        Icelandic = 19,
-        Indonesian = 20,
         Italian = 21,
         Japanese = 22,
         Korean = 23,
-        Latvian = 24,
-        Lithuanian = 25,
-        Norwegian = 26,
-        Polish = 27,
         Portuguese = 28,
-        Romanian = 29,
         Russian = 30,
-        SerboCroatian = 31,
-        Slovak = 32,
-        Slovenian = 33,
         Spanish = 34,
-        Swedish = 35,
-        Thai = 36,
-        Turkish = 37,
-        Ukrainian = 38,
-        Vietnamese = 39,
         ChineseSimplified = 40,
         ChineseTraditional = 41,
         Unknown = 42

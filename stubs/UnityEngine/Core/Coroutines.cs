@@ -1,6 +1,6 @@
 // Stand-in for Unity's coroutine types (engine not available here): Coroutine, YieldInstruction,
-// WaitForSeconds (scaled game time), WaitForSecondsRealtime, WaitForEndOfFrame, WaitForFixedUpdate,
-// CustomYieldInstruction, WaitUntil, WaitWhile and AsyncOperation. Engine.Frame resumes them.
+// WaitForSeconds (scaled game time), WaitForEndOfFrame
+// and AsyncOperation. Engine.Frame resumes them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -82,7 +82,7 @@ namespace UnityEngine
                         m_WaitAsync = op;
                         return;
                     case IEnumerator nested:
-                        // Nested routine (and CustomYieldInstruction): run it now, resume this one when it ends.
+                        // Nested routine: run it now, resume this one when it ends.
                         m_Stack.Push(nested);
                         continue;
                     default:
@@ -122,68 +122,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current => null;
-
-        public bool MoveNext() => keepWaiting;
-
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting => m_Predicate();
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private float m_WaitUntil = -1f;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_WaitUntil < 0f) m_WaitUntil = Time.realtimeSinceStartup + waitTime;
-                bool wait = Time.realtimeSinceStartup < m_WaitUntil;
-                if (!wait) m_WaitUntil = -1f;
-                return wait;
-            }
-        }
-    }
-
     // Base of asynchronous operations (UnityWebRequestAsyncOperation ...). Whoever runs the work calls
     // SetDone (thread-safe); the completed event is raised on the main thread (at the next frame).
     public class AsyncOperation : YieldInstruction
@@ -198,20 +136,6 @@ namespace UnityEngine
         {
             get { return m_IsDone ? 1f : m_Progress; }
             internal set { m_Progress = value; }
-        }
-
-        public int priority { get; set; }
-
-        public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (m_IsDone) value?.Invoke(this);
-                else m_Completed += value;
-            }
-            remove { m_Completed -= value; }
         }
 
         internal void SetDone()

@@ -1,7 +1,7 @@
 // Stand-in only (Unity has no such class): the frame runner that does the Unity player's part. The host
 // and the tests call it; the program's code never does.
 //
-//   Engine.Reset()                 unload the scene (OnDisable, OnDestroy), forget it and the static state (Time, Input, invokes,
+//   Engine.Reset()                 unload the scene (OnDisable, OnDestroy), forget it and the static state (Time, Input,
 //                                  PlayerPrefs cache, Application/Screen/Cursor/QualitySettings values,
 //                                  Application.logMessageReceived handlers, the persistentDataPath override);
 //                                  other stand-ins hook their own static state on Engine.Resetting.
@@ -13,19 +13,18 @@
 //   Engine.Frame(float dt = 1/60)  one frame: advances Time (time += dt * timeScale), then the main-thread
 //                                  queue, Start (first time, for every enabled behaviour not yet started),
 //                                  Update, coroutines (yield null, WaitForSeconds, nested, Coroutine,
-//                                  AsyncOperation), Invoke/InvokeRepeating, LateUpdate, WaitForEndOfFrame
+//                                  AsyncOperation), LateUpdate, WaitForEndOfFrame
 //                                  coroutines, deferred Destroy (OnDisable, OnDestroy). After Application.Quit
 //                                  the frame ends with OnApplicationQuit on the behaviours of active objects,
 //                                  and the scene is destroyed (OnDisable, OnDestroy).
 //   Engine.RunOnMainThread(Action) thread-safe queue drained at the start of each Frame.
 //   Engine.QuitRequested           set by Application.Quit().
-//   Engine.IsActive                whether Activate has been called since the last Reset.
 //   Engine.Resetting               event raised by Reset (other stand-ins clear their statics there).
 //
 // Prefabs: Unity keeps prefabs outside the scene. Here a prefab is an ordinary GameObject (active itself)
 // kept under an inactive holder GameObject: it gets no messages and is not found by Find/FindObjectOfType,
 // and Instantiate(prefab, ...) gives an active clone.
-// Exceptions thrown by message methods, coroutines and invokes are logged (Debug.LogException) and the
+// Exceptions thrown by message methods and coroutines are logged (Debug.LogException) and the
 // frame goes on, as in Unity; tests see them through Application.logMessageReceived.
 using System;
 using System.Collections;
@@ -38,18 +37,9 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        private sealed class InvokeEntry
-        {
-            public MonoBehaviour Owner;
-            public string Method;
-            public float Due;
-            public float Repeat;
-        }
-
         internal static readonly List<Transform> Roots = new List<Transform>();
         private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         private static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
         private static readonly ConcurrentQueue<Action> s_MainThread = new ConcurrentQueue<Action>();
         private static bool s_Active;
@@ -61,8 +51,6 @@ namespace UnityEngine
             get { return s_QuitRequested; }
             internal set { s_QuitRequested = value; }
         }
-
-        public static bool IsActive => s_Active;
 
         public static event Action Resetting;
 
@@ -76,7 +64,6 @@ namespace UnityEngine
             Roots.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();
-            s_Invokes.Clear();
             s_DestroyQueue.Clear();
             while (s_MainThread.TryDequeue(out _)) { }
             s_Active = false;
@@ -140,15 +127,6 @@ namespace UnityEngine
                 if (Runnable(co) && co.ReadyInUpdatePhase()) co.Step();
             }
             PruneCoroutines();
-
-            foreach (InvokeEntry e in s_Invokes.ToArray())
-            {
-                if (!s_Invokes.Contains(e) || Time.time < e.Due) continue;
-                if (e.Repeat > 0f) e.Due += e.Repeat;
-                else s_Invokes.Remove(e);
-                if (e.Owner.m_Destroyed) { s_Invokes.Remove(e); continue; }
-                Messages.Call(e.Owner, e.Method);
-            }
 
             SendToLive("LateUpdate");
 
@@ -421,7 +399,6 @@ namespace UnityEngine
                 Messages.Send(mb, "OnDisable");
             }
             mb.StopAllCoroutines();
-            CancelInvoke(mb, null);
             if (mb.m_Awoken && !mb.m_Destroyed) Messages.Send(mb, "OnDestroy");
             s_Behaviours.Remove(mb);
         }
@@ -456,24 +433,6 @@ namespace UnityEngine
             if (t.m_Parent != null) t.m_Parent.m_Children.Remove(t);
             else Roots.Remove(t);
         }
-
-        // ---- Invoke ----
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            if (Messages.FindMethod(owner.GetType(), method, 0) == null)
-            {
-                Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called.");
-                return;
-            }
-            s_Invokes.Add(new InvokeEntry { Owner = owner, Method = method, Due = Time.time + Math.Max(0f, time), Repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method) =>
-            s_Invokes.RemoveAll(e => e.Owner == (object)owner && (method == null || e.Method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            s_Invokes.Exists(e => e.Owner == (object)owner && (method == null || e.Method == method));
     }
 
     // Finds message methods by name (private and inherited included) and calls them.
@@ -511,13 +470,6 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException ?? e, target);
                 return null;
             }
-        }
-
-        // Calls a method by name (Invoke); an IEnumerator result is started as a coroutine, as Unity does.
-        internal static void Call(MonoBehaviour target, string method)
-        {
-            object r = Send(target, method);
-            if (r is IEnumerator routine && !target.m_Destroyed && target.gameObject.activeInHierarchy) target.StartCoroutine(routine);
         }
     }
 }

@@ -1,8 +1,7 @@
 // Stand-in for Unity's UnityEngine.Input (engine not available here): the keyboard and mouse state of the
-// current frame. The user's hands are the stand-in-only setters (SetKey, SetMouseButton, SetMousePosition,
-// SetAxis, SetInputString), called by the host and the tests. A press shows in GetKeyDown (and a release in
+// current frame. The user's hands are the stand-in-only setters (SetKey, SetMouseButton, SetMousePosition),
+// called by the host and the tests. A press shows in GetKeyDown (and a release in
 // GetKeyUp) during the first frame after it, even when press and release both came before that frame.
-// Axis values stay as set; inputString holds for one frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -21,18 +20,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; private set; }
 
         public static string inputString { get; private set; } = "";
-
-        public static bool mousePresent => true;
-
-        public static bool anyKey
-        {
-            get { lock (s_Lock) return s_Held.Count > 0; }
-        }
-
-        public static bool anyKeyDown
-        {
-            get { lock (s_Lock) return s_Down.Count > 0; }
-        }
 
         public static Vector2 mouseScrollDelta => new Vector2(0f, GetAxis("Mouse ScrollWheel") * 10f);
 
@@ -55,14 +42,10 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-
         public static float GetAxis(string axisName)
         {
             lock (s_Lock) return s_Axes.TryGetValue(axisName, out float v) ? v : 0f;
         }
-
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
         // ---- stand-in only: the user's keyboard and mouse ----
 
@@ -78,16 +61,6 @@ namespace UnityEngine
         public static void SetMouseButton(int button, bool pressed) => SetKey(KeyCode.Mouse0 + button, pressed);
 
         public static void SetMousePosition(Vector3 position) => mousePosition = position;
-
-        public static void SetAxis(string axisName, float value)
-        {
-            lock (s_Lock) s_Axes[axisName] = value;
-        }
-
-        public static void SetInputString(string text)
-        {
-            lock (s_Lock) s_PendingString += text ?? "";
-        }
 
         internal static void BeginFrame()
         {

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Object (engine not available here): names, Unity-style null for
 // destroyed objects, Destroy (deferred to the end of the frame), DestroyImmediate, Instantiate (clones a
-// GameObject hierarchy field by field), FindObjectOfType(s), DontDestroyOnLoad.
+// GameObject hierarchy field by field), FindObjectOfType(s).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -70,21 +70,12 @@ namespace UnityEngine
             Engine.DestroyNow(obj);
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            // One scene only here: nothing is unloaded, so nothing to do.
-        }
-
         // Called when the object is destroyed (after the lifecycle messages). Engine types override it.
         internal virtual void OnObjectDestroyed() { }
 
         // ---- find ----
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
-
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
-
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
 
         public static Object FindObjectOfType(Type type, bool includeInactive)
         {
@@ -102,34 +93,9 @@ namespace UnityEngine
             return result;
         }
 
-        public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type, false, false).ToArray();
-
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) => Engine.FindObjects(type, includeInactive, false).ToArray();
-
         // ---- instantiate ----
 
-        public static Object Instantiate(Object original) => Clone(original, null, true, null, null);
-
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null, null);
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) =>
-            Clone(original, parent, instantiateInWorldSpace, null, null);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-            Clone(original, null, true, position, rotation);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
-            Clone(original, parent, true, position, rotation);
-
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, true, null, null);
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null, null);
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Clone(original, parent, worldPositionStays, null, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Clone(original, null, true, position, rotation);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             (T)Clone(original, parent, true, position, rotation);
@@ -189,14 +155,6 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
         HideAndDontSave = 61
     }
 }

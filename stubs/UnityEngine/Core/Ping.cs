@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Ping (engine not available here), handing on to
-// System.Net.NetworkInformation.Ping. As in Unity, isDone turns true only when a reply came back
-// (time = round trip in ms); a host that does not answer leaves isDone false and time -1.
+// System.Net.NetworkInformation.Ping. As in Unity, isDone turns true only when a reply came back;
+// a host that does not answer leaves isDone false.
 using System;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
@@ -10,7 +10,6 @@ namespace UnityEngine
     public sealed class Ping
     {
         private volatile bool m_IsDone;
-        private volatile int m_Time = -1;
         private volatile bool m_Destroyed;
 
         public Ping(string address)
@@ -27,7 +26,6 @@ namespace UnityEngine
                             PingReply reply = await p.SendPingAsync(address, 1000).ConfigureAwait(false);
                             if (reply.Status == IPStatus.Success)
                             {
-                                m_Time = (int)reply.RoundtripTime;
                                 m_IsDone = true;
                                 return;
                             }
@@ -42,8 +40,6 @@ namespace UnityEngine
         }
 
         public bool isDone => m_IsDone;
-
-        public int time => m_Time;
 
         public string ip { get; }
 

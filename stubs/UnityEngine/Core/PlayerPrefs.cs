@@ -67,11 +67,7 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, value ?? "");
 
-        public static int GetInt(string key) => Get(key, 0);
-
         public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);
-
-        public static float GetFloat(string key) => Get(key, 0f);
 
         public static float GetFloat(string key, float defaultValue) => Get(key, defaultValue);
 
@@ -82,14 +78,6 @@ namespace UnityEngine
         public static bool HasKey(string key)
         {
             lock (s_Lock) return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (s_Lock)
-            {
-                if (Values.Remove(key)) Save();
-            }
         }
 
         public static void DeleteAll()

@@ -9,11 +9,7 @@ namespace UnityEngine
 {
     public enum BatteryStatus
     {
-        Unknown = 0,
-        Charging = 1,
-        Discharging = 2,
-        NotCharging = 3,
-        Full = 4
+        Unknown = 0
     }
 
     public static class SystemInfo
@@ -42,8 +38,6 @@ namespace UnityEngine
         public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
 
         public static string deviceModel => Environment.MachineName;
-
-        public static string deviceName => Environment.MachineName;
 
         public static string graphicsDeviceName => "Null Device";
 

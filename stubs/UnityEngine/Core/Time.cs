@@ -1,14 +1,9 @@
 // Stand-in for Unity's UnityEngine.Time (engine not available here): game time advanced by Engine.Frame
-// (scaled by timeScale), unscaled time, frame count, and the real clock for realtimeSinceStartup.
-using System.Diagnostics;
-
+// (scaled by timeScale), unscaled time and frame count.
 namespace UnityEngine
 {
     public static class Time
     {
-        private static readonly Stopwatch s_Clock = Stopwatch.StartNew();
-        private static double s_ClockStart;
-
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
@@ -18,10 +13,6 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static double timeAsDouble => time;
-        public static float realtimeSinceStartup => (float)(s_Clock.Elapsed.TotalSeconds - s_ClockStart);
-        public static double realtimeSinceStartupAsDouble => s_Clock.Elapsed.TotalSeconds - s_ClockStart;
 
         internal static void Reset()
         {
@@ -29,7 +20,6 @@ namespace UnityEngine
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
-            s_ClockStart = s_Clock.Elapsed.TotalSeconds;
         }
 
         internal static void BeginFrame(float dt)

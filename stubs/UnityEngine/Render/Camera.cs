@@ -1,8 +1,6 @@
 // Stand-in for Unity's UnityEngine.Camera and CameraClearFlags (engine not available here): its
 // settings, and real perspective / orthographic projection between world, viewport and screen for
-// the fixed Screen size (or the target texture's size). Render() draws nothing: it clears the target
-// texture to the background colour.
-using System;
+// the fixed Screen size (or the target texture's size).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,10 +8,8 @@ namespace UnityEngine
     public enum CameraClearFlags
     {
         Skybox = 1,
-        Color = 2,
         SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
+        Depth = 3
     }
 
     public class Camera : Behaviour
@@ -32,13 +28,8 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
         public float depth { get; set; }
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
         /// <summary>Normalised viewport rectangle on the screen.</summary>
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-
-        /// <summary>Stand-in only: how many times Render() has been called.</summary>
-        public int renderCount { get; private set; }
 
         /// <summary>The first enabled camera tagged "MainCamera" on an active GameObject, or null.</summary>
         public static Camera main
@@ -63,8 +54,6 @@ namespace UnityEngine
             }
         }
 
-        public static int allCamerasCount => allCameras.Length;
-
         private float TargetWidth => targetTexture != null ? targetTexture.width : Screen.width;
         private float TargetHeight => targetTexture != null ? targetTexture.height : Screen.height;
 
@@ -74,17 +63,12 @@ namespace UnityEngine
             set => rect = new Rect(value.x / TargetWidth, value.y / TargetHeight, value.width / TargetWidth, value.height / TargetHeight);
         }
 
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
-
         /// <summary>Width / height; follows the pixel size until set.</summary>
         public float aspect
         {
             get => m_Aspect ?? (pixelRect.height > 0f ? pixelRect.width / pixelRect.height : 1f);
             set => m_Aspect = value;
         }
-
-        public void ResetAspect() => m_Aspect = null;
 
         /// <summary>World to camera space (camera looks down -Z in that space, OpenGL style, as in Unity).</summary>
         public Matrix4x4 worldToCameraMatrix
@@ -96,8 +80,6 @@ namespace UnityEngine
                 return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * world.inverse;
             }
         }
-
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
         public Matrix4x4 projectionMatrix
         {
@@ -113,8 +95,6 @@ namespace UnityEngine
             }
             set => m_Projection = value;
         }
-
-        public void ResetProjectionMatrix() => m_Projection = null;
 
         // ---- projection ----
 
@@ -141,19 +121,6 @@ namespace UnityEngine
 
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
 
-        /// <summary>The world point at the viewport position whose distance in front of the camera is position.z.</summary>
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            ViewportLine(position, out Vector3 near, out Vector3 far);
-            Vector3 origin = transform != null ? transform.position : Vector3.zero;
-            Vector3 forward = transform != null ? transform.forward : Vector3.forward;
-            float dn = Vector3.Dot(near - origin, forward), df = Vector3.Dot(far - origin, forward);
-            float t = Math.Abs(df - dn) < 1e-12f ? 0f : (position.z - dn) / (df - dn);
-            return Vector3.LerpUnclamped(near, far, t);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-
         /// <summary>Ray from the near plane through the viewport point.</summary>
         public Ray ViewportPointToRay(Vector3 position)
         {
@@ -174,16 +141,5 @@ namespace UnityEngine
 
         public static float HorizontalToVerticalFieldOfView(float horizontalFieldOfView, float aspectRatio) =>
             2f * Mathf.Atan(Mathf.Tan(horizontalFieldOfView * Mathf.Deg2Rad * 0.5f) / aspectRatio) * Mathf.Rad2Deg;
-
-        public static float VerticalToHorizontalFieldOfView(float verticalFieldOfView, float aspectRatio) =>
-            2f * Mathf.Atan(Mathf.Tan(verticalFieldOfView * Mathf.Deg2Rad * 0.5f) * aspectRatio) * Mathf.Rad2Deg;
-
-        /// <summary>Nothing is drawn; a solid-colour or skybox clear leaves the target filled with backgroundColor.</summary>
-        public void Render()
-        {
-            renderCount++;
-            if (targetTexture != null && (clearFlags == CameraClearFlags.SolidColor || clearFlags == CameraClearFlags.Skybox))
-                targetTexture.Clear(backgroundColor);
-        }
     }
 }

@@ -12,8 +12,6 @@ namespace UnityEngine
             set => m_Alpha = Mathf.Clamp01(value);
         }
 
-        public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
         Triangles = 0,
         Quads = 2,
         Lines = 3,
-        LineStrip = 4,
         Points = 5
     }
 
@@ -44,7 +43,6 @@ namespace UnityEngine
 
         /// <summary>Stand-in only: true after MarkDynamic.</summary>
         public bool isDynamic { get; private set; }
-        public bool isReadable => true;
 
         public int vertexCount => m_Vertices.Length;
 
@@ -81,39 +79,10 @@ namespace UnityEngine
             set => SetVerticesInternal(value ?? new Vector3[0]);
         }
 
-        public Vector3[] normals
-        {
-            get => (Vector3[])m_Normals.Clone();
-            set { if (CheckChannel(value, "normals")) m_Normals = Copy(value); }
-        }
-
-        public Vector4[] tangents
-        {
-            get => (Vector4[])m_Tangents.Clone();
-            set { if (CheckChannel(value, "tangents")) m_Tangents = Copy(value); }
-        }
-
         public Color[] colors
         {
             get => (Color[])m_Colors.Clone();
             set { if (CheckChannel(value, "colors")) m_Colors = Copy(value); }
-        }
-
-        public Color32[] colors32
-        {
-            get
-            {
-                var r = new Color32[m_Colors.Length];
-                for (int i = 0; i < r.Length; i++) r[i] = m_Colors[i];
-                return r;
-            }
-            set
-            {
-                if (!CheckChannel(value, "colors32")) return;
-                var c = new Color[value == null ? 0 : value.Length];
-                for (int i = 0; i < c.Length; i++) c[i] = value[i];
-                m_Colors = c;
-            }
         }
 
         public Vector2[] uv { get => GetUV(0); set => SetUV(0, value); }
@@ -201,32 +170,8 @@ namespace UnityEngine
         }
 
         public void SetVertices(List<Vector3> inVertices) => vertices = inVertices?.ToArray();
-        public void SetVertices(Vector3[] inVertices) => vertices = inVertices;
-        public void SetVertices(List<Vector3> inVertices, int start, int length) => vertices = inVertices.GetRange(start, length).ToArray();
-        public void GetVertices(List<Vector3> verts) { verts.Clear(); verts.AddRange(m_Vertices); }
-
-        public void SetNormals(List<Vector3> inNormals) => normals = inNormals?.ToArray();
-        public void SetNormals(Vector3[] inNormals) => normals = inNormals;
-
-        public void SetColors(List<Color> inColors) => colors = inColors?.ToArray();
-        public void SetColors(Color[] inColors) => colors = inColors;
-        public void SetColors(List<Color32> inColors) => colors32 = inColors?.ToArray();
-        public void SetColors(Color32[] inColors) => colors32 = inColors;
-        public void GetColors(List<Color> inColors) { inColors.Clear(); inColors.AddRange(m_Colors); }
-
-        public void SetUVs(int channel, List<Vector2> uvs) => SetUV(channel, uvs?.ToArray());
-        public void SetUVs(int channel, Vector2[] uvs) => SetUV(channel, uvs);
-        public void GetUVs(int channel, List<Vector2> uvs) { uvs.Clear(); uvs.AddRange(m_UVs[channel]); }
-
-        public void SetTriangles(int[] triangles, int submesh) => SetTriangles(triangles, submesh, true, 0);
-        public void SetTriangles(List<int> triangles, int submesh) => SetTriangles(triangles?.ToArray(), submesh, true, 0);
-        public void SetTriangles(int[] triangles, int submesh, bool calculateBounds, int baseVertex = 0) =>
-            SetIndices(triangles, MeshTopology.Triangles, submesh, calculateBounds, baseVertex);
-
-        public int[] GetTriangles(int submesh) => m_Topologies[submesh] == MeshTopology.Triangles ? Copy(m_Indices[submesh]) : new int[0];
 
         public void SetIndices(int[] indices, MeshTopology topology, int submesh) => SetIndices(indices, topology, submesh, true, 0);
-        public void SetIndices(List<int> indices, MeshTopology topology, int submesh) => SetIndices(indices?.ToArray(), topology, submesh, true, 0);
 
         public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds, int baseVertex = 0)
         {
@@ -245,8 +190,6 @@ namespace UnityEngine
         }
 
         public int[] GetIndices(int submesh) => Copy(m_Indices[submesh]);
-        public MeshTopology GetTopology(int submesh) => m_Topologies[submesh];
-        public uint GetIndexCount(int submesh) => (uint)m_Indices[submesh].Length;
 
         public void RecalculateBounds()
         {

@@ -1,6 +1,5 @@
-// Stand-in for Unity's UnityEngine.MeshFilter, Renderer, MeshRenderer and LineRenderer (engine not
+// Stand-in for Unity's UnityEngine.MeshFilter, Renderer, MeshRenderer (engine not
 // available here): they hold their mesh, materials and settings; nothing is drawn.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -46,10 +45,6 @@ namespace UnityEngine
         private Material[] m_Materials = new Material[0];
 
         public bool enabled { get; set; } = true;
-
-        public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
-
-        public int sortingOrder { get; set; }
 
         public Material sharedMaterial
         {
@@ -143,62 +138,6 @@ namespace UnityEngine
                 MeshFilter f = gameObject != null ? gameObject.GetComponent<MeshFilter>() : null;
                 Mesh m = f != null ? f.sharedMesh : null;
                 return m != null ? TransformBounds(transform, m.bounds) : base.bounds;
-            }
-        }
-    }
-
-    public class LineRenderer : Renderer
-    {
-        private Vector3[] m_Positions = new Vector3[0];
-
-        public int positionCount
-        {
-            get => m_Positions.Length;
-            set => Array.Resize(ref m_Positions, Math.Max(0, value));
-        }
-
-        public bool useWorldSpace { get; set; } = true;
-        public bool loop { get; set; }
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-
-        public void SetPosition(int index, Vector3 position)
-        {
-            if (index < 0 || index >= m_Positions.Length)
-            {
-                Debug.LogError("LineRenderer.SetPosition index out of bounds!");
-                return;
-            }
-            m_Positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index) => m_Positions[index];
-
-        public void SetPositions(Vector3[] positions)
-        {
-            if (positions == null) return;
-            int n = Math.Min(positions.Length, m_Positions.Length);
-            Array.Copy(positions, m_Positions, n);
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Length);
-            Array.Copy(m_Positions, positions, n);
-            return n;
-        }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                if (m_Positions.Length == 0) return base.bounds;
-                var b = new Bounds(useWorldSpace || transform == null ? m_Positions[0] : transform.TransformPoint(m_Positions[0]), Vector3.zero);
-                foreach (Vector3 p in m_Positions) b.Encapsulate(useWorldSpace || transform == null ? p : transform.TransformPoint(p));
-                return b;
             }
         }
     }
