@@ -1,3 +1,4 @@
+using OpenCVForUnity.CoreModule;
 using UnityEngine;
 
 /// <summary>
@@ -24,16 +25,34 @@ public class CamViewConfig : MonoBehaviour
     }
 
     /// <summary>
-    /// Prepares the camera and point-cloud fusion (terminal command Set_CameraFusionTask).
+    /// Prepares the camera and point-cloud fusion (terminal command Set_CameraFusionTask): solves
+    /// the camera pose from Velnovik_Cali's preset calibration points (in the axes and millimetres
+    /// ChangeV3ToV2 projects), which ChangeV3ToV2 then uses.
     /// </summary>
     public void InitializeCVC()
     {
+        Velnovik_Cali cali = Velnovik_Cali.Instance;
+        Point3[] points = new Point3[cali.objPoints.Length];
+        for (int i = 0; i < points.Length; i++)
+        {
+            points[i] = new Point3(cali.objPoints[i].y * 1000, cali.objPoints[i].x * 1000, cali.objPoints[i].z * 1000);
+        }
+        Mat camera = new Mat(3, 3, CvType.CV_64FC1);
+        for (int i = 0; i < 3; i++)
+        {
+            for (int j = 0; j < 3; j++)
+            {
+                camera.put(i, j, new double[] { cali.cameraMatrix[i, j] });
+            }
+        }
+        cali.GetRvcesAndTvecs(new MatOfPoint3f(points), new MatOfPoint2f(cali.imgPoints), camera, new MatOfDouble(cali.distCoeffs));
     }
 
     /// <summary>
-    /// Entering camera image mode: shows the no-signal state until a camera image arrives.
+    /// Entering camera image mode: no picture is shown until a camera image arrives.
     /// </summary>
     public void NoSignalFirst()
     {
+        LocalDataController.Instance.VideoImage.texture = null;
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -17,11 +20,22 @@ public class ConnectionDiagnostic : MonoBehaviour
     }
 
     /// <summary>
-    /// Checks that point-cloud data can be fetched from the LiDAR. What the check runs is not
-    /// known from the code; until its job is done it only reports that it is not available.
+    /// Checks whether the get_pcd program (which fetches point clouds from the LiDAR) is on this
+    /// system: on the PATH or in StreamingAssets, as the .net command checks for dotnet.
     /// </summary>
     public void GetPCDDoubleCheck()
     {
-        Debug.LogWarning("get_pcd: the point-cloud fetch check is not available in this build.");
+        List<string> folders = new List<string>((Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator));
+        folders.Add(Application.streamingAssetsPath);
+        foreach (string folder in folders)
+        {
+            string path = Path.Combine(folder, "get_pcd");
+            if (folder.Length > 0 && File.Exists(path))
+            {
+                Debug.Log("get_pcd is installed on this system: " + path);
+                return;
+            }
+        }
+        Debug.LogError("get_pcd is not installed on this system.");
     }
 }

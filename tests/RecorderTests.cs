@@ -115,14 +115,8 @@ public class CameraProjectionTests
             Assert.InRange(Vector2.Distance(pixels[i], new Vector2((float)cali.imgPoints[i].x, (float)cali.imgPoints[i].y)), 0f, 40f);
         }
 
-        // A pose solved from the same points (in the units ChangeV3ToV2 projects) puts them on their pixels.
-        Mat camera = new Mat(3, 3, CvType.CV_64FC1);
-        for (int i = 0; i < 9; i++)
-        {
-            camera.put(i / 3, i % 3, cali.cameraMatrix[i / 3, i % 3]);
-        }
-        Point3[] scaled = cali.objPoints.Select(p => new Point3(p.y * 1000, p.x * 1000, p.z * 1000)).ToArray();
-        cali.GetRvcesAndTvecs(new MatOfPoint3f(scaled), new MatOfPoint2f(cali.imgPoints), camera, new MatOfDouble(cali.distCoeffs));
+        // The fusion preset typed in the terminal solves the pose from the same points: they land on their pixels.
+        CommandTerminal.Terminal.SubmitLine("Set_CameraFusionTask true");
         pixels = cali.ChangeV3ToV2(points);
         for (int i = 0; i < 3; i++)
         {

@@ -59,7 +59,7 @@ public class TerminalTests
         Assert.Contains("Enable Get UI Hierarchy True", log);
         Assert.Contains(log, l => l.StartsWith(".NET version: ") && l.Length > 14);
         Assert.Contains(".NET is installed on this system.", log);
-        Assert.Contains(log, l => l.StartsWith("get_pcd:"));
+        Assert.Contains(log, l => l.StartsWith("get_pcd is not installed"));
     }
 
     [Fact]
