@@ -17,19 +17,6 @@ public class LidarControlTests
         return lc;
     }
 
-    // Frames at about 60 a second, for steps the program times in frames or game time (each state query
-    // gets 100 frames, the connection's ping half a second).
-    static bool AtFrameRate(Func<bool> done, double seconds = 10)
-    {
-        DateTime end = DateTime.Now.AddSeconds(seconds);
-        while (!done() && DateTime.Now < end)
-        {
-            Engine.Frame();
-            System.Threading.Thread.Sleep(16);
-        }
-        return done();
-    }
-
     static string Notification => GlobalRef.Instance.UniversalNotification.description;
 
     [Fact]
@@ -42,7 +29,7 @@ public class LidarControlTests
 
         lc.CheckAndUpdateOnceLidarState();
 
-        Assert.True(AtFrameRate(() => lc.V_Angle_IPF.text != ""));
+        Assert.True(Scene.Until(() => lc.V_Angle_IPF.text != ""));
         Assert.Equal("Calibration", lc.WorkModeDropdown.selectedText.text);
         Assert.Equal("Reflectivity", lc.ReflectanceDropdown.selectedText.text);
         Assert.Equal("Strongest & Furthest", lc.ReturnModeDropdown.selectedText.text);
@@ -239,7 +226,7 @@ public class LidarControlTests
 
         GlobalRef.Instance.NetSwitch.AnimateSwitch();
 
-        Assert.True(AtFrameRate(() => Global.Instance.RenderMode == 0));
+        Assert.True(Scene.Until(() => Global.Instance.RenderMode == 0));
         Assert.Equal(0, GlobalRef.Instance.RenderModeSelector.index);
     }
 }

@@ -24,33 +24,6 @@ public class LiveTests
 
     static string LastNotification => Ref.UniversalNotification.description;
 
-    /// <summary>
-    /// Runs frames at the player's pace (60 a second of real time, so that game time keeps up with
-    /// the LiDAR and the ping) until done() or the time is up; returns done().
-    /// </summary>
-    static bool Live(Func<bool> done, double seconds = 10)
-    {
-        DateTime end = DateTime.Now.AddSeconds(seconds);
-        while (!done() && DateTime.Now < end)
-        {
-            DateTime next = DateTime.Now.AddMilliseconds(1000.0 / 60);
-            Engine.Frame();
-            TimeSpan wait = next - DateTime.Now;
-            if (wait > TimeSpan.Zero)
-            {
-                System.Threading.Thread.Sleep(wait);
-            }
-        }
-        return done();
-    }
-
-    /// <summary>The user types into a field and leaves it.</summary>
-    static void Type(TMP_InputField field, string text)
-    {
-        field.text = text;
-        field.onEndEdit.Invoke(text);
-    }
-
     static void Click(string name)
     {
         GameObject.Find(name).GetComponent<Button>().onClick.Invoke();
@@ -64,10 +37,10 @@ public class LiveTests
     static void ConnectA(LidarPeer lidar)
     {
         Scene.Start();
-        Type(Ref.LiDARIPInputField, "127.0.0.1");
-        Type(Ref.LiDARPortInputField, lidar.Port.ToString());
+        Scene.Type(Ref.LiDARIPInputField, "127.0.0.1");
+        Scene.Type(Ref.LiDARPortInputField, lidar.Port.ToString());
         Ref.NetSwitch.AnimateSwitch();
-        Assert.True(Live(() => Points(101) == LidarPeer.PointsPerFrame), "frames of LiDAR A drawn");
+        Assert.True(Scene.Until(() => Points(101) == LidarPeer.PointsPerFrame), "frames of LiDAR A drawn");
     }
 
     /// <summary>The user quits: the live connections are closed through the SDK.</summary>
@@ -98,7 +71,7 @@ public class LiveTests
             Scene.Frames(2);
             Assert.Equal(0, Points(101));
             Assert.False(Connected(UDPClient.Instance.LiDARAState));
-            Assert.True(Live(() => lidar.StreamClients == 0, 2));
+            Assert.True(Scene.Until(() => lidar.StreamClients == 0, 2));
         }
         finally
         {
@@ -115,15 +88,15 @@ public class LiveTests
         {
             // The fusion panel: B's block is opened, both addresses typed, both switches clicked.
             Click("LiDARBBlockButton");
-            Type(Ref.LiDARIP_A, "127.0.0.1");
-            Type(Ref.LiDARPort_A, a.Port.ToString());
-            Type(Ref.LiDARIP_B, "127.0.0.1");
-            Type(Ref.LiDARPort_B, b.Port.ToString());
-            Type(GameObject.Find("LiDARBTopic").GetComponent<TMP_InputField>(), "105");
-            Type(GameObject.Find("LiDARALimit").GetComponent<TMP_InputField>(), "4096");
+            Scene.Type(Ref.LiDARIP_A, "127.0.0.1");
+            Scene.Type(Ref.LiDARPort_A, a.Port.ToString());
+            Scene.Type(Ref.LiDARIP_B, "127.0.0.1");
+            Scene.Type(Ref.LiDARPort_B, b.Port.ToString());
+            Scene.Type(GameObject.Find("LiDARBTopic").GetComponent<TMP_InputField>(), "105");
+            Scene.Type(GameObject.Find("LiDARALimit").GetComponent<TMP_InputField>(), "4096");
             Switch("NetSwitchA").AnimateSwitch();
             Switch("NetSwitchB").AnimateSwitch();
-            Assert.True(Live(() => Points(101) == LidarPeer.PointsPerFrame && Points(105) == LidarPeer.PointsPerFrame));
+            Assert.True(Scene.Until(() => Points(101) == LidarPeer.PointsPerFrame && Points(105) == LidarPeer.PointsPerFrame));
             Assert.Equal(4096, MeshesManager.Instance.GetPointInfo(101, 0).UpperLimit);
             Assert.Equal(1, a.StreamClients);
             Assert.Equal(1, b.StreamClients);
@@ -150,14 +123,14 @@ public class LiveTests
         {
             ConnectA(lidar);
             Click("PauseButton");
-            Live(() => false, 0.5);
+            Scene.Until(() => false, 0.5);
             int frame = PointCloud.Instance.CurrentFramePMI.FrameId;
             long sent = lidar.FramesSent;
-            Live(() => lidar.FramesSent > sent + 3, 2);
+            Scene.Until(() => lidar.FramesSent > sent + 3, 2);
             Assert.Equal(frame, PointCloud.Instance.CurrentFramePMI.FrameId);
 
             Click("PauseButton");
-            Assert.True(Live(() => PointCloud.Instance.CurrentFramePMI.FrameId != frame, 3));
+            Assert.True(Scene.Until(() => PointCloud.Instance.CurrentFramePMI.FrameId != frame, 3));
         }
         finally
         {
@@ -171,9 +144,9 @@ public class LiveTests
         Scene.Start();
         try
         {
-            Type(Ref.LiDARIP_A, "127.0.0.300");
+            Scene.Type(Ref.LiDARIP_A, "127.0.0.300");
             Assert.Equal("LiDAR A IP Invalid", LastNotification);
-            Type(Ref.LiDARPort_A, "70000");
+            Scene.Type(Ref.LiDARPort_A, "70000");
             Assert.Equal("LiDAR A Port Invalid", LastNotification);
 
             // A port where no LiDAR answers: the SDK gets no model.
@@ -182,10 +155,10 @@ public class LiveTests
             {
                 port = gone.Port;
             }
-            Type(Ref.LiDARIP_A, "127.0.0.1");
-            Type(Ref.LiDARPort_A, port.ToString());
+            Scene.Type(Ref.LiDARIP_A, "127.0.0.1");
+            Scene.Type(Ref.LiDARPort_A, port.ToString());
             Switch("NetSwitchA").AnimateSwitch();
-            Assert.True(Live(() => LastNotification == "Please Check the port", 3), LastNotification);
+            Assert.True(Scene.Until(() => LastNotification == "Please Check the port", 3), LastNotification);
             Assert.False(ws_script.Instance.ConnectedInfo.activeSelf);
         }
         finally
@@ -204,7 +177,7 @@ public class LiveTests
             Vector3[] raw = MeshesManager.Instance.GetMesh(101, 0).vertices.ToArray();
             CommandTerminal.Terminal.SubmitLine("Set_RELOptimization");
             int frame = PointCloud.Instance.CurrentFramePMI.FrameId;
-            Assert.True(Live(() => PointCloud.Instance.CurrentFramePMI.FrameId > frame + 1 && Points(101) == LidarPeer.PointsPerFrame));
+            Assert.True(Scene.Until(() => PointCloud.Instance.CurrentFramePMI.FrameId > frame + 1 && Points(101) == LidarPeer.PointsPerFrame));
             Vector3[] repaired = MeshesManager.Instance.GetMesh(101, 0).vertices.ToArray();
             Assert.Contains(Enumerable.Range(0, raw.Length), i => repaired[i].x != raw[i].x || repaired[i].z != raw[i].z);
             Assert.All(Enumerable.Range(0, raw.Length), i => Assert.Equal(raw[i].y, repaired[i].y));
@@ -224,7 +197,7 @@ public class LiveTests
         LocalDataController.Instance.UI_OpenLocalFile();
         Scene.Frames(1);
         lordalio.LocalDataPlayer.Instance.Player_PlayPause();
-        Assert.True(Live(() => Points(0) == LidarPeer.PointsPerFrame, 5));
+        Assert.True(Scene.Until(() => Points(0) == LidarPeer.PointsPerFrame, 5));
         Assert.Equal(live, MeshesManager.Instance.GetMesh(0, 0).vertices);
     }
 
@@ -245,12 +218,12 @@ public class LiveTests
                 lc.SDKSaveFormatDropdown.GetComponent<Michsky.UI.ModernUIPack.CustomDropdown>().dropdownItems[formatItem].OnItemSelection.Invoke();
             }
             lc.FilePathDropdown.dropdownItems[1].OnItemSelection.Invoke();
-            Type(lc.RecordUnitIPF, seconds.ToString());
-            Type(lc.FileNameIPF, "live-test-recording");
+            Scene.Type(lc.RecordUnitIPF, seconds.ToString());
+            Scene.Type(lc.FileNameIPF, "live-test-recording");
             lc.RecordButton.GetComponent<Button>().onClick.Invoke();
-            Assert.True(Live(() => UDPClient.Instance.fs_recordData != null, 2));
+            Assert.True(Scene.Until(() => UDPClient.Instance.fs_recordData != null, 2));
             float started = Time.time;
-            Assert.True(Live(() => UDPClient.Instance.fs_recordData == null, seconds + 5));
+            Assert.True(Scene.Until(() => UDPClient.Instance.fs_recordData == null, seconds + 5));
             Assert.InRange(Time.time - started, seconds - 0.1f, seconds + 0.2f);
             Ref.NetSwitch.AnimateSwitch();
 
@@ -275,14 +248,14 @@ public class LiveTests
             LidarController lc = LidarController.Instance;
             lc.SDKSaveFormatDropdown.GetComponent<Michsky.UI.ModernUIPack.CustomDropdown>().dropdownItems[2].OnItemSelection.Invoke();
             lc.FilePathDropdown.dropdownItems[1].OnItemSelection.Invoke();
-            Type(lc.RecordUnitIPF, "1");
-            Type(lc.FileNameIPF, "live-test-capture");
+            Scene.Type(lc.RecordUnitIPF, "1");
+            Scene.Type(lc.FileNameIPF, "live-test-capture");
             Button record = lc.RecordButton.GetComponent<Button>();
             record.onClick.Invoke();
             ModalWindowManager passwordWindow = Ref.ModalWindowsGroups.GetChild(8).GetComponent<ModalWindowManager>();
             Assert.True(passwordWindow.isOn);
 
-            Type(Ref.PWInputField, "not-a-real-password");
+            Scene.Type(Ref.PWInputField, "not-a-real-password");
             Click("ShowPassword");
             Assert.Equal("not-a-real-password", Ref.PWInputField.textComponent.text);
             Click("HidePassword");
@@ -291,7 +264,7 @@ public class LiveTests
 
             record.onClick.Invoke();
             Assert.NotNull(lc.recordPcap.p);
-            Assert.True(Live(() => lc.recordPcap.p == null, 6));
+            Assert.True(Scene.Until(() => lc.recordPcap.p == null, 6));
             Vector3[] live = MeshesManager.Instance.GetMesh(101, 0).vertices.ToArray();
             Ref.NetSwitch.AnimateSwitch();
             PlaysBackAs(file, live);
@@ -312,34 +285,34 @@ public class LiveTests
         {
             GameObject.Find("NetTypeSelector").GetComponent<HorizontalSelector>().PreviousClick();
             Assert.True(Global.Instance.isWebSocketConnectLidar);
-            Type(Ref.LiDARIPInputField, "127.0.0.1");
-            Type(Ref.LiDARPortInputField, first.Port.ToString());
+            Scene.Type(Ref.LiDARIPInputField, "127.0.0.1");
+            Scene.Type(Ref.LiDARPortInputField, first.Port.ToString());
             Ref.NetSwitch.AnimateSwitch();
-            Assert.True(Live(() => Points(101) == LidarPeer.PointsPerFrame));
+            Assert.True(Scene.Until(() => Points(101) == LidarPeer.PointsPerFrame));
             Assert.True(ws_script.Instance.connected);
             Assert.Equal(1, first.StreamClients);
 
             Global.Instance.PointsPlayPause();
-            Live(() => false, 0.5);
+            Scene.Until(() => false, 0.5);
             int frame = PointCloud.Instance.CurrentFramePMI.FrameId;
-            Live(() => false, 0.5);
+            Scene.Until(() => false, 0.5);
             Assert.Equal(frame, PointCloud.Instance.CurrentFramePMI.FrameId);
             Global.Instance.PointsPlayPause();
-            Assert.True(Live(() => PointCloud.Instance.CurrentFramePMI.FrameId != frame, 3));
+            Assert.True(Scene.Until(() => PointCloud.Instance.CurrentFramePMI.FrameId != frame, 3));
 
             // A blank address is ignored.
             string shown = LastNotification;
-            Type(Ref.LiDARIPInputField, " ");
+            Scene.Type(Ref.LiDARIPInputField, " ");
             Assert.Equal("127.0.0.1", ws_script.Instance.ip);
             Assert.Equal(shown, LastNotification);
 
             // Another port: the connect-or-reconnect button moves the stream there.
-            Type(Ref.LiDARIPInputField, "127.0.0.1");
-            Type(Ref.LiDARPortInputField, second.Port.ToString());
+            Scene.Type(Ref.LiDARIPInputField, "127.0.0.1");
+            Scene.Type(Ref.LiDARPortInputField, second.Port.ToString());
             Global.Instance.Advanced_ConnectOrReconnect();
-            Assert.True(Live(() => second.StreamClients == 1 && first.StreamClients == 0, 5));
+            Assert.True(Scene.Until(() => second.StreamClients == 1 && first.StreamClients == 0, 5));
             frame = PointCloud.Instance.CurrentFramePMI.FrameId;
-            Assert.True(Live(() => PointCloud.Instance.CurrentFramePMI.FrameId != frame && Points(101) == LidarPeer.PointsPerFrame));
+            Assert.True(Scene.Until(() => PointCloud.Instance.CurrentFramePMI.FrameId != frame && Points(101) == LidarPeer.PointsPerFrame));
         }
         finally
         {
@@ -353,10 +326,10 @@ public class LiveTests
     public void WebSourceAddressAndBufferAreApplied()
     {
         Scene.Start();
-        Type(Ref.ZalvitixIPInputField, "127.0.0.1");
-        Type(Ref.ZalvitixPortInputField, "8021");
+        Scene.Type(Ref.ZalvitixIPInputField, "127.0.0.1");
+        Scene.Type(Ref.ZalvitixPortInputField, "8021");
         Assert.Equal("8021", Ref.WebSocket_Zalvitix.Port);
-        Type(Ref.PointCloudBufferInputField, "64");
+        Scene.Type(Ref.PointCloudBufferInputField, "64");
         Assert.Equal(64 * 1024 * 1024, ws_script.Instance.maxBufferSize);
         Quit();
         Scene.Restart();

@@ -111,12 +111,6 @@ public class PanelsTests
         }
     }
 
-    static void Type(TMPro.TMP_InputField field, string text)
-    {
-        field.text = text;
-        field.onEndEdit.Invoke(text);
-    }
-
     static int DrawnScanlines(out int[] scanlines)
     {
         // One frame of 40 points, 10 m ahead, on scanlines 0..39 (channel, scan_id, scan_idx, roi per point).
@@ -154,8 +148,8 @@ public class PanelsTests
         Assert.True(PanelState.Instance.IsPanelOpened(PanelState.FunctionPanels.Debug));
         Assert.Equal("DEBUG MODE", GlobalRef.Instance.UniversalNotification.History.Last().title);
 
-        Type(debug.MinScanline, "10");
-        Type(debug.MaxScanline, "20");
+        Scene.Type(debug.MinScanline, "10");
+        Scene.Type(debug.MaxScanline, "20");
         Assert.Equal("10/20", Setting("DebugScanline"));
         Assert.Equal(40, DrawnScanlines(out _));
 
@@ -184,16 +178,16 @@ public class PanelsTests
         Scene.Frames(70);
         DebugMode debug = DebugMode.Instance;
 
-        Type(debug.MinScanline, "50");
+        Scene.Type(debug.MinScanline, "50");
         Assert.Equal("39", debug.MinScanline.text);
         Assert.Equal("39/40", Setting("DebugScanline"));
 
-        Type(debug.MaxIndex, "-5");
+        Scene.Type(debug.MaxIndex, "-5");
         Assert.Equal("1", debug.MaxIndex.text);
         Assert.Equal("0/1", Setting("DebugIndex"));
 
         // The universal range may not be empty either.
-        Type(debug.MaxUniversal, "0");
+        Scene.Type(debug.MaxUniversal, "0");
         Assert.Equal("0/1", Setting("DebugUniversal"));
     }
 

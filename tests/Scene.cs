@@ -58,16 +58,31 @@ public static class Scene
         }
     }
 
-    /// <summary>Runs frames at about 60 a second until done() or the time is up; returns done().</summary>
+    /// <summary>
+    /// Runs frames at 60 a second of real time (so game time keeps up with peers and pings the program
+    /// times in frames or game time) until done() or the time is up; returns done().
+    /// </summary>
     public static bool Until(Func<bool> done, double seconds = 10)
     {
         DateTime end = DateTime.Now.AddSeconds(seconds);
         while (!done() && DateTime.Now < end)
         {
+            DateTime next = DateTime.Now.AddMilliseconds(1000.0 / 60);
             Engine.Frame();
-            System.Threading.Thread.Sleep(15);
+            TimeSpan wait = next - DateTime.Now;
+            if (wait > TimeSpan.Zero)
+            {
+                System.Threading.Thread.Sleep(wait);
+            }
         }
         return done();
+    }
+
+    /// <summary>The user types text into the field and leaves it.</summary>
+    public static void Type(TMPro.TMP_InputField field, string text)
+    {
+        field.text = text;
+        field.onEndEdit.Invoke(text);
     }
 
     public static string SettingsPath => Path.Combine(Application.streamingAssetsPath, SysConfig.FileName);
