@@ -992,9 +992,10 @@ public class Global : MonoBehaviour
     public void ChangeColorModeTo(int type)
     {
 
-        // Re-syncs the selector with ColorMode; type is only logged.
-        GlobalRef.Instance.ColorModeSelector.index = ColorMode;
+        // Shows type on the selector and applies it as choosing it there does.
+        GlobalRef.Instance.ColorModeSelector.index = type;
         GlobalRef.Instance.ColorModeSelector.UpdateUI();
+        Color_ChangeColorMode(type);
         Debug.Log("Change Color Mode To: " + type.ToString());
     }
     #endregion

@@ -2114,11 +2114,11 @@ public class LidarController : MonoBehaviour
         {
             if (response.DataAsText.Contains(","))
             {
-                responseKeyValues = response.DataAsText.Split(',');
+                string[] responseKeyValues = response.DataAsText.Split(',');
             }
             else
             {
-                responseKeyValue = response.DataAsText;
+                string responseKeyValue = response.DataAsText;
 
                 int ReflectanceMode = (int)Convert.ToDecimal(responseKeyValue);
                 // Reflectivity mode (2) forces render mode 0, and intensity mode (1) forces render

@@ -74,6 +74,10 @@ namespace BestHTTP.Examples.Websockets
 
         private void Update()
         {
+            if (webSocket != null && Ip.Trim() + ":" + Port.Trim() != lastAddress)
+            {
+                CloseSocket();
+            }
             if (webSocket == null && !string.IsNullOrWhiteSpace(Ip) && !string.IsNullOrWhiteSpace(Port))
             {
                 string address = Ip.Trim() + ":" + Port.Trim();

@@ -1,7 +1,10 @@
 // J11 electronic fences: drawn in the Region panel (M + left clicks on the fence plane or the point
 // cloud), edited, kept on the region server (RegionsPeer on loopback) and rebuilt from it in a new scene.
 using System;
+using System.IO;
 using System.Linq;
+using System.Net.WebSockets;
+using System.Threading;
 using BestHTTP.Examples.Websockets;
 using Michsky.UI.Shift;
 using Peers;
@@ -119,6 +122,30 @@ public class FenceTests : IDisposable
         Near(Square, Points(fence));
         Assert.Equal("3 (2.0,0.0,6.0)", fence.EFPointActiceNow[3].transform.GetChild(0).GetChild(0).GetComponent<TMPro.TextMeshPro>().text);
         Assert.Equal(6, fence.ElectronicFenceDrawer.GetComponent<MeshFilter>().mesh.triangles.Length);
+    }
+
+    [Fact]
+    public void TypedPortMovesTheWebSourceToThatServerAndItsFences()
+    {
+        using RegionsPeer other = new RegionsPeer(0);
+        WebRegion gate = new WebRegion { Name = System.Text.Encoding.UTF8.GetBytes("Gate") };
+        gate.Points.AddRange(Square.Select(p => new PointXYZ { X = p.x, Y = p.y, Z = p.z }));
+        using (ClientWebSocket seed = new ClientWebSocket())
+        using (MemoryStream list = new MemoryStream())
+        {
+            ProtoBuf.Serializer.Serialize(list, new WebRegions { Regions = { gate } });
+            seed.ConnectAsync(new Uri("ws://127.0.0.1:" + other.Port + "/"), CancellationToken.None).Wait();
+            seed.SendAsync(list.ToArray(), WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
+            Assert.True(SpinWait.SpinUntil(() => other.Received == 1, 5000));
+        }
+        Start();
+        Assert.Empty(Generator.ElectronicFenceSystem);
+
+        Scene.Type(GlobalRef.Instance.ZalvitixPortInputField, other.Port.ToString());
+
+        Assert.True(Scene.Until(() => Generator.ElectronicFenceSystem.Count == 1, 3));
+        Assert.Equal("Gate", Generator.ElectronicFenceSystem[0].ElectronicFenceInfo.text);
+        Near(Square, Points(Generator.ElectronicFenceSystem[0]));
     }
 
     [Fact]

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using BestHTTP.Examples.Websockets;
 using Peers;
 using UnityEngine;
 using Xunit;
@@ -36,6 +37,42 @@ public class LidarControlTests
         Assert.Equal("10.00", lc.H_Angle_IPF.text);
         Assert.Equal("-2.00", lc.V_Angle_IPF.text);
         Assert.True(lc.NowConnectingLidar);
+    }
+
+    [Fact]
+    public void ReadingTheStateAgainOnReconnectShowsTheChangedModes()
+    {
+        using LidarPeer peer = new LidarPeer(0) { Mode = 3, RoiH = 1, RoiV = 1 };
+        peer.Values["reflectance_mode"] = "2";
+        peer.Values["return_mode"] = "1";
+        LidarController lc = Start(peer);
+        try
+        {
+            GlobalRef.Instance.NetSwitch.AnimateSwitch();
+            Assert.True(Scene.Until(() => lc.V_Angle_IPF.text == "1.00" && ws_script.Instance.ConnectionReflectanceCheck));
+            Scene.Frames(10);
+            Assert.Equal("Reflectivity", lc.ReflectanceDropdown.selectedText.text);
+            Assert.Equal("Single", lc.ReturnModeDropdown.selectedText.text);
+
+            GlobalRef.Instance.NetSwitch.AnimateSwitch();
+            Scene.Frames(2);
+            peer.Mode = 4;
+            peer.RoiV = 2;
+            peer.Values["reflectance_mode"] = "1";
+            peer.Values["return_mode"] = "3";
+            GlobalRef.Instance.NetSwitch.AnimateSwitch();
+
+            Assert.True(Scene.Until(() => lc.V_Angle_IPF.text == "2.00" && ws_script.Instance.ConnectionReflectanceCheck));
+            Scene.Frames(10);
+            Assert.Equal("ShortRange", lc.WorkModeDropdown.selectedText.text);
+            Assert.Equal("Intensity", lc.ReflectanceDropdown.selectedText.text);
+            Assert.Equal("Strongest & Furthest", lc.ReturnModeDropdown.selectedText.text);
+        }
+        finally
+        {
+            Application.Quit();
+            Engine.Frame();
+        }
     }
 
     [Fact]

@@ -365,6 +365,10 @@ public class PathTests
             }
             // The whole captured frame shows until the first step; at the end it starts again from 0.
             Assert.Equal(new[] { 20, 5, 5, 10, 10, 15, 15, 20, 20, 0 }, counts);
+            // Phantom mode keeps colour mode 2 (custom gradient) on, as choosing it on the selector does.
+            Assert.Equal(2, Global.Instance.ColorMode);
+            Assert.Equal(2, GlobalRef.Instance.ColorModeSelector.index);
+            Assert.True(GlobalRef.Instance.Mode_CustomGradient.gameObject.activeSelf);
 
             SlowClick("LengthDownButton", 10);
             Assert.Equal("1", Slow.UpdateLengthTips.text);
