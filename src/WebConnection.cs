@@ -74,13 +74,13 @@ namespace BestHTTP.Examples.Websockets
 
         private void Update()
         {
-            if (webSocket != null && Ip.Trim() + ":" + Port.Trim() != lastAddress)
+            string address = Ip.Trim() + ":" + Port.Trim();
+            if (webSocket != null && address != lastAddress)
             {
                 CloseSocket();
             }
             if (webSocket == null && !string.IsNullOrWhiteSpace(Ip) && !string.IsNullOrWhiteSpace(Port))
             {
-                string address = Ip.Trim() + ":" + Port.Trim();
                 bool reconnectDue = DelayReconnect && reconnectAt >= 0f && Time.time >= reconnectAt;
                 if (address != lastAddress || reconnectDue)
                 {
