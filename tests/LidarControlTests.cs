@@ -70,8 +70,7 @@ public class LidarControlTests
         }
         finally
         {
-            Application.Quit();
-            Engine.Frame();
+            Scene.Quit();
         }
     }
 

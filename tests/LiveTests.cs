@@ -43,13 +43,6 @@ public class LiveTests
         Assert.True(Scene.Until(() => Points(101) == LidarPeer.PointsPerFrame), "frames of LiDAR A drawn");
     }
 
-    /// <summary>The user quits: the live connections are closed through the SDK.</summary>
-    static void Quit()
-    {
-        Application.Quit();
-        Engine.Frame();
-    }
-
     [Fact]
     public void LidarAConnectsDrawsItsFramesAndDisconnectClears()
     {
@@ -75,7 +68,7 @@ public class LiveTests
         }
         finally
         {
-            Quit();
+            Scene.Quit();
         }
     }
 
@@ -106,7 +99,7 @@ public class LiveTests
         }
         finally
         {
-            Quit();
+            Scene.Quit();
         }
         Scene.Restart();
         Click("LiDARBBlockButton");
@@ -134,7 +127,7 @@ public class LiveTests
         }
         finally
         {
-            Quit();
+            Scene.Quit();
         }
     }
 
@@ -163,7 +156,7 @@ public class LiveTests
         }
         finally
         {
-            Quit();
+            Scene.Quit();
         }
     }
 
@@ -184,7 +177,7 @@ public class LiveTests
         }
         finally
         {
-            Quit();
+            Scene.Quit();
         }
     }
 
@@ -231,7 +224,7 @@ public class LiveTests
         }
         finally
         {
-            Quit();
+            Scene.Quit();
             File.Delete(file);
         }
     }
@@ -271,7 +264,7 @@ public class LiveTests
         }
         finally
         {
-            Quit();
+            Scene.Quit();
             File.Delete(file);
         }
     }
@@ -316,7 +309,7 @@ public class LiveTests
         }
         finally
         {
-            Quit();
+            Scene.Quit();
         }
         Scene.Restart();
         Assert.Equal(second.Port.ToString(), ws_script.Instance.port);
@@ -331,7 +324,7 @@ public class LiveTests
         Assert.Equal("8021", Ref.WebSocket_Zalvitix.Port);
         Scene.Type(Ref.PointCloudBufferInputField, "64");
         Assert.Equal(64 * 1024 * 1024, ws_script.Instance.maxBufferSize);
-        Quit();
+        Scene.Quit();
         Scene.Restart();
         Assert.Equal("8021", Ref.WebSocket_Zalvitix.Port);
         Assert.Equal("8021", Ref.ZalvitixPortInputField.text);

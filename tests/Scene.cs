@@ -78,6 +78,13 @@ public static class Scene
         return done();
     }
 
+    /// <summary>The user quits: the live connections are closed through the SDK.</summary>
+    public static void Quit()
+    {
+        Application.Quit();
+        Engine.Frame();
+    }
+
     /// <summary>The user types text into the field and leaves it.</summary>
     public static void Type(TMPro.TMP_InputField field, string text)
     {

@@ -323,8 +323,7 @@ public class ViewTests
         }
         finally
         {
-            Application.Quit();
-            Engine.Frame();
+            Scene.Quit();
         }
     }
 
