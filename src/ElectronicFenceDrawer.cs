@@ -74,10 +74,10 @@ public class ElectronicFenceDrawer : MonoBehaviour
                     case PlaneAxis.Front:
                         // Maps vertices to 2D for triangulation and UVs; any other axis leaves a
                         // zero vector.
-                        vertices2D[i] = new Vector2(v.y, v.z);
+                        vertices2D[i] = new Vector2(v.x, v.y);
                         break;
                     case PlaneAxis.Left:
-                        vertices2D[i] = new Vector2(v.x, v.y);
+                        vertices2D[i] = new Vector2(v.y, v.z);
                         break;
                     default:
                         break;
@@ -110,14 +110,14 @@ public class ElectronicFenceDrawer : MonoBehaviour
         }
 
         //WireframeShader脚本修改材质实现线框的绘制
-        if (!wf.enabled && wf.wireframeObject == null)
+        if (wf != null && !wf.enabled && wf.wireframeObject == null)
         {
             wf.StartFunction();
         }
 
-        // Baking is skipped during the first second after the level loads; fewer than 3 vertices
-        // hides the wireframe.
-        if (gameObject.GetComponent<WireframeShader>() && Time.timeSinceLevelLoad >= 1f)
+        // Baking is skipped during the first second after the level loads and until StartFunction
+        // has found the WireframeShader; fewer than 3 vertices hides the wireframe.
+        if (wf != null && Time.timeSinceLevelLoad >= 1f)
         {
             if (vertices.Count >= 3)
             {

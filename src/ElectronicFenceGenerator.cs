@@ -581,7 +581,15 @@ public class ElectronicFenceGenerator : MonoBehaviour
                 CurrentEditingEFS.UpdateWallTransform();
             }
         }
-        // The last fence received becomes the one being edited.
+        // The last fence received becomes the one being edited; an empty list leaves none, as
+        // deleting the last fence does.
+        if (ElectronicFenceSystem.Count == 0)
+        {
+            CurrentEditingEFS = null;
+            UpdateCurrentEditingEFSIndex();
+            ReNameTextCheck();
+            return;
+        }
         CurrentEditingEFS = ElectronicFenceSystem[ElectronicFenceSystem.Count - 1];//默认最后一个为编辑状态的电子围栏
         UpdateCurrentEditingEFSIndex();
         UI_ReNameElectronicFence.text = CurrentEditingEFS.ElectronicFenceInfo.text;
@@ -676,11 +684,11 @@ public class ElectronicFenceGenerator : MonoBehaviour
             {
                 case MultiLanguage.PresetLanguage.Chinese:
                     // The flag is reset only for Chinese and English.
-                    CurrentEditingEFS.StartDrawElectronicFence = false;
+                    CurrentEditingEFS?.StartDrawElectronicFence = false;
                     TipsUpdate("当前无电子围栏可用,请先创建新的电子围栏!");
                     break;
                 case MultiLanguage.PresetLanguage.English:
-                    CurrentEditingEFS.StartDrawElectronicFence = false;
+                    CurrentEditingEFS?.StartDrawElectronicFence = false;
                     TipsUpdate("Creat a new E-Fence first before drawing");
                     break;
                 case MultiLanguage.PresetLanguage.Korean:
@@ -695,7 +703,7 @@ public class ElectronicFenceGenerator : MonoBehaviour
     //删除当前添加到电子围栏的节点 - 按键响应
     public void Btn_DeleteLastFencePoint()
     {
-        if (CurrentEditingEFS.EFPointActiceNow.Count > 0)
+        if (CurrentEditingEFS != null && CurrentEditingEFS.EFPointActiceNow.Count > 0)
         {
             if (CurrentEditingEFS.EFPointActiceNow.Count == 1)
             {
@@ -723,7 +731,7 @@ public class ElectronicFenceGenerator : MonoBehaviour
                 CurrentEditingEFS.UpdateWallTransform();
             }
         }
-        else
+        else if (CurrentEditingEFS != null)
         {
             CurrentEditingEFS.ElectronicFenceInfo.gameObject.SetActive(false);
         }
@@ -888,7 +896,7 @@ public class ElectronicFenceGenerator : MonoBehaviour
     {
         // Rename changes the info label, the fence's name (sent with every later point) and its
         // GameObject name (Global's selection matches fences by it), and the server record.
-        if (CurrentEditingEFS.ElectronicFence != null)
+        if (CurrentEditingEFS != null && CurrentEditingEFS.ElectronicFence != null)
         {
             if (!string.IsNullOrEmpty(UI_ReNameElectronicFence.text))
             {
@@ -1031,10 +1039,10 @@ public class ElectronicFenceGenerator : MonoBehaviour
         switch (MultiLanguage.Instance.CurrentLanguage)
         {
             case MultiLanguage.PresetLanguage.Chinese:
-                TipsUpdate("再次点击"+(CurrentEditingEFS.ShowElectronicFenceWall ? "隐藏" : "显示")+"电子围栏墙体");
+                TipsUpdate("再次点击"+(IsOn ? "隐藏" : "显示")+"电子围栏墙体");
                 break;
             case MultiLanguage.PresetLanguage.English:
-                TipsUpdate("Click again to "+(CurrentEditingEFS.ShowElectronicFenceWall ? "hide" : "show")+"E-Fence wall");
+                TipsUpdate("Click again to "+(IsOn ? "hide" : "show")+"E-Fence wall");
                 break;
         }
     }
@@ -1055,10 +1063,10 @@ public class ElectronicFenceGenerator : MonoBehaviour
         switch (MultiLanguage.Instance.CurrentLanguage)
         {
             case MultiLanguage.PresetLanguage.Chinese:
-                TipsUpdate("再次点击"+(CurrentEditingEFS.ShowElectronicFencePoint ? "隐藏" : "显示")+"电子围栏边界点");
+                TipsUpdate("再次点击"+(IsOn ? "隐藏" : "显示")+"电子围栏边界点");
                 break;
             case MultiLanguage.PresetLanguage.English:
-                TipsUpdate("Click again to "+(CurrentEditingEFS.ShowElectronicFencePoint ? "hide" : "show")+"E-Fence point");
+                TipsUpdate("Click again to "+(IsOn ? "hide" : "show")+"E-Fence point");
                 break;
         }
     }

@@ -254,4 +254,48 @@ public class FenceTests : IDisposable
         Assert.Equal("Please enter E-Fence name!", GlobalRef.Instance.UniversalNotification.description);
         Assert.Equal("EF-F-0", Generator.CurrentEditingEFS.ElectronicFenceInfo.text);
     }
+
+    [Fact]
+    public void WithNoFenceLeftTheButtonsAskForANewOne()
+    {
+        Start();
+        Click("AddFence");
+        Draw(Square);
+        // The server's list has no fences: none is left to edit.
+        Generator.ReceivedEFInfo.Clear();
+        Generator.GenerateEFByNet();
+        Scene.Frames(1);
+        Assert.Empty(Generator.ElectronicFenceSystem);
+        Assert.Null(Generator.CurrentEditingEFS);
+        Assert.Equal("Create New Region!", Generator.UI_ReNameElectronicFence.text);
+
+        Rename("Yard");
+        Assert.Equal("Create New Region!", Generator.UI_ReNameElectronicFence.text);
+        Generator.Btn_StartDrawElectronicFenceObj(true);
+        Assert.Equal("Creat a new E-Fence first before drawing", GlobalRef.Instance.UniversalNotification.description);
+        Switch("WallsSwitch").AnimateSwitch();
+        Assert.Equal("Click again to showE-Fence wall", GlobalRef.Instance.UniversalNotification.description);
+        Switch("PointsSwitch").AnimateSwitch();
+        Assert.Equal("Click again to showE-Fence point", GlobalRef.Instance.UniversalNotification.description);
+        Click("DeleteLastPoint");
+    }
+
+    [Fact]
+    public void ADrawerWithoutWireframeStillFillsItsOutline()
+    {
+        Start();
+        GameObject go = new GameObject("Drawer", typeof(MeshFilter), typeof(MeshRenderer), typeof(ElectronicFenceDrawer));
+        go.transform.SetParent(new GameObject("Fence").transform, false);
+        ElectronicFenceDrawer drawer = go.GetComponent<ElectronicFenceDrawer>();
+        foreach (Vector3 p in Square)
+        {
+            Transform v = new GameObject("Point").transform;
+            v.SetParent(go.transform, false);
+            v.localPosition = p;
+            drawer.vertices.Add(v);
+        }
+        drawer.Draw();
+        Scene.Frames(1);
+        Assert.Equal(6, go.GetComponent<MeshFilter>().mesh.triangles.Length);
+    }
 }
