@@ -3709,12 +3709,12 @@ public class Global : MonoBehaviour
                     {
                         ElectronicFenceSelectedObjects.Add(args.SelectedObjects[i]);
                     }
-                    if (ElectronicFenceSelectedObjects.Count > 0)
+                    if (ElectronicFenceSelectedObjects.Contains(args.SelectedObjects[i]))
                     {
                         ElectronicFenceGenerator.Instance.ResetAllEFState();
                         for (int j = 0; j < ElectronicFenceGenerator.Instance.ElectronicFenceSystem.Count; j++)
                         {
-                            if (ElectronicFenceGenerator.Instance.ElectronicFenceSystem[j].ElectronicFenceName == ElectronicFenceSelectedObjects[i].transform.parent.parent.name)
+                            if (ElectronicFenceGenerator.Instance.ElectronicFenceSystem[j].ElectronicFenceName == args.SelectedObjects[i].transform.parent.parent.name)
                             {
 
                                 ElectronicFenceGenerator.Instance.CurrentEditingEFS = ElectronicFenceGenerator.Instance.ElectronicFenceSystem[j];
@@ -3733,12 +3733,9 @@ public class Global : MonoBehaviour
                                 break;
                             }
                         }
-                        SelectedObjCenter += ElectronicFenceSelectedObjects[i].transform.position;
-                        if (i == ElectronicFenceSelectedObjects.Count - 1)
-                        {
-                            SelectedObjCenter /= (i + 1);
-                            CameraFocusCenter = SelectedObjCenter;
-                        }
+                        // A running mean, so the centre is right after each fence object.
+                        SelectedObjCenter += (args.SelectedObjects[i].transform.position - SelectedObjCenter) / ElectronicFenceSelectedObjects.Count;
+                        CameraFocusCenter = SelectedObjCenter;
                     }
                 }
             }

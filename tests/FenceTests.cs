@@ -281,6 +281,21 @@ public class FenceTests : IDisposable
     }
 
     [Fact]
+    public void SelectingPointsWithAnotherObjectEditsTheirFenceAndCentresOnThem()
+    {
+        Start();
+        Click("AddFence");
+        Draw(Square.Take(3).ToArray());
+        Click("AddFence");
+        Draw(Square.Skip(1).ToArray());
+
+        GameObject[] points = Generator.ElectronicFenceSystem[0].EFPointActiceNow.ToArray();
+        EditorObjectSelection.Instance.SetSelectedObjects(new[] { SceneBuilder.Objects["ElectronicFencePlane"], points[0], points[1] });
+        Assert.Same(Generator.ElectronicFenceSystem[0], Generator.CurrentEditingEFS);
+        Near(new[] { (Square[0] + Square[1]) / 2 }, new[] { Global.Instance.CameraFocusCenter });
+    }
+
+    [Fact]
     public void ADrawerWithoutWireframeStillFillsItsOutline()
     {
         Start();
