@@ -894,8 +894,8 @@ public class ElectronicFenceGenerator : MonoBehaviour
     //重命名
     public void Btn_UpdateEFNameByUI()
     {
-        // Rename changes the info label, the fence's name (sent with every later point) and its
-        // GameObject name (Global's selection matches fences by it), and the server record.
+        // Rename changes the info label, the fence's name (sent with every later point), its
+        // GameObject name and the server record.
         if (CurrentEditingEFS != null && CurrentEditingEFS.ElectronicFence != null)
         {
             if (!string.IsNullOrEmpty(UI_ReNameElectronicFence.text))

@@ -3714,7 +3714,7 @@ public class Global : MonoBehaviour
                         ElectronicFenceGenerator.Instance.ResetAllEFState();
                         for (int j = 0; j < ElectronicFenceGenerator.Instance.ElectronicFenceSystem.Count; j++)
                         {
-                            if (ElectronicFenceGenerator.Instance.ElectronicFenceSystem[j].ElectronicFenceName == args.SelectedObjects[i].transform.parent.parent.name)
+                            if (ElectronicFenceGenerator.Instance.ElectronicFenceSystem[j].ElectronicFence == args.SelectedObjects[i].transform.parent.parent.gameObject)
                             {
 
                                 ElectronicFenceGenerator.Instance.CurrentEditingEFS = ElectronicFenceGenerator.Instance.ElectronicFenceSystem[j];

@@ -288,11 +288,17 @@ public class FenceTests : IDisposable
         Draw(Square.Take(3).ToArray());
         Click("AddFence");
         Draw(Square.Skip(1).ToArray());
+        Rename("Gate");
 
         GameObject[] points = Generator.ElectronicFenceSystem[0].EFPointActiceNow.ToArray();
         EditorObjectSelection.Instance.SetSelectedObjects(new[] { SceneBuilder.Objects["ElectronicFencePlane"], points[0], points[1] });
         Assert.Same(Generator.ElectronicFenceSystem[0], Generator.CurrentEditingEFS);
         Near(new[] { (Square[0] + Square[1]) / 2 }, new[] { Global.Instance.CameraFocusCenter });
+
+        // Both fences named alike: a point still picks its own fence.
+        Rename("Gate");
+        EditorObjectSelection.Instance.SetSelectedObjects(new[] { Generator.ElectronicFenceSystem[1].EFPointActiceNow[0] });
+        Assert.Same(Generator.ElectronicFenceSystem[1], Generator.CurrentEditingEFS);
     }
 
     [Fact]
