@@ -254,4 +254,69 @@ public class FenceTests : IDisposable
         Assert.Equal("Please enter E-Fence name!", GlobalRef.Instance.UniversalNotification.description);
         Assert.Equal("EF-F-0", Generator.CurrentEditingEFS.ElectronicFenceInfo.text);
     }
+
+    [Fact]
+    public void WithNoFenceLeftTheButtonsAskForANewOne()
+    {
+        Start();
+        Click("AddFence");
+        Draw(Square);
+        // The server's list has no fences: none is left to edit.
+        Generator.ReceivedEFInfo.Clear();
+        Generator.GenerateEFByNet();
+        Scene.Frames(1);
+        Assert.Empty(Generator.ElectronicFenceSystem);
+        Assert.Null(Generator.CurrentEditingEFS);
+        Assert.Equal("Create New Region!", Generator.UI_ReNameElectronicFence.text);
+
+        Rename("Yard");
+        Assert.Equal("Create New Region!", Generator.UI_ReNameElectronicFence.text);
+        Generator.Btn_StartDrawElectronicFenceObj(true);
+        Assert.Equal("Creat a new E-Fence first before drawing", GlobalRef.Instance.UniversalNotification.description);
+        Switch("WallsSwitch").AnimateSwitch();
+        Assert.Equal("Click again to showE-Fence wall", GlobalRef.Instance.UniversalNotification.description);
+        Switch("PointsSwitch").AnimateSwitch();
+        Assert.Equal("Click again to showE-Fence point", GlobalRef.Instance.UniversalNotification.description);
+        Click("DeleteLastPoint");
+    }
+
+    [Fact]
+    public void SelectingPointsWithAnotherObjectEditsTheirFenceAndCentresOnThem()
+    {
+        Start();
+        Click("AddFence");
+        Draw(Square.Take(3).ToArray());
+        Click("AddFence");
+        Draw(Square.Skip(1).ToArray());
+        Rename("Gate");
+
+        GameObject[] points = Generator.ElectronicFenceSystem[0].EFPointActiceNow.ToArray();
+        EditorObjectSelection.Instance.SetSelectedObjects(new[] { SceneBuilder.Objects["ElectronicFencePlane"], points[0], points[1] });
+        Assert.Same(Generator.ElectronicFenceSystem[0], Generator.CurrentEditingEFS);
+        Near(new[] { (Square[0] + Square[1]) / 2 }, new[] { Global.Instance.CameraFocusCenter });
+
+        // Both fences named alike: a point still picks its own fence.
+        Rename("Gate");
+        EditorObjectSelection.Instance.SetSelectedObjects(new[] { Generator.ElectronicFenceSystem[1].EFPointActiceNow[0] });
+        Assert.Same(Generator.ElectronicFenceSystem[1], Generator.CurrentEditingEFS);
+    }
+
+    [Fact]
+    public void ADrawerWithoutWireframeStillFillsItsOutline()
+    {
+        Start();
+        GameObject go = new GameObject("Drawer", typeof(MeshFilter), typeof(MeshRenderer), typeof(ElectronicFenceDrawer));
+        go.transform.SetParent(new GameObject("Fence").transform, false);
+        ElectronicFenceDrawer drawer = go.GetComponent<ElectronicFenceDrawer>();
+        foreach (Vector3 p in Square)
+        {
+            Transform v = new GameObject("Point").transform;
+            v.SetParent(go.transform, false);
+            v.localPosition = p;
+            drawer.vertices.Add(v);
+        }
+        drawer.Draw();
+        Scene.Frames(1);
+        Assert.Equal(6, go.GetComponent<MeshFilter>().mesh.triangles.Length);
+    }
 }
