@@ -415,4 +415,99 @@ public class PlaybackTests : IDisposable
         Assert.Equal("Unsupported file!", Notes.Last().description);
         Assert.Equal("[ 0 / 0 ]", Progress);
     }
+
+    // ---- captures and packet layouts -----------------------------------------------------
+
+    /// <summary>
+    /// A capture of the payloads, one UDP datagram each, on Ethernet (1) or Linux cooked (113)
+    /// links, with a VLAN tag when tagged; filler (zero-filled TCP frames of another device)
+    /// before and after.
+    /// </summary>
+    static string Capture(string name, int linkType, bool tagged, IEnumerable<byte[]> payloads, int[] fillerBefore = null, int[] fillerAfter = null)
+    {
+        string path = NewFile(name);
+        using BinaryWriter w = new BinaryWriter(File.Create(path));
+        w.Write(0xA1B2C3D4u); w.Write((ushort)2); w.Write((ushort)4); w.Write(0); w.Write(0); w.Write(65535); w.Write(linkType);
+        void Record(byte[] mac, byte protocol, ushort id, byte[] payload)
+        {
+            int ip = 20 + (protocol == 17 ? 8 : 0) + payload.Length;
+            byte[] tag = tagged ? new byte[] { 0x81, 0, 0, 5 } : new byte[0];
+            byte[] link = linkType == 1
+                ? new byte[] { 1, 2, 3, 4, 5, 6 }.Concat(mac).Concat(tag).Concat(new byte[] { 8, 0 }).ToArray()
+                : new byte[] { 0, 0, 0, 1, 0, 6 }.Concat(mac).Concat(new byte[] { 0, 0 }).Concat(tag).Concat(new byte[] { 8, 0 }).ToArray();
+            w.Write(0); w.Write(0); w.Write(link.Length + ip); w.Write(link.Length + ip);
+            w.Write(link);
+            w.Write(new byte[] { 0x45, 0, (byte)(ip >> 8), (byte)ip, (byte)(id >> 8), (byte)id, 0x40, 0, 64, protocol, 0, 0, 127, 0, 0, 1, 127, 0, 0, 1 });
+            if (protocol == 17)
+            {
+                w.Write(new byte[] { 0x1F, 0x90, 0x1F, 0x90, (byte)((ip - 20) >> 8), (byte)(ip - 20), 0, 0 });
+            }
+            w.Write(payload);
+        }
+        byte[] lidar = { 0x10, 0x20, 0x30, 0x40, 0x50, 0x60 }, other = { 0x0A, 0x0B, 0x0C, 0x0D, 0x0E, 0x0F };
+        foreach (int size in fillerBefore ?? new int[0])
+        {
+            Record(other, 6, 0, new byte[size]);
+        }
+        ushort id = 1;
+        foreach (byte[] payload in payloads)
+        {
+            Record(lidar, 17, id++, payload);
+        }
+        foreach (int size in fillerAfter ?? new int[0])
+        {
+            Record(other, 6, 0, new byte[size]);
+        }
+        return path;
+    }
+
+    // ---- jobs: packet layouts and captures -----------------------------------------------
+
+    [Theory]
+    [InlineData(1)]
+    [InlineData(113)]
+    public void VlanTaggedCapturePlaysAndSeeks(int linkType)
+    {
+        Scene.Start();
+        Open(Capture("tagged.pcap", linkType, true, Packets(5)));
+        Assert.Equal(Frames, Controller.selectedPointCloudFileDetails.PointCloudFrameCount);
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 2 && Progress == "[ 2 / 5 ]"), Progress);
+        Assert.Equal(PointsPerFrame, Points);
+        Seek(4);
+        Assert.True(Until(() => Shown == 4 && Progress == "[ 4 / 5 ]"), Progress);
+    }
+
+    [Fact]
+    public void CaptureEndingInOtherTrafficIsProbed()
+    {
+        Scene.Start();
+        // Another device's traffic before and after the points (17 and 20 frames): the last
+        // point-cloud header starts 10 bytes before the file's last 20000 bytes, at the end of the
+        // second 20000-byte window that the probe reads back from the end.
+        const int lastPacket = 16 + 14 + 20 + 8 + 70 + 240, before = 17 * 1016;
+        int lastMagic = 24 + before + 9 * lastPacket + 16 + 14 + 20 + 8 + 1;
+        int after = lastMagic + 20010 - (24 + before + 10 * lastPacket) - 19 * 1016;
+        Open(Capture("busy.pcap", 1, false, Packets(5), Enumerable.Repeat(1000 - 34, 17).ToArray(),
+            Enumerable.Repeat(1000 - 34, 19).Append(after - 16 - 34).ToArray()));
+        Assert.Equal(Frames, Controller.selectedPointCloudFileDetails.PointCloudFrameCount);
+    }
+
+    [Fact]
+    public void CapturedDatagramsLongerThanTheirPacketAreCut()
+    {
+        Scene.Start();
+        // Type 13 packets, each datagram carrying 2 bytes past the packet's length.
+        string path = Capture("padded.pcap", 1, false, Packets(5).Select(p =>
+        {
+            p[38] = 13;
+            return p.Concat(new byte[2]).ToArray();
+        }));
+        byte[][] frames = Player.Pcap_GetBytesFromReadFiles(path).ToArray();
+        Assert.All(frames.Take(Frames * 2 - 2), f =>
+        {
+            Assert.Equal(70 + 10 * 24, f.Length);
+            Assert.Equal(10, f[39]);
+        });
+    }
 }

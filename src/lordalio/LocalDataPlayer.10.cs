@@ -71,12 +71,11 @@ namespace lordalio
                                 {
                                     if (playerStruct.fs_ReadPcap.Position - 24000 <= 0)
                                     {
-                                        // Position minus 12000 is the start of this chunk when the
-                                        // read filled the buffer. Adding i minus 42 minus 16 puts
-                                        // the next read 58 bytes before the marker. The VLAN
-                                        // branches back up four more bytes, and the linkType 113
-                                        // branches two more.
-                                        playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - 12000 + i - 42 - 16, SeekOrigin.Begin);
+                                        // Position minus readNum is the start of this chunk.
+                                        // Adding i minus 42 minus 16 puts the next read 58 bytes
+                                        // before the marker. The VLAN branches back up four more
+                                        // bytes, and the linkType 113 branches two more.
+                                        playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - readNum + i - 42 - 16, SeekOrigin.Begin);
                                         searchStatus = false;
                                         Debug.Log(i + "********");
                                         index = i;
@@ -98,7 +97,7 @@ namespace lordalio
                                     // A frame id below the target ends the search on the first
                                     // marker of this chunk, not on the last marker below the
                                     // target.
-                                    playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - 12000 + i - 42 - 16, SeekOrigin.Begin);
+                                    playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - readNum + i - 42 - 16, SeekOrigin.Begin);
                                     searchStatus = false;
                                     index = i;
                                     break;
@@ -110,7 +109,7 @@ namespace lordalio
                                 {
                                     if (playerStruct.fs_ReadPcap.Position - 24000 <= 0)
                                     {
-                                        playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - 12000 + i - 46 - 16, SeekOrigin.Begin);
+                                        playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - readNum + i - 46 - 16, SeekOrigin.Begin);
                                         searchStatus = false;
                                         Debug.Log(i + "********");
                                         index = i;
@@ -124,7 +123,7 @@ namespace lordalio
                                 }
                                 else
                                 {
-                                    playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - 12000 + i - 46 - 16, SeekOrigin.Begin);
+                                    playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - readNum + i - 46 - 16, SeekOrigin.Begin);
                                     searchStatus = false;
                                     index = i;
                                     break;
@@ -141,7 +140,7 @@ namespace lordalio
                         // protocol value.
                         if (tempBytes[i] == 0x6a && tempBytes[i + 1] == 0x17 && tempBytes[i - (16 + 3)] == (int)BeltarixPacketProtocol.UDP)
                         {
-                            isVLAN = tempBytes[i - 30] == 129 && tempBytes[i - 29] == 0;
+                            isVLAN = tempBytes[i - 34] == 129 && tempBytes[i - 33] == 0;
                             frameID_pcap = Utils.Instance.Beltarix_BitConvertToUint64(tempBytes, i + 26);
                             if (isVLAN == false)
                             {
@@ -149,7 +148,7 @@ namespace lordalio
                                 {
                                     if (playerStruct.fs_ReadPcap.Position - 24000 <= 0)
                                     {
-                                        playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - 12000 + i - 42 - 2 - 16, SeekOrigin.Begin);
+                                        playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - readNum + i - 42 - 2 - 16, SeekOrigin.Begin);
                                         searchStatus = false;
                                         Debug.Log(i + "********");
                                         index = i;
@@ -163,7 +162,7 @@ namespace lordalio
                                 }
                                 else
                                 {
-                                    playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - 12000 + i - 42 - 2 - 16, SeekOrigin.Begin);
+                                    playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - readNum + i - 42 - 2 - 16, SeekOrigin.Begin);
                                     searchStatus = false;
                                     index = i;
                                     break;
@@ -175,7 +174,7 @@ namespace lordalio
                                 {
                                     if (playerStruct.fs_ReadPcap.Position - 24000 <= 0)
                                     {
-                                        playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - 12000 + i - 46 - 2 - 16, SeekOrigin.Begin);
+                                        playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - readNum + i - 46 - 2 - 16, SeekOrigin.Begin);
                                         searchStatus = false;
                                         Debug.Log(i + "********");
                                         index = i;
@@ -189,7 +188,7 @@ namespace lordalio
                                 }
                                 else
                                 {
-                                    playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - 12000 + i - 46 - 2 - 16, SeekOrigin.Begin);
+                                    playerStruct.fs_ReadPcap.Seek(playerStruct.fs_ReadPcap.Position - readNum + i - 46 - 2 - 16, SeekOrigin.Begin);
                                     searchStatus = false;
                                     index = i;
                                     break;

@@ -27,9 +27,6 @@ namespace lordalio
                 fs_ReadPcap.Read(pcapHeader_24, 0, 24);
                 int linkType = Utils.Instance.Beltarix_BitConvertToint32(pcapHeader_24, 20);
 
-                // Magic number stored as D4 C3 B2 A1: header fields are little endian.
-                bool swapBytes = pcapHeader_24[3] == 161 && pcapHeader_24[2] == 178 && pcapHeader_24[1] == 195 && pcapHeader_24[0] == 212;
-
                 int payloadOffset = 0;
                 int fragmentOffset = 0;
                 int copyLength;
@@ -175,18 +172,14 @@ namespace lordalio
                     isVLAN = (data_pcap[typeOffset] == 129 && data_pcap[typeOffset + 1] == 0)
                         || (data_pcap[typeOffset] == 136 && data_pcap[typeOffset + 1] == 168);
 
-                    int ipStart = isVLAN ? 18 : typeOffset + 2;
+                    int ipStart = typeOffset + (isVLAN ? 6 : 2);
                     // The low nibble of the first IP byte is the header length in 32-bit words.
                     // For example, 0x45 gives 5 * 4 = 20 bytes, so the UDP header starts at
                     // ipStart + 20.
                     payloadOffset = ipStart + (data_pcap[ipStart] & 15) * 4;
-                    // Multi-byte fields are read big-endian only when swapBytes is set.
-                    pcapTotalLength = swapBytes
-                        ? (ushort)(data_pcap[ipStart + 2] << 8 | data_pcap[ipStart + 3])
-                        : (ushort)(data_pcap[ipStart + 2] | data_pcap[ipStart + 3] << 8);
-                    lineID = swapBytes
-                        ? (ushort)(data_pcap[ipStart + 4] << 8 | data_pcap[ipStart + 5])
-                        : (ushort)(data_pcap[ipStart + 4] | data_pcap[ipStart + 5] << 8);
+                    // IP header fields are in network byte order whatever the file's byte order.
+                    pcapTotalLength = (ushort)(data_pcap[ipStart + 2] << 8 | data_pcap[ipStart + 3]);
+                    lineID = (ushort)(data_pcap[ipStart + 4] << 8 | data_pcap[ipStart + 5]);
 
                     // UDP only
                     if (data_pcap[ipStart + 9] != 17)
@@ -298,7 +291,7 @@ namespace lordalio
                         Debug.Log("第 " + line + " 行长度不对，理论长度为： " + expectedLength + " 实际长度为: " + currentLength);
                         ushort pointSize = (ushort)(usefullDataArrList[0][42] | usefullDataArrList[0][43] << 8);
                         BeltarixItemType = usefullDataArrList[0][38];
-                        if (pointSize != 0 && (BeltarixItemType == 5 || BeltarixItemType == 7 || BeltarixItemType == 9 || BeltarixItemType == 11 || BeltarixItemType == 14 || BeltarixItemType == 16))
+                        if (pointSize != 0 && (BeltarixItemType == 5 || BeltarixItemType == 7 || BeltarixItemType == 9 || BeltarixItemType == 11 || BeltarixItemType == 13 || BeltarixItemType == 14 || BeltarixItemType == 16))
                         {
                             pointCount = (currentLength - 70) / pointSize;
                             fixedLength = pointCount * pointSize + 70;

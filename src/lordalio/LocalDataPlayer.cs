@@ -869,20 +869,20 @@ namespace lordalio
                         else
                         {
                             fs.Read(data_pcap, 0, caplen);
-                            if (data_pcap[23] == Ethernet.UDP)
+                            // Bytes 12-13 hold the EtherType. The values 0x8100 (129,0) and
+                            // 0x88A8 (136,168) mark a VLAN tag, which shifts every later field
+                            // by 4 bytes: the IP protocol byte is then at 27, not 23, and the else
+                            // branch below reads at offsets 4 higher.
+                            if ((data_pcap[12] == 129 && data_pcap[13] == 0) || (data_pcap[12] == 136 && data_pcap[13] == 168))
                             {
-                                // Bytes 12-13 hold the EtherType. The values 0x8100 (129,0) and
-                                // 0x88A8 (136,168) mark a VLAN tag, which shifts every later field
-                                // by 4 bytes. That is why the else branch reads at offsets 4
-                                // higher.
-                                if ((data_pcap[12] == 129 && data_pcap[13] == 0) || (data_pcap[12] == 136 && data_pcap[13] == 168))
-                                {
-                                    isVLAN = true;
-                                }
-                                else
-                                {
-                                    isVLAN = false;
-                                }
+                                isVLAN = true;
+                            }
+                            else
+                            {
+                                isVLAN = false;
+                            }
+                            if (data_pcap[isVLAN ? 27 : 23] == Ethernet.UDP)
+                            {
                                 if (!isVLAN)
                                 {
                                     innocommonversion.magic_number = (ushort)(data_pcap[42] | (data_pcap[43] << 8));
@@ -1017,7 +1017,8 @@ namespace lordalio
                 int packetNum = 1;
                 bool lastPacket = true;
                 byte[] buffer = new byte[20000];
-                int linkOffset = linkType == 113 ? 39 : 37;
+                // A VLAN tag puts the header 4 bytes further from the MAC.
+                int linkOffset = (linkType == 113 ? 39 : 37) + ipHeader_offset + (isVLAN ? 4 : 0);
                 // Scans backwards from the end of the file in 20000-byte windows to find the last
                 // frame header. Window 1 covers the final 20000 bytes, window 2 ends 40000 bytes
                 // before the end, and so on. Windows do not overlap, so a header split across a
@@ -1042,7 +1043,9 @@ namespace lordalio
                         break;
                     }
                     //如果读的长度是通用头部，批量过滤不识别数据包：innodatapacket
-                    for (int i = readLength - 1; i >= 37; i--)
+                    // i stays where the MAC lookback and the 37 header bytes after it lie within
+                    // the bytes read in this window.
+                    for (int i = readLength - 38; i >= linkOffset; i--)
                     {
                         // The bytes 106 then 23 are the little-endian form of 5994 (0x176A), the
                         // magic_number the first-packet parse accepts. Only the end of such a
@@ -1051,9 +1054,9 @@ namespace lordalio
                         {
                             // The MAC sits at a fixed distance before the matched magic byte,
                             // which depends on the link layer. That distance is 39 for linkType
-                            // 113 and 37 otherwise. The match is used only if it equals the source
-                            // MAC taken from the first packet, so headers from other devices in
-                            // the same capture are ignored.
+                            // 113 and 37 otherwise, 4 more with a VLAN tag. The match is used only
+                            // if it equals the source MAC taken from the first packet, so headers
+                            // from other devices in the same capture are ignored.
                             mac_end = BitConverter.ToString(buffer, i - linkOffset, 6).Replace("-", ":");
                             if (mac_end == mac_start)
                             {
