@@ -461,6 +461,44 @@ public class PlaybackTests : IDisposable
         return path;
     }
 
+    /// <summary>The packet with a 70-byte header (major version 2, bytes 54-69 zero) instead of 54.</summary>
+    static byte[] LongHeader(byte[] packet)
+    {
+        byte[] b = new byte[packet.Length + 16];
+        Array.Copy(packet, b, 54);
+        Array.Copy(packet, 54, b, 70, packet.Length - 54);
+        b[2] = 2;
+        BitConverter.GetBytes((uint)b.Length).CopyTo(b, 10);
+        return b;
+    }
+
+    /// <summary>
+    /// Type 4 packets (spherical XYZ items, 26 bytes) of frames 1..Frames after a leading packet of
+    /// the given type with no items. Point p has reflectance 300; even points are multi-return
+    /// (bit 14 of the word at 18), odd points are in ROI 1 (bits 9-10).
+    /// </summary>
+    static IEnumerable<byte[]> SphericalXyzPackets(byte leadingType)
+    {
+        yield return Packet(70, leadingType, 1, 0, 24);
+        for (int f = 1; f <= Frames; f++)
+        {
+            for (int k = 0; k < 2; k++)
+            {
+                byte[] b = Packet(70, 4, f, 10, 26);
+                for (int p = 0; p < 10; p++)
+                {
+                    int o = 70 + p * 26;
+                    BitConverter.GetBytes((float)f).CopyTo(b, o);
+                    BitConverter.GetBytes((float)(k * 10 + p)).CopyTo(b, o + 4);
+                    BitConverter.GetBytes((float)Math.Sqrt(f * f + (k * 10 + p) * (k * 10 + p))).CopyTo(b, o + 12);
+                    BitConverter.GetBytes((ushort)(p % 2 == 0 ? 1 << 14 : 1 << 9)).CopyTo(b, o + 18);
+                    BitConverter.GetBytes(300u << 15).CopyTo(b, o + 20);
+                }
+                yield return b;
+            }
+        }
+    }
+
     // ---- jobs: packet layouts and captures -----------------------------------------------
 
     [Theory]
@@ -509,5 +547,61 @@ public class PlaybackTests : IDisposable
             Assert.Equal(70 + 10 * 24, f.Length);
             Assert.Equal(10, f[39]);
         });
+    }
+
+    [Fact]
+    public void LongHeaderSphericalFileAtDoubleSpeedShowsEverySecondFrame()
+    {
+        Scene.Start();
+        string path = NewFile("long.beltarix_pc");
+        File.WriteAllBytes(path, Packets(1).SelectMany(LongHeader).ToArray());
+        Open(path);
+        Click("PlaySpeed2xButton");
+        Click("PlayPauseButton");
+        HashSet<int> shown = new HashSet<int>();
+        Assert.True(Until(() => { shown.Add(Shown); return Shown == 4; }));
+        Assert.Equal(new[] { 2, 4 }, shown.OrderBy(n => n));
+    }
+
+    [Fact]
+    public void SphericalFileAppliesTheRangeCorrection()
+    {
+        Scene.Start();
+        Draverix.Utils.nps_adjustment_[6, 22, 0, 0] = 200;
+        try
+        {
+            Open(Stream("corrected.beltarix_pc", 1));
+            Click("PlayPauseButton");
+            Assert.True(Until(() => Shown == 2));
+            Assert.Equal(0.5f, PointMesh.vertices[0].x, 3);
+        }
+        finally
+        {
+            Draverix.Utils.nps_adjustment_[6, 22, 0, 0] = 0;
+        }
+    }
+
+    [Theory]
+    [InlineData(5)]
+    [InlineData(100)]
+    public void SphericalXyzItemsKeepReflectanceAndMultiReturn(byte leadingType)
+    {
+        Scene.Start();
+        string path = NewFile("items.beltarix_pc");
+        File.WriteAllBytes(path, SphericalXyzPackets(leadingType).SelectMany(p => p).ToArray());
+        Open(path);
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 3));
+        Click("PlayPauseButton");
+        Assert.Equal(PointsPerFrame, Points);
+        Click("OutputSinglePCDButton");
+        string[] rows = File.ReadAllLines(Directory.GetFiles(Dir, "items_Single_id*.pcd").Single()).SkipWhile(l => l != "DATA ascii").Skip(1).ToArray();
+        Assert.Equal(PointsPerFrame, rows.Length);
+        for (int p = 0; p < PointsPerFrame; p++)
+        {
+            string[] columns = rows[p].Split(' ');
+            Assert.Equal("300", columns[3]);
+            Assert.Equal(p % 2 == 0 ? "1" : "0", columns[9]);
+        }
     }
 }

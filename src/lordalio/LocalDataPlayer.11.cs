@@ -162,7 +162,7 @@ namespace lordalio
                                 }
                                 if (LocalDataController.Instance.PlaySpeed>=2&&frame_id % LocalDataController.Instance.PlaySpeed!= 0)
                                 {
-                                    fs.Seek(fs.Position+subframe_size - headerbytes, SeekOrigin.Begin);
+                                    fs.Seek(fs.Position+subframe_size - arrsize, SeekOrigin.Begin);
                                     continue;
                                 }
                                 frame++;
@@ -246,7 +246,7 @@ namespace lordalio
                                             radius = (uint) (temppoint & 0x0001FFFF);
                                             refl = (ushort) ((temppoint >> 17) & 0x00FF);
                                             is_2n_return = (byte) ((temppoint >> 25) & 0x0001);
-                                            type = (byte) ((temppoint >> 26) & 0x0002);
+                                            type = (byte) ((temppoint >> 26) & 0x0003);
                                             elongation = (byte) ((temppoint >> 28) & 0x000F);
                                             subFrame++;
                                             if (radius > 0)

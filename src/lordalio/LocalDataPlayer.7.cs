@@ -198,8 +198,8 @@ namespace lordalio
                         horizontal_neighbor = horizontal_neighbor & 63;
                         int delta_range = Utils.nps_adjustment_[vertical_neighbor, horizontal_neighbor, innocframepcd.pcd_cpoints[i].channel, 0];
                         int delta_range2 = delta_range + 1;
-                        int dz = (int)(delta_range * 0.0025);
-                        int dz2 = (int)(delta_range2 * 0.0025);
+                        float dz = (float)(delta_range * 0.0025);
+                        float dz2 = (float)(delta_range2 * 0.0025);
                         innocframepcd.pcd_cpoints[i].x = z + dz;
                         innocframepcd.pcd_cpoints[i].y = x;
                         innocframepcd.pcd_cpoints[i].z = y + dz2;
@@ -601,7 +601,7 @@ namespace lordalio
                         {
                             for (int j = 0; j < frame_total_item; j++)
                             {
-                                if (item_number >= pcd_cpoints_pcap_innopc_bag.Length || pcdByteOffset + 27 > dstBytes.Length)
+                                if (item_number >= pcd_cpoints_pcap_innopc_bag.Length || pcdByteOffset + 26 > dstBytes.Length)
                                     break;
                                 beltarix_point_pcd = new beltarix_point_pcd();
                                 beltarix_point_pcd.x = BitConverter.ToSingle(dstBytes, pcdByteOffset);
@@ -609,22 +609,22 @@ namespace lordalio
                                 beltarix_point_pcd.z = BitConverter.ToSingle(dstBytes, pcdByteOffset + 8);
                                 beltarix_point_pcd.radius = BitConverter.ToSingle(dstBytes, pcdByteOffset + 12);
 
-                                // bit 0-8:scanner_num, bit 9-10:ROI, bit 11-13:Facet
+                                // bit 0-8:scanner_num, bit 9-10:ROI, bit 11-13:Facet, bit 14:multi_return
                                 itmp16 = (ushort)(dstBytes[pcdByteOffset + 18] | (dstBytes[pcdByteOffset + 19] << 8));
                                 beltarix_point_pcd.scan_id = (ushort)(itmp16 & 0x1FF);
                                 beltarix_point_pcd.roi = (byte)((itmp16 >> 9) & 0x3);
                                 beltarix_point_pcd.facet = (byte)((itmp16 >> 11) & 0x7);
-                                beltarix_point_pcd.multi_return = (byte)((dstBytes[pcdByteOffset + 19] >> 1) & 1);
+                                beltarix_point_pcd.multi_return = (byte)((dstBytes[pcdByteOffset + 19] >> 6) & 1);
                                 // bit 0:2nd return, bit 1-14:scanner_dex, bit 15-23:Reflectance, bit 24-25:Type, bit 26-29:Elongation, bit 30-31:Channel
                                 tmp32 = (UInt32)(dstBytes[pcdByteOffset + 20] | (dstBytes[pcdByteOffset + 21] << 8) | (dstBytes[pcdByteOffset + 22] << 16) | (dstBytes[pcdByteOffset + 23] << 24));
                                 beltarix_point_pcd.is_2nd_return = (byte)(tmp32 & 0x01);
                                 beltarix_point_pcd.scan_idx = (ushort)((tmp32 >> 1) & 0x3FFF);
-                                beltarix_point_pcd.refl = (byte)((tmp32 >> 15) & 0x1ff);
+                                beltarix_point_pcd.refl = (ushort)((tmp32 >> 15) & 0x1ff);
                                 beltarix_point_pcd.type = (byte)((tmp32 >> 24) & 0x3);
                                 beltarix_point_pcd.elongation = (byte)((tmp32 >> 26) & 0xF);
                                 beltarix_point_pcd.channel = (byte)((tmp32 >> 30) & 0x3);
 
-                                beltarix_point_pcd.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 25);
+                                beltarix_point_pcd.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 24);
                                 beltarix_point_pcd.frame_id = innocframepcd.frame_id;
                                 pcd_cpoints_pcap_innopc_bag[item_number] = beltarix_point_pcd;
                                 item_number++;

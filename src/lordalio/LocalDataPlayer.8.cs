@@ -229,8 +229,8 @@ public partial class LocalDataPlayer : MonoBehaviour
                     }
                     else if (lidarType == 0 && BeltarixItemType == 4)
                     {
-                        // The bound of 27 covers ring_id read at bytes 25–26.
-                        for (int i = 0; i < pointCount && idx < pcd_cpoints_pcap_innopc_bag.Length && offset + 27 <= xyz_frame.Length; i++)
+                        // The bound of 26 covers ring_id read at bytes 24–25.
+                        for (int i = 0; i < pointCount && idx < pcd_cpoints_pcap_innopc_bag.Length && offset + 26 <= xyz_frame.Length; i++)
                         {
 
                             beltarix_pcd = new Draverix.beltarix_point_pcd();
@@ -241,23 +241,23 @@ public partial class LocalDataPlayer : MonoBehaviour
                             beltarix_pcd.radius = BitConverter.ToSingle(xyz_frame, offset + 12);
 
                             // This layout packs scan_id in 9 bits, roi in bits 9–10, facet in
-                            // 11–13 and multi_return in bit 9 of byte 19.
+                            // 11–13 and multi_return in bit 14 (bit 6 of byte 19).
                             buf16 = (ushort)((xyz_frame[offset + 18] | (xyz_frame[offset + 19] << 8))); //combine 2 bytes
                             beltarix_pcd.scan_id = (ushort)(buf16 & 0x01FF);
                             beltarix_pcd.roi = (byte)((buf16 >> 9) & 0x03);
                             beltarix_pcd.facet = (byte)((buf16 >> 11) & 0x07);
-                            beltarix_pcd.multi_return = (byte)((xyz_frame[offset + 19] >> 1) & 0x01);
+                            beltarix_pcd.multi_return = (byte)((xyz_frame[offset + 19] >> 6) & 0x01);
 
                             // Little-endian bytes 20–23: bit 0 second return, 1–14 scan_idx, 15–23
                             // refl, 24–25 type, 26–29 elongation, 30–31 channel.
                             buf32 = (uint)(xyz_frame[offset + 20] | (xyz_frame[offset + 21] << 8)) | ((uint)(xyz_frame[offset + 22] | (xyz_frame[offset + 23] << 8)) << 16); //combine 4 bytes
                             beltarix_pcd.is_2nd_return = (byte)((buf32) & 0x01);
                             beltarix_pcd.scan_idx = (ushort)((buf32 >> 1) & 0x3FFF); //等同 buf32  = buf32 >> 1 & 0x3FFF;
-                            beltarix_pcd.refl = (byte)((buf32 >> 15) & 0x1FF);
+                            beltarix_pcd.refl = (ushort)((buf32 >> 15) & 0x1FF);
                             beltarix_pcd.type = (byte)((buf32 >> 24) & 0x03);
                             beltarix_pcd.elongation = (byte)((buf32 >> 26) & 0x0F);
                             beltarix_pcd.channel = (byte)((buf32 >> 30) & 0x03);
-                            beltarix_pcd.ring_id = Draverix.Utils.Instance.Beltarix_BitConvertToUint16(xyz_frame, offset + 25);
+                            beltarix_pcd.ring_id = Draverix.Utils.Instance.Beltarix_BitConvertToUint16(xyz_frame, offset + 24);
 
                             beltarix_pcd.frame_id = innocframepcd.frame_id;
 
