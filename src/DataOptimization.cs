@@ -122,9 +122,8 @@ public class DataOptimization : MonoBehaviour
 
                 idx0 = point_idxs[i - 1, j];
                 idx1 = point_idxs[i + 1, j];
-                // Both neighbours being empty gives no vertical reference; one empty neighbour
-                // still reads cloud[0].
-                if (idx0 == 0 && idx1 == 0) { continue; }
+                // An empty neighbour gives no vertical reference, so both must be present.
+                if (idx0 == 0 || idx1 == 0) { continue; }
 
                 pt = cloud[point_idxs[i, j]];
                 if (pt.y > 0.0f) { continue; }
@@ -322,8 +321,8 @@ public class DataOptimization : MonoBehaviour
                 idx0 = i > 0 ? ground_point_idxs[i - 1, j] : 0;
                 idx1 = i < 59 ? ground_point_idxs[i + 1, j] : 0;
 
-                // Only one neighbour may be missing; the other then reads cloud[0].
-                if (idx0 == 0 && idx1 == 0) { continue; }
+                // Both neighbours must be present to judge the point.
+                if (idx0 == 0 || idx1 == 0) { continue; }
                 // (x,y,z)
                 pt0 = cloud[idx0];
                 pt1 = cloud[idx1];

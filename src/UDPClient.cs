@@ -488,7 +488,7 @@ public class UDPClient : MonoBehaviour
     private void In_BeltarixDataPacketCallback(int lidar_handle, IntPtr context, IntPtr pData)
     {
         LidarMessage LM = GetLidarMessageFromHandle(lidar_handle);
-        if (ifPause == false)
+        if (ifPause == false && LM != null)
         {
             byte[] responseBytes = byteArrayPool.Rent();
 
@@ -507,7 +507,7 @@ public class UDPClient : MonoBehaviour
 
                 if(useAverageFramePointPos)
                 {
-                    responseBytes = data_Callback;
+                    Buffer.BlockCopy(data_Callback, 0, responseBytes, 0, datapacketSize);
                 }
                 else if (!LM.HaveTable)
                 {
@@ -1050,11 +1050,11 @@ public class UDPClient : MonoBehaviour
                                 newPoint.scan_idx = (ushort)(tempYZW >> 1 & 0x3FFF);
                                 if (refMode == BeltarixReflectanceMode.BELTARIX_REFLECTANCE_MODE_REFLECTIVITY)
                                 {
-                                    newPoint.refl = (byte)(tempYZW >> 15 & 0x01FF);
+                                    newPoint.refl = (ushort)(tempYZW >> 15 & 0x01FF);
                                 }
                                 else
                                 {
-                                    newPoint.intensity = (byte)(tempYZW >> 15 & 0x01FF);
+                                    newPoint.intensity = (ushort)(tempYZW >> 15 & 0x01FF);
                                 }
 
                                 newPoint.ts_us_start = curFrame.ts_us_start / 1000000 + ((double)timestamp / 100000);
@@ -1180,7 +1180,6 @@ public class UDPClient : MonoBehaviour
         {
             Debug.Log("Right Password");
             modalWindowManager.ModalWindowOut();
-            PlayerPrefs.SetString("rootpwd", Global.Instance.UserPW);
         }
         else
         {

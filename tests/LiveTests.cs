@@ -2,6 +2,7 @@
 // on loopback, as a user drives them in the host's scene: addresses typed, switches clicked,
 // recording, the password, ground repair, the WebSocket source.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BestHTTP.Examples.Websockets;
@@ -181,6 +182,35 @@ public class LiveTests
         }
     }
 
+    [Fact]
+    public void GroundRepairJudgesOnlyPointsWithBothNeighbourLines()
+    {
+        Scene.Start();
+        // A wall 20 m ahead whose scan lines come in pairs with a gap between them, a strip of ground
+        // on every line in front of it (a little noise in depth on both), and point 0 far off.
+        List<float> xyzr = new List<float> { 0, 0, 100, 100 };
+        List<int> extra = new List<int> { 0, 0, 0, 0 };
+        for (int i = 0; i < 60; i++)
+        {
+            for (int j = 0; j < 1200; j++)
+            {
+                bool ground = j >= 560 && j < 640;
+                if (ground || i % 4 == 1 || i % 4 == 2)
+                {
+                    xyzr.AddRange(new[] { (j - 600) * 0.01f, ground ? 0 : 1.8f * i / 60, (ground ? 2 + 0.5f * i : 20) + j % 3 * 0.01f, 0 });
+                    extra.AddRange(new[] { 0, i, j, 0 });
+                }
+            }
+        }
+        float[] points = xyzr.ToArray();
+
+        DataOptimization.Instance.Optimization(points, extra.ToArray(), points.Length / 4);
+
+        int[] changed = Enumerable.Range(0, points.Length / 4).Where(k => points[k * 4] != xyzr[k * 4] || points[k * 4 + 2] != xyzr[k * 4 + 2]).ToArray();
+        Assert.NotEmpty(changed);
+        Assert.All(changed, k => Assert.InRange(extra[k * 4 + 2], 560, 639));
+    }
+
     /// <summary>
     /// Open the recording and play it: its first full frame holds the points shown live.
     /// </summary>
@@ -254,6 +284,7 @@ public class LiveTests
             Click("HidePassword");
             Click("Confirm");
             Assert.False(passwordWindow.isOn);
+            Assert.False(PlayerPrefs.HasKey("rootpwd"));
 
             record.onClick.Invoke();
             Assert.NotNull(lc.recordPcap.p);
@@ -313,6 +344,66 @@ public class LiveTests
         }
         Scene.Restart();
         Assert.Equal(second.Port.ToString(), ws_script.Instance.port);
+    }
+
+    /// <summary>
+    /// A packet of points already in XYZ (item type 0x06, or the compact 0x04), point i at (i, 0, z)
+    /// with scan index i and reflectance refl.
+    /// </summary>
+    static byte[] XyzPacket(byte type, int frame, int count, float z, int refl)
+    {
+        int stride = type == 0x04 ? 28 : 40;
+        byte[] p = new byte[70 + count * stride];
+        BitConverter.TryWriteBytes(new Span<byte>(p, 0, 2), (ushort)0x176A);
+        BitConverter.TryWriteBytes(new Span<byte>(p, 10, 4), (uint)p.Length);
+        BitConverter.TryWriteBytes(new Span<byte>(p, 26, 8), (ulong)frame);
+        p[38] = type;
+        p[39] = (byte)count;
+        BitConverter.TryWriteBytes(new Span<byte>(p, 42, 2), (ushort)stride);
+        p[48] = 0x02;
+        for (int i = 0; i < count; i++)
+        {
+            int o = 70 + i * stride;
+            BitConverter.TryWriteBytes(new Span<byte>(p, o, 4), (float)i);
+            BitConverter.TryWriteBytes(new Span<byte>(p, o + 8, 4), z);
+            if (type == 0x04)
+            {
+                BitConverter.TryWriteBytes(new Span<byte>(p, o + 20, 4), (uint)(refl << 15 | i << 1));
+            }
+            else
+            {
+                BitConverter.TryWriteBytes(new Span<byte>(p, o + 20, 2), (ushort)i);
+                BitConverter.TryWriteBytes(new Span<byte>(p, o + 30, 2), (ushort)refl);
+            }
+        }
+        return p;
+    }
+
+    [Fact]
+    public void AverageFramePacketsKeepTheirPointsAndCompactReflectanceItsNinthBit()
+    {
+        Scene.Start();
+        UDPClient udp = UDPClient.Instance;
+        udp.useAverageFramePointPos = true;
+        try
+        {
+            // Frame 1 in two packets, then frame 2 in the compact type with a reflectance above 255.
+            udp.WebSocketPacket(XyzPacket(0x06, 1, 50, 5f, 10));
+            udp.WebSocketPacket(XyzPacket(0x06, 1, 50, 6f, 10));
+            udp.WebSocketPacket(XyzPacket(0x04, 2, 50, 7f, 300));
+            Assert.True(Scene.Until(() => PointCloud.Instance.CurrentFramePMI?.FrameId == 1, 3));
+            PointMeshInfo frame = MeshesManager.Instance.GetPointInfo(101, 0);
+            Assert.Equal(100, frame.Count);
+            Assert.Equal(new[] { 5f, 6f }, new[] { frame.Positions[49].z, frame.Positions[50].z });
+
+            udp.WebSocketPacket(XyzPacket(0x06, 3, 50, 8f, 10));
+            Assert.True(Scene.Until(() => PointCloud.Instance.CurrentFramePMI.FrameId == 2, 3));
+            Assert.Equal(Enumerable.Repeat(300, 50), frame.Reflectance.Take(50));
+        }
+        finally
+        {
+            Scene.Quit();
+        }
     }
 
     [Fact]
