@@ -261,9 +261,9 @@ public class LidarController : MonoBehaviour
         }
 
 
-        // The first fragment creates or truncates the file, and every later fragment is appended.
-        // An existing file with the same name is therefore appended to, not replaced.
-        if (!new FileInfo(LidarRecord_CompletePath).Exists)
+        // The first fragment of a capture creates or truncates the file, and every later fragment is
+        // appended. An existing file with the same name is therefore replaced.
+        if (DataRecordLength == 0)
         {
             using (var bw = new FileStream(LidarRecord_CompleteFolderPath, FileMode.Create, FileAccess.Write))
             {
@@ -692,8 +692,7 @@ public class LidarController : MonoBehaviour
     //雷达ROI调整
     public void SendROI(float H, float V)
     {
-        // This sends the ROI centre as "H,V" in degrees, using the current culture's float
-        // formatting.
+        // This sends the ROI centre as "H,V" in degrees, with a decimal point in any culture.
         if(!UpdateUIOnly)
         {
             H_Angle = H;
@@ -701,7 +700,7 @@ public class LidarController : MonoBehaviour
 
             if (CheckURI())
             {
-                request = new HTTPRequest(new Uri("http://" + URI + "/command/?set_roi=" + H_Angle.ToString() + "," + V_Angle.ToString()));
+                request = new HTTPRequest(new Uri("http://" + URI + "/command/?set_roi=" + H_Angle.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + V_Angle.ToString(System.Globalization.CultureInfo.InvariantCulture)));
                 request.Send();
             }
         }
@@ -748,7 +747,7 @@ public class LidarController : MonoBehaviour
 
             if (CheckURI())
             {
-                request = new HTTPRequest(new Uri("http://" + URI + "/command/?set_roi=" + H_Angle.ToString() + "," + V_Angle.ToString()));
+                request = new HTTPRequest(new Uri("http://" + URI + "/command/?set_roi=" + H_Angle.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + V_Angle.ToString(System.Globalization.CultureInfo.InvariantCulture)));
                 request.Send();
             }
         }
@@ -780,7 +779,7 @@ public class LidarController : MonoBehaviour
             DragVAngleSlider(false);
             if (CheckURI())
             {
-                request = new HTTPRequest(new Uri("http://" + URI + "/command/?set_roi=" + H_Angle.ToString() + "," + V_Angle.ToString()));
+                request = new HTTPRequest(new Uri("http://" + URI + "/command/?set_roi=" + H_Angle.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + V_Angle.ToString(System.Globalization.CultureInfo.InvariantCulture)));
                 request.Send();
                 UpdateROIUI(H_Angle.ToString(), V_Angle.ToString());
             }

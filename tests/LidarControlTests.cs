@@ -243,6 +243,12 @@ public class LidarControlTests
             Assert.Equal(peer.CaptureData, File.ReadAllBytes(file));
             Assert.StartsWith("# .PCD", File.ReadAllText(file));
             Assert.Equal((peer.CaptureData.Length / 1048576f).ToString() + " MB", lc.FileRecordState.text);
+
+            // A second capture under the same name, typed this time, replaces the file.
+            Scene.Type(lc.FileNameIPF, "capture_001");
+            lc.StartRecordingData();
+            Assert.True(Scene.Until(() => peer.CaptureName == "capture_002.pcd" && lc.FileRecordState.text == (peer.CaptureData.Length / 1048576f).ToString() + " MB"));
+            Assert.Equal(peer.CaptureData, File.ReadAllBytes(file));
         }
         finally
         {
