@@ -10,9 +10,15 @@ public class CheckDotNet : MonoBehaviour
     }
     
     /// <summary>
-    /// Can be run from the component's context menu in the Editor.
+    /// Runs the check from the component's context menu in the Editor, which lists only instance
+    /// methods.
     /// </summary>
     [ContextMenu("DotNetCheck")]
+    void CheckDNetFromMenu()
+    {
+        CheckDNet();
+    }
+
     public static void CheckDNet()
     {
         if (!IsDotNetInstalled())
@@ -33,7 +39,7 @@ public class CheckDotNet : MonoBehaviour
     {
         try
         {
-            Process process = new Process();
+            using Process process = new Process();
             process.StartInfo.FileName = "dotnet";
             process.StartInfo.Arguments = "--version";
             process.StartInfo.RedirectStandardOutput = true;

@@ -87,14 +87,14 @@ public class OpenAIClient : MonoBehaviour
         public string content; // 内容
     }
     /// <summary>
-    /// Removes at most one entry per call, always the oldest, including the system message at index
-    /// 0.
+    /// Removes the oldest entries after the system message at index 0 until at most
+    /// m_HistoryKeepCount entries follow it.
     /// </summary>
     public virtual void CheckContextCount()
     {
-        if (ContextList.Count > m_HistoryKeepCount)
+        while (ContextList.Count > m_HistoryKeepCount + 1)
         {
-            ContextList.RemoveAt(0);
+            ContextList.RemoveAt(1);
         }
     }
 

@@ -132,7 +132,7 @@ public class RegisterMyCommand : MonoBehaviour
         string msg = "";
         for (int i = 0; i < args.Length; i++)
         {
-            msg = msg + args[i].String;
+            msg = msg + (i > 0 ? " " : "") + args[i].String;
         }
         if (string.IsNullOrEmpty(OpenAIClient.Instance.apiKey))
         {

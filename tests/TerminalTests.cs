@@ -126,6 +126,17 @@ public class TerminalTests
         Assert.Equal("gpt-4o", (string)first["model"]);
         Assert.Equal(0.7, (double)first["temperature"], 3);
         Assert.Contains("hello", (string)first["messages"][1]["content"]);
+
+        // Typed lines keep the spaces between their words; the context keeps its system prompt and
+        // sheds its oldest exchanges.
+        for (int i = 2; i < 10; i++)
+        {
+            Typed("Chat hello there " + i);
+            Assert.True(Scene.Until(() => client.ContextList.Last().role == "assistant"));
+        }
+        Assert.Contains(client.ContextList, m => m.content.Contains("：hello there 9 "));
+        Assert.Equal("system", client.ContextList[0].role);
+        Assert.Equal(18, client.ContextList.Count);
     }
 
     [Fact]
