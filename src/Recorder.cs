@@ -117,8 +117,8 @@ public class Recorder : MonoBehaviour
     }
 
     /// <summary>
-    /// Only stores the arguments in the fields and starts the capture; it neither copies them into
-    /// VideoCapture nor sets isRecording, so the component keeps its earlier values.
+    /// Stores the arguments in the fields, gives the folder to VideoCapture and starts the capture
+    /// through StartRecord, which copies the size and rate into VideoCapture.
     /// </summary>
     public void StartRecord(string videoPath, string videoName, int width, int height, short rate = 25)
     {
@@ -127,7 +127,8 @@ public class Recorder : MonoBehaviour
         Width = width;
         Height = height;
         Rate = rate;
-        videoCapture.StartCapture();
+        videoCapture.saveFolder = videoPath;
+        StartRecord();
     }
 
     public void StopRecord()

@@ -96,8 +96,13 @@ public class Velnovik_Cali : MonoBehaviour
 
     public Vector2[] ChangeV3ToV2(Vector3[] posArr)
     {
+        if (posArr.Length > tempPoint3.Length)
+        {
+            System.Array.Resize(ref tempPoint3, posArr.Length);
+        }
         for (int i = 0; i < posArr.Length; i++)
         {
+            tempPoint3[i] ??= new Point3();
             tempPoint3[i].x = posArr[i].y * 1000;
             tempPoint3[i].y = posArr[i].x * 1000;
             tempPoint3[i].z = posArr[i].z * 1000;
@@ -114,6 +119,8 @@ public class Velnovik_Cali : MonoBehaviour
 
 
         Point[] tempPointArr = point2f.toArray();
+        point3f.Dispose();
+        point2f.Dispose();
         Vector2[] v2Pos = new Vector2[tempPointArr.Length];
 
         for (int i = 0; i < v2Pos.Length; i++)

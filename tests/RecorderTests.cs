@@ -62,6 +62,22 @@ public class RecorderTests
     }
 
     [Fact]
+    public void StartRecordWithSettingsRecordsWithThemAndStopsAtTheToggle()
+    {
+        Scene.Start();
+        Recorder recorder = Recorder.Instance;
+        VideoCapture capture = recorder.GetComponent<VideoCapture>();
+        string folder = Temp("settings") + "/";
+
+        recorder.StartRecord(folder, "clip", 640, 360, 10);
+        Scene.Frames(60);
+        recorder.UI_StartRecording();
+        Assert.True(Scene.Until(() => capture.status == CaptureStatus.READY));
+
+        Assert.Equal("640,360,10/1", Probe(Directory.GetFiles(folder, "*.mp4").Single(), "stream=width,height,r_frame_rate"));
+    }
+
+    [Fact]
     public void CheckFFmpegShowsTheMissingTipOnlyWithoutFFmpeg()
     {
         Scene.Start();
@@ -122,6 +138,11 @@ public class CameraProjectionTests
         {
             Assert.InRange(Vector2.Distance(pixels[i], new Vector2((float)cali.imgPoints[i].x, (float)cali.imgPoints[i].y)), 0f, 1f);
         }
+
+        // More points than the buffer made at start holds are all projected.
+        pixels = cali.ChangeV3ToV2(Enumerable.Repeat(points[0], 400000).ToArray());
+        Assert.Equal(400000, pixels.Length);
+        Assert.InRange(Vector2.Distance(pixels[^1], new Vector2((float)cali.imgPoints[0].x, (float)cali.imgPoints[0].y)), 0f, 1f);
     }
 
     [Fact]
