@@ -1026,7 +1026,7 @@ public class UDPClient : MonoBehaviour
                         case 0x04:
                             for (int i = 0; i < offset; i++)
                             {
-                                if (pointCount >= pcd_cpoints.Length || point_bytes_offset + 16 > point_bytes.Length || binaryOffset < 0 || binaryOffset + 27 > resultBytes.Length)
+                                if (pointCount >= pcd_cpoints.Length || point_bytes_offset + 16 > point_bytes.Length || binaryOffset < 0 || binaryOffset + 26 > resultBytes.Length)
                                 {
                                     break;
                                 }
@@ -1043,7 +1043,7 @@ public class UDPClient : MonoBehaviour
                                 newPoint.scan_id = (ushort)(YTemp & (ushort)0x01FF);
                                 newPoint.roi = (byte)(YTemp >> 9 & 0x03);
                                 newPoint.facet = (byte)(YTemp >> 11 & 0x07);
-                                newPoint.multi_return = (byte)(resultBytes[binaryOffset + 19] >> 0x01 & 0x01);
+                                newPoint.multi_return = (byte)(resultBytes[binaryOffset + 19] >> 0x06 & 0x01);
 
                                 uint tempYZW = resultBytes[binaryOffset + 20] | (uint)resultBytes[binaryOffset + 21] << 8 | (resultBytes[binaryOffset + 22] | (uint)resultBytes[binaryOffset + 23] << 8) << 16;
                                 newPoint.is_2nd_return = (byte)(tempYZW & 0x01);
@@ -1063,7 +1063,7 @@ public class UDPClient : MonoBehaviour
                                 newPoint.elongation = (byte)(tempYZW >> 26 & 0x0F);
                                 newPoint.channel = (byte)((tempYZW >> 30 & 0x03) + 4 * is2ndBaseFlag);
 
-                                newPoint.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 25);
+                                newPoint.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 24);
                                 newPoint.frame_id = curFrame.frame_id;
                                 pcd_cpoints[pointCount] = newPoint;
                                 pointCount++;
