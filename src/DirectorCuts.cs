@@ -276,6 +276,7 @@ public class DirectorCuts : MonoBehaviour
                 else
                 {
                     PathManager_PathManagerStateChangeBehaviour(PathManagers[i], PathManagerState.New);
+                    CurrentNewPathManager = PathManagers[i];
                 }
 
                 PathManager_ClearPathPoints(PathManagers[i]);
@@ -746,8 +747,11 @@ public class DirectorCuts : MonoBehaviour
         else
         {
             // ShowPathLaser off hides the laser whose index equals this path's slot index, after
-            // all of them were already hidden above.
-            PathLasersTransform.GetChild(PMindex).gameObject.SetActive(false);
+            // all of them were already hidden above; the pool may have fewer lasers than slots.
+            if (PMindex < PathLasersTransform.childCount)
+            {
+                PathLasersTransform.GetChild(PMindex).gameObject.SetActive(false);
+            }
         }
     }
 
@@ -766,7 +770,10 @@ public class DirectorCuts : MonoBehaviour
     {
         if (!PanelState.Instance.IsPanelOpened(PanelState.DirectorEnum.Director))
         {
-            PathLaser_UpdateLaser(CurrentEditingPathManager);
+            if (CurrentEditingPathManager != null)
+            {
+                PathLaser_UpdateLaser(CurrentEditingPathManager);
+            }
         }
         else
         {
@@ -1655,7 +1662,8 @@ public class DirectorCuts : MonoBehaviour
                 {
                     if (SelectedPathManagers[i] == PathManagers[index])
                     {
-                        // The first later path with 2 or more POIs is the one linked.
+                        // The first later path with 2 or more POIs is the one linked. The switch
+                        // is turned off only when the last later path is reached without one.
                         for (int j = i + 1; j < SelectedPathManagers.Count; j++)
                         {
                             if (SelectedPathManagers[j].pegasusManager.m_poiList.Count >= 2)
@@ -1666,7 +1674,7 @@ public class DirectorCuts : MonoBehaviour
                                     $"Link success, {SelectedPathManagers[i].PathManagerFatherObject.name} will play: {SelectedPathManagers[j].PathManagerFatherObject.name}");
                                 break;
                             }
-                            else
+                            else if (j == SelectedPathManagers.Count - 1)
                             {
                                 // The switch flip waits 0.2 s (wfs) through WaitToChangeSwitch so
                                 // it plays after the toggle the user just made. The end action
@@ -1815,8 +1823,8 @@ public class DirectorCuts : MonoBehaviour
     }
 
     /// <summary>
-    /// During playback, creating a new path and deleting the current one are both disabled. This
-    /// uses CurrentNewPathManager, which is null once no Empty slot is left.
+    /// During playback, creating a new path and deleting the current one are both disabled. The
+    /// New slot's panel is left alone while there is none (every slot is an Edit path).
     /// </summary>
     private void NewPathButtonAndDeleteKeyControl()
     {
@@ -1824,16 +1832,22 @@ public class DirectorCuts : MonoBehaviour
         {
             if (CurrentEditingPathManager.pegasusManager.m_currentState == PegasusConstants.FlythroughState.Started)
             {
-                CurrentNewPathManager.PathManagerStateGameObject[1].GetComponent<CanvasGroup>().DOFade(0.25f, 0.3f);
-                CurrentNewPathManager.PathManagerStateGameObject[1].GetComponent<CanvasGroup>().blocksRaycasts = false;
+                if (CurrentNewPathManager != null)
+                {
+                    CurrentNewPathManager.PathManagerStateGameObject[1].GetComponent<CanvasGroup>().DOFade(0.25f, 0.3f);
+                    CurrentNewPathManager.PathManagerStateGameObject[1].GetComponent<CanvasGroup>().blocksRaycasts = false;
+                }
 
                 CurrentEditingPathManager.DeleteKey.DOFade(0.25f, 0.3f);
                 CurrentEditingPathManager.DeleteKey.blocksRaycasts = false;
             }
             else
             {
-                CurrentNewPathManager.PathManagerStateGameObject[1].GetComponent<CanvasGroup>().DOFade(1, 0.3f);
-                CurrentNewPathManager.PathManagerStateGameObject[1].GetComponent<CanvasGroup>().blocksRaycasts = true;
+                if (CurrentNewPathManager != null)
+                {
+                    CurrentNewPathManager.PathManagerStateGameObject[1].GetComponent<CanvasGroup>().DOFade(1, 0.3f);
+                    CurrentNewPathManager.PathManagerStateGameObject[1].GetComponent<CanvasGroup>().blocksRaycasts = true;
+                }
 
                 CurrentEditingPathManager.DeleteKey.DOFade(1f, 0.3f);
                 CurrentEditingPathManager.DeleteKey.blocksRaycasts = true;

@@ -232,6 +232,46 @@ public class PathTests
     }
 
     [Fact]
+    public void PlayNextLinksPastAShortPathAndStaysOn()
+    {
+        Scene.Start();
+        NewPathOfThreeKeys(0);
+        SlotClick(1, "New/NewPathButton");
+        Click("KeyFrame/CaptureButton");                    // one key only
+        NewPathOfThreeKeys(2);
+        SlotClick(0, "Edit/SwitchButton");
+        Director.PathManagers[0].SM_FlyEnd.AnimateSwitch();
+        Scene.Frames(30);
+        Assert.Equal(Director.PathManagers[2].pegasusManager, Director.PathManagers[0].pegasusManager.m_nextPegasus);
+        Assert.True(Director.PathManagers[0].SM_FlyEnd.isOn);
+        Assert.Equal(PegasusConstants.FlythroughEndAction.PlayNextPegasus, Director.PathManagers[0].pegasusManager.m_flythroughEndAction);
+    }
+
+    [Fact]
+    public void EverySlotInUsePlaysTogglesItsLaserAndFreesASlot()
+    {
+        Scene.Start();
+        Director.PathLaser_StateCheck();                    // director panel closed, no path yet
+        for (int slot = 0; slot < SceneBuilder.PathSlots; slot++)
+        {
+            NewPathOfThreeKeys(slot);
+        }
+        int last = SceneBuilder.PathSlots - 1;
+        SlotClick(last, "Edit/LaserButton");                // slot index past the three lasers
+        Assert.False(Director.PathManagers[last].ShowPathLaser);
+        SlotClick(last, "Edit/FunctionKeys/PlayPauseButton");
+        Assert.True(Director.Playing);
+        SlotClick(last, "Edit/FunctionKeys/StopButton");
+
+        // The deleted path's slot offers a new path, and playback blocks it.
+        SlotClick(0, "Edit/DeleteKey/DeletePathButton");
+        SlotClick(last, "Edit/FunctionKeys/PlayPauseButton");
+        Assert.False(Frame(0).Find("New").GetComponent<CanvasGroup>().blocksRaycasts);
+        SlotClick(last, "Edit/FunctionKeys/PlayPauseButton");
+        Assert.True(Frame(0).Find("New").GetComponent<CanvasGroup>().blocksRaycasts);
+    }
+
+    [Fact]
     public void ScrubbingToHalfPlacesTheCameraThereAndPlayGoesOnFromIt()
     {
         Scene.Start();
