@@ -245,6 +245,8 @@ public class MultiLanguage: MonoBehaviour
 
         public void UpdateUI()
         {
+            if (DropdownMultiSelect == null)
+                return;
             for (int i = 0; i < DropdownMultiSelect.dropdownItems.Count; i++)
             {
                 if (string.IsNullOrEmpty(UID))
@@ -274,6 +276,8 @@ public class MultiLanguage: MonoBehaviour
         public CustomDropdown CustomDropdown;
         public void UpdateUI()
         {
+            if (CustomDropdown == null)
+                return;
             for (int i = 0; i < CustomDropdown.dropdownItems.Count; i++)
             {
                 if (string.IsNullOrEmpty(UID))

@@ -72,6 +72,17 @@ public class PanelsTests
     }
 
     [Fact]
+    public void DropdownGroupsWithoutTheirDropdownLeaveTheOthersSwitching()
+    {
+        Scene.Start(false, "IsStandalone=1", "Language=1", "FirstTimeStartUp=0");
+        MultiLanguage.Instance.DropdownMultiSelects.Add(new MultiLanguage.DropdownMultiSelectGroup());
+        MultiLanguage.Instance.CustomDropdowns.Add(new MultiLanguage.CustomDropdownGroup());
+        MultiLanguage.Instance.LanguageSelector.ForwardClick();
+        Assert.Equal(MultiLanguage.PresetLanguage.Japanese, MultiLanguage.Instance.CurrentLanguage);
+        Assert.Equal(Expected(2), Title());
+    }
+
+    [Fact]
     public void ToggleWithoutSettingsFileIsKeptInPlayerPrefs()
     {
         Scene.Start(false, "IsStandalone=0", "Language=1", "FirstTimeStartUp=0");
