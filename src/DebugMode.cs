@@ -109,10 +109,8 @@ public class DebugMode : MonoBehaviour
         if (!string.IsNullOrEmpty(SysConfig.Instance.DebugAxisDistance))
         {
             conf = SysConfig.Instance.DebugAxisDistance.Split('/').ToList();
-            // Axis distance is stored as float but parsed as int, so a saved decimal value fails
-            // here.
-            MinAxisDistanceValue = int.Parse(conf[0]);
-            MaxAxisDistanceValue = int.Parse(conf[1]);
+            MinAxisDistanceValue = float.Parse(conf[0]);
+            MaxAxisDistanceValue = float.Parse(conf[1]);
             MinAxisDistance.text = conf[0];
             MaxAxisDistance.text = conf[1];
             conf.Clear();
@@ -223,14 +221,14 @@ public class DebugMode : MonoBehaviour
 
     public void Debug_ChangeAxisDistance(bool IsMax) {
         if (IsMax) {
-            MaxAxisDistanceValue = int.Parse(MaxAxisDistance.text);
+            MaxAxisDistanceValue = float.Parse(MaxAxisDistance.text);
             if (MaxAxisDistanceValue < MinAxisDistanceValue) {
                 MaxAxisDistanceValue = MinAxisDistanceValue + 1;
                 MaxAxisDistance.text = MaxAxisDistanceValue.ToString();
             }
         }
         else {
-            MinAxisDistanceValue = int.Parse(MinAxisDistance.text);
+            MinAxisDistanceValue = float.Parse(MinAxisDistance.text);
             if (MaxAxisDistanceValue < MinAxisDistanceValue) {
                 MinAxisDistanceValue = MaxAxisDistanceValue - 1;
                 MinAxisDistance.text = MinAxisDistanceValue.ToString();

@@ -369,6 +369,7 @@ public class DirectionMarker : MonoBehaviour
     public void PointExit()
     {
         CurrentHoverObject = HoverObject.Nothing;
+        RecordHoverObject = CurrentHoverObject;
         ChangeHoverObjectColor();
         InMarkerArea = false;
     }
@@ -469,12 +470,14 @@ public class DirectionMarker : MonoBehaviour
     Vector3 RecordPos = new Vector3();
 
     /// <summary>
-    /// The field name decides which axis is updated. float.Parse throws on empty or non-numeric
-    /// text.
+    /// The field name decides which axis is updated. Empty or non-numeric text changes nothing.
     /// </summary>
     public void UpdateCamPosition(TMP_InputField IF)
     {
-        float Value = float.Parse(IF.text);
+        if (!float.TryParse(IF.text, out float Value))
+        {
+            return;
+        }
 
         switch (IF.name)
         {

@@ -25,8 +25,8 @@ public static class ExtensionMethods
     }
 
     /// <summary>
-    /// Uses the largest unit strictly smaller than the value. Example: 1536 gives "1.5 KB", but
-    /// 1024 gives "1024 Bytes"; 0 or a negative value gives "0 Bytes".
+    /// Uses the largest unit not above the value. Example: 1536 gives "1.5 KB", 1024 gives "1 KB"
+    /// and 1 gives "1 Bytes"; 0 or a negative value gives "0 Bytes".
     /// </summary>
     public static string FormatBytes(this long bytes)
     {
@@ -34,7 +34,7 @@ public static class ExtensionMethods
         long i = (long)Math.Pow(1024, Suffix.Length - 1);
         foreach (string suffix in Suffix)
         {
-            if (bytes > i) return string.Format("{0:##.##} {1}", decimal.Divide(bytes, i), suffix);
+            if (bytes >= i) return string.Format("{0:##.##} {1}", decimal.Divide(bytes, i), suffix);
             i /= 1024;
         }
         return "0 Bytes";

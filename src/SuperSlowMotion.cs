@@ -293,6 +293,7 @@ public class SuperSlowMotion : MonoBehaviour
                 }
             }
             UpdateSlowMotionMesh();
+            Slider_UpdateSliderUI();
         }
         else
         {
