@@ -596,7 +596,9 @@ public class DirectorCuts : MonoBehaviour
                         }
                         else
                         {
+                            // No path follows (it was moved or deleted), so playback ends here.
                             Debug.Log("未指定下一段路径");
+                            PathManager_Button_Stop(CurrentEditingPathManager);
                         }
                     }
                 }
@@ -1677,9 +1679,10 @@ public class DirectorCuts : MonoBehaviour
                             else if (j == SelectedPathManagers.Count - 1)
                             {
                                 // The switch flip waits 0.2 s (wfs) through WaitToChangeSwitch so
-                                // it plays after the toggle the user just made. The end action
-                                // itself is reset at once from the switch state.
+                                // it plays after the toggle the user just made. The switch value
+                                // and the end action read from it are reset at once.
                                 StartCoroutine(WaitToChangeSwitch(SelectedPathManagers[i].SM_FlyEnd, false));
+                                SelectedPathManagers[i].SM_FlyEnd.isOn = false;
                                 PathManager_SwitchManager_SwitchFlyEnd(SelectedPathManagers[i]);
                                 Debug.Log(
                                     $"Link fail, {SelectedPathManagers[j].pegasusManager} doesn't have enough POI ");
@@ -1692,6 +1695,7 @@ public class DirectorCuts : MonoBehaviour
                     if (SelectedPathManagers[i] == PathManagers[index])
                     {
                         StartCoroutine(WaitToChangeSwitch(SelectedPathManagers[i].SM_FlyEnd, false));
+                        SelectedPathManagers[i].SM_FlyEnd.isOn = false;
                         PathManager_SwitchManager_SwitchFlyEnd(SelectedPathManagers[i]);
                         Debug.Log(
                             $"{SelectedPathManagers[i].PathManagerFatherObject.name} is last path,switch end to {SelectedPathManagers[i].pegasusManager.m_flythroughEndAction}");
@@ -1705,6 +1709,7 @@ public class DirectorCuts : MonoBehaviour
             // With fewer than two Edit paths nothing can follow this one, so the switch is turned
             // off. This reads SelectedPathManagers[0], so at least one Edit path is expected here.
             StartCoroutine(WaitToChangeSwitch(SelectedPathManagers[0].SM_FlyEnd, false));
+            SelectedPathManagers[0].SM_FlyEnd.isOn = false;
             PathManager_SwitchManager_SwitchFlyEnd(SelectedPathManagers[0]);
             Debug.Log("No enough pathes");
         }

@@ -248,6 +248,28 @@ public class PathTests
     }
 
     [Fact]
+    public void PathWithNothingToPlayNextEndsItsPlayback()
+    {
+        Scene.Start();
+        NewPathOfThreeKeys(0);
+        NewPathOfThreeKeys(1);
+        SlotClick(0, "Edit/SwitchButton");
+        Director.PathManagers[0].SM_FlyEnd.AnimateSwitch();
+        // Moved below the path it played next, it is the last one and nothing follows it.
+        SlotClick(0, "Edit/MoveDownButton");
+        SlotClick(0, "Edit/FunctionKeys/PlayPauseButton");
+        PlayToEnd();
+        Assert.False(Director.Playing);
+
+        // Play-next turned on again for the last path: the switch and the end action go back off.
+        Director.PathManagers[0].SM_FlyEnd.AnimateSwitch();
+        Director.PathManagers[0].SM_FlyEnd.AnimateSwitch();
+        Scene.Frames(30);
+        Assert.False(Director.PathManagers[0].SM_FlyEnd.isOn);
+        Assert.Equal(PegasusConstants.FlythroughEndAction.StopFlythrough, Director.PathManagers[0].pegasusManager.m_flythroughEndAction);
+    }
+
+    [Fact]
     public void EverySlotInUsePlaysTogglesItsLaserAndFreesASlot()
     {
         Scene.Start();
