@@ -415,4 +415,81 @@ public class PlaybackTests : IDisposable
         Assert.Equal("Unsupported file!", Notes.Last().description);
         Assert.Equal("[ 0 / 0 ]", Progress);
     }
+
+    // ---- CSV and PCD probes and seeks, pacing ----------------------------------------------
+
+    /// <summary>A CSV of the given frame ids, rows (x, p, 0) where x is the id plus shift.</summary>
+    static string CsvFrames(string name, IEnumerable<int> ids, int rows = PointsPerFrame, int shift = 0)
+    {
+        StringBuilder sb = new StringBuilder("x,y,z,frame_id\n");
+        foreach (int f in ids)
+        {
+            for (int p = 0; p < rows; p++)
+            {
+                sb.Append(f + shift).Append(',').Append(p).Append(",0,").Append(f).Append('\n');
+            }
+        }
+        string path = NewFile(name);
+        File.WriteAllText(path, sb.ToString());
+        return path;
+    }
+
+    [Fact]
+    public void CsvFilesPlayWhateverTheirFrameIdsAndLength()
+    {
+        Scene.Start();
+        // Ids from 0: frame 0 is a frame of its own.
+        Open(CsvFrames("from0.csv", Enumerable.Range(0, Frames), shift: 1));
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 1));
+        Assert.Equal(PointsPerFrame, Points);
+        Assert.True(Until(() => Shown == 2));
+        Click("PlayPauseButton");
+
+        // Frame 3 missing: a seek to it ends, and playback goes round from frame 1.
+        Open(CsvFrames("gap.csv", new[] { 1, 2, 4, 5 }));
+        Seek(3);
+        Assert.True(Until(() => Shown == 1));
+        Click("PlayPauseButton");
+
+        // A start frame more than 50000 rows in is found and played first.
+        Open(CsvFrames("long.csv", Enumerable.Range(1, 7), 9000));
+        HashSet<int> shown = new HashSet<int>();
+        Seek(7);
+        Assert.True(Until(() => { shown.Add(Shown); return Shown == 7; }));
+        Click("PlayPauseButton");
+        Assert.Equal(9000, Points);
+        Assert.DoesNotContain(6, shown);
+        Assert.DoesNotContain(Notes, n => n.description.Contains("discontinuous"));
+
+        // A file shorter than 200 bytes, and one without a frame_id column (one frame).
+        Open(CsvFrames("short.csv", new[] { 1, 2 }, 2));
+        Assert.Equal(2, Controller.selectedPointCloudFileDetails.PointCloudFrameCount);
+        string noIds = NewFile("noids.csv");
+        File.WriteAllText(noIds, "x,y,z\n3,0,0\n3,1,0\n3,2,0\n");
+        Open(noIds);
+        Assert.Equal(1, Controller.selectedPointCloudFileDetails.PointCloudFrameCount);
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 3 && Points == 3));
+    }
+
+    [Fact]
+    public void ShortCsvAndPcdFilesAreProbedWithTheirStartSecond()
+    {
+        Scene.Start();
+        string csv = NewFile("time.csv");
+        File.WriteAllText(csv, "x,y,z,timestamp,frame_id\n1,0,0,1700000099.5,1\n2,0,0,1700000099.6,2\n");
+        string pcd = NewFile("time.pcd");
+        File.WriteAllText(pcd, "FIELDS x y z timestamp frame_id\nSIZE 4 4 4 8 4\nTYPE F F F F U\nCOUNT 1 1 1 1 1\nPOINTS 2\nDATA ascii\n" +
+            "1 0 0 1700000099.5 1\n2 0 0 1700000099.6 2\n");
+        foreach ((string format, string path) in new[] { ("csv", csv), ("pcd", pcd) })
+        {
+            Draverix.LocalFileMsg msg = Player.GetLocalFileMsg(format, path);
+            Assert.Equal(2, msg.frames);
+            Assert.Equal(1700000099UL, msg.timesStamp);
+        }
+        Open(pcd);
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 2));
+    }
 }

@@ -32,7 +32,7 @@ namespace lordalio
                 Draverix.beltarix_point_pcd[] pcd_cpoints = new Draverix.beltarix_point_pcd[SysConfig.Instance.MAXPOINTS];
 
                 Draverix.beltarix_point_pcd cpoint = new Draverix.beltarix_point_pcd();
-                uint idx = (0x00);
+                long idx = -1;
                 bool isNotEnd = true;
 
                 // 计算索引
@@ -58,28 +58,29 @@ namespace lordalio
                     str = file.ReadLine();
                     if (str == null || str == " ")
                     {
-                        isRead = false;
+                        // The file ended before the start frame was found: nothing is yielded.
+                        yield break;
                     }
                     linestr = str.Split(ch);
                     // Rows before the start frame are skipped. Only every 50000th of them has its
-                    // frame id parsed as a number.
-                    if(frame_tmp != linestr[curpcdIndex.frame_idIndex])
+                    // frame id parsed as a number. Without a frame_id column the first row starts.
+                    if(curpcdIndex.frame_idIndex != -1 && frame_tmp != linestr[curpcdIndex.frame_idIndex])
                     {
                         if (linecont % 50000 != 0)
                         {
                             continue;
                         }
-                        // If that sampled frame id is still below ReadFileOffset, the seek stops
-                        // with a warning. Playback then continues from the next row, not from the
-                        // requested frame.
-                        if (ReadFileOffset > int.Parse(linestr[curpcdIndex.frame_idIndex]))
+                        // If that sampled frame id is already past ReadFileOffset, the start
+                        // frame is missing: the seek stops with a warning. Playback then continues
+                        // from the next row, not from the requested frame.
+                        if (ReadFileOffset < int.Parse(linestr[curpcdIndex.frame_idIndex]))
                         {
                             isRead = false;
                             Global.Instance.Notifications("警告", "这个文件有缺帧情况", "Attention", "The point cloud frameid for this file is discontinuous", "경고", "이 파일에는 프레임 누락이 있습니다.", "警告", "このファイルにはフレームの欠落があります。", true);
                             continue;
                         }
                     }
-                    else if(frame_tmp == linestr[curpcdIndex.frame_idIndex])
+                    else
                     {
                         // The first matching row ends the seek and is parsed here. Every later row
                         // is parsed by the second loop.
@@ -114,9 +115,9 @@ namespace lordalio
                         cpoint.scan_id = curpcdIndex.scanlineIndex == -1 ? (ushort)0 : Draverix.Utils.Instance.StringToUShortNumber(linestr[curpcdIndex.scanlineIndex]);
                         cpoint.scan_idx = curpcdIndex.scan_idxIndex == -1 ? (ushort)0 : Draverix.Utils.Instance.StringToUShortNumber(linestr[curpcdIndex.scan_idxIndex]);
 
-                        // An idx of 0 means no frame has been collected yet, so the first row
+                        // An idx of -1 means no frame has been collected yet, so the first row
                         // fixes the current frame id.
-                        if (idx == (0x00))
+                        if (idx == -1)
                         {
                             pcd.ts_us_start = cpoint.ts_us_start;
                             idx = cpoint.frame_id;
@@ -126,7 +127,7 @@ namespace lordalio
                         // the current row is stored. The same pcd_cpoints array is handed out
                         // every time and cleared once the consumer resumes, so callers must use or
                         // copy the points before requesting the next frame.
-                        if (idx != cpoint.frame_id && idx != (0x00))
+                        if (idx != cpoint.frame_id && idx != -1)
                         {
                             pcd.pcd_cpoints = pcd_cpoints;
                             yield return pcd;
@@ -197,13 +198,13 @@ namespace lordalio
                     cpoint.scan_id = curpcdIndex.scanlineIndex == -1 ? (ushort)0 : Draverix.Utils.Instance.StringToUShortNumber(linestr[curpcdIndex.scanlineIndex]);
                     cpoint.scan_idx = curpcdIndex.scan_idxIndex == -1 ? (ushort)0 : Draverix.Utils.Instance.StringToUShortNumber(linestr[curpcdIndex.scan_idxIndex]);
 
-                    if (idx == (0x00))
+                    if (idx == -1)
                     {
                         pcd.ts_us_start = cpoint.ts_us_start;
                         idx = cpoint.frame_id;
                     }
 
-                    if (idx != cpoint.frame_id && idx != (0x00))
+                    if (idx != cpoint.frame_id && idx != -1)
                     {
                         pcd.pcd_cpoints = pcd_cpoints;
                         yield return pcd;

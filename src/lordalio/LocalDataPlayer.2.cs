@@ -602,18 +602,20 @@ namespace lordalio
                 }
 
                 line = line.TrimEnd();
-                int startFrameID = Draverix.Utils.Instance.StringToIntNumber(line.Split(',')[frame_idIndex]);
+                // Without a frame_id column the whole file is one frame.
+                int startFrameID = frame_idIndex < 0 ? 0 : Draverix.Utils.Instance.StringToIntNumber(line.Split(',')[frame_idIndex]);
                 // A missing timestamp column gives a start time of 0; otherwise the value is
-                // parsed as a float and cut to a whole number.
-                fileMessage.timesStamp = timestampIndex < 0 ? 0 : (ulong) float.Parse(line.Split(',')[timestampIndex]);
+                // parsed as a double and cut to a whole number.
+                fileMessage.timesStamp = timestampIndex < 0 ? 0 : (ulong) double.Parse(line.Split(',')[timestampIndex]);
                 byte[] senconesBytes = new byte[20 * 10];
-                // Only the last 200 bytes are read to find the last row, so a final row longer
-                // than that is cut off, and a file shorter than 200 bytes makes the seek fail.
-                fs.Seek(-(20 * 10), SeekOrigin.End);
-                fs.Read(senconesBytes, 0, 20 * 10);
-                string[] strays = Encoding.UTF8.GetString(senconesBytes).TrimEnd().Split("\n");
+                // Only the last 200 bytes (or the whole file, if shorter) are read to find the
+                // last row, so a final row longer than that is cut off.
+                int tailLength = (int)Math.Min(20 * 10, fs.Length);
+                fs.Seek(-tailLength, SeekOrigin.End);
+                fs.Read(senconesBytes, 0, tailLength);
+                string[] strays = Encoding.UTF8.GetString(senconesBytes, 0, tailLength).TrimEnd().Split("\n");
                 string[] endline = strays[strays.Length - 1].Split(',');
-                int endFrameID = Draverix.Utils.Instance.StringToIntNumber(endline[frame_idIndex]);
+                int endFrameID = frame_idIndex < 0 ? 0 : Draverix.Utils.Instance.StringToIntNumber(endline[frame_idIndex]);
                 // The frame count comes from the ids on the first and last rows, so start 5 and
                 // end 14 give 10 frames, whatever happens in between.
                 fileMessage.frames = endFrameID - startFrameID + 1;
@@ -695,19 +697,19 @@ namespace lordalio
                     else if (line.ToUpper().Contains("SIZE"))
                     {
                         //保存Size
-                        nums[1] = FIELDS.Length;
+                        nums[1] = line.Trim().Split().Length;
                         SIZE = line.Trim().Split();
                     }
                     else if (line.ToUpper().Contains("TYPE"))
                     {
                         //保存Type
-                        nums[2] = FIELDS.Length;
+                        nums[2] = line.Trim().Split().Length;
                         TYPE = line.Trim().Split();
                     }
                     else if (line.ToUpper().Contains("COUNT"))
                     {
                         //保存Count
-                        nums[3] = FIELDS.Length;
+                        nums[3] = line.Trim().Split().Length;
                         str_count = line;
                         arr_count = str_count.Trim().Split();
                     }
@@ -842,13 +844,15 @@ namespace lordalio
                     }
 
                     int preframe_id = pcdElementIndex.frame_idIndex ==-1? 0 : int.Parse(line.Split(split, StringSplitOptions.None)[pcdElementIndex.frame_idIndex]);
-                    fileMessage.timesStamp = pcdElementIndex.timestampIndex == -1 ? 0 : (ulong)float.Parse(line.Split(split, StringSplitOptions.None)[pcdElementIndex.timestampIndex]);
+                    fileMessage.timesStamp = pcdElementIndex.timestampIndex == -1 ? 0 : (ulong)double.Parse(line.Split(split, StringSplitOptions.None)[pcdElementIndex.timestampIndex]);
                     UnityEngine.Debug.Log("ASCII的帧时间：" + fileMessage.timesStamp);
                     byte[] senconesBytes = new byte[200];
-                    // As with the CSV, only the last 200 bytes are read to find the last row.
-                    fs.Seek(-200, SeekOrigin.End);
-                    fs.Read(senconesBytes, 0, 200);
-                    string[] strays = Encoding.UTF8.GetString(senconesBytes).TrimEnd().Split("\n");
+                    // As with the CSV, only the last 200 bytes (or the whole file) are read to find
+                    // the last row.
+                    int tailLength = (int)Math.Min(200, fs.Length);
+                    fs.Seek(-tailLength, SeekOrigin.End);
+                    fs.Read(senconesBytes, 0, tailLength);
+                    string[] strays = Encoding.UTF8.GetString(senconesBytes, 0, tailLength).TrimEnd().Split("\n");
                     string[] endline = strays[strays.Length - 1].Split(split, StringSplitOptions.None);
                     int endframe_id = pcdElementIndex.frame_idIndex == -1 ? 0 : Utils.Instance.StringToIntNumber(endline[pcdElementIndex.frame_idIndex]);
                     fileMessage.frames = endframe_id - preframe_id + 1;
