@@ -492,4 +492,132 @@ public class PlaybackTests : IDisposable
         Click("PlayPauseButton");
         Assert.True(Until(() => Shown == 2));
     }
+
+    /// <summary>ASCII PCD of frame f: points (f, p, 0), ROI on odd p, reflectance 10 + p, intensity 100 + p.</summary>
+    static string RoiPcd(string name, int f)
+    {
+        StringBuilder sb = new StringBuilder("FIELDS x y z reflectance intensity roi timestamp frame_id\nSIZE 4 4 4 2 2 1 8 4\n" +
+            "TYPE F F F U U U F U\nCOUNT 1 1 1 1 1 1 1 1\nPOINTS " + PointsPerFrame + "\nDATA ascii\n");
+        for (int p = 0; p < PointsPerFrame; p++)
+        {
+            sb.Append(string.Format(CultureInfo.InvariantCulture, "{0} {1} 0 {2} {3} {4} {5} {0}\n", f, p, 10 + p, 100 + p, p % 2, Seconds(f)));
+        }
+        string path = NewFile(name);
+        File.WriteAllText(path, sb.ToString());
+        return path;
+    }
+
+    [Fact]
+    public void RoiAndOtherPointsKeepTheirOwnReflectanceAndIntensity()
+    {
+        Scene.Start();
+        Player.falcon_roi_mode = true;
+        foreach (string[] files in new[] { new[] { RoiPcd("roi.pcd", 1) }, new[] { RoiPcd("roi1.pcd", 1), RoiPcd("roi2.pcd", 2) } })
+        {
+            Open(files);
+            Click("PlayPauseButton");
+            Assert.True(Until(() => Shown == 1 && MeshesManager.Instance.GetPointInfo(0, 1).Count == PointsPerFrame / 2));
+            Click("PlayPauseButton");
+            foreach (PointMeshInfo set in new[] { MeshesManager.Instance.GetPointInfo(0, 0), MeshesManager.Instance.GetPointInfo(0, 1) })
+            {
+                Assert.Equal(PointsPerFrame / 2, set.Count);
+                for (int i = 0; i < set.Count; i++)
+                {
+                    int p = (int)set.Positions[i].y;
+                    Assert.Equal((10 + p, 100 + p, p % 2), (set.Reflectance[i], set.Intensity[i], set.Roi[i]));
+                }
+            }
+        }
+    }
+
+    [Fact]
+    public void SeveralPcdFilesDeductTheTimeFramesTake()
+    {
+        Scene.Start();
+        Open(Pcd("slow1.pcd", false, 1, 1), Pcd("slow2.pcd", false, 2, 1), Pcd("slow3.pcd", false, 3, 1));
+        Click("PlayPauseButton");
+        // Each engine frame lasts 150 ms of wall time, more than the 0.1 s between the files, so no
+        // file waits (the wait would be some 6 frames each).
+        int frames = 0;
+        while (Progress != "[ 3 / 3 ]" && frames < 60)
+        {
+            System.Threading.Thread.Sleep(150);
+            Scene.Frames(1);
+            frames++;
+        }
+        Assert.InRange(frames, 1, 6);
+    }
+
+    [Fact]
+    public void DoubleSpeedShowsTheFrameSoughtInTheMiddleOfAStream()
+    {
+        Scene.Start();
+        Open(Stream("seek.beltarix_pc_xyz", 6));
+        Click("PlaySpeed2xButton");
+        Seek(3);
+        Assert.True(Until(() => Shown == 3 && Progress == "[ 3 / 5 ]"), Shown + " " + Progress);
+        Assert.Equal(PointsPerFrame, Points);
+    }
+
+    /// <summary>Binary PCD of big frames 1 ms apart: point p of frame n is (n, p / 100, 0).</summary>
+    static string BigPcd(string name, int frames, int points)
+    {
+        string path = NewFile(name);
+        using BinaryWriter w = new BinaryWriter(File.Create(path));
+        w.Write(Encoding.ASCII.GetBytes($"FIELDS x y z timestamp frame_id\nSIZE 4 4 4 8 4\nTYPE F F F F U\nCOUNT 1 1 1 1 1\nPOINTS {frames * points}\nDATA binary\n"));
+        for (int f = 1; f <= frames; f++)
+        {
+            for (int p = 0; p < points; p++)
+            {
+                w.Write((float)f); w.Write(p / 100f); w.Write(0f); w.Write(1700000000 + f * 0.001); w.Write((uint)f);
+            }
+        }
+        return path;
+    }
+
+    /// <summary>Engine frames (1/60 s of game time each) until the label reads progress.</summary>
+    static int FramesUntil(string progress)
+    {
+        int frames = 0;
+        while (Progress != progress && frames < 600)
+        {
+            Scene.Frames(1);
+            frames++;
+        }
+        return frames;
+    }
+
+    [Fact]
+    public void OneAndAHalfSpeedSkipsFramesAndTheirWaitsAndDeductsLoadingTime()
+    {
+        Scene.Start();
+        // Ten frames 0.1 s apart: nine gaps take 54 engine frames at 1x, some 36 at 1.5x.
+        Open(Pcd("pace.pcd", true, 1, 10));
+        Controller.Player_ChangePlaySpeed(1.5f);
+        Click("PlayPauseButton");
+        Assert.InRange(FramesUntil("[ 10 / 10 ]"), 1, 45);
+        Click("PlayPauseButton");
+
+        // Frames of 10000 points 1 ms apart: loading one takes longer than the gap, so none waits.
+        Open(BigPcd("big.pcd", 12, 10000));
+        Controller.Player_ChangePlaySpeed(1.5f);
+        Click("PlayPauseButton");
+        Assert.InRange(FramesUntil("[ 12 / 12 ]"), 0, 2);
+    }
+
+    [Fact]
+    public void ExportedPcdKeepsElongationWholeAndMicrosecondTimestampsExact()
+    {
+        Scene.Start();
+        string path = NewFile("us.pcd");
+        File.WriteAllText(path, "FIELDS x y z elongation timestamp frame_id\nSIZE 4 4 4 1 8 4\nTYPE F F F U F U\nCOUNT 1 1 1 1 1 1\nPOINTS 2\nDATA ascii\n" +
+            "1 0 0 3 1700000000100001 1\n2 0 0 3 1700000000200001 2\n");
+        Open(path);
+        Click("PlayPauseButton");
+        Assert.True(Until(() => Shown == 1));
+        Click("PlayPauseButton");
+        Click("OutputSinglePCDButton");
+        string[] point = File.ReadAllLines(Directory.GetFiles(Dir, "us_Single_id*.pcd").Single()).Last().Split(' ');
+        Assert.Equal(("3", "1700000000100001.00000"), (point[12], point[13]));
+    }
 }

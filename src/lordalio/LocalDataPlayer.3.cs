@@ -159,7 +159,8 @@ namespace lordalio
                             gframeheader.idx = frame_idx;
                             gframeheader.ts_us_start = ts_start_us;
                             // After a seek to a nonzero offset, the first frame met is taken as
-                            // partial and is dropped at its boundary rather than yielded.
+                            // partial and is dropped at its boundary rather than yielded. The
+                            // offset is then cleared, so frames after it are kept.
                             if (offset == 0)
                             {
                                 currentcframe = true;
@@ -167,6 +168,7 @@ namespace lordalio
                             else
                             {
                                 currentcframe = false;
+                                offset = 0;
                             }
                         }
                         else
@@ -371,6 +373,7 @@ namespace lordalio
                             else
                             {
                                 currentcframe = false;
+                                offset = 0;
                             }
                         }
                         else
@@ -489,8 +492,8 @@ namespace lordalio
         private IEnumerator Readfile_MultiPcd_(string[] files)
         {
             innopc_cframeList.Clear();
-            // Slider positions are 1-based, and position i plays files[i - 1]; for example, 10
-            // files give positions 1 to 9.
+            // Slider positions are 1-based, and position i plays files[i - 1]. The list ends with
+            // an empty entry (the path list ends in ';'), so 10 entries give positions 1 to 9.
             MaxFrameCount = files.Length - 1;
             Slider_DataPlayer.mainSlider.maxValue = (float)MaxFrameCount;
             // Zero means nothing has been played yet, so playback starts at position 1.
@@ -515,10 +518,14 @@ namespace lordalio
                     reflectance_POINTs = new int[num];
                     int[] viewer_XYZ_CustomChanel = new int[num * 4];
                     int[] viewer_XYZ_CustomChanel1 = null;
+                    int[] reflectance_POINTs1 = null;
+                    PointAttributes pointAttributes_IN1 = null;
                     if (falcon_roi_mode)
                     {
                         messages1 = new byte[num * 16];
                         viewer_XYZ_CustomChanel1 = new int[num * 4];
+                        reflectance_POINTs1 = new int[num];
+                        pointAttributes_IN1 = new PointAttributes(num);
                     }
                     ConverterByteFloat conver_bytes = new ConverterByteFloat
                     {
@@ -560,7 +567,7 @@ namespace lordalio
                     else
                     {
                         Unity_ts_Now = (DateTime.Now.Ticks);
-                        Unity_ts_Delta = (Unity_ts_Now - Unity_ts_Old) / 1000000000;
+                        Unity_ts_Delta = (Unity_ts_Now - Unity_ts_Old) / TimeSpan.TicksPerSecond;
                         // The speed scales the wait; for example, a 0.1 gap at speed 0.5 waits
                         // 0.2 and at speed 2 waits 0.05.
                         if (LocalDataController.Instance.PlaySpeed < 1.0f)
@@ -591,6 +598,8 @@ namespace lordalio
                         ConverterByteFloat CBF;
                         int n;
                         int[] viewer_XYZ_C;
+                        int[] reflectance_C;
+                        PointAttributes pointAttributes_C;
                         // With falcon_roi_mode, points with a nonzero roi go to the second buffer.
                         // conver_bytes1 and its arrays are touched only in this mode, so they can
                         // stay null otherwise.
@@ -603,6 +612,8 @@ namespace lordalio
                             n = target_idx_1 * 4;
                             target_idx_1++;
                             viewer_XYZ_C = viewer_XYZ_CustomChanel1;
+                            reflectance_C = reflectance_POINTs1;
+                            pointAttributes_C = pointAttributes_IN1;
                         }
                         else
                         {
@@ -610,15 +621,19 @@ namespace lordalio
                             n = target_idx_0 * 4;
                             target_idx_0++;
                             viewer_XYZ_C = viewer_XYZ_CustomChanel;
+                            reflectance_C = reflectance_POINTs;
+                            pointAttributes_C = pointAttributes_IN;
                         }
                         uint refl_ = N.pcd_cpoints[k].refl;
                         float x_ = N.pcd_cpoints[k].x;
                         float y_ = N.pcd_cpoints[k].y;
                         float z_ = N.pcd_cpoints[k].z;
-                        pointAttributes_IN.byteAttributeDic["facet"][k] = N.pcd_cpoints[k].facet;
-                        pointAttributes_IN.intAttributeDic["intensity"][k] = N.pcd_cpoints[k].intensity;
-                        pointAttributes_IN.intAttributeDic["is_2nd_return"][k] = N.pcd_cpoints[k].is_2nd_return;
-                        reflectance_POINTs[k] = (ushort)refl_;
+                        // Reflectance and attributes sit at the point's index in its own set, as
+                        // its position does.
+                        pointAttributes_C.byteAttributeDic["facet"][n / 4] = N.pcd_cpoints[k].facet;
+                        pointAttributes_C.intAttributeDic["intensity"][n / 4] = N.pcd_cpoints[k].intensity;
+                        pointAttributes_C.intAttributeDic["is_2nd_return"][n / 4] = N.pcd_cpoints[k].is_2nd_return;
+                        reflectance_C[n / 4] = (ushort)refl_;
                         CBF.myfloats[n] = x_;
                         CBF.myfloats[n + 1] = y_;
                         CBF.myfloats[n + 2] = z_;
@@ -636,8 +651,8 @@ namespace lordalio
                     }
                     if (target_idx_1 > 0)
                     {
-                        pointAttributes_IN.timestamp = N.ts_us_start;
-                        PointCloud.Instance.LoadMeshFromWSWithTopic(messages1, target_idx_1 * 16, viewer_XYZ_CustomChanel1, target_idx_1 * 4, 0, 1, (int)N.frame_id, reflectance_POINTs, true, pointAttributes_IN, 0);
+                        pointAttributes_IN1.timestamp = N.ts_us_start;
+                        PointCloud.Instance.LoadMeshFromWSWithTopic(messages1, target_idx_1 * 16, viewer_XYZ_CustomChanel1, target_idx_1 * 4, 0, 1, (int)N.frame_id, reflectance_POINTs1, true, pointAttributes_IN1, 0);
                     }
                     // Set after the meshes are loaded, so the next wait deducts the loading time.
                     Unity_ts_Old = DateTime.Now.Ticks;

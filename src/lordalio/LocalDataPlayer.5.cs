@@ -573,8 +573,8 @@ public partial class LocalDataPlayer : MonoBehaviour
                 {
                     double pt_ts = m.pcd_cpoints[(int)i].ts_us_start;
                     // The column order here must follow the FIELDS header line. The 14th column is
-                    // the start timestamp in microseconds.
-                    string point_line = string.Format("{0:F3} {1:F3} {2:F3} {3} {4} {5} {6} {7} {8} {9} {10} {11} {12:F5} {13} {14} {15} {16}",
+                    // the start timestamp, written in fixed notation with 5 decimals.
+                    string point_line = string.Format("{0:F3} {1:F3} {2:F3} {3} {4} {5} {6} {7} {8} {9} {10} {11} {12} {13:F5} {14} {15} {16}",
                         m.pcd_cpoints[(int)i].x,
                         m.pcd_cpoints[(int)i].y,
                         m.pcd_cpoints[(int)i].z,

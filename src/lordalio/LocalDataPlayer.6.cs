@@ -29,6 +29,7 @@ namespace lordalio
 
                     //init pointAttribute
                     Draverix.PointAttributes pointAttribute = new Draverix.PointAttributes(SysConfig.Instance.MAXPOINTS);
+                    Draverix.PointAttributes pointAttribute1 = falcon_roi_mode ? new Draverix.PointAttributes(SysConfig.Instance.MAXPOINTS) : null;
 
                     foreach (var obj in SwitchFrameType())
                     {
@@ -75,6 +76,7 @@ namespace lordalio
                                 byte[] message0 = new byte[item_number * 4 * 4];
                                 byte[] message1 = null;
                                 reflectance_POINTs = new int[item_number];
+                                int[] reflectance_POINTs1 = null;
 
                                 int[] extra0 = new int[item_number * 4];
                                 int[] extra1 = null;
@@ -86,6 +88,7 @@ namespace lordalio
                                 {
                                     message1 = new byte[item_number * 4 * 4];
                                     extra1 = new int[item_number * 4];
+                                    reflectance_POINTs1 = new int[item_number];
                                 }
                                 // Points are written through myfloats while message0 is what gets
                                 // loaded, so the code relies on the two views sharing storage.
@@ -126,10 +129,10 @@ namespace lordalio
                                 {
                                     // The wait is the timestamp delta minus the wall time since
                                     // Unity_ts_Old was last set, which happens after the previous
-                                    // frame finished loading. Elapsed ticks are divided by 1E+09
-                                    // before subtracting. A result of zero or less means
-                                    // processing already used up the gap, so no wait happens.
-                                    Unity_ts_Now = System.DateTime.Now.Ticks; Unity_ts_Delta = (Unity_ts_Now - Unity_ts_Old) / 1E+09;
+                                    // frame finished loading, in seconds (ticks are 100 ns). A
+                                    // result of zero or less means processing already used up the
+                                    // gap, so no wait happens.
+                                    Unity_ts_Now = System.DateTime.Now.Ticks; Unity_ts_Delta = (Unity_ts_Now - Unity_ts_Old) / TimeSpan.TicksPerSecond;
                                     Beltarix_Unity_Delta = Beltarix_ts_Delta - Unity_ts_Delta;
                                     if (Beltarix_Unity_Delta > 0)
                                     {
@@ -148,32 +151,32 @@ namespace lordalio
                                     // and every other point goes to set 0. Each set is packed
                                     // densely from index 0.
                                     int roi = (int)frame.pcd_cpoints[i].roi;
-                                    ConverterByteFloat currentbf; int currentIndex; int[] current_extra;
+                                    ConverterByteFloat currentbf; int currentIndex; int[] current_extra; int[] current_refl; Draverix.PointAttributes current_attr;
 
                                     if (falcon_roi_mode && roi!=0)
                                     {
-                                        currentbf = cbf1; currentIndex = target_idx_1 * 4; target_idx_1++; current_extra = extra1;
+                                        currentbf = cbf1; currentIndex = target_idx_1 * 4; target_idx_1++; current_extra = extra1; current_refl = reflectance_POINTs1; current_attr = pointAttribute1;
                                     }
                                     else
                                     {
-                                        currentbf = cbf0; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra0;
+                                        currentbf = cbf0; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra0; current_refl = reflectance_POINTs; current_attr = pointAttribute;
                                     }
                                     uint refl = frame.pcd_cpoints[i].refl;
                                     // The cast keeps only the low 16 bits, so a refl of 70000 is
                                     // stored as 4464.
-                                    reflectance_POINTs[i] =(ushort) refl;
+                                    current_refl[currentIndex / 4] = (ushort)refl;
                                     currentbf.myfloats[currentIndex] = frame.pcd_cpoints[i].x;
                                     currentbf.myfloats[currentIndex + 1] = frame.pcd_cpoints[i].y;
                                     currentbf.myfloats[currentIndex + 2] = frame.pcd_cpoints[i].z;
 
                                     // Attributes and reflectance are indexed by the point's
-                                    // position in the frame, not in its set, so both loads receive
-                                    // the same full arrays. pointAttribute is sized once per pass
-                                    // by MAXPOINTS, so item_number must not exceed it. Entries
-                                    // past the current count keep values from earlier frames.
-                                    pointAttribute.byteAttributeDic["facet"][i] = frame.pcd_cpoints[i].facet;
-                                    pointAttribute.intAttributeDic["intensity"][i] = frame.pcd_cpoints[i].intensity;
-                                    pointAttribute.intAttributeDic["is_2nd_return"][i] = frame.pcd_cpoints[i].is_2nd_return;
+                                    // position in its set, as its position is, and each set has
+                                    // its own arrays. pointAttribute is sized once per pass by
+                                    // MAXPOINTS, so item_number must not exceed it. Entries past
+                                    // the current count keep values from earlier frames.
+                                    current_attr.byteAttributeDic["facet"][currentIndex / 4] = frame.pcd_cpoints[i].facet;
+                                    current_attr.intAttributeDic["intensity"][currentIndex / 4] = frame.pcd_cpoints[i].intensity;
+                                    current_attr.intAttributeDic["is_2nd_return"][currentIndex / 4] = frame.pcd_cpoints[i].is_2nd_return;
 
 
                                     currentbf.myfloats[currentIndex + 3] = frame.pcd_cpoints[i].radius;
@@ -201,9 +204,9 @@ namespace lordalio
                                 if (target_idx_1 > 0)
                                 {
 
-                                    pointAttribute.timestamp = frame.ts_us_start;
+                                    pointAttribute1.timestamp = frame.ts_us_start;
 
-                                    PointCloud.Instance.LoadMeshFromWSWithTopic(message1, target_idx_1 * 16, extra1, target_idx_1 * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs, false, pointAttribute, 0);
+                                    PointCloud.Instance.LoadMeshFromWSWithTopic(message1, target_idx_1 * 16, extra1, target_idx_1 * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs1, false, pointAttribute1, 0);
                                 }
                                 #endregion
 
@@ -234,8 +237,10 @@ namespace lordalio
 
                                 // A skipped frame loads nothing, but the slider, label and
                                 // realFrameid still advance by one so progress tracks the file
-                                // position. realFrameid is not clamped here.
+                                // position. realFrameid is not clamped here. The reference
+                                // timestamp moves to it, so its gap is not waited.
                                 SkipFrameTimer += -1f;
+                                Beltarix_ts_Old = frame.ts_us_start;
                                 Slider_DataPlayer.mainSlider.value += 1;
                                 FrameIndex_ForRecord = (int)(Slider_DataPlayer.mainSlider.value);
                                 LocalDataController.Instance.Tip_PlayProgress.text = "[ " + FrameIndex_ForRecord + " / " + MaxFrameCount + " ]";
@@ -259,6 +264,7 @@ namespace lordalio
                             byte[] message1 = new byte[target_idx_1 * 4 * 4];
                             byte[] message0 = null;
                             reflectance_POINTs = new int[target_idx_1];
+                            int[] reflectance_POINTs1 = null;
 
                             int[] extra1 = new int[target_idx_1 * 4];
                             int[] extra0 = null;
@@ -267,6 +273,7 @@ namespace lordalio
                             {
                                 message0 = new byte[target_idx_1 * 4 * 4];
                                 extra0 = new int[target_idx_1 * 4];
+                                reflectance_POINTs1 = new int[target_idx_1];
                             }
                             ConverterByteFloat cbf1 = new ConverterByteFloat { mybytes = message1 };
                             ConverterByteFloat cbf0 = new ConverterByteFloat { mybytes = message0 };
@@ -299,7 +306,7 @@ namespace lordalio
                             }
                             else
                             {
-                                Unity_ts_Now = System.DateTime.Now.Ticks; Unity_ts_Delta = (Unity_ts_Now - Unity_ts_Old) / 1E+09;
+                                Unity_ts_Now = System.DateTime.Now.Ticks; Unity_ts_Delta = (Unity_ts_Now - Unity_ts_Old) / TimeSpan.TicksPerSecond;
                                 // Below 1x the timestamp delta is stretched by 1/Speed. At 0.5x a
                                 // delta of 0.1 becomes 0.2, minus the elapsed time. At exactly 1x
                                 // and at 2x or more the wait is a fixed 0.1, whatever the
@@ -328,7 +335,7 @@ namespace lordalio
                             // each point stays zero.
                             for (int i = 0; i < target_idx_1; i++)
                             {
-                                ConverterByteFloat currentbf; int currentIndex; int[] current_extra;
+                                ConverterByteFloat currentbf; int currentIndex; int[] current_extra; int[] current_refl; Draverix.PointAttributes current_attr;
                                 int channel = (int)frame.pcd_cpoints[i].channel;
                                 int roi = (int)frame.pcd_cpoints[i].roi;
                                 int scan_idx = (int)frame.pcd_cpoints[i].scan_idx;
@@ -336,23 +343,23 @@ namespace lordalio
 
                                 if (falcon_roi_mode && roi!=0)
                                 {
-                                    currentbf = cbf0; currentIndex = target_idx_roi * 4; target_idx_roi++; current_extra = extra0;
+                                    currentbf = cbf0; currentIndex = target_idx_roi * 4; target_idx_roi++; current_extra = extra0; current_refl = reflectance_POINTs1; current_attr = pointAttribute1;
                                 }
                                 else
                                 {
-                                    currentbf = cbf1; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra1;
+                                    currentbf = cbf1; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra1; current_refl = reflectance_POINTs; current_attr = pointAttribute;
                                 }
                                 uint refl = frame.pcd_cpoints[i].refl;
                                 float x = frame.pcd_cpoints[i].x;
                                 float y = frame.pcd_cpoints[i].y;
                                 float z = frame.pcd_cpoints[i].z;
 
-                                pointAttribute.byteAttributeDic["facet"][i] = frame.pcd_cpoints[i].facet;
-                                pointAttribute.intAttributeDic["intensity"][i] = frame.pcd_cpoints[i].intensity;
-                                pointAttribute.intAttributeDic["is_2nd_return"][i] = frame.pcd_cpoints[i].is_2nd_return;
+                                current_attr.byteAttributeDic["facet"][currentIndex / 4] = frame.pcd_cpoints[i].facet;
+                                current_attr.intAttributeDic["intensity"][currentIndex / 4] = frame.pcd_cpoints[i].intensity;
+                                current_attr.intAttributeDic["is_2nd_return"][currentIndex / 4] = frame.pcd_cpoints[i].is_2nd_return;
 
 
-                                reflectance_POINTs[i] = (ushort)refl;
+                                current_refl[currentIndex / 4] = (ushort)refl;
                                 currentbf.myfloats[currentIndex] = x;
                                 currentbf.myfloats[currentIndex + 1] = y;
                                 currentbf.myfloats[currentIndex + 2] = z;
@@ -377,9 +384,9 @@ namespace lordalio
                             if (target_idx_roi > 0)
                             {
 
-                                pointAttribute.timestamp = frame.ts_us_start;
+                                pointAttribute1.timestamp = frame.ts_us_start;
 
-                                PointCloud.Instance.LoadMeshFromWSWithTopic(message0, target_idx_roi * 16, extra0, target_idx_roi * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs, false, pointAttribute, 0);
+                                PointCloud.Instance.LoadMeshFromWSWithTopic(message0, target_idx_roi * 16, extra0, target_idx_roi * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs1, false, pointAttribute1, 0);
                             }
                             #endregion
                             if (!StepByStepFrame)
@@ -520,6 +527,7 @@ namespace lordalio
 
                         //init pointAttribute
                         Draverix.PointAttributes pointAttribute = new Draverix.PointAttributes(SysConfig.Instance.MAXPOINTS);
+                        Draverix.PointAttributes pointAttribute1 = falcon_roi_mode ? new Draverix.PointAttributes(SysConfig.Instance.MAXPOINTS) : null;
 
 
 
@@ -559,6 +567,7 @@ namespace lordalio
                                     byte[] message0 = new byte[item_number * 4 * 4];
                                     byte[] message1 = null;
                                     reflectance_POINTs = new int[item_number];
+                                    int[] reflectance_POINTs1 = null;
 
                                     int[] extra0 = new int[item_number * 4];
                                     int[] extra1 = null;
@@ -567,6 +576,7 @@ namespace lordalio
                                     {
                                         message1 = new byte[item_number * 4 * 4];
                                         extra1 = new int[item_number * 4];
+                                        reflectance_POINTs1 = new int[item_number];
                                     }
                                     ConverterByteFloat cbf0 = new ConverterByteFloat { mybytes = message0 };
                                     ConverterByteFloat cbf1 = new ConverterByteFloat { mybytes = message1 };
@@ -601,7 +611,7 @@ namespace lordalio
                                         // Again the wait is the timestamp delta minus the time
                                         // since the previous frame finished loading, and nothing
                                         // is waited when the result is zero or less.
-                                        Unity_ts_Now = System.DateTime.Now.Ticks; Unity_ts_Delta = (Unity_ts_Now - Unity_ts_Old) / 1E+09;
+                                        Unity_ts_Now = System.DateTime.Now.Ticks; Unity_ts_Delta = (Unity_ts_Now - Unity_ts_Old) / TimeSpan.TicksPerSecond;
                                         Beltarix_Unity_Delta = Beltarix_ts_Delta - Unity_ts_Delta;
                                         if (Beltarix_Unity_Delta > 0)
                                         {
@@ -615,28 +625,28 @@ namespace lordalio
                                     for (int i = 0; i < item_number; i++)
                                     {
                                         int roi = (int)frame.pcd_cpoints[i].roi;
-                                        ConverterByteFloat currentbf; int currentIndex; int[] current_extra;
+                                        ConverterByteFloat currentbf; int currentIndex; int[] current_extra; int[] current_refl; Draverix.PointAttributes current_attr;
 
                                         // Non-zero roi goes to set 1 only in falcon_roi_mode. In
                                         // that case extra1 and message1 are allocated, otherwise
                                         // they are null.
                                         if (falcon_roi_mode && roi!=0)
                                         {
-                                            currentbf = cbf1; currentIndex = target_idx_1 * 4; target_idx_1++; current_extra = extra1;
+                                            currentbf = cbf1; currentIndex = target_idx_1 * 4; target_idx_1++; current_extra = extra1; current_refl = reflectance_POINTs1; current_attr = pointAttribute1;
                                         }
                                         else
                                         {
-                                            currentbf = cbf0; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra0;
+                                            currentbf = cbf0; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra0; current_refl = reflectance_POINTs; current_attr = pointAttribute;
                                         }
                                         uint refl = frame.pcd_cpoints[i].refl;
-                                        reflectance_POINTs[i] =(ushort) refl;
+                                        current_refl[currentIndex / 4] = (ushort)refl;
                                         currentbf.myfloats[currentIndex] = frame.pcd_cpoints[i].x;
                                         currentbf.myfloats[currentIndex + 1] = frame.pcd_cpoints[i].y;
                                         currentbf.myfloats[currentIndex + 2] = frame.pcd_cpoints[i].z;
 
-                                        pointAttribute.byteAttributeDic["facet"][i] = frame.pcd_cpoints[i].facet;
-                                        pointAttribute.intAttributeDic["intensity"][i] = frame.pcd_cpoints[i].intensity;
-                                        pointAttribute.intAttributeDic["is_2nd_return"][i] = frame.pcd_cpoints[i].is_2nd_return;
+                                        current_attr.byteAttributeDic["facet"][currentIndex / 4] = frame.pcd_cpoints[i].facet;
+                                        current_attr.intAttributeDic["intensity"][currentIndex / 4] = frame.pcd_cpoints[i].intensity;
+                                        current_attr.intAttributeDic["is_2nd_return"][currentIndex / 4] = frame.pcd_cpoints[i].is_2nd_return;
 
 
                                         currentbf.myfloats[currentIndex + 3] = frame.pcd_cpoints[i].radius;
@@ -653,8 +663,8 @@ namespace lordalio
                                     }
                                     if (target_idx_1 > 0)
                                     {
-                                        pointAttribute.timestamp = frame.ts_us_start;
-                                        PointCloud.Instance.LoadMeshFromWSWithTopic(message1, target_idx_1 * 16, extra1, target_idx_1 * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs, false, pointAttribute, 0);
+                                        pointAttribute1.timestamp = frame.ts_us_start;
+                                        PointCloud.Instance.LoadMeshFromWSWithTopic(message1, target_idx_1 * 16, extra1, target_idx_1 * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs1, false, pointAttribute1, 0);
                                     }
 
                                     // Dragging ends the coroutine but keeps currentApolloFileIndex
@@ -677,8 +687,9 @@ namespace lordalio
                                 {
 
                                     // A skipped frame still advances the slider, label and
-                                    // realFrameid by one.
+                                    // realFrameid by one, and its gap is not waited.
                                     SkipFrameTimer += -1f;
+                                    Beltarix_ts_Old = frame.ts_us_start;
                                     Slider_DataPlayer.mainSlider.value += 1;
                                     FrameIndex_ForRecord = (int)(Slider_DataPlayer.mainSlider.value);
                                     LocalDataController.Instance.Tip_PlayProgress.text = "[ " + FrameIndex_ForRecord + " / " + MaxFrameCount + " ]";
@@ -699,6 +710,7 @@ namespace lordalio
                                 byte[] message0 = null;
 
                                 reflectance_POINTs = new int[target_idx_1];
+                                int[] reflectance_POINTs1 = null;
                                 int[] extra1 = new int[target_idx_1 * 4];
                                 int[] extra0 = null;
 
@@ -706,6 +718,7 @@ namespace lordalio
                                 {
                                     message0 = new byte[target_idx_1 * 4 * 4];
                                     extra0 = new int[target_idx_1 * 4];
+                                    reflectance_POINTs1 = new int[target_idx_1];
                                 }
                                 ConverterByteFloat cbf1 = new ConverterByteFloat { mybytes = message1 };
                                 ConverterByteFloat cbf0 = new ConverterByteFloat { mybytes = message0 };
@@ -735,7 +748,7 @@ namespace lordalio
                                 }
                                 else
                                 {
-                                    Unity_ts_Now = System.DateTime.Now.Ticks; Unity_ts_Delta = (Unity_ts_Now - Unity_ts_Old) / 1E+09;
+                                    Unity_ts_Now = System.DateTime.Now.Ticks; Unity_ts_Delta = (Unity_ts_Now - Unity_ts_Old) / TimeSpan.TicksPerSecond;
                                     // At 0.5x a delta of 0.1 waits 0.2 minus the elapsed time. At
                                     // 1x and above the wait is a fixed 0.1.
                                     if (LocalDataController.Instance.PlaySpeed < 1)
@@ -762,7 +775,7 @@ namespace lordalio
                                 // stays zero.
                                 for (int i = 0; i < target_idx_1; i++)
                                 {
-                                    ConverterByteFloat currentbf; int currentIndex; int[] current_extra;
+                                    ConverterByteFloat currentbf; int currentIndex; int[] current_extra; int[] current_refl; Draverix.PointAttributes current_attr;
                                     int channel = (int)frame.pcd_cpoints[i].channel;
 
                                     int roi = (int)frame.pcd_cpoints[i].roi;
@@ -772,23 +785,23 @@ namespace lordalio
 
                                     if (falcon_roi_mode && roi!=0)
                                     {
-                                        currentbf = cbf0; currentIndex = target_idx_roi * 4; target_idx_roi++; current_extra = extra0;
+                                        currentbf = cbf0; currentIndex = target_idx_roi * 4; target_idx_roi++; current_extra = extra0; current_refl = reflectance_POINTs1; current_attr = pointAttribute1;
                                     }
                                     else
                                     {
-                                        currentbf = cbf1; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra1;
+                                        currentbf = cbf1; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra1; current_refl = reflectance_POINTs; current_attr = pointAttribute;
                                     }
                                     uint refl = frame.pcd_cpoints[i].refl;
                                     float x = frame.pcd_cpoints[i].x;
                                     float y = frame.pcd_cpoints[i].y;
                                     float z = frame.pcd_cpoints[i].z;
 
-                                    pointAttribute.byteAttributeDic["facet"][i] = frame.pcd_cpoints[i].facet;
-                                    pointAttribute.intAttributeDic["intensity"][i] = frame.pcd_cpoints[i].intensity;
-                                    pointAttribute.intAttributeDic["is_2nd_return"][i] = frame.pcd_cpoints[i].is_2nd_return;
+                                    current_attr.byteAttributeDic["facet"][currentIndex / 4] = frame.pcd_cpoints[i].facet;
+                                    current_attr.intAttributeDic["intensity"][currentIndex / 4] = frame.pcd_cpoints[i].intensity;
+                                    current_attr.intAttributeDic["is_2nd_return"][currentIndex / 4] = frame.pcd_cpoints[i].is_2nd_return;
 
 
-                                    reflectance_POINTs[i] = (ushort)refl;
+                                    current_refl[currentIndex / 4] = (ushort)refl;
                                     currentbf.myfloats[currentIndex] = x;
                                     currentbf.myfloats[currentIndex + 1] = y;
                                     currentbf.myfloats[currentIndex + 2] = z;
@@ -806,9 +819,9 @@ namespace lordalio
                                 }
                                 if (target_idx_roi > 0)
                                 {
-                                    pointAttribute.timestamp = frame.ts_us_start;
+                                    pointAttribute1.timestamp = frame.ts_us_start;
 
-                                    PointCloud.Instance.LoadMeshFromWSWithTopic(message0, target_idx_roi * 16, extra0, target_idx_roi * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs, false, pointAttribute, 0);
+                                    PointCloud.Instance.LoadMeshFromWSWithTopic(message0, target_idx_roi * 16, extra0, target_idx_roi * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs1, false, pointAttribute1, 0);
                                 }
                                 if (!StepByStepFrame)
                                 {
