@@ -92,9 +92,9 @@ public class BagRecordTests : IDisposable
         /// each chunk followed by its index records; then the connection records and the chunk
         /// infos, where the file header's index_pos points.
         /// </summary>
-        public static byte[] Write(Func<int, byte[]> picture)
+        public static byte[] Write(Func<int, byte[]> picture, string cloudTopic = "/points")
         {
-            string[] topics = { "/points", "/camera/image", "/points_far" };
+            string[] topics = { cloudTopic, "/camera/image", "/points_far" };
             string[] types = { "sensor_msgs/PointCloud2", "sensor_msgs/CompressedImage", "sensor_msgs/PointCloud2" };
             const int headerRecord = 13 + 4 + (4 + 4) + (4 + 18) + (4 + 15) + (4 + 16) + 4;
             MemoryStream chunks = new MemoryStream();
@@ -290,5 +290,40 @@ public class BagRecordTests : IDisposable
         Assert.True(Until(() => { shown.Add(Shown); return shown.Contains(2); }));
         Assert.True(Until(() => { shown.Add(Shown); return Shown == 4; }));
         Assert.DoesNotContain(3, shown);
+    }
+
+    [Fact]
+    public void BagTopicsFillBothPickersAndConvertModeCountsItsFixedTopic()
+    {
+        Scene.Start();
+        string path = Path.Combine(Directory.CreateDirectory(Dir).FullName, "convert.bag");
+        File.WriteAllBytes(path, Bag.Write(f => Bag.Picture(f, Png()), "/iv_points"));
+        LocalDataConverterUIController topics = LocalDataConverterUIController.Instance;
+
+        // The probe alone (the open dialog also fills the image picker itself).
+        Assert.Equal(Frames, Player.GetLocalFileMsg("bag", path).frames);
+
+        // Convert mode with no topic chosen counts /iv_points (5 frames), not the point-cloud
+        // topic after it (3).
+        topics.selectedTopic = "";
+        Assert.Equal(Frames, Player.GetFrameCount_BAG(path, true));
+
+        Player.FilePath = path;
+        Player.GetMaxFrameCount();
+        Assert.Equal(new[] { "/camera/image" }, topics.bagTopicSelector_img.itemList.Select(i => i.itemTitle));
+        Assert.Equal("/camera/image", topics.selectedTopic_img);
+    }
+
+    [Fact]
+    public void ApolloRecordIsClosedOnceItsFramesAreReadOrLeft()
+    {
+        Scene.Start();
+        string path = Path.Combine(Directory.CreateDirectory(Dir).FullName, "closed.record");
+        File.WriteAllBytes(path, Record());
+        Open(path);
+        Assert.Equal(Frames, Player.OpenApolloFileAndRead().Cast<object>().Count(f => f != null));
+        new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        Assert.NotNull(Player.OpenApolloFileAndRead().Cast<object>().First());
+        new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
     }
 }

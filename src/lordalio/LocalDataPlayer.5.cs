@@ -13,8 +13,8 @@ public partial class LocalDataPlayer : MonoBehaviour
 {
     /// <summary>
     /// Parses a bag file and returns the number of point-cloud frames on the selected connection.
-    /// As a side effect, when isConvert is false it fills the point-cloud topic picker and chooses
-    /// the selected point-cloud and image topics. Any record whose stated length runs past the end
+    /// As a side effect, when isConvert is false it fills the point-cloud and image topic pickers
+    /// and chooses the selected point-cloud and image topics. Any record whose stated length runs past the end
     /// of the file throws InvalidDataException.
     /// </summary>
     public int GetFrameCount_BAG(string openfile, bool isConvert)
@@ -24,6 +24,8 @@ public partial class LocalDataPlayer : MonoBehaviour
         Draverix.Connection[] connArray = new Draverix.Connection[1];
         // targetConn stays 0 when no point-cloud topic matches, so connection 0 is then counted.
         int targetConn = 0;
+        // The fixed convert-mode target, once found; -1 until then.
+        int fixedConn = -1;
         uint msgCount = 0;
         // An empty string means no frame_id has been seen yet. The first message found on the
         // target connection sets it.
@@ -204,7 +206,7 @@ public partial class LocalDataPlayer : MonoBehaviour
                     // connArray.
                     if (isConvert &&connectdata.connect_topic_value == "/iv_points")
                     {
-                        targetConn = j;
+                        targetConn = fixedConn = j;
                         continue;
                     }
                     
@@ -273,12 +275,24 @@ public partial class LocalDataPlayer : MonoBehaviour
                 connArray[j].connectHeader = connectheader;
                 connArray[j].connectData = connectdata;
             }
+            // A later point-cloud topic does not replace the fixed convert-mode target.
+            if (fixedConn >= 0)
+            {
+                targetConn = fixedConn;
+            }
             //init bag list of toggle selector
             if (!isConvert&&MonoSingleton<LocalDataConverterUIController>.Instance.bagTopicSelector.itemList.Count == 0)
             {
                 for (int i = 0; i < topiclist.Count; i++)
                 {
                     MonoSingleton<LocalDataConverterUIController>.Instance.bagTopicSelector.CreateNewItem(topiclist[i]);
+                }
+            }
+            if (!isConvert && MonoSingleton<LocalDataConverterUIController>.Instance.bagTopicSelector_img.itemList.Count == 0)
+            {
+                for (int i = 0; i < imgtopiclist.Count; i++)
+                {
+                    MonoSingleton<LocalDataConverterUIController>.Instance.bagTopicSelector_img.CreateNewItem(imgtopiclist[i]);
                 }
             }
             //-----chunk_info_Array

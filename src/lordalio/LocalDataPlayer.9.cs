@@ -32,7 +32,8 @@ namespace lordalio
             msgChannelName_BoxList = new List<string>();
 
             // 打开Apollo文件流用于读取
-            FileStream inputStream = new FileStream(FilePath, FileMode.Open, FileAccess.Read);
+            // Closed when the enumeration ends, stops early or throws.
+            using FileStream inputStream = new FileStream(FilePath, FileMode.Open, FileAccess.Read);
 
             // 变量初始化
             bool isPointCloud2 = true;
