@@ -14,8 +14,8 @@ public partial class LocalDataPlayer : MonoBehaviour
     /// <summary>
     /// Parses a bag file and returns the number of point-cloud frames on the selected connection.
     /// As a side effect, when isConvert is false it fills the point-cloud and image topic pickers
-    /// and chooses the selected point-cloud and image topics. Any record whose stated length runs past the end
-    /// of the file throws InvalidDataException.
+    /// and chooses the selected point-cloud and image topics. Any record whose stated length runs
+    /// past the end of the file throws InvalidDataException.
     /// </summary>
     public int GetFrameCount_BAG(string openfile, bool isConvert)
     {
