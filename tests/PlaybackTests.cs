@@ -663,6 +663,29 @@ public class PlaybackTests : IDisposable
     }
 
     [Fact]
+    public void PcdFramesFromZeroPlayApartAndASeekToAMissingFrameEnds()
+    {
+        Scene.Start();
+        foreach (bool binary in new[] { false, true })
+        {
+            Open(Pcd(binary ? "from0b.pcd" : "from0.pcd", binary, 0));
+            Click("PlayPauseButton");
+            Assert.True(Until(() => Points > 0));
+            Assert.Equal((0, PointsPerFrame), (Shown, Points));
+            Assert.True(Until(() => Shown == 1));
+            Click("PlayPauseButton");
+        }
+
+        // Frame 3 missing: a seek to it ends, and playback goes round from frame 1.
+        string gap = NewFile("gap.pcd");
+        File.WriteAllText(gap, "FIELDS x y z frame_id\nSIZE 4 4 4 4\nTYPE F F F U\nCOUNT 1 1 1 1\nPOINTS 4\nDATA ascii\n" +
+            string.Concat(new[] { 1, 2, 4, 5 }.Select(f => $"{f} 0 0 {f}\n")));
+        Open(gap);
+        Seek(3);
+        Assert.True(Until(() => Shown == 1));
+    }
+
+    [Fact]
     public void ShortCsvAndPcdFilesAreProbedWithTheirStartSecond()
     {
         Scene.Start();
@@ -737,11 +760,13 @@ public class PlaybackTests : IDisposable
         Assert.InRange(frames, 1, 6);
     }
 
-    [Fact]
-    public void DoubleSpeedShowsTheFrameSoughtInTheMiddleOfAStream()
+    [Theory]
+    [InlineData("seek.beltarix_pc_xyz", 6)]
+    [InlineData("seek.beltarix_pc", 1)]
+    public void DoubleSpeedShowsTheFrameSoughtInTheMiddleOfAStream(string name, byte type)
     {
         Scene.Start();
-        Open(Stream("seek.beltarix_pc_xyz", 6));
+        Open(Stream(name, type));
         Click("PlaySpeed2xButton");
         Seek(3);
         Assert.True(Until(() => Shown == 3 && Progress == "[ 3 / 5 ]"), Shown + " " + Progress);

@@ -136,6 +136,8 @@ namespace lordalio
                                     cframeheader.idx = frame_idx;
                                     cframeheader.ts_us_start = ts_start_us;
                                     currentcframe = offset == 0;
+                                    // Only the first frame after a seek is partial.
+                                    offset = 0;
                                 }
 
                                 if (cframeheader.idx != frame_idx)

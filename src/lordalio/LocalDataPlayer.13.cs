@@ -17,7 +17,7 @@ namespace lordalio
         /// </summary>
         public IEnumerable<beltarix_cframe_pcd> Getcframe_Pcd(string openfile, long offset)
         {
-            uint real_timestamp = 0;
+            long real_timestamp = -1;
             frame_id = 0;//真的FrameID
 
             beltarix_cframe_pcd cframe_pcd = new beltarix_cframe_pcd
@@ -266,6 +266,11 @@ namespace lordalio
                                         }
                                     }
                                     text2 = FS.ReadLine();
+                                    // The file ended before the start frame was found: nothing is yielded.
+                                    if (text2 == null)
+                                    {
+                                        yield break;
+                                    }
                                 }
                             }
                         }
@@ -302,16 +307,16 @@ namespace lordalio
                         if (eleIndex.scanlineIndex >= 0) { point.scan_id = Utils.Instance.StringToUShortNumber(array8[eleIndex.scanlineIndex]); }
                         if (eleIndex.scan_idxIndex >= 0) { point.scan_idx = Utils.Instance.StringToUShortNumber(array8[eleIndex.scan_idxIndex]); }
 
-                        // real_timestamp holds the current frame id; 0 means no frame has started
+                        // real_timestamp holds the current frame id; -1 means no frame has started
                         // yet.
-                        if (real_timestamp == 0)
+                        if (real_timestamp == -1)
                         {
                             cframe_pcd.ts_us_start = point.ts_us_start;
                             real_timestamp = point.frame_id;
                         }
                         // A new frame id closes the previous frame; the current point is stored
                         // after the yield and becomes the first point of the next frame.
-                        if (real_timestamp != point.frame_id && real_timestamp != 0)//下一个数据
+                        if (real_timestamp != point.frame_id && real_timestamp != -1)//下一个数据
                         {
                             //一帧结束了：一个常规帧，数据序列化传送
                             cframe_pcd.pcd_cpoints = pcd_cpoints_pcap_innopc_bag;
@@ -373,7 +378,7 @@ namespace lordalio
                         point.scan_id = eleIndex.scanlineIndex == -1 ? (ushort)0 : num5.GetValue(array5[eleIndex.scanlineIndex], "scanline", buffer, eleIndex.scanlineOffset, (ushort)0);
                         if (eleIndex.scan_idxIndex >= 0) { point.scan_idx = num5.GetValue(array5[eleIndex.scan_idxIndex], "scan_idx", buffer, eleIndex.scan_idxOffset, (ushort)0); }
                         if (eleIndex.frame_idIndex >= 0) { point.frame_id = num5.GetValue(array5[eleIndex.frame_idIndex], "frame_id", buffer, eleIndex.frame_idOffset, 0u); }
-                        if (real_timestamp == 0)
+                        if (real_timestamp == -1)
                         {
                             real_timestamp = point.frame_id;
                         }
