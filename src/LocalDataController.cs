@@ -137,7 +137,7 @@ public class LocalDataController : MonoBehaviour
 
         string folder = Path.GetDirectoryName(Path.GetFullPath(files[0]));
         int frames;
-        List<string> bagImageTopics = null;
+        bool isBag = false;
         if (files.Length > 1)
         {
             // Several files play one after another, one slider step per PCD file or one record
@@ -161,7 +161,7 @@ public class LocalDataController : MonoBehaviour
             selectedPointCloudFileDetails.PointCloudFileFullPath = path;
             player.FilePath = path;
             Tip_FileName_Player.text = Path.GetFileName(path);
-            bagImageTopics = format == "bag" ? msg.bagTopics_img : null;
+            isBag = format == "bag";
             // An Apollo record lists its channels at its first play.
             player.apolloIsFirstTimePlay = msg.isApollo;
             ApolloButton.SetActive(msg.isApollo);
@@ -172,9 +172,9 @@ public class LocalDataController : MonoBehaviour
         {
             // A bag's frame count follows the topics chosen in the selectors.
             frames = player.GetMaxFrameCount();
-            if (bagImageTopics != null)
+            if (isBag)
             {
-                LocalDataConverterUIController.Instance.ShowBagTopics(bagImageTopics);
+                LocalDataConverterUIController.Instance.ShowBagTopics();
             }
         }
         ShowFrameCount(frames);

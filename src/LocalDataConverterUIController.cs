@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -41,18 +40,11 @@ public class LocalDataConverterUIController : MonoSingleton<LocalDataConverterUI
     }
 
     /// <summary>
-    /// After a bag is probed: lists its image topics (the probe lists the point-cloud topics), and
-    /// makes a choice in either selector count the bag's frames again.
+    /// After a bag is probed (the probe lists its topics): makes a choice in either selector count
+    /// the bag's frames again.
     /// </summary>
-    public void ShowBagTopics(List<string> imageTopics)
+    public void ShowBagTopics()
     {
-        if (bagTopicSelector_img.itemList.Count == 0 && imageTopics != null)
-        {
-            foreach (string topic in imageTopics)
-            {
-                bagTopicSelector_img.CreateNewItem(topic);
-            }
-        }
         foreach (Michsky.UI.Shift.HorizontalSelector.Item item in bagTopicSelector.itemList.Concat(bagTopicSelector_img.itemList))
         {
             item.onValueChanged.RemoveListener(OnBagTopicChosen);

@@ -300,7 +300,7 @@ public class BagRecordTests : IDisposable
         File.WriteAllBytes(path, Bag.Write(f => Bag.Picture(f, Png()), "/iv_points"));
         LocalDataConverterUIController topics = LocalDataConverterUIController.Instance;
 
-        // The probe alone (the open dialog also fills the image picker itself).
+        // The probe alone.
         Assert.Equal(Frames, Player.GetLocalFileMsg("bag", path).frames);
 
         // Convert mode with no topic chosen counts /iv_points (5 frames), not the point-cloud
