@@ -201,11 +201,7 @@ namespace BestHTTP.Examples.Websockets
                 return;
             }
             generator.ReceivedEFInfo = FromRegions(regions);
-            // GenerateEFByNet needs at least one fence (it makes the last one the edited one).
-            if (generator.ReceivedEFInfo.Count > 0)
-            {
-                generator.GenerateEFByNet();
-            }
+            generator.GenerateEFByNet();
         }
 
         private void SendRegions()

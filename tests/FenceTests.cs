@@ -124,20 +124,27 @@ public class FenceTests : IDisposable
         Assert.Equal(6, fence.ElectronicFenceDrawer.GetComponent<MeshFilter>().mesh.triangles.Length);
     }
 
-    [Fact]
-    public void TypedPortMovesTheWebSourceToThatServerAndItsFences()
+    /// <summary>Another region server, holding the fence list that another client sent it.</summary>
+    static RegionsPeer Holding(WebRegions regions)
     {
-        using RegionsPeer other = new RegionsPeer(0);
-        WebRegion gate = new WebRegion { Name = System.Text.Encoding.UTF8.GetBytes("Gate") };
-        gate.Points.AddRange(Square.Select(p => new PointXYZ { X = p.x, Y = p.y, Z = p.z }));
+        RegionsPeer server = new RegionsPeer(0);
         using (ClientWebSocket seed = new ClientWebSocket())
         using (MemoryStream list = new MemoryStream())
         {
-            ProtoBuf.Serializer.Serialize(list, new WebRegions { Regions = { gate } });
-            seed.ConnectAsync(new Uri("ws://127.0.0.1:" + other.Port + "/"), CancellationToken.None).Wait();
+            ProtoBuf.Serializer.Serialize(list, regions);
+            seed.ConnectAsync(new Uri("ws://127.0.0.1:" + server.Port + "/"), CancellationToken.None).Wait();
             seed.SendAsync(list.ToArray(), WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
-            Assert.True(SpinWait.SpinUntil(() => other.Received == 1, 5000));
+            Assert.True(SpinWait.SpinUntil(() => server.Received == 1, 5000));
         }
+        return server;
+    }
+
+    [Fact]
+    public void TypedPortMovesTheWebSourceToThatServerAndItsFences()
+    {
+        WebRegion gate = new WebRegion { Name = System.Text.Encoding.UTF8.GetBytes("Gate") };
+        gate.Points.AddRange(Square.Select(p => new PointXYZ { X = p.x, Y = p.y, Z = p.z }));
+        using RegionsPeer other = Holding(new WebRegions { Regions = { gate } });
         Start();
         Assert.Empty(Generator.ElectronicFenceSystem);
 
@@ -261,11 +268,10 @@ public class FenceTests : IDisposable
         Start();
         Click("AddFence");
         Draw(Square);
-        // The server's list has no fences: none is left to edit.
-        Generator.ReceivedEFInfo.Clear();
-        Generator.GenerateEFByNet();
-        Scene.Frames(1);
-        Assert.Empty(Generator.ElectronicFenceSystem);
+        // The web source moves to a server whose list has no fences: none is left to edit.
+        using RegionsPeer empty = Holding(new WebRegions());
+        Scene.Type(GlobalRef.Instance.ZalvitixPortInputField, empty.Port.ToString());
+        Assert.True(Scene.Until(() => Generator.ElectronicFenceSystem.Count == 0, 3));
         Assert.Null(Generator.CurrentEditingEFS);
         Assert.Equal("Create New Region!", Generator.UI_ReNameElectronicFence.text);
 
