@@ -1736,6 +1736,7 @@ public class DirectorCuts : MonoBehaviour
                             SelectedPathManagers[i].pegasusManager.m_nextPegasus = SelectedPathManagers[j].pegasusManager;
                             Debug.Log(
                                 $"Link success, {SelectedPathManagers[i].PathManagerFatherObject.name} will play: {SelectedPathManagers[j].PathManagerFatherObject.name}");
+                            break;
                         }
                     }
                 }
