@@ -741,6 +741,8 @@ namespace lordalio
                        "파일 헤더 정보 수량 불일치",
                        "pcdファイルエラー", "ファイルヘッダー情報の数が一致しません",
                        true);
+                    // Such a header is reported with no frames: its lists cannot be indexed together.
+                    return fileMessage;
                 }
 
                 // Index 0 of SIZE, TYPE and COUNT is the keyword, so the arrays are shifted by
