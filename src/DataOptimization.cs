@@ -16,11 +16,11 @@ public class DataOptimization : MonoBehaviour
     private int[,] ground_point_idxs = new int[96, 1200];
 
     private List<int> scanLines;
-    private List<int> scanIndeies;
+    private List<int> scanIndices;
 
     int idx;
     float x, y, z;
-    int scanline, scanindex, pattern, idx0, idx1;
+    int scanline, scanindex, stride, idx0, idx1;
     Vector3 pt, pt0, pt1;
     double z_diff0, z_diff1, z_diff01, z_max_diff;
     Vector3 centroid;
@@ -54,17 +54,17 @@ public class DataOptimization : MonoBehaviour
     }
 
     // Filter points from the ground
-    public void Optimization(float[] points, int[] extra, int ppc)
+    public void Optimization(float[] points, int[] extra, int pointCount)
     {
-        cloud = new List<Vector3>(ppc);
-        groundCloud = new List<Vector3>(ppc);
-        scanLines = new List<int>(ppc);
-        scanIndeies = new List<int>(ppc);
+        cloud = new List<Vector3>(pointCount);
+        groundCloud = new List<Vector3>(pointCount);
+        scanLines = new List<int>(pointCount);
+        scanIndices = new List<int>(pointCount);
 
-        for (int i = 0; i < ppc; i++)
+        for (int i = 0; i < pointCount; i++)
         {
             // Each point takes 4 floats in points and 4 ints in extra; point i starts at i*4, so
-            // ppc must not exceed a quarter of either array's length.
+            // pointCount must not exceed a quarter of either array's length.
             idx = i * 4;
             x = points[idx + 0];
             // Y is negated on the way in, so a ground point below the sensor has y <= 0, which the
@@ -78,7 +78,7 @@ public class DataOptimization : MonoBehaviour
             scanline = extra[idx + 1];
             scanindex = extra[idx + 2];
             scanLines.Add(scanline);
-            scanIndeies.Add(scanindex);
+            scanIndices.Add(scanindex);
         }
 
         // Stage 1: Identify Ground Plane
@@ -102,7 +102,7 @@ public class DataOptimization : MonoBehaviour
         for (int i = 1; i < cloud.Count; i++)   // skip 0
         {
             scanline = scanLines[i];
-            scanindex = scanIndeies[i];
+            scanindex = scanIndices[i];
             // Points outside the 96x1200 grid are dropped rather than indexed out of range.
             if (scanline >= 96 || scanindex >= 1200) { continue; }
             point_idxs[scanline, scanindex] = i;
@@ -117,8 +117,8 @@ public class DataOptimization : MonoBehaviour
             {
                 // Integer division makes the stride 11 for lines 1-9, 10 for 11-19, and so on down
                 // to 6 for 51-59.
-                pattern = ((10 - (i / 10)) + 1);
-                if (j % pattern != 0 || point_idxs[i, j] == 0) { continue; }
+                stride = ((10 - (i / 10)) + 1);
+                if (j % stride != 0 || point_idxs[i, j] == 0) { continue; }
 
                 idx0 = point_idxs[i - 1, j];
                 idx1 = point_idxs[i + 1, j];
@@ -327,9 +327,9 @@ public class DataOptimization : MonoBehaviour
                 pt0 = cloud[idx0];
                 pt1 = cloud[idx1];
 
-                curr_z_radius = get_pt_z_radius(currPoint, scanIndeies[pointIndex]);
-                z_radius0 = get_pt_z_radius(pt0, scanIndeies[idx0]);
-                z_radius1 = get_pt_z_radius(pt1, scanIndeies[idx1]);
+                curr_z_radius = get_pt_z_radius(currPoint, scanIndices[pointIndex]);
+                z_radius0 = get_pt_z_radius(pt0, scanIndices[idx0]);
+                z_radius1 = get_pt_z_radius(pt1, scanIndices[idx1]);
                 z_diff0 = Math.Abs(curr_z_radius - z_radius0);
                 z_diff1 = Math.Abs(curr_z_radius - z_radius1);
                 z_diff01 = Math.Abs(z_radius0 - z_radius1);
@@ -347,11 +347,11 @@ public class DataOptimization : MonoBehaviour
                     refPt = cloud[refIndex];
 
                     // set the threshold based on the scan index different
-                    threshold_y = threshold_x * Math.Abs(scanIndeies[pointIndex] - scanIndeies[refIndex]);
+                    threshold_y = threshold_x * Math.Abs(scanIndices[pointIndex] - scanIndices[refIndex]);
                     // The height tolerance grows 0.05 per index of separation with a floor of 0.1;
                     // 5 indices apart gives 0.25.
                     threshold_y = threshold_y < 0.1 ? 0.1 : threshold_y;
-                    ref_z_radius = get_pt_z_radius(refPt, scanIndeies[refIndex]);
+                    ref_z_radius = get_pt_z_radius(refPt, scanIndices[refIndex]);
                     if (Math.Abs(ref_z_radius - curr_z_radius) > threshold_z) { continue; }
                     if (Math.Abs(refPt.x - currPoint.x) > threshold_x) { continue; }
                     if (Math.Abs(refPt.y - currPoint.y) > threshold_y) { continue; }
