@@ -149,12 +149,12 @@ public class Recorder : MonoBehaviour
     /// <summary>
     /// 获取录制视频名
     /// </summary>
-    public void UI_SetFileName(TMP_InputField IF)
+    public void UI_SetFileName(TMP_InputField inputField)
     {
         // An empty input falls back to a timestamped name, for example RecordVideo_20240131154502.
-        if (!string.IsNullOrEmpty(IF.text))
+        if (!string.IsNullOrEmpty(inputField.text))
         {
-            videoName = IF.text;
+            videoName = inputField.text;
         }
         else
         {
