@@ -126,9 +126,9 @@ public class OpenAIClient : MonoBehaviour
             };
             // The whole ContextList is serialized, so the prompt argument is not used directly;
             // PostMsg has already appended it.
-            string Data = JsonUtility.ToJson(data).Trim();
+            string json = JsonUtility.ToJson(data).Trim();
             //主要就是两步
-            var bodyRaw = System.Text.Encoding.UTF8.GetBytes(Data); // 设置内容格式
+            var bodyRaw = System.Text.Encoding.UTF8.GetBytes(json); // 设置内容格式
             request.uploadHandler = new UploadHandlerRaw(bodyRaw);
             request.downloadHandler = new DownloadHandlerBuffer();
             request.SetRequestHeader("Content-Type", "application/json");
