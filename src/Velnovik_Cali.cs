@@ -46,7 +46,7 @@ public class Velnovik_Cali : MonoBehaviour
     Mat rvec_;
     Mat tvec_;
 
-    Point3[] tempPoint3;
+    Point3[] pointBuffer;
 
     private void Awake()
     {
@@ -54,12 +54,11 @@ public class Velnovik_Cali : MonoBehaviour
     }
     void Start()
     {
-        tempPoint3 = new Point3[327675];
+        pointBuffer = new Point3[327675];
 
-        for (int i = 0; i < tempPoint3.Length; i++)
+        for (int i = 0; i < pointBuffer.Length; i++)
         {
-            Point3 p = new Point3();
-            tempPoint3[i] = p;
+            pointBuffer[i] = new Point3();
         }
 
         cameraMatrixMat = new Mat(3, 3, CvType.CV_64FC1);
@@ -96,19 +95,19 @@ public class Velnovik_Cali : MonoBehaviour
 
     public Vector2[] ChangeV3ToV2(Vector3[] posArr)
     {
-        if (posArr.Length > tempPoint3.Length)
+        if (posArr.Length > pointBuffer.Length)
         {
-            System.Array.Resize(ref tempPoint3, posArr.Length);
+            System.Array.Resize(ref pointBuffer, posArr.Length);
         }
         for (int i = 0; i < posArr.Length; i++)
         {
-            tempPoint3[i] ??= new Point3();
-            tempPoint3[i].x = posArr[i].y * 1000;
-            tempPoint3[i].y = posArr[i].x * 1000;
-            tempPoint3[i].z = posArr[i].z * 1000;
+            pointBuffer[i] ??= new Point3();
+            pointBuffer[i].x = posArr[i].y * 1000;
+            pointBuffer[i].y = posArr[i].x * 1000;
+            pointBuffer[i].z = posArr[i].z * 1000;
         }
 
-        MatOfPoint3f point3f = new MatOfPoint3f(tempPoint3[..posArr.Length]);
+        MatOfPoint3f point3f = new MatOfPoint3f(pointBuffer[..posArr.Length]);
 
         MatOfPoint2f point2f = new MatOfPoint2f();
 
@@ -118,15 +117,15 @@ public class Velnovik_Cali : MonoBehaviour
 
 
 
-        Point[] tempPointArr = point2f.toArray();
+        Point[] projectedPoints = point2f.toArray();
         point3f.Dispose();
         point2f.Dispose();
-        Vector2[] v2Pos = new Vector2[tempPointArr.Length];
+        Vector2[] v2Pos = new Vector2[projectedPoints.Length];
 
         for (int i = 0; i < v2Pos.Length; i++)
         {
-            v2Pos[i].x = (float)tempPointArr[i].x;
-            v2Pos[i].y = (float)tempPointArr[i].y;
+            v2Pos[i].x = (float)projectedPoints[i].x;
+            v2Pos[i].y = (float)projectedPoints[i].y;
 
             if (i % 10000 == 0)
             {
