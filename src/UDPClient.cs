@@ -147,10 +147,10 @@ public class UDPClient : MonoBehaviour
     private int datapacketSize;
     private int SleepTime = 33;
     private int lowQueueCounter = 0;
-    private int tempNum;
-    private int iNumber;
-    private int target_idx_0;
-    private int msgIdx;
+    private int frameCount;
+    private int framePointCount;
+    private int extraPointCount;
+    private int extraIndex;
     private int channel;
 
 
@@ -162,7 +162,7 @@ public class UDPClient : MonoBehaviour
     private ConverterByteFloat c1;
     private ConverterByteFloat c;
     private float x, y, z, r;
-    private float Target;
+    private float dueTime;
     [HideInInspector]
     public int recordstate;//0未启用 1执行 2结束
 
@@ -483,39 +483,39 @@ public class UDPClient : MonoBehaviour
     {
         return 0;
     }
-    byte[] data_Callback = new byte[65535];
+    byte[] rawPacket = new byte[65535];
 
     private void In_BeltarixDataPacketCallback(int lidar_handle, IntPtr context, IntPtr pData)
     {
         LidarMessage LM = GetLidarMessageFromHandle(lidar_handle);
         if (ifPause == false && LM != null)
         {
-            byte[] responseBytes = byteArrayPool.Rent();
+            byte[] xyzPacket = byteArrayPool.Rent();
 
-            Marshal.Copy(pData, data_Callback, 0, 70);
-            if (Draverix.Utils.Instance.Beltarix_BitConvertToUint16(data_Callback, 0) == 0x176A)
+            Marshal.Copy(pData, rawPacket, 0, 70);
+            if (Draverix.Utils.Instance.Beltarix_BitConvertToUint16(rawPacket, 0) == 0x176A)
             {
-                datapacketSize = (int)Draverix.Utils.Instance.Beltarix_BitConvertToUint32(data_Callback, 10);
-                if (datapacketSize < 70 || datapacketSize > data_Callback.Length)
+                datapacketSize = (int)Draverix.Utils.Instance.Beltarix_BitConvertToUint32(rawPacket, 10);
+                if (datapacketSize < 70 || datapacketSize > rawPacket.Length)
                 {
-                    byteArrayPool.Return(responseBytes);
+                    byteArrayPool.Return(xyzPacket);
                     Debug.LogWarning("Invalid packet size: " + datapacketSize);
                     return;
                 }
                 DataMonitor.Instance.Overall_FrameReceived += datapacketSize;
-                Marshal.Copy(pData, data_Callback, 0, datapacketSize);
+                Marshal.Copy(pData, rawPacket, 0, datapacketSize);
 
                 if(useAverageFramePointPos)
                 {
-                    Buffer.BlockCopy(data_Callback, 0, responseBytes, 0, datapacketSize);
+                    Buffer.BlockCopy(rawPacket, 0, xyzPacket, 0, datapacketSize);
                 }
                 else if (!LM.HaveTable)
                 {
-                    beltarix_lidar_convert_to_xyz_pointcloud(data_Callback, responseBytes, responseBytes.Length, false);
+                    beltarix_lidar_convert_to_xyz_pointcloud(rawPacket, xyzPacket, xyzPacket.Length, false);
                 }
                 else
                 {
-                    beltarix_lidar_convert_to_xyz_pointcloud2(data_Callback, responseBytes, responseBytes.Length, false, LM.AngleHV_Table);
+                    beltarix_lidar_convert_to_xyz_pointcloud2(rawPacket, xyzPacket, xyzPacket.Length, false, LM.AngleHV_Table);
                 }
                 
 
@@ -523,7 +523,7 @@ public class UDPClient : MonoBehaviour
                 {
                     if (LM.PointBytesArrayQueue.Count < 10000)
                     {
-                        LM.PointBytesArrayQueue.Enqueue(responseBytes);
+                        LM.PointBytesArrayQueue.Enqueue(xyzPacket);
 
                        
                         if (LM.PointBytesArrayQueue.Count > 200)
@@ -561,7 +561,7 @@ public class UDPClient : MonoBehaviour
                     }
                     else
                     {
-                        byteArrayPool.Return(responseBytes);
+                        byteArrayPool.Return(xyzPacket);
                         Debug.LogError("Maybe process jam, over 10000 packet!");
                     }
                 }
@@ -580,7 +580,7 @@ public class UDPClient : MonoBehaviour
 
                             if (LM.BeltarixItemType_Record == -1)
                             {
-                                LM.BeltarixItemType_Record = data_Callback[38];
+                                LM.BeltarixItemType_Record = rawPacket[38];
                                 if(LM.BeltarixItemType_Record == 13 || LM.BeltarixItemType_Record == 16)
                                 {
                                     beltarix_lidar_get_anglehv_table(LM.Handel_id, LM.AngleHV_Table);
@@ -592,14 +592,14 @@ public class UDPClient : MonoBehaviour
                             {
                                 break;
                             }
-                            RecordDataToLocalFile(data_Callback, 0, datapacketSize, "beltarix_pc");
+                            RecordDataToLocalFile(rawPacket, 0, datapacketSize, "beltarix_pc");
                             break;
                         case RecordType.beltarix_pc_xyz:
 
 
                             if (LM.BeltarixItemType_Record == -1)
                             {
-                                LM.BeltarixItemType_Record = responseBytes[38];
+                                LM.BeltarixItemType_Record = xyzPacket[38];
                             }
                             if (
                                 LM.BeltarixItemType_Record == 0x06 ||
@@ -611,16 +611,16 @@ public class UDPClient : MonoBehaviour
                                 LM.BeltarixItemType_Record == 0x0D
                                 )//XYZ-PCD
                             {
-                                datapacketSize = (int)Draverix.Utils.Instance.Beltarix_BitConvertToUint32(responseBytes, 10);
-                                RecordDataToLocalFile(responseBytes, 0, datapacketSize, "beltarix_pc_xyz");
+                                datapacketSize = (int)Draverix.Utils.Instance.Beltarix_BitConvertToUint32(xyzPacket, 10);
+                                RecordDataToLocalFile(xyzPacket, 0, datapacketSize, "beltarix_pc_xyz");
                             }
                             if (LM.BeltarixItemType_Record == 0x04)
                             {
-                                Array.Copy(BitConverter.GetBytes(Draverix.Utils.Instance.Beltarix_BitConvertToUint16(responseBytes, 10) - 16), 0, responseBytes, 10, 4);
-                                RecordDataToLocalFile(responseBytes, 0, 54, "beltarix_pc_xyz");
-                                int ring_num = responseBytes[41] << 0x10 | responseBytes[0x28] << 0x08 | responseBytes[39];
-                                int points_per_ring = Draverix.Utils.Instance.Beltarix_BitConvertToUint16(responseBytes, 42);
-                                RecordDataToLocalFile(responseBytes, 70, points_per_ring * ring_num, "beltarix_pc_xyz");
+                                Array.Copy(BitConverter.GetBytes(Draverix.Utils.Instance.Beltarix_BitConvertToUint16(xyzPacket, 10) - 16), 0, xyzPacket, 10, 4);
+                                RecordDataToLocalFile(xyzPacket, 0, 54, "beltarix_pc_xyz");
+                                int itemCount = xyzPacket[41] << 0x10 | xyzPacket[40] << 0x08 | xyzPacket[39];
+                                int itemSize = Draverix.Utils.Instance.Beltarix_BitConvertToUint16(xyzPacket, 42);
+                                RecordDataToLocalFile(xyzPacket, 70, itemSize * itemCount, "beltarix_pc_xyz");
                             }
 
                             break;
@@ -748,7 +748,7 @@ public class UDPClient : MonoBehaviour
     }
     private IEnumerator PlayPointCloud(LidarMessage LM)
     {
-        tempNum = 0;
+        frameCount = 0;
 
         while (true)
         {
@@ -758,9 +758,9 @@ public class UDPClient : MonoBehaviour
             {
                 if (Global.Instance.ColorMode == 4 && !CamViewConfig.Instance.UseCamDelay && LM.delayedDataQueue.Count > 0)
                 {
-                    Target = LM.delayedDataQueue.Peek();
+                    dueTime = LM.delayedDataQueue.Peek();
 
-                    if (Time.time < Target)
+                    if (Time.time < dueTime)
                     {
                         yield return null;
                         continue;
@@ -775,30 +775,30 @@ public class UDPClient : MonoBehaviour
                 LM.message0 = LM.XyzrQueue.Dequeue();
                 if (LM.item.item_number > 0)
                 {
-                    beltarix_point_pcd[] A = LM.item.pcd_cpoints;
+                    beltarix_point_pcd[] points = LM.item.pcd_cpoints;
                     Parallel.For(0, LM.item.item_number, (i) =>
                     {
-                        LM.pa.byteAttributeDic["facet"][i] = A[i].facet;
-                        LM.pa.intAttributeDic["intensity"][i] = A[i].intensity;
-                        LM.pa.intAttributeDic["is_2nd_return"][i] = A[i].is_2nd_return;
+                        LM.pa.byteAttributeDic["facet"][i] = points[i].facet;
+                        LM.pa.intAttributeDic["intensity"][i] = points[i].intensity;
+                        LM.pa.intAttributeDic["is_2nd_return"][i] = points[i].is_2nd_return;
                     });
                     
                     DataMonitor.Instance.Frequency_DynamicData++;
                     DataMonitor.Instance.Frequency_GeneralData++;
-                    tempNum++;
-                    iNumber = (int)LM.item.item_number;
-                    target_idx_0 = 0;
+                    frameCount++;
+                    framePointCount = (int)LM.item.item_number;
+                    extraPointCount = 0;
 
                     
-                    for (int i = 0; i < iNumber; i++) {
-                        msgIdx = target_idx_0 * 4;
-                        target_idx_0++;
+                    for (int i = 0; i < framePointCount; i++) {
+                        extraIndex = extraPointCount * 4;
+                        extraPointCount++;
 
                         LM.reflectance_POINTs[i] = LM.item.pcd_cpoints[i].refl;
-                        LM.extra[msgIdx] = LM.item.pcd_cpoints[i].channel;
-                        LM.extra[msgIdx + 1] = LM.item.pcd_cpoints[i].scan_id;
-                        LM.extra[msgIdx + 2] = LM.item.pcd_cpoints[i].scan_idx;
-                        LM.extra[msgIdx + 3] = LM.item.pcd_cpoints[i].roi;
+                        LM.extra[extraIndex] = LM.item.pcd_cpoints[i].channel;
+                        LM.extra[extraIndex + 1] = LM.item.pcd_cpoints[i].scan_id;
+                        LM.extra[extraIndex + 2] = LM.item.pcd_cpoints[i].scan_idx;
+                        LM.extra[extraIndex + 3] = LM.item.pcd_cpoints[i].roi;
 
                     }
                     MultiLiDARStateSwitch(2);
@@ -809,12 +809,12 @@ public class UDPClient : MonoBehaviour
                     }
 
 
-                    if (target_idx_0 > 0)
+                    if (extraPointCount > 0)
                     {
                         
                         //for循环结束
                         LM.pa.timestamp = LM.item.ts_us_start;
-                        PointCloud.Instance.LoadMeshFromWSWithTopic(LM.message0, (int)iNumber * 16, LM.extra, (int)target_idx_0 * 4, LM.LidarTopic, 0, (int)LM.item.frame_id, LM.reflectance_POINTs, true,LM.pa,MultiLiDARCount);
+                        PointCloud.Instance.LoadMeshFromWSWithTopic(LM.message0, framePointCount * 16, LM.extra, extraPointCount * 4, LM.LidarTopic, 0, (int)LM.item.frame_id, LM.reflectance_POINTs, true,LM.pa,MultiLiDARCount);
                     }
                 }
 
