@@ -901,11 +901,11 @@ public class UDPClient : MonoBehaviour
 
     private void ParseData(LidarMessage LM = null)
     {
-        byte[] resultBytes;
+        byte[] packet;
         uint frame_id = 0;
 
-        uint offset;
-        int size;
+        uint itemCount;
+        int itemSize;
         uint pointCount = 0;
 
         beltarix_point_pcd[] pcd_cpoints = new beltarix_point_pcd[SysConfig.Instance.MAXPOINTS];
@@ -923,22 +923,22 @@ public class UDPClient : MonoBehaviour
 
             while (LM.PointBytesArrayQueue.Count > 0)
             {
-                if (!LM.PointBytesArrayQueue.TryDequeue(out resultBytes))
+                if (!LM.PointBytesArrayQueue.TryDequeue(out packet))
                 {
                     Debug.LogWarning("Failed to dequeue from PointBytesArrayQueue.");
                     return;
                 }
 
 
-                if (Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, 0) == 0x176A)
+                if (Utils.Instance.Beltarix_BitConvertToUint16(packet, 0) == 0x176A)
                 {
-                    LM.major_version = resultBytes[2];
+                    LM.major_version = packet[2];
 
-                    LM.LidarType = resultBytes[15];
+                    LM.LidarType = packet[15];
 
-                    LM.BeltarixItemType = resultBytes[38];
+                    LM.BeltarixItemType = packet[38];
 
-                    frame_id = (uint)Utils.Instance.Beltarix_BitConvertToUint64(resultBytes, 26);
+                    frame_id = (uint)Utils.Instance.Beltarix_BitConvertToUint64(packet, 26);
                     if (frame_id != curFrame.frame_id && curFrame.frame_id != 0)
                     {
                         
@@ -965,7 +965,7 @@ public class UDPClient : MonoBehaviour
                         curFrame = new beltarix_cframe_pcd();
                         pointCount = 0;
                         point_bytes_offset = 0;
-                        refMode = (resultBytes[48] & 0x02) == 0x02 ? BeltarixReflectanceMode.BELTARIX_REFLECTANCE_MODE_REFLECTIVITY : BeltarixReflectanceMode.BELTARIX_REFLECTANCE_MODE_BELTARIX_GRAY;
+                        refMode = (packet[48] & 0x02) == 0x02 ? BeltarixReflectanceMode.BELTARIX_REFLECTANCE_MODE_REFLECTIVITY : BeltarixReflectanceMode.BELTARIX_REFLECTANCE_MODE_BELTARIX_GRAY;
                     }
 
                     //BELTARIX2数据格式
@@ -973,12 +973,12 @@ public class UDPClient : MonoBehaviour
 
 
                     beltarix_point_pcd newPoint = new beltarix_point_pcd();
-                    offset = (uint)resultBytes[41] << 0x10 | (uint)resultBytes[40] << 0x8 | resultBytes[39];
-                    size = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, 42);
-                    byte is2ndBaseFlag = (byte)(resultBytes[49] >> 7 & 0x01);
-                    curFrame.ts_us_start = BitConverter.ToDouble(resultBytes, 16);
-                    curFrame.frame_id = (uint)Utils.Instance.Beltarix_BitConvertToUint64(resultBytes, 26);
-                    curFrame.size += Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, 10);
+                    itemCount = (uint)packet[41] << 0x10 | (uint)packet[40] << 0x8 | packet[39];
+                    itemSize = Utils.Instance.Beltarix_BitConvertToUint16(packet, 42);
+                    byte is2ndBaseFlag = (byte)(packet[49] >> 7 & 0x01);
+                    curFrame.ts_us_start = BitConverter.ToDouble(packet, 16);
+                    curFrame.frame_id = (uint)Utils.Instance.Beltarix_BitConvertToUint64(packet, 26);
+                    curFrame.size += Utils.Instance.Beltarix_BitConvertToUint16(packet, 10);
                     int binaryOffset = 0x46;
                     uint timestamp;
                     switch (LM.BeltarixItemType)
@@ -988,30 +988,30 @@ public class UDPClient : MonoBehaviour
                         case 0x0A:
                         case 0x0C:
                         case 0x0F:
-                            for (int i = 0; i < offset; i++)
+                            for (int i = 0; i < itemCount; i++)
                             {
-                                if (pointCount >= pcd_cpoints.Length || point_bytes_offset + 16 > point_bytes.Length || binaryOffset < 0 || binaryOffset + 40 > resultBytes.Length)
+                                if (pointCount >= pcd_cpoints.Length || point_bytes_offset + 16 > point_bytes.Length || binaryOffset < 0 || binaryOffset + 40 > packet.Length)
                                 {
                                     break;
                                 }
                                 newPoint = new beltarix_point_pcd();
-                                // 将resultBytes的16字节数据逐字节写入point_bytes中
-                                Buffer.BlockCopy(resultBytes, binaryOffset, point_bytes, point_bytes_offset, 16);
+                                // 将packet的16字节数据逐字节写入point_bytes中
+                                Buffer.BlockCopy(packet, binaryOffset, point_bytes, point_bytes_offset, 16);
 
                                 // 更新偏移量
                                 point_bytes_offset += 16;
 
-                                timestamp = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 16);
+                                timestamp = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 16);
 
-                                newPoint.scan_id = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 18);
-                                newPoint.scan_idx = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 20);
-                                newPoint.refl = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 30);
-                                newPoint.intensity = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 32);
-                                newPoint.facet = resultBytes[binaryOffset + 34];
-                                newPoint.channel = resultBytes[binaryOffset + 35];
-                                newPoint.roi = resultBytes[binaryOffset + 37];
-                                newPoint.is_2nd_return = resultBytes[binaryOffset + 38];
-                                newPoint.multi_return = resultBytes[binaryOffset + 39];
+                                newPoint.scan_id = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 18);
+                                newPoint.scan_idx = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 20);
+                                newPoint.refl = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 30);
+                                newPoint.intensity = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 32);
+                                newPoint.facet = packet[binaryOffset + 34];
+                                newPoint.channel = packet[binaryOffset + 35];
+                                newPoint.roi = packet[binaryOffset + 37];
+                                newPoint.is_2nd_return = packet[binaryOffset + 38];
+                                newPoint.multi_return = packet[binaryOffset + 39];
 
                                 //使用subindex  修正
                                 newPoint.ts_us_start = curFrame.ts_us_start / 1000000 + ((double)timestamp / 100000);
@@ -1019,62 +1019,62 @@ public class UDPClient : MonoBehaviour
                                 newPoint.frame_id = curFrame.frame_id;
                                 pcd_cpoints[pointCount] = newPoint;
                                 pointCount++;
-                                binaryOffset += size;
+                                binaryOffset += itemSize;
                             }
                             break;
 
                         case 0x04:
-                            for (int i = 0; i < offset; i++)
+                            for (int i = 0; i < itemCount; i++)
                             {
-                                if (pointCount >= pcd_cpoints.Length || point_bytes_offset + 16 > point_bytes.Length || binaryOffset < 0 || binaryOffset + 26 > resultBytes.Length)
+                                if (pointCount >= pcd_cpoints.Length || point_bytes_offset + 16 > point_bytes.Length || binaryOffset < 0 || binaryOffset + 26 > packet.Length)
                                 {
                                     break;
                                 }
                                 newPoint = new beltarix_point_pcd();
-                                // 将resultBytes的16字节数据逐字节写入point_bytes中
-                                Buffer.BlockCopy(resultBytes, binaryOffset, point_bytes, point_bytes_offset, 16);
+                                // 将packet的16字节数据逐字节写入point_bytes中
+                                Buffer.BlockCopy(packet, binaryOffset, point_bytes, point_bytes_offset, 16);
 
                                 // 更新偏移量
                                 point_bytes_offset += 16;
 
-                                timestamp = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 16);
+                                timestamp = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 16);
 
-                                ushort YTemp = (ushort)(resultBytes[binaryOffset + 18] | (resultBytes[binaryOffset + 19] << 8));
-                                newPoint.scan_id = (ushort)(YTemp & (ushort)0x01FF);
-                                newPoint.roi = (byte)(YTemp >> 9 & 0x03);
-                                newPoint.facet = (byte)(YTemp >> 11 & 0x07);
-                                newPoint.multi_return = (byte)(resultBytes[binaryOffset + 19] >> 0x06 & 0x01);
+                                ushort scanWord = (ushort)(packet[binaryOffset + 18] | (packet[binaryOffset + 19] << 8));
+                                newPoint.scan_id = (ushort)(scanWord & 0x01FF);
+                                newPoint.roi = (byte)(scanWord >> 9 & 0x03);
+                                newPoint.facet = (byte)(scanWord >> 11 & 0x07);
+                                newPoint.multi_return = (byte)(packet[binaryOffset + 19] >> 0x06 & 0x01);
 
-                                uint tempYZW = resultBytes[binaryOffset + 20] | (uint)resultBytes[binaryOffset + 21] << 8 | (resultBytes[binaryOffset + 22] | (uint)resultBytes[binaryOffset + 23] << 8) << 16;
-                                newPoint.is_2nd_return = (byte)(tempYZW & 0x01);
-                                newPoint.scan_idx = (ushort)(tempYZW >> 1 & 0x3FFF);
+                                uint pointWord = packet[binaryOffset + 20] | (uint)packet[binaryOffset + 21] << 8 | (packet[binaryOffset + 22] | (uint)packet[binaryOffset + 23] << 8) << 16;
+                                newPoint.is_2nd_return = (byte)(pointWord & 0x01);
+                                newPoint.scan_idx = (ushort)(pointWord >> 1 & 0x3FFF);
                                 if (refMode == BeltarixReflectanceMode.BELTARIX_REFLECTANCE_MODE_REFLECTIVITY)
                                 {
-                                    newPoint.refl = (ushort)(tempYZW >> 15 & 0x01FF);
+                                    newPoint.refl = (ushort)(pointWord >> 15 & 0x01FF);
                                 }
                                 else
                                 {
-                                    newPoint.intensity = (ushort)(tempYZW >> 15 & 0x01FF);
+                                    newPoint.intensity = (ushort)(pointWord >> 15 & 0x01FF);
                                 }
 
                                 newPoint.ts_us_start = curFrame.ts_us_start / 1000000 + ((double)timestamp / 100000);
 
-                                newPoint.type = (byte)(tempYZW >> 24 & 0x03);
-                                newPoint.elongation = (byte)(tempYZW >> 26 & 0x0F);
-                                newPoint.channel = (byte)((tempYZW >> 30 & 0x03) + 4 * is2ndBaseFlag);
+                                newPoint.type = (byte)(pointWord >> 24 & 0x03);
+                                newPoint.elongation = (byte)(pointWord >> 26 & 0x0F);
+                                newPoint.channel = (byte)((pointWord >> 30 & 0x03) + 4 * is2ndBaseFlag);
 
-                                newPoint.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 24);
+                                newPoint.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 24);
                                 newPoint.frame_id = curFrame.frame_id;
                                 pcd_cpoints[pointCount] = newPoint;
                                 pointCount++;
 
-                                binaryOffset += size;
+                                binaryOffset += itemSize;
                             }
                             break;
                     }
                 }
 
-                byteArrayPool.Return(resultBytes);
+                byteArrayPool.Return(packet);
             }
 
         }
