@@ -174,7 +174,7 @@ public class UDPClient : MonoBehaviour
     {
         Instance = this;
         recordDataMaxTimes = 1;
-        GeneraDelegate();
+        GenerateDelegates();
         lidarAMsg = new LidarMessage("203.0.113.10", "8010", 101, "lidar1");
 
     }
@@ -190,7 +190,7 @@ public class UDPClient : MonoBehaviour
         }
     }
 
-    void GeneraDelegate()
+    void GenerateDelegates()
     {
         messageCallback = new BeltarixMessageCallback(In_MessageCallback);
         dataCallback = new BeltarixDataPacketCallback(In_BeltarixDataPacketCallback);
@@ -223,8 +223,7 @@ public class UDPClient : MonoBehaviour
         try
         {
 
-            IntPtr tempSDKVersionIntPtr = beltarix_api_version();
-            SysConfig.Instance.SDK = Marshal.PtrToStringAnsi(tempSDKVersionIntPtr);
+            SysConfig.Instance.SDK = Marshal.PtrToStringAnsi(beltarix_api_version());
             SysConfig.Instance.RewriteConfig();
             if (GlobalRef.Instance.DevelopmentInfo.descriptionText.Contains("UnknownSDK"))
             {
@@ -343,9 +342,9 @@ public class UDPClient : MonoBehaviour
 
 
             // 将文件名中的/替换为-，并规范格式
-            string rightTime = DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss");
+            string timestamp = DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss");
 
-            LogFilePath = Path.Combine(folderPath, rightTime + "log.txt");
+            LogFilePath = Path.Combine(folderPath, timestamp + "log.txt");
 
             sw_log = new System.IO.StreamWriter(LogFilePath, true);
 
@@ -1196,16 +1195,16 @@ public class UDPClient : MonoBehaviour
     public void InstallTcpDump()
     {
         string arguments = "";
-        string ctx = Path.Combine(Application.streamingAssetsPath, "tcpdump/tcpdump_4.9.3-0ubuntu0.18.04.3_amd64.deb");
+        string packagePath = Path.Combine(Application.streamingAssetsPath, "tcpdump/tcpdump_4.9.3-0ubuntu0.18.04.3_amd64.deb");
 
 
-        arguments = "-c \"sudo -S dpkg -i '" + ctx + "'\"";
+        arguments = "-c \"sudo -S dpkg -i '" + packagePath + "'\"";
         Debug.Log("-----------00000000000-----------------");
         Debug.Log(CreateProcess(arguments, Global.Instance.UserPW).Item2 + "-----------2222--------------");
         Global.Instance.Notifications("注意", "即将安装TcpDump,请重启MetaView", "Attention", "Please install TcpDump,and restart metaview to use", "주의", "TcpDump를 설치할 예정입니다. MetaView를 재시작하세요.", "注意", "TcpDumpをインストールします。MetaViewを再起動してください。");
     }
 
-    Tuple<string, string> CreateProcess(string args = null, string command = null)
+    Tuple<string, string> CreateProcess(string args = null, string input = null)
     {
         // Create a new process to execute the command
         Process process = new Process();
@@ -1219,15 +1218,15 @@ public class UDPClient : MonoBehaviour
 
         process.Start();
 
-        process.StandardInput.WriteLine(command);
+        process.StandardInput.WriteLine(input);
         process.StandardInput.Close();
 
-        string line = process.StandardOutput.ReadToEnd();
-        string result = process.StandardError.ReadToEnd();
+        string output = process.StandardOutput.ReadToEnd();
+        string error = process.StandardError.ReadToEnd();
 
         process.WaitForExit();
 
-        return Tuple.Create(line, result);
+        return Tuple.Create(output, error);
     }
 
     private LidarMessage GetLidarMessageFromHandle(int lidar_handle)
