@@ -1254,14 +1254,14 @@ public class UDPClient : MonoBehaviour
 
 
     #region UI
-    public void UI_UpdateLiDARMessage(TMP_InputField IF)
+    public void UI_UpdateLiDARMessage(TMP_InputField inputField)
     {
 
-        switch (IF.name)
+        switch (inputField.name)
         {
             case "IPInputFieldA":
                 {
-                    string lidarIP = UI_IsValidIP(IF.text);
+                    string lidarIP = UI_IsValidIP(inputField.text);
                     if (lidarIP != "invalid")
                     {
                         lidarAMsg.LidarIP = lidarIP;
@@ -1274,7 +1274,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "PortInputFieldA":
                 {
-                    string lidarPort = UI_IsValidPort(IF.text);
+                    string lidarPort = UI_IsValidPort(inputField.text);
                     if (lidarPort != "invalid")
                     {
                         lidarAMsg.LidarPort = lidarPort;
@@ -1286,7 +1286,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "IPInputFieldB":
                 {
-                    string lidarIP = UI_IsValidIP(IF.text);
+                    string lidarIP = UI_IsValidIP(inputField.text);
                     if (lidarIP != "invalid")
                     {
                         lidarBMsg.LidarIP = lidarIP;
@@ -1298,7 +1298,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "PortInputFieldB":
                 {
-                    string lidarPort = UI_IsValidPort(IF.text);
+                    string lidarPort = UI_IsValidPort(inputField.text);
                     if (lidarPort != "invalid")
                     {
                         lidarBMsg.LidarPort = lidarPort;
@@ -1310,7 +1310,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "IPInputFieldC":
                 {
-                    string lidarIP = UI_IsValidIP(IF.text);
+                    string lidarIP = UI_IsValidIP(inputField.text);
                     if (lidarIP != "invalid")
                     {
                         lidarCMsg.LidarIP = lidarIP;
@@ -1322,7 +1322,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "PortInputFieldC":
                 {
-                    string lidarPort = UI_IsValidPort(IF.text);
+                    string lidarPort = UI_IsValidPort(inputField.text);
                     if (lidarPort != "invalid")
                     {
                         lidarCMsg.LidarPort = lidarPort;
@@ -1334,7 +1334,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "IPInputFieldD":
                 {
-                    string lidarIP = UI_IsValidIP(IF.text);
+                    string lidarIP = UI_IsValidIP(inputField.text);
                     if (lidarIP != "invalid")
                     {
                         lidarDMsg.LidarIP = lidarIP;
@@ -1346,7 +1346,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "PortInputFieldD":
                 {
-                    string lidarPort = UI_IsValidPort(IF.text);
+                    string lidarPort = UI_IsValidPort(inputField.text);
                     if (lidarPort != "invalid")
                     {
                         lidarDMsg.LidarPort = lidarPort;
@@ -1363,10 +1363,10 @@ public class UDPClient : MonoBehaviour
 
 
     }
-    public void UI_InitializeLiDARMessage(GameObject Blocker)
+    public void UI_InitializeLiDARMessage(GameObject blocker)
     {
 
-        switch (Blocker.name)
+        switch (blocker.name)
         {
             case "LiDARBBlockButton":
                 if (lidarBMsg == null)
@@ -1416,63 +1416,63 @@ public class UDPClient : MonoBehaviour
                 break;
 
         }
-        Blocker.SetActive(false);
+        blocker.SetActive(false);
     }
-    public void UI_ConnectExtraLiDAR(SwitchManager SM)
+    public void UI_ConnectExtraLiDAR(SwitchManager switchManager)
     {
-        switch (SM.gameObject.name)
+        switch (switchManager.gameObject.name)
         {
             case "NetSwitchA":
                 lidarAMsg.LidarIP = GlobalRef.Instance.LiDARIP_A.text;
                 lidarAMsg.LidarPort = GlobalRef.Instance.LiDARPort_A.text;
                 EnConnectBeltarixLidarOpenLive(lidarAMsg);
-                GlobalRef.Instance.LiDARIP_A.readOnly = true; ;
-                GlobalRef.Instance.LiDARPort_A.readOnly = true; ;
+                GlobalRef.Instance.LiDARIP_A.readOnly = true;
+                GlobalRef.Instance.LiDARPort_A.readOnly = true;
                 break;
             case "NetSwitchB":
                 EnConnectBeltarixLidarOpenLive(lidarBMsg);
-                GlobalRef.Instance.LiDARIP_B.readOnly = true; ;
-                GlobalRef.Instance.LiDARPort_B.readOnly = true; ;
+                GlobalRef.Instance.LiDARIP_B.readOnly = true;
+                GlobalRef.Instance.LiDARPort_B.readOnly = true;
                 break;
             case "NetSwitchC":
                 EnConnectBeltarixLidarOpenLive(lidarCMsg);
-                GlobalRef.Instance.LiDARIP_C.readOnly = true; ;
-                GlobalRef.Instance.LiDARPort_C.readOnly = true; ;
+                GlobalRef.Instance.LiDARIP_C.readOnly = true;
+                GlobalRef.Instance.LiDARPort_C.readOnly = true;
                 break;
             case "NetSwitchD":
                 EnConnectBeltarixLidarOpenLive(lidarDMsg);
-                GlobalRef.Instance.LiDARIP_D.readOnly = true; ;
-                GlobalRef.Instance.LiDARPort_D.readOnly = true; ;
+                GlobalRef.Instance.LiDARIP_D.readOnly = true;
+                GlobalRef.Instance.LiDARPort_D.readOnly = true;
                 break;
         }
         MultiLiDARCount++;
         GlobalRef.Instance.SingleNetBlock1.SetActive(true);
         GlobalRef.Instance.SingleNetBlock2.SetActive(true);
-        SM.transform.parent.parent.parent.GetComponent<CanvasGroup>().DOFade(1, 0.3f);
+        switchManager.transform.parent.parent.parent.GetComponent<CanvasGroup>().DOFade(1, 0.3f);
     }
-    public void UI_DisconnectExtraLiDAR(SwitchManager SM)
+    public void UI_DisconnectExtraLiDAR(SwitchManager switchManager)
     {
-        switch (SM.gameObject.name)
+        switch (switchManager.gameObject.name)
         {
             case "NetSwitchA":
                 DisConnectLidarOpenLive(lidarAMsg);
-                GlobalRef.Instance.LiDARIP_A.readOnly = false; ;
-                GlobalRef.Instance.LiDARPort_A.readOnly = false; ;
+                GlobalRef.Instance.LiDARIP_A.readOnly = false;
+                GlobalRef.Instance.LiDARPort_A.readOnly = false;
                 break;
             case "NetSwitchB":
                 DisConnectLidarOpenLive(lidarBMsg);
-                GlobalRef.Instance.LiDARIP_B.readOnly = false; ;
-                GlobalRef.Instance.LiDARPort_B.readOnly = false; ;
+                GlobalRef.Instance.LiDARIP_B.readOnly = false;
+                GlobalRef.Instance.LiDARPort_B.readOnly = false;
                 break;
             case "NetSwitchC":
                 DisConnectLidarOpenLive(lidarCMsg);
-                GlobalRef.Instance.LiDARIP_C.readOnly = false; ;
-                GlobalRef.Instance.LiDARPort_C.readOnly = false; ;
+                GlobalRef.Instance.LiDARIP_C.readOnly = false;
+                GlobalRef.Instance.LiDARPort_C.readOnly = false;
                 break;
             case "NetSwitchD":
                 DisConnectLidarOpenLive(lidarDMsg);
-                GlobalRef.Instance.LiDARIP_D.readOnly = false; ;
-                GlobalRef.Instance.LiDARPort_D.readOnly = false; ;
+                GlobalRef.Instance.LiDARIP_D.readOnly = false;
+                GlobalRef.Instance.LiDARPort_D.readOnly = false;
                 break;
         }
         MultiLiDARCount--;
@@ -1481,27 +1481,27 @@ public class UDPClient : MonoBehaviour
             GlobalRef.Instance.SingleNetBlock1.SetActive(false);
             GlobalRef.Instance.SingleNetBlock2.SetActive(false);
         }
-        SM.transform.parent.parent.parent.GetComponent<CanvasGroup>().DOFade(0.5f, 0.3f);
+        switchManager.transform.parent.parent.parent.GetComponent<CanvasGroup>().DOFade(0.5f, 0.3f);
 
     }
-    private string UI_IsValidIP(string CheckIP)
+    private string UI_IsValidIP(string ip)
     {
         IPAddress address;
-        if (IPAddress.TryParse(CheckIP, out address))
+        if (IPAddress.TryParse(ip, out address))
         {
-            return CheckIP;
+            return ip;
         }
         else
         {
             return "invalid";
         }
     }
-    private string UI_IsValidPort(string CheckPort)
+    private string UI_IsValidPort(string portText)
     {
         int port;
-        if (int.TryParse(CheckPort, out port) && port >= 0 && port <= 65535)
+        if (int.TryParse(portText, out port) && port >= 0 && port <= 65535)
         {
-            return CheckPort;
+            return portText;
         }
         else
         {
@@ -1533,39 +1533,39 @@ public class UDPClient : MonoBehaviour
                 break;
         }
     }
-    public void UI_SetLiDARID(TMP_InputField IF)
+    public void UI_SetLiDARID(TMP_InputField inputField)
     {
-        switch (IF.name)
+        switch (inputField.name)
         {
             case "LiDARATopic":
-                lidarAMsg.LidarTopic = int.Parse(IF.text);
+                lidarAMsg.LidarTopic = int.Parse(inputField.text);
                 break;
             case "LiDARBTopic":
-                lidarBMsg.LidarTopic = int.Parse(IF.text);
+                lidarBMsg.LidarTopic = int.Parse(inputField.text);
                 break;
             case "LiDARCTopic":
-                lidarCMsg.LidarTopic = int.Parse(IF.text);
+                lidarCMsg.LidarTopic = int.Parse(inputField.text);
                 break;
             case "LiDARDTopic":
-                lidarDMsg.LidarTopic = int.Parse(IF.text);
+                lidarDMsg.LidarTopic = int.Parse(inputField.text);
                 break;
         }
     }
-    public void UI_SetLiDARLimit(TMP_InputField IF)
+    public void UI_SetLiDARLimit(TMP_InputField inputField)
     {
-        switch (IF.name)
+        switch (inputField.name)
         {
             case "LiDARALimit":
-                lidarAMsg.pa.upperLimit = int.Parse(IF.text);
+                lidarAMsg.pa.upperLimit = int.Parse(inputField.text);
                 break;
             case "LiDARBLimit":
-                lidarBMsg.pa.upperLimit = int.Parse(IF.text);
+                lidarBMsg.pa.upperLimit = int.Parse(inputField.text);
                 break;
             case "LiDARCLimit":
-                lidarCMsg.pa.upperLimit = int.Parse(IF.text);
+                lidarCMsg.pa.upperLimit = int.Parse(inputField.text);
                 break;
             case "LiDARDLimit":
-                lidarDMsg.pa.upperLimit = int.Parse(IF.text);
+                lidarDMsg.pa.upperLimit = int.Parse(inputField.text);
                 break;
         }
     }
