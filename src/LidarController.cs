@@ -241,9 +241,9 @@ public class LidarController : MonoBehaviour
         // gives "abc".
         if (String.IsNullOrWhiteSpace(LidarRecord_FileName))//If there is no manually defined name, then the default returned file name is used.
         {
-            var m_Split1 = response.Headers["content-disposition"][0].Split('=');
-            var m_Split2 = m_Split1[1].Split('.');
-            LidarRecord_FileName = Path.GetFileName(m_Split2[0].Replace(@"""", ""));
+            var dispositionParts = response.Headers["content-disposition"][0].Split('=');
+            var nameParts = dispositionParts[1].Split('.');
+            LidarRecord_FileName = Path.GetFileName(nameParts[0].Replace(@"""", ""));
             GetCompletePath();
             Debug.Log("Use default name: " + LidarRecord_FileName);
         }
@@ -265,19 +265,19 @@ public class LidarController : MonoBehaviour
         // appended. An existing file with the same name is therefore replaced.
         if (DataRecordLength == 0)
         {
-            using (var bw = new FileStream(LidarRecord_CompleteFolderPath, FileMode.Create, FileAccess.Write))
+            using (var file = new FileStream(LidarRecord_CompleteFolderPath, FileMode.Create, FileAccess.Write))
             {
-                bw.Write(dataFragment, 0, dataFragmentLength);
-                bw.Close();
+                file.Write(dataFragment, 0, dataFragmentLength);
+                file.Close();
                 Debug.Log("Create mode ,length: " + dataFragmentLength.ToString());
             }
         }
         else
         {
-            using (var bw = new FileStream(LidarRecord_CompleteFolderPath, FileMode.Append, FileAccess.Write))
+            using (var file = new FileStream(LidarRecord_CompleteFolderPath, FileMode.Append, FileAccess.Write))
             {
-                bw.Write(dataFragment, 0, dataFragmentLength);
-                bw.Close();
+                file.Write(dataFragment, 0, dataFragmentLength);
+                file.Close();
                 Debug.Log("Append mode ,length: " + dataFragmentLength.ToString());
             }
         }
@@ -517,32 +517,32 @@ public class LidarController : MonoBehaviour
         // does not set the flag: a flag left set would swallow the user's next choice.
         if(!UpdateUIOnly)
         {
-            string Temp = "None";
+            string modeName = "None";
             switch (WorkMode)
             {
                 case 0:
-                    Temp = "None";
+                    modeName = "None";
                     break;
                 case 1:
-                    Temp = "Sleep";
+                    modeName = "Sleep";
                     break;
                 case 2:
-                    Temp = "Standby";
+                    modeName = "Standby";
                     break;
                 case 3:
-                    Temp = "Normal";
+                    modeName = "Normal";
                     break;
                 case 4:
-                    Temp = "ShortRange";
+                    modeName = "ShortRange";
                     break;
                 case 5:
-                    Temp = "Calibration";
+                    modeName = "Calibration";
                     break;
                 case 6:
-                    Temp = "Protection";
+                    modeName = "Protection";
                     break;
                 case 7:
-                    Temp = "Quiet";
+                    modeName = "Quiet";
                     break;
             }
 
@@ -558,10 +558,10 @@ public class LidarController : MonoBehaviour
                     request = new HTTPRequest(new Uri("http://" + URI + "/command/?set_mode=" + WorkMode.ToString()));
                     request.Send();
 
-                    Global.Instance.Notifications("雷达配置", "工作模式已调整为" + Temp,
-                        "Lidar", "Work mode changed to " + Temp,
-                        "레이더 구성", "작업 모드가 " + Temp + "로 조정되었습니다",
-                        "レーダー設定", "作業モードが" + Temp + "に調整されました", true);
+                    Global.Instance.Notifications("雷达配置", "工作模式已调整为" + modeName,
+                        "Lidar", "Work mode changed to " + modeName,
+                        "레이더 구성", "작업 모드가 " + modeName + "로 조정되었습니다",
+                        "レーダー設定", "作業モードが" + modeName + "に調整されました", true);
                 }
                 else
                 {
@@ -587,17 +587,17 @@ public class LidarController : MonoBehaviour
     {
         if(!UpdateUIOnly)
         {
-            string Temp = "None";
+            string modeName = "None";
             switch (ReflectanceMode)
             {
                 case 0:
-                    Temp = "None";
+                    modeName = "None";
                     break;
                 case 1:
-                    Temp = "Intensity";
+                    modeName = "Intensity";
                     break;
                 case 2:
-                    Temp = "Reflectivity";
+                    modeName = "Reflectivity";
                     break;
             }
 
@@ -611,10 +611,10 @@ public class LidarController : MonoBehaviour
                     Debug.Log("http://" + URI + "/command/?set_reflectance_mode=" + ReflectanceMode.ToString());
                     request.Send();
 
-                    Global.Instance.Notifications("雷达配置", "反射模式已调整为" + Temp,
-                        "Lidar", "Reflectance changed to " + Temp,
-                        "레이더 구성","반사 모드가 " + Temp + "로 조정되었습니다",
-                        "レーダー設定","反射モードが" + Temp + "に調整されました", true);
+                    Global.Instance.Notifications("雷达配置", "反射模式已调整为" + modeName,
+                        "Lidar", "Reflectance changed to " + modeName,
+                        "레이더 구성","반사 모드가 " + modeName + "로 조정되었습니다",
+                        "レーダー設定","反射モードが" + modeName + "に調整されました", true);
                 }
                 else
                 {
@@ -640,20 +640,20 @@ public class LidarController : MonoBehaviour
     {
         if(!UpdateUIOnly)
         {
-            string Temp = "None";
+            string modeName = "None";
             switch (ReturnMode)
             {
                 case 0:
-                    Temp = "None";
+                    modeName = "None";
                     break;
                 case 1:
-                    Temp = "Single";
+                    modeName = "Single";
                     break;
                 case 2:
-                    Temp = "Strongest";
+                    modeName = "Strongest";
                     break;
                 case 3:
-                    Temp = "Strongest & Furthest";
+                    modeName = "Strongest & Furthest";
                     break;
             }
 
@@ -666,10 +666,10 @@ public class LidarController : MonoBehaviour
                     request = new HTTPRequest(new Uri("http://" + URI + "/command/?set_return_mode=" + ReturnMode.ToString()));
                     request.Send();
 
-                    Global.Instance.Notifications("雷达配置", "返回模式已调整为" + Temp,
-                        "Lidar", "Change ReturnMode to " + Temp,
-                        "레이더 구성","반환 모드가 " + Temp + "로 조정되었습니다",
-                        "レーダー設定","戻りモードが" + Temp + "に調整されました", true);
+                    Global.Instance.Notifications("雷达配置", "返回模式已调整为" + modeName,
+                        "Lidar", "Change ReturnMode to " + modeName,
+                        "레이더 구성","반환 모드가 " + modeName + "로 조정되었습니다",
+                        "レーダー設定","戻りモードが" + modeName + "に調整されました", true);
                 }
                 else
                 {
@@ -1309,8 +1309,7 @@ public class LidarController : MonoBehaviour
                 // example, 2:30:05 pm on a given day gives "yyyyMMdd143005_metaview".
                 if (String.IsNullOrWhiteSpace(FileNameIPF.text)||FileNameIPF.text == "{DateTime_metaview}")
                 {
-                    string m_DateTime = System.DateTime.Now.ToString("yyyyMMddHHmmss");
-                    LidarRecord_FileName = m_DateTime + "_metaview";
+                    LidarRecord_FileName = System.DateTime.Now.ToString("yyyyMMddHHmmss") + "_metaview";
                 }
 
                 if (LidarRecord_FileExtension == "pcap")
@@ -1377,9 +1376,9 @@ public class LidarController : MonoBehaviour
     /// Each fragment re-arms a one-second timer. InRecording turns false once no data has arrived
     /// for that second.
     /// </summary>
-    void UpdateFileRecordState(int Length)
+    void UpdateFileRecordState(int length)
     {
-        DataRecordLength += Length;
+        DataRecordLength += length;
         FileRecordState.text = (DataRecordLength / sizeMB).ToString() + " MB";
         RecordFinishTimer = 1f;
         InRecording = true;
