@@ -34,7 +34,7 @@ public class LidarController : MonoBehaviour
     bool UpdateUIOnly = false;
     private int RecordMode = 1;//0-Manual,1-SDK
     private CURL SelectedCURL = CURL.get_usage;
-    private CURL ResponsedCURL = CURL.get_usage;
+    private CURL RespondedCURL = CURL.get_usage;
     public GameObject ConnectionFirst;
 
     // Singleton
@@ -221,7 +221,7 @@ public class LidarController : MonoBehaviour
         if (response != null)
         {
             getLidarReturnMsg.text = response.DataAsText;
-            ResponsedCURL = SelectedCURL;
+            RespondedCURL = SelectedCURL;
             ReturnInfoPanel.WindowIn();
             Debug.Log("Lidar response : " + response.DataAsText);
         }
@@ -292,7 +292,7 @@ public class LidarController : MonoBehaviour
     //ButtonInput Quick Keyboard Key
     void Update()
     {
-        SetROIByQucikKey();
+        SetROIByQuickKey();
         FinishRecordingEvent();
     }
 
@@ -762,18 +762,18 @@ public class LidarController : MonoBehaviour
     /// aims the ROI at it. The point's coordinates are treated as sensor-frame x, y, z with z
     /// pointing forward.
     /// </summary>
-    private void SetROIByQucikKey()
+    private void SetROIByQuickKey()
     {
         if (Input.GetKey(KeyCode.R) && Input.GetMouseButtonDown(0))
         {
-            Camera main = Camera.main;
-            Vector3 f = MeshesManager.Instance.GetFirstPointsInRect(main, Input.mousePosition + new Vector3(-5f, 5f, 0f), Input.mousePosition + new Vector3(5f, -5f, 0f));
+            Camera mainCamera = Camera.main;
+            Vector3 point = MeshesManager.Instance.GetFirstPointsInRect(mainCamera, Input.mousePosition + new Vector3(-5f, 5f, 0f), Input.mousePosition + new Vector3(5f, -5f, 0f));
             // The horizontal angle is measured from the z axis toward x. For example, a point at
             // (1, 0, 1) gives 45 degrees.
-            H_Angle= Mathf.Atan2(f.x,f.z) * Mathf.Rad2Deg;
+            H_Angle= Mathf.Atan2(point.x,point.z) * Mathf.Rad2Deg;
             // The elevation is measured above the x/z plane. For example, a point at (0, 1, 1)
             // gives 45 degrees.
-            V_Angle = Mathf.Atan2(f.y, new Vector2(f.x,f.z).magnitude) * Mathf.Rad2Deg;
+            V_Angle = Mathf.Atan2(point.y, new Vector2(point.x,point.z).magnitude) * Mathf.Rad2Deg;
             DragROICenter(false);
             DragHAngleSlider(false);
             DragVAngleSlider(false);
@@ -1189,11 +1189,11 @@ public class LidarController : MonoBehaviour
         // The clamped value is also passed to the UDP recorder as its limit.
         udpClient.recordDataMaxTimes = RecordUnit;
     }
-    public void SetFileName(TMP_InputField FileNameIPF)
+    public void SetFileName(TMP_InputField fileNameField)
     {
-        if (!String.IsNullOrWhiteSpace(FileNameIPF.text))
+        if (!String.IsNullOrWhiteSpace(fileNameField.text))
         {
-            LidarRecord_FileName = FileNameIPF.text;
+            LidarRecord_FileName = fileNameField.text;
             Global.Instance.Notifications("雷达录制", "文件名修改为" + LidarRecord_FileName,
                 "Lidar record", "File name has been changed to " + LidarRecord_FileName,
                 "레이더 녹화", "파일명이 " + LidarRecord_FileName + "로 변경되었습니다.",
@@ -1201,7 +1201,7 @@ public class LidarController : MonoBehaviour
         }
         else
         {
-            LidarRecord_FileName = FileNameIPF.text = "";
+            LidarRecord_FileName = fileNameField.text = "";
             Global.Instance.Notifications("雷达录制", "文件名将使用默认名称",
                 "Lidar record", "Filename will use default name",
                 "레이더 녹화", "파일명은 기본 이름을 사용합니다.",
@@ -1211,8 +1211,7 @@ public class LidarController : MonoBehaviour
 
     void SetUnitDescription(UnitDescriptions UnitDescription)
     {
-        MultiLanguage.PresetLanguage mP = MultiLanguage.Instance.CurrentLanguage;
-        switch (mP)
+        switch (MultiLanguage.Instance.CurrentLanguage)
         {
             case MultiLanguage.PresetLanguage.Chinese://中文
                 switch (UnitDescription)
@@ -1616,9 +1615,9 @@ public class LidarController : MonoBehaviour
     {
         // The selected item's name must match a CURL member, ignoring case. If it does not, the
         // previous SelectedCURL is kept.
-        if(Enum.TryParse(LiDARCURLDropDown.dropdownItems[LiDARCURLDropDown.selectedItemIndex].itemName, true, out CURL CURLCommand))
+        if(Enum.TryParse(LiDARCURLDropDown.dropdownItems[LiDARCURLDropDown.selectedItemIndex].itemName, true, out CURL command))
         {
-            SelectedCURL = CURLCommand;
+            SelectedCURL = command;
         }
 
         bool isChinese = MultiLanguage.Instance.CurrentLanguage == MultiLanguage.PresetLanguage.Chinese;
@@ -1896,26 +1895,26 @@ public class LidarController : MonoBehaviour
         FWNameObject.SetActive(!UseParameter);
     }
     /// <summary>
-    /// If only ParTip is given, it is used both as the hint and as the default value. If Par is
-    /// also given, Par is the default value. With no hint, the tool block is shown.
+    /// If only hint is given, it is used both as the hint and as the default value. If
+    /// defaultValue is also given, it is the default value. With no hint, the tool block is shown.
     /// firmware_update, member 0, always clears both fields.
     /// </summary>
-    private void SwitchSupportToolBlock(string ParTip = "", string Par = "")
+    private void SwitchSupportToolBlock(string hint = "", string defaultValue = "")
     {
-        if ((int)SelectedCURL != 0)
+        if (SelectedCURL != CURL.firmware_update)
         {
-            bool hasParTip = !string.IsNullOrEmpty(ParTip);
+            bool hasHint = !string.IsNullOrEmpty(hint);
 
-            ToolBlockObject.SetActive(!hasParTip);
+            ToolBlockObject.SetActive(!hasHint);
 
-            if (string.IsNullOrEmpty(Par))
+            if (string.IsNullOrEmpty(defaultValue))
             {
-                ParameterTips.text = Parameter.text = ParTip;
+                ParameterTips.text = Parameter.text = hint;
             }
             else
             {
-                ParameterTips.text = ParTip;
-                Parameter.text = Par;
+                ParameterTips.text = hint;
+                Parameter.text = defaultValue;
             }
         }
         else
@@ -1962,8 +1961,8 @@ public class LidarController : MonoBehaviour
 
             if (SourceLiDARPort.text.Contains("/"))
             {
-                string[] tPort = SourceLiDARPort.text.Split('/');
-                SourceLiDARPort.text = tPort[0];
+                string[] portParts = SourceLiDARPort.text.Split('/');
+                SourceLiDARPort.text = portParts[0];
             }
         }
     }
@@ -2017,7 +2016,7 @@ public class LidarController : MonoBehaviour
         {
             // The response is saved to the working directory as "CURL_<command>.txt" and
             // overwrites any earlier file with the same name.
-            CurlResponseAddress = Path.Combine(Environment.CurrentDirectory, "CURL_" + ResponsedCURL.ToString() + ".txt");
+            CurlResponseAddress = Path.Combine(Environment.CurrentDirectory, "CURL_" + RespondedCURL.ToString() + ".txt");
             FileStream fs = new FileStream(CurlResponseAddress, FileMode.Create);
             StreamWriter sw = new StreamWriter(fs, Encoding.Default);
             sw.Write(getLidarReturnMsg.text);
@@ -2065,17 +2064,17 @@ public class LidarController : MonoBehaviour
     void OnUploadProgress(HTTPRequest originalRequest, long uploaded, long length)
     {
         // For example, 512 of 2048 bytes gives 25.00%.
-        float x = (float)uploaded / (float)length * 100.0f;
-        Debug.Log("文件上传进度: " + x.ToString("F2") + "%");
+        float percent = (float)uploaded / length * 100.0f;
+        Debug.Log("文件上传进度: " + percent.ToString("F2") + "%");
     }
 
     void OnUploadFinished(HTTPRequest req, HTTPResponse resp)
     {
         if (resp.IsSuccess)
         {
-            foreach (var kpl in resp.Headers)
+            foreach (var header in resp.Headers)
             {
-                Debug.Log(string.Format("{0}: {1}", kpl.Key, kpl.Value));
+                Debug.Log(string.Format("{0}: {1}", header.Key, header.Value));
             }
         }
         else
@@ -2099,9 +2098,9 @@ public class LidarController : MonoBehaviour
 
 
     //Color
-    public void StandaloneReflectanceCheck(string URI)
+    public void StandaloneReflectanceCheck(string address)
     {
-        request = new HTTPRequest(new Uri("http://" + URI + "/command/?get_reflectance_mode"), onReflectanceRequestFinished);
+        request = new HTTPRequest(new Uri("http://" + address + "/command/?get_reflectance_mode"), onReflectanceRequestFinished);
         request.Send();
         Debug.Log("Start CheckLidarReflectance");
     }
@@ -2118,16 +2117,16 @@ public class LidarController : MonoBehaviour
             {
                 string responseKeyValue = response.DataAsText;
 
-                int ReflectanceMode = (int)Convert.ToDecimal(responseKeyValue);
+                int reflectanceMode = (int)Convert.ToDecimal(responseKeyValue);
                 // Reflectivity mode (2) forces render mode 0, and intensity mode (1) forces render
                 // mode 1. Nothing changes when the renderer already matches the device's mode.
-                if (RenderModeSelector.index == 1 && ReflectanceMode == 2)//reflectivity only lock intensity mode
+                if (RenderModeSelector.index == 1 && reflectanceMode == 2)//reflectivity only lock intensity mode
                 {
                     RenderModeSelector.index = 0;
                     RenderModeSelector.UpdateUI();
                     Global.Instance.Color_ChangeRenderMode(0);
                 }
-                else if (RenderModeSelector.index == 0 && ReflectanceMode == 1)
+                else if (RenderModeSelector.index == 0 && reflectanceMode == 1)
                 {
                     RenderModeSelector.index = 1;
                     RenderModeSelector.UpdateUI();
