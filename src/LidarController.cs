@@ -68,7 +68,7 @@ public class LidarController : MonoBehaviour
     public TMP_InputField FileNameIPF;
     public TextMeshProUGUI FileRecordState;
     private string LidarRecord_CompletePath;
-    private string LidarRecord_CompleteFolderPath;
+    private string LidarRecord_WritePath;
     private string LidarRecord_FilePath;
     private string LidarRecord_FileName;
     private string LidarRecord_FileExtension;
@@ -252,12 +252,12 @@ public class LidarController : MonoBehaviour
         // by "pcd" in the path that gets written.
         if (LidarRecord_CompletePath.Contains("pcd_binary"))
         {
-            LidarRecord_CompleteFolderPath = LidarRecord_CompletePath.Replace("pcd_binary", "pcd");
+            LidarRecord_WritePath = LidarRecord_CompletePath.Replace("pcd_binary", "pcd");
             LidarRecord_CompletePath = LidarRecord_CompletePath.Replace("pcd_binary", "pcd");
         }
         else
         {
-            LidarRecord_CompleteFolderPath = LidarRecord_CompletePath;
+            LidarRecord_WritePath = LidarRecord_CompletePath;
         }
 
 
@@ -265,7 +265,7 @@ public class LidarController : MonoBehaviour
         // appended. An existing file with the same name is therefore replaced.
         if (DataRecordLength == 0)
         {
-            using (var file = new FileStream(LidarRecord_CompleteFolderPath, FileMode.Create, FileAccess.Write))
+            using (var file = new FileStream(LidarRecord_WritePath, FileMode.Create, FileAccess.Write))
             {
                 file.Write(dataFragment, 0, dataFragmentLength);
                 file.Close();
@@ -274,7 +274,7 @@ public class LidarController : MonoBehaviour
         }
         else
         {
-            using (var file = new FileStream(LidarRecord_CompleteFolderPath, FileMode.Append, FileAccess.Write))
+            using (var file = new FileStream(LidarRecord_WritePath, FileMode.Append, FileAccess.Write))
             {
                 file.Write(dataFragment, 0, dataFragmentLength);
                 file.Close();
@@ -1263,13 +1263,13 @@ public class LidarController : MonoBehaviour
     }
     /// <summary>
     /// This builds "&lt;folder&gt;/&lt;name&gt;.&lt;ext&gt;". For example, Desktop, "scan" and
-    /// "pcd" give ".../Desktop/scan.pcd". LidarRecord_CompleteFolderPath is reset to the folder
-    /// here, but OnDataDownloaded overwrites it with the file path.
+    /// "pcd" give ".../Desktop/scan.pcd". LidarRecord_WritePath is reset to the folder here, but
+    /// OnDataDownloaded overwrites it with the file path.
     /// </summary>
     void GetCompletePath()
     {
         LidarRecord_CompletePath = LidarRecord_FilePath + "/" + LidarRecord_FileName + "." + LidarRecord_FileExtension;
-        LidarRecord_CompleteFolderPath = LidarRecord_FilePath;
+        LidarRecord_WritePath = LidarRecord_FilePath;
     }
     //功能区按钮可开始录制
     public void StartRecordingData()
