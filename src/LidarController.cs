@@ -34,7 +34,7 @@ public class LidarController : MonoBehaviour
     bool UpdateUIOnly = false;
     private int RecordMode = 1;//0-Manual,1-SDK
     private CURL SelectedCURL = CURL.get_usage;
-    private CURL ResponsedCURL = CURL.get_usage;
+    private CURL RespondedCURL = CURL.get_usage;
     public GameObject ConnectionFirst;
 
     // Singleton
@@ -68,7 +68,7 @@ public class LidarController : MonoBehaviour
     public TMP_InputField FileNameIPF;
     public TextMeshProUGUI FileRecordState;
     private string LidarRecord_CompletePath;
-    private string LidarRecord_CompleteFolderPath;
+    private string LidarRecord_WritePath;
     private string LidarRecord_FilePath;
     private string LidarRecord_FileName;
     private string LidarRecord_FileExtension;
@@ -221,7 +221,7 @@ public class LidarController : MonoBehaviour
         if (response != null)
         {
             getLidarReturnMsg.text = response.DataAsText;
-            ResponsedCURL = SelectedCURL;
+            RespondedCURL = SelectedCURL;
             ReturnInfoPanel.WindowIn();
             Debug.Log("Lidar response : " + response.DataAsText);
         }
@@ -241,9 +241,9 @@ public class LidarController : MonoBehaviour
         // gives "abc".
         if (String.IsNullOrWhiteSpace(LidarRecord_FileName))//If there is no manually defined name, then the default returned file name is used.
         {
-            var m_Split1 = response.Headers["content-disposition"][0].Split('=');
-            var m_Split2 = m_Split1[1].Split('.');
-            LidarRecord_FileName = Path.GetFileName(m_Split2[0].Replace(@"""", ""));
+            var dispositionParts = response.Headers["content-disposition"][0].Split('=');
+            var nameParts = dispositionParts[1].Split('.');
+            LidarRecord_FileName = Path.GetFileName(nameParts[0].Replace(@"""", ""));
             GetCompletePath();
             Debug.Log("Use default name: " + LidarRecord_FileName);
         }
@@ -252,12 +252,12 @@ public class LidarController : MonoBehaviour
         // by "pcd" in the path that gets written.
         if (LidarRecord_CompletePath.Contains("pcd_binary"))
         {
-            LidarRecord_CompleteFolderPath = LidarRecord_CompletePath.Replace("pcd_binary", "pcd");
+            LidarRecord_WritePath = LidarRecord_CompletePath.Replace("pcd_binary", "pcd");
             LidarRecord_CompletePath = LidarRecord_CompletePath.Replace("pcd_binary", "pcd");
         }
         else
         {
-            LidarRecord_CompleteFolderPath = LidarRecord_CompletePath;
+            LidarRecord_WritePath = LidarRecord_CompletePath;
         }
 
 
@@ -265,19 +265,19 @@ public class LidarController : MonoBehaviour
         // appended. An existing file with the same name is therefore replaced.
         if (DataRecordLength == 0)
         {
-            using (var bw = new FileStream(LidarRecord_CompleteFolderPath, FileMode.Create, FileAccess.Write))
+            using (var file = new FileStream(LidarRecord_WritePath, FileMode.Create, FileAccess.Write))
             {
-                bw.Write(dataFragment, 0, dataFragmentLength);
-                bw.Close();
+                file.Write(dataFragment, 0, dataFragmentLength);
+                file.Close();
                 Debug.Log("Create mode ,length: " + dataFragmentLength.ToString());
             }
         }
         else
         {
-            using (var bw = new FileStream(LidarRecord_CompleteFolderPath, FileMode.Append, FileAccess.Write))
+            using (var file = new FileStream(LidarRecord_WritePath, FileMode.Append, FileAccess.Write))
             {
-                bw.Write(dataFragment, 0, dataFragmentLength);
-                bw.Close();
+                file.Write(dataFragment, 0, dataFragmentLength);
+                file.Close();
                 Debug.Log("Append mode ,length: " + dataFragmentLength.ToString());
             }
         }
@@ -292,7 +292,7 @@ public class LidarController : MonoBehaviour
     //ButtonInput Quick Keyboard Key
     void Update()
     {
-        SetROIByQucikKey();
+        SetROIByQuickKey();
         FinishRecordingEvent();
     }
 
@@ -517,32 +517,32 @@ public class LidarController : MonoBehaviour
         // does not set the flag: a flag left set would swallow the user's next choice.
         if(!UpdateUIOnly)
         {
-            string Temp = "None";
+            string modeName = "None";
             switch (WorkMode)
             {
                 case 0:
-                    Temp = "None";
+                    modeName = "None";
                     break;
                 case 1:
-                    Temp = "Sleep";
+                    modeName = "Sleep";
                     break;
                 case 2:
-                    Temp = "Standby";
+                    modeName = "Standby";
                     break;
                 case 3:
-                    Temp = "Normal";
+                    modeName = "Normal";
                     break;
                 case 4:
-                    Temp = "ShortRange";
+                    modeName = "ShortRange";
                     break;
                 case 5:
-                    Temp = "Calibration";
+                    modeName = "Calibration";
                     break;
                 case 6:
-                    Temp = "Protection";
+                    modeName = "Protection";
                     break;
                 case 7:
-                    Temp = "Quiet";
+                    modeName = "Quiet";
                     break;
             }
 
@@ -558,10 +558,10 @@ public class LidarController : MonoBehaviour
                     request = new HTTPRequest(new Uri("http://" + URI + "/command/?set_mode=" + WorkMode.ToString()));
                     request.Send();
 
-                    Global.Instance.Notifications("雷达配置", "工作模式已调整为" + Temp,
-                        "Lidar", "Work mode changed to " + Temp,
-                        "레이더 구성", "작업 모드가 " + Temp + "로 조정되었습니다",
-                        "レーダー設定", "作業モードが" + Temp + "に調整されました", true);
+                    Global.Instance.Notifications("雷达配置", "工作模式已调整为" + modeName,
+                        "Lidar", "Work mode changed to " + modeName,
+                        "레이더 구성", "작업 모드가 " + modeName + "로 조정되었습니다",
+                        "レーダー設定", "作業モードが" + modeName + "に調整されました", true);
                 }
                 else
                 {
@@ -587,17 +587,17 @@ public class LidarController : MonoBehaviour
     {
         if(!UpdateUIOnly)
         {
-            string Temp = "None";
+            string modeName = "None";
             switch (ReflectanceMode)
             {
                 case 0:
-                    Temp = "None";
+                    modeName = "None";
                     break;
                 case 1:
-                    Temp = "Intensity";
+                    modeName = "Intensity";
                     break;
                 case 2:
-                    Temp = "Reflectivity";
+                    modeName = "Reflectivity";
                     break;
             }
 
@@ -611,10 +611,10 @@ public class LidarController : MonoBehaviour
                     Debug.Log("http://" + URI + "/command/?set_reflectance_mode=" + ReflectanceMode.ToString());
                     request.Send();
 
-                    Global.Instance.Notifications("雷达配置", "反射模式已调整为" + Temp,
-                        "Lidar", "Reflectance changed to " + Temp,
-                        "레이더 구성","반사 모드가 " + Temp + "로 조정되었습니다",
-                        "レーダー設定","反射モードが" + Temp + "に調整されました", true);
+                    Global.Instance.Notifications("雷达配置", "反射模式已调整为" + modeName,
+                        "Lidar", "Reflectance changed to " + modeName,
+                        "레이더 구성","반사 모드가 " + modeName + "로 조정되었습니다",
+                        "レーダー設定","反射モードが" + modeName + "に調整されました", true);
                 }
                 else
                 {
@@ -640,20 +640,20 @@ public class LidarController : MonoBehaviour
     {
         if(!UpdateUIOnly)
         {
-            string Temp = "None";
+            string modeName = "None";
             switch (ReturnMode)
             {
                 case 0:
-                    Temp = "None";
+                    modeName = "None";
                     break;
                 case 1:
-                    Temp = "Single";
+                    modeName = "Single";
                     break;
                 case 2:
-                    Temp = "Strongest";
+                    modeName = "Strongest";
                     break;
                 case 3:
-                    Temp = "Strongest & Furthest";
+                    modeName = "Strongest & Furthest";
                     break;
             }
 
@@ -666,10 +666,10 @@ public class LidarController : MonoBehaviour
                     request = new HTTPRequest(new Uri("http://" + URI + "/command/?set_return_mode=" + ReturnMode.ToString()));
                     request.Send();
 
-                    Global.Instance.Notifications("雷达配置", "返回模式已调整为" + Temp,
-                        "Lidar", "Change ReturnMode to " + Temp,
-                        "레이더 구성","반환 모드가 " + Temp + "로 조정되었습니다",
-                        "レーダー設定","戻りモードが" + Temp + "に調整されました", true);
+                    Global.Instance.Notifications("雷达配置", "返回模式已调整为" + modeName,
+                        "Lidar", "Change ReturnMode to " + modeName,
+                        "레이더 구성","반환 모드가 " + modeName + "로 조정되었습니다",
+                        "レーダー設定","戻りモードが" + modeName + "に調整されました", true);
                 }
                 else
                 {
@@ -762,18 +762,18 @@ public class LidarController : MonoBehaviour
     /// aims the ROI at it. The point's coordinates are treated as sensor-frame x, y, z with z
     /// pointing forward.
     /// </summary>
-    private void SetROIByQucikKey()
+    private void SetROIByQuickKey()
     {
         if (Input.GetKey(KeyCode.R) && Input.GetMouseButtonDown(0))
         {
-            Camera main = Camera.main;
-            Vector3 f = MeshesManager.Instance.GetFirstPointsInRect(main, Input.mousePosition + new Vector3(-5f, 5f, 0f), Input.mousePosition + new Vector3(5f, -5f, 0f));
+            Camera mainCamera = Camera.main;
+            Vector3 point = MeshesManager.Instance.GetFirstPointsInRect(mainCamera, Input.mousePosition + new Vector3(-5f, 5f, 0f), Input.mousePosition + new Vector3(5f, -5f, 0f));
             // The horizontal angle is measured from the z axis toward x. For example, a point at
             // (1, 0, 1) gives 45 degrees.
-            H_Angle= Mathf.Atan2(f.x,f.z) * Mathf.Rad2Deg;
+            H_Angle= Mathf.Atan2(point.x,point.z) * Mathf.Rad2Deg;
             // The elevation is measured above the x/z plane. For example, a point at (0, 1, 1)
             // gives 45 degrees.
-            V_Angle = Mathf.Atan2(f.y, new Vector2(f.x,f.z).magnitude) * Mathf.Rad2Deg;
+            V_Angle = Mathf.Atan2(point.y, new Vector2(point.x,point.z).magnitude) * Mathf.Rad2Deg;
             DragROICenter(false);
             DragHAngleSlider(false);
             DragVAngleSlider(false);
@@ -1189,11 +1189,11 @@ public class LidarController : MonoBehaviour
         // The clamped value is also passed to the UDP recorder as its limit.
         udpClient.recordDataMaxTimes = RecordUnit;
     }
-    public void SetFileName(TMP_InputField FileNameIPF)
+    public void SetFileName(TMP_InputField fileNameField)
     {
-        if (!String.IsNullOrWhiteSpace(FileNameIPF.text))
+        if (!String.IsNullOrWhiteSpace(fileNameField.text))
         {
-            LidarRecord_FileName = FileNameIPF.text;
+            LidarRecord_FileName = fileNameField.text;
             Global.Instance.Notifications("雷达录制", "文件名修改为" + LidarRecord_FileName,
                 "Lidar record", "File name has been changed to " + LidarRecord_FileName,
                 "레이더 녹화", "파일명이 " + LidarRecord_FileName + "로 변경되었습니다.",
@@ -1201,7 +1201,7 @@ public class LidarController : MonoBehaviour
         }
         else
         {
-            LidarRecord_FileName = FileNameIPF.text = "";
+            LidarRecord_FileName = fileNameField.text = "";
             Global.Instance.Notifications("雷达录制", "文件名将使用默认名称",
                 "Lidar record", "Filename will use default name",
                 "레이더 녹화", "파일명은 기본 이름을 사용합니다.",
@@ -1211,8 +1211,7 @@ public class LidarController : MonoBehaviour
 
     void SetUnitDescription(UnitDescriptions UnitDescription)
     {
-        MultiLanguage.PresetLanguage mP = MultiLanguage.Instance.CurrentLanguage;
-        switch (mP)
+        switch (MultiLanguage.Instance.CurrentLanguage)
         {
             case MultiLanguage.PresetLanguage.Chinese://中文
                 switch (UnitDescription)
@@ -1264,13 +1263,13 @@ public class LidarController : MonoBehaviour
     }
     /// <summary>
     /// This builds "&lt;folder&gt;/&lt;name&gt;.&lt;ext&gt;". For example, Desktop, "scan" and
-    /// "pcd" give ".../Desktop/scan.pcd". LidarRecord_CompleteFolderPath is reset to the folder
-    /// here, but OnDataDownloaded overwrites it with the file path.
+    /// "pcd" give ".../Desktop/scan.pcd". LidarRecord_WritePath is reset to the folder here, but
+    /// OnDataDownloaded overwrites it with the file path.
     /// </summary>
     void GetCompletePath()
     {
         LidarRecord_CompletePath = LidarRecord_FilePath + "/" + LidarRecord_FileName + "." + LidarRecord_FileExtension;
-        LidarRecord_CompleteFolderPath = LidarRecord_FilePath;
+        LidarRecord_WritePath = LidarRecord_FilePath;
     }
     //功能区按钮可开始录制
     public void StartRecordingData()
@@ -1309,8 +1308,7 @@ public class LidarController : MonoBehaviour
                 // example, 2:30:05 pm on a given day gives "yyyyMMdd143005_metaview".
                 if (String.IsNullOrWhiteSpace(FileNameIPF.text)||FileNameIPF.text == "{DateTime_metaview}")
                 {
-                    string m_DateTime = System.DateTime.Now.ToString("yyyyMMddHHmmss");
-                    LidarRecord_FileName = m_DateTime + "_metaview";
+                    LidarRecord_FileName = System.DateTime.Now.ToString("yyyyMMddHHmmss") + "_metaview";
                 }
 
                 if (LidarRecord_FileExtension == "pcap")
@@ -1377,9 +1375,9 @@ public class LidarController : MonoBehaviour
     /// Each fragment re-arms a one-second timer. InRecording turns false once no data has arrived
     /// for that second.
     /// </summary>
-    void UpdateFileRecordState(int Length)
+    void UpdateFileRecordState(int length)
     {
-        DataRecordLength += Length;
+        DataRecordLength += length;
         FileRecordState.text = (DataRecordLength / sizeMB).ToString() + " MB";
         RecordFinishTimer = 1f;
         InRecording = true;
@@ -1617,9 +1615,9 @@ public class LidarController : MonoBehaviour
     {
         // The selected item's name must match a CURL member, ignoring case. If it does not, the
         // previous SelectedCURL is kept.
-        if(Enum.TryParse(LiDARCURLDropDown.dropdownItems[LiDARCURLDropDown.selectedItemIndex].itemName, true, out CURL CURLCommand))
+        if(Enum.TryParse(LiDARCURLDropDown.dropdownItems[LiDARCURLDropDown.selectedItemIndex].itemName, true, out CURL command))
         {
-            SelectedCURL = CURLCommand;
+            SelectedCURL = command;
         }
 
         bool isChinese = MultiLanguage.Instance.CurrentLanguage == MultiLanguage.PresetLanguage.Chinese;
@@ -1897,26 +1895,26 @@ public class LidarController : MonoBehaviour
         FWNameObject.SetActive(!UseParameter);
     }
     /// <summary>
-    /// If only ParTip is given, it is used both as the hint and as the default value. If Par is
-    /// also given, Par is the default value. With no hint, the tool block is shown.
+    /// If only hint is given, it is used both as the hint and as the default value. If
+    /// defaultValue is also given, it is the default value. With no hint, the tool block is shown.
     /// firmware_update, member 0, always clears both fields.
     /// </summary>
-    private void SwitchSupportToolBlock(string ParTip = "", string Par = "")
+    private void SwitchSupportToolBlock(string hint = "", string defaultValue = "")
     {
-        if ((int)SelectedCURL != 0)
+        if (SelectedCURL != CURL.firmware_update)
         {
-            bool hasParTip = !string.IsNullOrEmpty(ParTip);
+            bool hasHint = !string.IsNullOrEmpty(hint);
 
-            ToolBlockObject.SetActive(!hasParTip);
+            ToolBlockObject.SetActive(!hasHint);
 
-            if (string.IsNullOrEmpty(Par))
+            if (string.IsNullOrEmpty(defaultValue))
             {
-                ParameterTips.text = Parameter.text = ParTip;
+                ParameterTips.text = Parameter.text = hint;
             }
             else
             {
-                ParameterTips.text = ParTip;
-                Parameter.text = Par;
+                ParameterTips.text = hint;
+                Parameter.text = defaultValue;
             }
         }
         else
@@ -1963,8 +1961,8 @@ public class LidarController : MonoBehaviour
 
             if (SourceLiDARPort.text.Contains("/"))
             {
-                string[] tPort = SourceLiDARPort.text.Split('/');
-                SourceLiDARPort.text = tPort[0];
+                string[] portParts = SourceLiDARPort.text.Split('/');
+                SourceLiDARPort.text = portParts[0];
             }
         }
     }
@@ -2018,7 +2016,7 @@ public class LidarController : MonoBehaviour
         {
             // The response is saved to the working directory as "CURL_<command>.txt" and
             // overwrites any earlier file with the same name.
-            CurlResponseAddress = Path.Combine(Environment.CurrentDirectory, "CURL_" + ResponsedCURL.ToString() + ".txt");
+            CurlResponseAddress = Path.Combine(Environment.CurrentDirectory, "CURL_" + RespondedCURL.ToString() + ".txt");
             FileStream fs = new FileStream(CurlResponseAddress, FileMode.Create);
             StreamWriter sw = new StreamWriter(fs, Encoding.Default);
             sw.Write(getLidarReturnMsg.text);
@@ -2066,17 +2064,17 @@ public class LidarController : MonoBehaviour
     void OnUploadProgress(HTTPRequest originalRequest, long uploaded, long length)
     {
         // For example, 512 of 2048 bytes gives 25.00%.
-        float x = (float)uploaded / (float)length * 100.0f;
-        Debug.Log("文件上传进度: " + x.ToString("F2") + "%");
+        float percent = (float)uploaded / length * 100.0f;
+        Debug.Log("文件上传进度: " + percent.ToString("F2") + "%");
     }
 
     void OnUploadFinished(HTTPRequest req, HTTPResponse resp)
     {
         if (resp.IsSuccess)
         {
-            foreach (var kpl in resp.Headers)
+            foreach (var header in resp.Headers)
             {
-                Debug.Log(string.Format("{0}: {1}", kpl.Key, kpl.Value));
+                Debug.Log(string.Format("{0}: {1}", header.Key, header.Value));
             }
         }
         else
@@ -2100,9 +2098,9 @@ public class LidarController : MonoBehaviour
 
 
     //Color
-    public void StandaloneReflectanceCheck(string URI)
+    public void StandaloneReflectanceCheck(string address)
     {
-        request = new HTTPRequest(new Uri("http://" + URI + "/command/?get_reflectance_mode"), onReflectanceRequestFinished);
+        request = new HTTPRequest(new Uri("http://" + address + "/command/?get_reflectance_mode"), onReflectanceRequestFinished);
         request.Send();
         Debug.Log("Start CheckLidarReflectance");
     }
@@ -2119,16 +2117,16 @@ public class LidarController : MonoBehaviour
             {
                 string responseKeyValue = response.DataAsText;
 
-                int ReflectanceMode = (int)Convert.ToDecimal(responseKeyValue);
+                int reflectanceMode = (int)Convert.ToDecimal(responseKeyValue);
                 // Reflectivity mode (2) forces render mode 0, and intensity mode (1) forces render
                 // mode 1. Nothing changes when the renderer already matches the device's mode.
-                if (RenderModeSelector.index == 1 && ReflectanceMode == 2)//reflectivity only lock intensity mode
+                if (RenderModeSelector.index == 1 && reflectanceMode == 2)//reflectivity only lock intensity mode
                 {
                     RenderModeSelector.index = 0;
                     RenderModeSelector.UpdateUI();
                     Global.Instance.Color_ChangeRenderMode(0);
                 }
-                else if (RenderModeSelector.index == 0 && ReflectanceMode == 1)
+                else if (RenderModeSelector.index == 0 && reflectanceMode == 1)
                 {
                     RenderModeSelector.index = 1;
                     RenderModeSelector.UpdateUI();

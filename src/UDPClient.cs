@@ -147,10 +147,10 @@ public class UDPClient : MonoBehaviour
     private int datapacketSize;
     private int SleepTime = 33;
     private int lowQueueCounter = 0;
-    private int tempNum;
-    private int iNumber;
-    private int target_idx_0;
-    private int msgIdx;
+    private int frameCount;
+    private int framePointCount;
+    private int extraPointCount;
+    private int extraIndex;
     private int channel;
 
 
@@ -162,7 +162,7 @@ public class UDPClient : MonoBehaviour
     private ConverterByteFloat c1;
     private ConverterByteFloat c;
     private float x, y, z, r;
-    private float Target;
+    private float dueTime;
     [HideInInspector]
     public int recordstate;//0未启用 1执行 2结束
 
@@ -174,7 +174,7 @@ public class UDPClient : MonoBehaviour
     {
         Instance = this;
         recordDataMaxTimes = 1;
-        GeneraDelegate();
+        GenerateDelegates();
         lidarAMsg = new LidarMessage("203.0.113.10", "8010", 101, "lidar1");
 
     }
@@ -190,7 +190,7 @@ public class UDPClient : MonoBehaviour
         }
     }
 
-    void GeneraDelegate()
+    void GenerateDelegates()
     {
         messageCallback = new BeltarixMessageCallback(In_MessageCallback);
         dataCallback = new BeltarixDataPacketCallback(In_BeltarixDataPacketCallback);
@@ -223,8 +223,7 @@ public class UDPClient : MonoBehaviour
         try
         {
 
-            IntPtr tempSDKVersionIntPtr = beltarix_api_version();
-            SysConfig.Instance.SDK = Marshal.PtrToStringAnsi(tempSDKVersionIntPtr);
+            SysConfig.Instance.SDK = Marshal.PtrToStringAnsi(beltarix_api_version());
             SysConfig.Instance.RewriteConfig();
             if (GlobalRef.Instance.DevelopmentInfo.descriptionText.Contains("UnknownSDK"))
             {
@@ -343,9 +342,9 @@ public class UDPClient : MonoBehaviour
 
 
             // 将文件名中的/替换为-，并规范格式
-            string rightTime = DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss");
+            string timestamp = DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss");
 
-            LogFilePath = Path.Combine(folderPath, rightTime + "log.txt");
+            LogFilePath = Path.Combine(folderPath, timestamp + "log.txt");
 
             sw_log = new System.IO.StreamWriter(LogFilePath, true);
 
@@ -483,39 +482,39 @@ public class UDPClient : MonoBehaviour
     {
         return 0;
     }
-    byte[] data_Callback = new byte[65535];
+    byte[] rawPacket = new byte[65535];
 
     private void In_BeltarixDataPacketCallback(int lidar_handle, IntPtr context, IntPtr pData)
     {
         LidarMessage LM = GetLidarMessageFromHandle(lidar_handle);
         if (ifPause == false && LM != null)
         {
-            byte[] responseBytes = byteArrayPool.Rent();
+            byte[] xyzPacket = byteArrayPool.Rent();
 
-            Marshal.Copy(pData, data_Callback, 0, 70);
-            if (Draverix.Utils.Instance.Beltarix_BitConvertToUint16(data_Callback, 0) == 0x176A)
+            Marshal.Copy(pData, rawPacket, 0, 70);
+            if (Draverix.Utils.Instance.Beltarix_BitConvertToUint16(rawPacket, 0) == 0x176A)
             {
-                datapacketSize = (int)Draverix.Utils.Instance.Beltarix_BitConvertToUint32(data_Callback, 10);
-                if (datapacketSize < 70 || datapacketSize > data_Callback.Length)
+                datapacketSize = (int)Draverix.Utils.Instance.Beltarix_BitConvertToUint32(rawPacket, 10);
+                if (datapacketSize < 70 || datapacketSize > rawPacket.Length)
                 {
-                    byteArrayPool.Return(responseBytes);
+                    byteArrayPool.Return(xyzPacket);
                     Debug.LogWarning("Invalid packet size: " + datapacketSize);
                     return;
                 }
                 DataMonitor.Instance.Overall_FrameReceived += datapacketSize;
-                Marshal.Copy(pData, data_Callback, 0, datapacketSize);
+                Marshal.Copy(pData, rawPacket, 0, datapacketSize);
 
                 if(useAverageFramePointPos)
                 {
-                    Buffer.BlockCopy(data_Callback, 0, responseBytes, 0, datapacketSize);
+                    Buffer.BlockCopy(rawPacket, 0, xyzPacket, 0, datapacketSize);
                 }
                 else if (!LM.HaveTable)
                 {
-                    beltarix_lidar_convert_to_xyz_pointcloud(data_Callback, responseBytes, responseBytes.Length, false);
+                    beltarix_lidar_convert_to_xyz_pointcloud(rawPacket, xyzPacket, xyzPacket.Length, false);
                 }
                 else
                 {
-                    beltarix_lidar_convert_to_xyz_pointcloud2(data_Callback, responseBytes, responseBytes.Length, false, LM.AngleHV_Table);
+                    beltarix_lidar_convert_to_xyz_pointcloud2(rawPacket, xyzPacket, xyzPacket.Length, false, LM.AngleHV_Table);
                 }
                 
 
@@ -523,7 +522,7 @@ public class UDPClient : MonoBehaviour
                 {
                     if (LM.PointBytesArrayQueue.Count < 10000)
                     {
-                        LM.PointBytesArrayQueue.Enqueue(responseBytes);
+                        LM.PointBytesArrayQueue.Enqueue(xyzPacket);
 
                        
                         if (LM.PointBytesArrayQueue.Count > 200)
@@ -561,7 +560,7 @@ public class UDPClient : MonoBehaviour
                     }
                     else
                     {
-                        byteArrayPool.Return(responseBytes);
+                        byteArrayPool.Return(xyzPacket);
                         Debug.LogError("Maybe process jam, over 10000 packet!");
                     }
                 }
@@ -580,7 +579,7 @@ public class UDPClient : MonoBehaviour
 
                             if (LM.BeltarixItemType_Record == -1)
                             {
-                                LM.BeltarixItemType_Record = data_Callback[38];
+                                LM.BeltarixItemType_Record = rawPacket[38];
                                 if(LM.BeltarixItemType_Record == 13 || LM.BeltarixItemType_Record == 16)
                                 {
                                     beltarix_lidar_get_anglehv_table(LM.Handel_id, LM.AngleHV_Table);
@@ -592,14 +591,14 @@ public class UDPClient : MonoBehaviour
                             {
                                 break;
                             }
-                            RecordDataToLocalFile(data_Callback, 0, datapacketSize, "beltarix_pc");
+                            RecordDataToLocalFile(rawPacket, 0, datapacketSize, "beltarix_pc");
                             break;
                         case RecordType.beltarix_pc_xyz:
 
 
                             if (LM.BeltarixItemType_Record == -1)
                             {
-                                LM.BeltarixItemType_Record = responseBytes[38];
+                                LM.BeltarixItemType_Record = xyzPacket[38];
                             }
                             if (
                                 LM.BeltarixItemType_Record == 0x06 ||
@@ -611,16 +610,16 @@ public class UDPClient : MonoBehaviour
                                 LM.BeltarixItemType_Record == 0x0D
                                 )//XYZ-PCD
                             {
-                                datapacketSize = (int)Draverix.Utils.Instance.Beltarix_BitConvertToUint32(responseBytes, 10);
-                                RecordDataToLocalFile(responseBytes, 0, datapacketSize, "beltarix_pc_xyz");
+                                datapacketSize = (int)Draverix.Utils.Instance.Beltarix_BitConvertToUint32(xyzPacket, 10);
+                                RecordDataToLocalFile(xyzPacket, 0, datapacketSize, "beltarix_pc_xyz");
                             }
                             if (LM.BeltarixItemType_Record == 0x04)
                             {
-                                Array.Copy(BitConverter.GetBytes(Draverix.Utils.Instance.Beltarix_BitConvertToUint16(responseBytes, 10) - 16), 0, responseBytes, 10, 4);
-                                RecordDataToLocalFile(responseBytes, 0, 54, "beltarix_pc_xyz");
-                                int ring_num = responseBytes[41] << 0x10 | responseBytes[0x28] << 0x08 | responseBytes[39];
-                                int points_per_ring = Draverix.Utils.Instance.Beltarix_BitConvertToUint16(responseBytes, 42);
-                                RecordDataToLocalFile(responseBytes, 70, points_per_ring * ring_num, "beltarix_pc_xyz");
+                                Array.Copy(BitConverter.GetBytes(Draverix.Utils.Instance.Beltarix_BitConvertToUint16(xyzPacket, 10) - 16), 0, xyzPacket, 10, 4);
+                                RecordDataToLocalFile(xyzPacket, 0, 54, "beltarix_pc_xyz");
+                                int itemCount = xyzPacket[41] << 0x10 | xyzPacket[40] << 0x08 | xyzPacket[39];
+                                int itemSize = Draverix.Utils.Instance.Beltarix_BitConvertToUint16(xyzPacket, 42);
+                                RecordDataToLocalFile(xyzPacket, 70, itemSize * itemCount, "beltarix_pc_xyz");
                             }
 
                             break;
@@ -748,7 +747,7 @@ public class UDPClient : MonoBehaviour
     }
     private IEnumerator PlayPointCloud(LidarMessage LM)
     {
-        tempNum = 0;
+        frameCount = 0;
 
         while (true)
         {
@@ -758,9 +757,9 @@ public class UDPClient : MonoBehaviour
             {
                 if (Global.Instance.ColorMode == 4 && !CamViewConfig.Instance.UseCamDelay && LM.delayedDataQueue.Count > 0)
                 {
-                    Target = LM.delayedDataQueue.Peek();
+                    dueTime = LM.delayedDataQueue.Peek();
 
-                    if (Time.time < Target)
+                    if (Time.time < dueTime)
                     {
                         yield return null;
                         continue;
@@ -775,30 +774,30 @@ public class UDPClient : MonoBehaviour
                 LM.message0 = LM.XyzrQueue.Dequeue();
                 if (LM.item.item_number > 0)
                 {
-                    beltarix_point_pcd[] A = LM.item.pcd_cpoints;
+                    beltarix_point_pcd[] points = LM.item.pcd_cpoints;
                     Parallel.For(0, LM.item.item_number, (i) =>
                     {
-                        LM.pa.byteAttributeDic["facet"][i] = A[i].facet;
-                        LM.pa.intAttributeDic["intensity"][i] = A[i].intensity;
-                        LM.pa.intAttributeDic["is_2nd_return"][i] = A[i].is_2nd_return;
+                        LM.pa.byteAttributeDic["facet"][i] = points[i].facet;
+                        LM.pa.intAttributeDic["intensity"][i] = points[i].intensity;
+                        LM.pa.intAttributeDic["is_2nd_return"][i] = points[i].is_2nd_return;
                     });
                     
                     DataMonitor.Instance.Frequency_DynamicData++;
                     DataMonitor.Instance.Frequency_GeneralData++;
-                    tempNum++;
-                    iNumber = (int)LM.item.item_number;
-                    target_idx_0 = 0;
+                    frameCount++;
+                    framePointCount = (int)LM.item.item_number;
+                    extraPointCount = 0;
 
                     
-                    for (int i = 0; i < iNumber; i++) {
-                        msgIdx = target_idx_0 * 4;
-                        target_idx_0++;
+                    for (int i = 0; i < framePointCount; i++) {
+                        extraIndex = extraPointCount * 4;
+                        extraPointCount++;
 
                         LM.reflectance_POINTs[i] = LM.item.pcd_cpoints[i].refl;
-                        LM.extra[msgIdx] = LM.item.pcd_cpoints[i].channel;
-                        LM.extra[msgIdx + 1] = LM.item.pcd_cpoints[i].scan_id;
-                        LM.extra[msgIdx + 2] = LM.item.pcd_cpoints[i].scan_idx;
-                        LM.extra[msgIdx + 3] = LM.item.pcd_cpoints[i].roi;
+                        LM.extra[extraIndex] = LM.item.pcd_cpoints[i].channel;
+                        LM.extra[extraIndex + 1] = LM.item.pcd_cpoints[i].scan_id;
+                        LM.extra[extraIndex + 2] = LM.item.pcd_cpoints[i].scan_idx;
+                        LM.extra[extraIndex + 3] = LM.item.pcd_cpoints[i].roi;
 
                     }
                     MultiLiDARStateSwitch(2);
@@ -809,12 +808,12 @@ public class UDPClient : MonoBehaviour
                     }
 
 
-                    if (target_idx_0 > 0)
+                    if (extraPointCount > 0)
                     {
                         
                         //for循环结束
                         LM.pa.timestamp = LM.item.ts_us_start;
-                        PointCloud.Instance.LoadMeshFromWSWithTopic(LM.message0, (int)iNumber * 16, LM.extra, (int)target_idx_0 * 4, LM.LidarTopic, 0, (int)LM.item.frame_id, LM.reflectance_POINTs, true,LM.pa,MultiLiDARCount);
+                        PointCloud.Instance.LoadMeshFromWSWithTopic(LM.message0, framePointCount * 16, LM.extra, extraPointCount * 4, LM.LidarTopic, 0, (int)LM.item.frame_id, LM.reflectance_POINTs, true,LM.pa,MultiLiDARCount);
                     }
                 }
 
@@ -901,11 +900,11 @@ public class UDPClient : MonoBehaviour
 
     private void ParseData(LidarMessage LM = null)
     {
-        byte[] resultBytes;
+        byte[] packet;
         uint frame_id = 0;
 
-        uint offset;
-        int size;
+        uint itemCount;
+        int itemSize;
         uint pointCount = 0;
 
         beltarix_point_pcd[] pcd_cpoints = new beltarix_point_pcd[SysConfig.Instance.MAXPOINTS];
@@ -923,22 +922,22 @@ public class UDPClient : MonoBehaviour
 
             while (LM.PointBytesArrayQueue.Count > 0)
             {
-                if (!LM.PointBytesArrayQueue.TryDequeue(out resultBytes))
+                if (!LM.PointBytesArrayQueue.TryDequeue(out packet))
                 {
                     Debug.LogWarning("Failed to dequeue from PointBytesArrayQueue.");
                     return;
                 }
 
 
-                if (Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, 0) == 0x176A)
+                if (Utils.Instance.Beltarix_BitConvertToUint16(packet, 0) == 0x176A)
                 {
-                    LM.major_version = resultBytes[2];
+                    LM.major_version = packet[2];
 
-                    LM.LidarType = resultBytes[15];
+                    LM.LidarType = packet[15];
 
-                    LM.BeltarixItemType = resultBytes[38];
+                    LM.BeltarixItemType = packet[38];
 
-                    frame_id = (uint)Utils.Instance.Beltarix_BitConvertToUint64(resultBytes, 26);
+                    frame_id = (uint)Utils.Instance.Beltarix_BitConvertToUint64(packet, 26);
                     if (frame_id != curFrame.frame_id && curFrame.frame_id != 0)
                     {
                         
@@ -965,7 +964,7 @@ public class UDPClient : MonoBehaviour
                         curFrame = new beltarix_cframe_pcd();
                         pointCount = 0;
                         point_bytes_offset = 0;
-                        refMode = (resultBytes[48] & 0x02) == 0x02 ? BeltarixReflectanceMode.BELTARIX_REFLECTANCE_MODE_REFLECTIVITY : BeltarixReflectanceMode.BELTARIX_REFLECTANCE_MODE_BELTARIX_GRAY;
+                        refMode = (packet[48] & 0x02) == 0x02 ? BeltarixReflectanceMode.BELTARIX_REFLECTANCE_MODE_REFLECTIVITY : BeltarixReflectanceMode.BELTARIX_REFLECTANCE_MODE_BELTARIX_GRAY;
                     }
 
                     //BELTARIX2数据格式
@@ -973,12 +972,12 @@ public class UDPClient : MonoBehaviour
 
 
                     beltarix_point_pcd newPoint = new beltarix_point_pcd();
-                    offset = (uint)resultBytes[41] << 0x10 | (uint)resultBytes[40] << 0x8 | resultBytes[39];
-                    size = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, 42);
-                    byte is2ndBaseFlag = (byte)(resultBytes[49] >> 7 & 0x01);
-                    curFrame.ts_us_start = BitConverter.ToDouble(resultBytes, 16);
-                    curFrame.frame_id = (uint)Utils.Instance.Beltarix_BitConvertToUint64(resultBytes, 26);
-                    curFrame.size += Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, 10);
+                    itemCount = (uint)packet[41] << 0x10 | (uint)packet[40] << 0x8 | packet[39];
+                    itemSize = Utils.Instance.Beltarix_BitConvertToUint16(packet, 42);
+                    byte is2ndBaseFlag = (byte)(packet[49] >> 7 & 0x01);
+                    curFrame.ts_us_start = BitConverter.ToDouble(packet, 16);
+                    curFrame.frame_id = (uint)Utils.Instance.Beltarix_BitConvertToUint64(packet, 26);
+                    curFrame.size += Utils.Instance.Beltarix_BitConvertToUint16(packet, 10);
                     int binaryOffset = 0x46;
                     uint timestamp;
                     switch (LM.BeltarixItemType)
@@ -988,30 +987,30 @@ public class UDPClient : MonoBehaviour
                         case 0x0A:
                         case 0x0C:
                         case 0x0F:
-                            for (int i = 0; i < offset; i++)
+                            for (int i = 0; i < itemCount; i++)
                             {
-                                if (pointCount >= pcd_cpoints.Length || point_bytes_offset + 16 > point_bytes.Length || binaryOffset < 0 || binaryOffset + 40 > resultBytes.Length)
+                                if (pointCount >= pcd_cpoints.Length || point_bytes_offset + 16 > point_bytes.Length || binaryOffset < 0 || binaryOffset + 40 > packet.Length)
                                 {
                                     break;
                                 }
                                 newPoint = new beltarix_point_pcd();
-                                // 将resultBytes的16字节数据逐字节写入point_bytes中
-                                Buffer.BlockCopy(resultBytes, binaryOffset, point_bytes, point_bytes_offset, 16);
+                                // 将packet的16字节数据逐字节写入point_bytes中
+                                Buffer.BlockCopy(packet, binaryOffset, point_bytes, point_bytes_offset, 16);
 
                                 // 更新偏移量
                                 point_bytes_offset += 16;
 
-                                timestamp = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 16);
+                                timestamp = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 16);
 
-                                newPoint.scan_id = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 18);
-                                newPoint.scan_idx = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 20);
-                                newPoint.refl = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 30);
-                                newPoint.intensity = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 32);
-                                newPoint.facet = resultBytes[binaryOffset + 34];
-                                newPoint.channel = resultBytes[binaryOffset + 35];
-                                newPoint.roi = resultBytes[binaryOffset + 37];
-                                newPoint.is_2nd_return = resultBytes[binaryOffset + 38];
-                                newPoint.multi_return = resultBytes[binaryOffset + 39];
+                                newPoint.scan_id = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 18);
+                                newPoint.scan_idx = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 20);
+                                newPoint.refl = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 30);
+                                newPoint.intensity = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 32);
+                                newPoint.facet = packet[binaryOffset + 34];
+                                newPoint.channel = packet[binaryOffset + 35];
+                                newPoint.roi = packet[binaryOffset + 37];
+                                newPoint.is_2nd_return = packet[binaryOffset + 38];
+                                newPoint.multi_return = packet[binaryOffset + 39];
 
                                 //使用subindex  修正
                                 newPoint.ts_us_start = curFrame.ts_us_start / 1000000 + ((double)timestamp / 100000);
@@ -1019,62 +1018,62 @@ public class UDPClient : MonoBehaviour
                                 newPoint.frame_id = curFrame.frame_id;
                                 pcd_cpoints[pointCount] = newPoint;
                                 pointCount++;
-                                binaryOffset += size;
+                                binaryOffset += itemSize;
                             }
                             break;
 
                         case 0x04:
-                            for (int i = 0; i < offset; i++)
+                            for (int i = 0; i < itemCount; i++)
                             {
-                                if (pointCount >= pcd_cpoints.Length || point_bytes_offset + 16 > point_bytes.Length || binaryOffset < 0 || binaryOffset + 26 > resultBytes.Length)
+                                if (pointCount >= pcd_cpoints.Length || point_bytes_offset + 16 > point_bytes.Length || binaryOffset < 0 || binaryOffset + 26 > packet.Length)
                                 {
                                     break;
                                 }
                                 newPoint = new beltarix_point_pcd();
-                                // 将resultBytes的16字节数据逐字节写入point_bytes中
-                                Buffer.BlockCopy(resultBytes, binaryOffset, point_bytes, point_bytes_offset, 16);
+                                // 将packet的16字节数据逐字节写入point_bytes中
+                                Buffer.BlockCopy(packet, binaryOffset, point_bytes, point_bytes_offset, 16);
 
                                 // 更新偏移量
                                 point_bytes_offset += 16;
 
-                                timestamp = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 16);
+                                timestamp = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 16);
 
-                                ushort YTemp = (ushort)(resultBytes[binaryOffset + 18] | (resultBytes[binaryOffset + 19] << 8));
-                                newPoint.scan_id = (ushort)(YTemp & (ushort)0x01FF);
-                                newPoint.roi = (byte)(YTemp >> 9 & 0x03);
-                                newPoint.facet = (byte)(YTemp >> 11 & 0x07);
-                                newPoint.multi_return = (byte)(resultBytes[binaryOffset + 19] >> 0x06 & 0x01);
+                                ushort scanWord = (ushort)(packet[binaryOffset + 18] | (packet[binaryOffset + 19] << 8));
+                                newPoint.scan_id = (ushort)(scanWord & 0x01FF);
+                                newPoint.roi = (byte)(scanWord >> 9 & 0x03);
+                                newPoint.facet = (byte)(scanWord >> 11 & 0x07);
+                                newPoint.multi_return = (byte)(packet[binaryOffset + 19] >> 0x06 & 0x01);
 
-                                uint tempYZW = resultBytes[binaryOffset + 20] | (uint)resultBytes[binaryOffset + 21] << 8 | (resultBytes[binaryOffset + 22] | (uint)resultBytes[binaryOffset + 23] << 8) << 16;
-                                newPoint.is_2nd_return = (byte)(tempYZW & 0x01);
-                                newPoint.scan_idx = (ushort)(tempYZW >> 1 & 0x3FFF);
+                                uint pointWord = packet[binaryOffset + 20] | (uint)packet[binaryOffset + 21] << 8 | (packet[binaryOffset + 22] | (uint)packet[binaryOffset + 23] << 8) << 16;
+                                newPoint.is_2nd_return = (byte)(pointWord & 0x01);
+                                newPoint.scan_idx = (ushort)(pointWord >> 1 & 0x3FFF);
                                 if (refMode == BeltarixReflectanceMode.BELTARIX_REFLECTANCE_MODE_REFLECTIVITY)
                                 {
-                                    newPoint.refl = (ushort)(tempYZW >> 15 & 0x01FF);
+                                    newPoint.refl = (ushort)(pointWord >> 15 & 0x01FF);
                                 }
                                 else
                                 {
-                                    newPoint.intensity = (ushort)(tempYZW >> 15 & 0x01FF);
+                                    newPoint.intensity = (ushort)(pointWord >> 15 & 0x01FF);
                                 }
 
                                 newPoint.ts_us_start = curFrame.ts_us_start / 1000000 + ((double)timestamp / 100000);
 
-                                newPoint.type = (byte)(tempYZW >> 24 & 0x03);
-                                newPoint.elongation = (byte)(tempYZW >> 26 & 0x0F);
-                                newPoint.channel = (byte)((tempYZW >> 30 & 0x03) + 4 * is2ndBaseFlag);
+                                newPoint.type = (byte)(pointWord >> 24 & 0x03);
+                                newPoint.elongation = (byte)(pointWord >> 26 & 0x0F);
+                                newPoint.channel = (byte)((pointWord >> 30 & 0x03) + 4 * is2ndBaseFlag);
 
-                                newPoint.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(resultBytes, binaryOffset + 24);
+                                newPoint.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(packet, binaryOffset + 24);
                                 newPoint.frame_id = curFrame.frame_id;
                                 pcd_cpoints[pointCount] = newPoint;
                                 pointCount++;
 
-                                binaryOffset += size;
+                                binaryOffset += itemSize;
                             }
                             break;
                     }
                 }
 
-                byteArrayPool.Return(resultBytes);
+                byteArrayPool.Return(packet);
             }
 
         }
@@ -1196,16 +1195,16 @@ public class UDPClient : MonoBehaviour
     public void InstallTcpDump()
     {
         string arguments = "";
-        string ctx = Path.Combine(Application.streamingAssetsPath, "tcpdump/tcpdump_4.9.3-0ubuntu0.18.04.3_amd64.deb");
+        string packagePath = Path.Combine(Application.streamingAssetsPath, "tcpdump/tcpdump_4.9.3-0ubuntu0.18.04.3_amd64.deb");
 
 
-        arguments = "-c \"sudo -S dpkg -i '" + ctx + "'\"";
+        arguments = "-c \"sudo -S dpkg -i '" + packagePath + "'\"";
         Debug.Log("-----------00000000000-----------------");
         Debug.Log(CreateProcess(arguments, Global.Instance.UserPW).Item2 + "-----------2222--------------");
         Global.Instance.Notifications("注意", "即将安装TcpDump,请重启MetaView", "Attention", "Please install TcpDump,and restart metaview to use", "주의", "TcpDump를 설치할 예정입니다. MetaView를 재시작하세요.", "注意", "TcpDumpをインストールします。MetaViewを再起動してください。");
     }
 
-    Tuple<string, string> CreateProcess(string args = null, string command = null)
+    Tuple<string, string> CreateProcess(string args = null, string input = null)
     {
         // Create a new process to execute the command
         Process process = new Process();
@@ -1219,15 +1218,15 @@ public class UDPClient : MonoBehaviour
 
         process.Start();
 
-        process.StandardInput.WriteLine(command);
+        process.StandardInput.WriteLine(input);
         process.StandardInput.Close();
 
-        string line = process.StandardOutput.ReadToEnd();
-        string result = process.StandardError.ReadToEnd();
+        string output = process.StandardOutput.ReadToEnd();
+        string error = process.StandardError.ReadToEnd();
 
         process.WaitForExit();
 
-        return Tuple.Create(line, result);
+        return Tuple.Create(output, error);
     }
 
     private LidarMessage GetLidarMessageFromHandle(int lidar_handle)
@@ -1255,14 +1254,14 @@ public class UDPClient : MonoBehaviour
 
 
     #region UI
-    public void UI_UpdateLiDARMessage(TMP_InputField IF)
+    public void UI_UpdateLiDARMessage(TMP_InputField inputField)
     {
 
-        switch (IF.name)
+        switch (inputField.name)
         {
             case "IPInputFieldA":
                 {
-                    string lidarIP = UI_IsValidIP(IF.text);
+                    string lidarIP = UI_IsValidIP(inputField.text);
                     if (lidarIP != "invalid")
                     {
                         lidarAMsg.LidarIP = lidarIP;
@@ -1275,7 +1274,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "PortInputFieldA":
                 {
-                    string lidarPort = UI_IsValidPort(IF.text);
+                    string lidarPort = UI_IsValidPort(inputField.text);
                     if (lidarPort != "invalid")
                     {
                         lidarAMsg.LidarPort = lidarPort;
@@ -1287,7 +1286,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "IPInputFieldB":
                 {
-                    string lidarIP = UI_IsValidIP(IF.text);
+                    string lidarIP = UI_IsValidIP(inputField.text);
                     if (lidarIP != "invalid")
                     {
                         lidarBMsg.LidarIP = lidarIP;
@@ -1299,7 +1298,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "PortInputFieldB":
                 {
-                    string lidarPort = UI_IsValidPort(IF.text);
+                    string lidarPort = UI_IsValidPort(inputField.text);
                     if (lidarPort != "invalid")
                     {
                         lidarBMsg.LidarPort = lidarPort;
@@ -1311,7 +1310,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "IPInputFieldC":
                 {
-                    string lidarIP = UI_IsValidIP(IF.text);
+                    string lidarIP = UI_IsValidIP(inputField.text);
                     if (lidarIP != "invalid")
                     {
                         lidarCMsg.LidarIP = lidarIP;
@@ -1323,7 +1322,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "PortInputFieldC":
                 {
-                    string lidarPort = UI_IsValidPort(IF.text);
+                    string lidarPort = UI_IsValidPort(inputField.text);
                     if (lidarPort != "invalid")
                     {
                         lidarCMsg.LidarPort = lidarPort;
@@ -1335,7 +1334,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "IPInputFieldD":
                 {
-                    string lidarIP = UI_IsValidIP(IF.text);
+                    string lidarIP = UI_IsValidIP(inputField.text);
                     if (lidarIP != "invalid")
                     {
                         lidarDMsg.LidarIP = lidarIP;
@@ -1347,7 +1346,7 @@ public class UDPClient : MonoBehaviour
                 }
             case "PortInputFieldD":
                 {
-                    string lidarPort = UI_IsValidPort(IF.text);
+                    string lidarPort = UI_IsValidPort(inputField.text);
                     if (lidarPort != "invalid")
                     {
                         lidarDMsg.LidarPort = lidarPort;
@@ -1364,10 +1363,10 @@ public class UDPClient : MonoBehaviour
 
 
     }
-    public void UI_InitializeLiDARMessage(GameObject Blocker)
+    public void UI_InitializeLiDARMessage(GameObject blocker)
     {
 
-        switch (Blocker.name)
+        switch (blocker.name)
         {
             case "LiDARBBlockButton":
                 if (lidarBMsg == null)
@@ -1417,63 +1416,63 @@ public class UDPClient : MonoBehaviour
                 break;
 
         }
-        Blocker.SetActive(false);
+        blocker.SetActive(false);
     }
-    public void UI_ConnectExtraLiDAR(SwitchManager SM)
+    public void UI_ConnectExtraLiDAR(SwitchManager switchManager)
     {
-        switch (SM.gameObject.name)
+        switch (switchManager.gameObject.name)
         {
             case "NetSwitchA":
                 lidarAMsg.LidarIP = GlobalRef.Instance.LiDARIP_A.text;
                 lidarAMsg.LidarPort = GlobalRef.Instance.LiDARPort_A.text;
                 EnConnectBeltarixLidarOpenLive(lidarAMsg);
-                GlobalRef.Instance.LiDARIP_A.readOnly = true; ;
-                GlobalRef.Instance.LiDARPort_A.readOnly = true; ;
+                GlobalRef.Instance.LiDARIP_A.readOnly = true;
+                GlobalRef.Instance.LiDARPort_A.readOnly = true;
                 break;
             case "NetSwitchB":
                 EnConnectBeltarixLidarOpenLive(lidarBMsg);
-                GlobalRef.Instance.LiDARIP_B.readOnly = true; ;
-                GlobalRef.Instance.LiDARPort_B.readOnly = true; ;
+                GlobalRef.Instance.LiDARIP_B.readOnly = true;
+                GlobalRef.Instance.LiDARPort_B.readOnly = true;
                 break;
             case "NetSwitchC":
                 EnConnectBeltarixLidarOpenLive(lidarCMsg);
-                GlobalRef.Instance.LiDARIP_C.readOnly = true; ;
-                GlobalRef.Instance.LiDARPort_C.readOnly = true; ;
+                GlobalRef.Instance.LiDARIP_C.readOnly = true;
+                GlobalRef.Instance.LiDARPort_C.readOnly = true;
                 break;
             case "NetSwitchD":
                 EnConnectBeltarixLidarOpenLive(lidarDMsg);
-                GlobalRef.Instance.LiDARIP_D.readOnly = true; ;
-                GlobalRef.Instance.LiDARPort_D.readOnly = true; ;
+                GlobalRef.Instance.LiDARIP_D.readOnly = true;
+                GlobalRef.Instance.LiDARPort_D.readOnly = true;
                 break;
         }
         MultiLiDARCount++;
         GlobalRef.Instance.SingleNetBlock1.SetActive(true);
         GlobalRef.Instance.SingleNetBlock2.SetActive(true);
-        SM.transform.parent.parent.parent.GetComponent<CanvasGroup>().DOFade(1, 0.3f);
+        switchManager.transform.parent.parent.parent.GetComponent<CanvasGroup>().DOFade(1, 0.3f);
     }
-    public void UI_DisconnectExtraLiDAR(SwitchManager SM)
+    public void UI_DisconnectExtraLiDAR(SwitchManager switchManager)
     {
-        switch (SM.gameObject.name)
+        switch (switchManager.gameObject.name)
         {
             case "NetSwitchA":
                 DisConnectLidarOpenLive(lidarAMsg);
-                GlobalRef.Instance.LiDARIP_A.readOnly = false; ;
-                GlobalRef.Instance.LiDARPort_A.readOnly = false; ;
+                GlobalRef.Instance.LiDARIP_A.readOnly = false;
+                GlobalRef.Instance.LiDARPort_A.readOnly = false;
                 break;
             case "NetSwitchB":
                 DisConnectLidarOpenLive(lidarBMsg);
-                GlobalRef.Instance.LiDARIP_B.readOnly = false; ;
-                GlobalRef.Instance.LiDARPort_B.readOnly = false; ;
+                GlobalRef.Instance.LiDARIP_B.readOnly = false;
+                GlobalRef.Instance.LiDARPort_B.readOnly = false;
                 break;
             case "NetSwitchC":
                 DisConnectLidarOpenLive(lidarCMsg);
-                GlobalRef.Instance.LiDARIP_C.readOnly = false; ;
-                GlobalRef.Instance.LiDARPort_C.readOnly = false; ;
+                GlobalRef.Instance.LiDARIP_C.readOnly = false;
+                GlobalRef.Instance.LiDARPort_C.readOnly = false;
                 break;
             case "NetSwitchD":
                 DisConnectLidarOpenLive(lidarDMsg);
-                GlobalRef.Instance.LiDARIP_D.readOnly = false; ;
-                GlobalRef.Instance.LiDARPort_D.readOnly = false; ;
+                GlobalRef.Instance.LiDARIP_D.readOnly = false;
+                GlobalRef.Instance.LiDARPort_D.readOnly = false;
                 break;
         }
         MultiLiDARCount--;
@@ -1482,27 +1481,27 @@ public class UDPClient : MonoBehaviour
             GlobalRef.Instance.SingleNetBlock1.SetActive(false);
             GlobalRef.Instance.SingleNetBlock2.SetActive(false);
         }
-        SM.transform.parent.parent.parent.GetComponent<CanvasGroup>().DOFade(0.5f, 0.3f);
+        switchManager.transform.parent.parent.parent.GetComponent<CanvasGroup>().DOFade(0.5f, 0.3f);
 
     }
-    private string UI_IsValidIP(string CheckIP)
+    private string UI_IsValidIP(string ip)
     {
         IPAddress address;
-        if (IPAddress.TryParse(CheckIP, out address))
+        if (IPAddress.TryParse(ip, out address))
         {
-            return CheckIP;
+            return ip;
         }
         else
         {
             return "invalid";
         }
     }
-    private string UI_IsValidPort(string CheckPort)
+    private string UI_IsValidPort(string portText)
     {
         int port;
-        if (int.TryParse(CheckPort, out port) && port >= 0 && port <= 65535)
+        if (int.TryParse(portText, out port) && port >= 0 && port <= 65535)
         {
-            return CheckPort;
+            return portText;
         }
         else
         {
@@ -1534,39 +1533,39 @@ public class UDPClient : MonoBehaviour
                 break;
         }
     }
-    public void UI_SetLiDARID(TMP_InputField IF)
+    public void UI_SetLiDARID(TMP_InputField inputField)
     {
-        switch (IF.name)
+        switch (inputField.name)
         {
             case "LiDARATopic":
-                lidarAMsg.LidarTopic = int.Parse(IF.text);
+                lidarAMsg.LidarTopic = int.Parse(inputField.text);
                 break;
             case "LiDARBTopic":
-                lidarBMsg.LidarTopic = int.Parse(IF.text);
+                lidarBMsg.LidarTopic = int.Parse(inputField.text);
                 break;
             case "LiDARCTopic":
-                lidarCMsg.LidarTopic = int.Parse(IF.text);
+                lidarCMsg.LidarTopic = int.Parse(inputField.text);
                 break;
             case "LiDARDTopic":
-                lidarDMsg.LidarTopic = int.Parse(IF.text);
+                lidarDMsg.LidarTopic = int.Parse(inputField.text);
                 break;
         }
     }
-    public void UI_SetLiDARLimit(TMP_InputField IF)
+    public void UI_SetLiDARLimit(TMP_InputField inputField)
     {
-        switch (IF.name)
+        switch (inputField.name)
         {
             case "LiDARALimit":
-                lidarAMsg.pa.upperLimit = int.Parse(IF.text);
+                lidarAMsg.pa.upperLimit = int.Parse(inputField.text);
                 break;
             case "LiDARBLimit":
-                lidarBMsg.pa.upperLimit = int.Parse(IF.text);
+                lidarBMsg.pa.upperLimit = int.Parse(inputField.text);
                 break;
             case "LiDARCLimit":
-                lidarCMsg.pa.upperLimit = int.Parse(IF.text);
+                lidarCMsg.pa.upperLimit = int.Parse(inputField.text);
                 break;
             case "LiDARDLimit":
-                lidarDMsg.pa.upperLimit = int.Parse(IF.text);
+                lidarDMsg.pa.upperLimit = int.Parse(inputField.text);
                 break;
         }
     }
