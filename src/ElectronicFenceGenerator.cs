@@ -419,13 +419,13 @@ public class ElectronicFenceGenerator : MonoBehaviour
     {
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         Debug.DrawRay(ray.origin, ray.direction, Color.red);
-        RaycastHit[] hit;
-        hit = Physics.RaycastAll(ray, Mathf.Infinity, 1 << LayerMask.NameToLayer(layername));
-        if (hit.Length != 0)
+        RaycastHit[] hits;
+        hits = Physics.RaycastAll(ray, Mathf.Infinity, 1 << LayerMask.NameToLayer(layername));
+        if (hits.Length != 0)
         {
-            for (int i = 0; i < hit.Length; i++)
+            for (int i = 0; i < hits.Length; i++)
             {
-                Debug.Log("检测到物体"+hit[i].collider.name);
+                Debug.Log("检测到物体"+hits[i].collider.name);
             }
         }
     }
@@ -438,13 +438,12 @@ public class ElectronicFenceGenerator : MonoBehaviour
     {
         if (Input.GetMouseButtonDown(0))
         {
-            var Cam = Camera.main;
             // 对点云中的点绘制矩形检测
-            Vector3 rect = MeshesManager.Instance.GetFirstPointsInRect(Cam,Input.mousePosition + new Vector3(-2,2,0),Input.mousePosition + new Vector3(2,-2,0));
+            Vector3 cloudPoint = MeshesManager.Instance.GetFirstPointsInRect(Camera.main,Input.mousePosition + new Vector3(-2,2,0),Input.mousePosition + new Vector3(2,-2,0));
 
             // A result of Vector3.zero is taken as "nothing found", so a cloud point exactly at
             // the origin cannot be picked.
-            if (rect != Vector3.zero)
+            if (cloudPoint != Vector3.zero)
             {
                 if (CurrentEditingEFS.EFPointSavePool.Count >= 1)
                 {
@@ -455,9 +454,9 @@ public class ElectronicFenceGenerator : MonoBehaviour
                         {
                             if (!CurrentEditingEFS.EFPointSavePool[i].activeSelf)
                             {
-                                PointInfo = i + " (" + rect.x.ToString("f1") + "," + rect.y.ToString("f1") + "," + rect.z.ToString("f1") + ")";
+                                PointInfo = i + " (" + cloudPoint.x.ToString("f1") + "," + cloudPoint.y.ToString("f1") + "," + cloudPoint.z.ToString("f1") + ")";
                                 CurrentEditingEFS.EFPointSavePool[i].SetActive(true);
-                                CurrentEditingEFS.EFPointSavePool[i].transform.position = rect;
+                                CurrentEditingEFS.EFPointSavePool[i].transform.position = cloudPoint;
                                 CurrentEditingEFS.EFPointSavePool[i].transform.GetChild(0).GetChild(0)
                                     .GetComponent<TextMeshPro>().text = PointInfo;
                                 CurrentEditingEFS.ElectronicFenceDrawer.vertices.Add(CurrentEditingEFS.EFPointSavePool[i].transform);
@@ -465,7 +464,7 @@ public class ElectronicFenceGenerator : MonoBehaviour
                                 CurrentEditingEFS.ElectronicFenceInfo.transform.position = CarculateCenter(CurrentEditingEFS.EFPointActiceNow);//通过重心去定位信息摆放位置
                                 
                                 #region 服务器配置
-                                WebConnection.Instance.EFInfoCheckAndRecord(CurrentEditingEFSIndex, CurrentEditingEFS.ElectronicFenceName, i, rect.x, rect.y, rect.z,CurrentEditingEFS.ElectronicFenceID);
+                                WebConnection.Instance.EFInfoCheckAndRecord(CurrentEditingEFSIndex, CurrentEditingEFS.ElectronicFenceName, i, cloudPoint.x, cloudPoint.y, cloudPoint.z,CurrentEditingEFS.ElectronicFenceID);
                                 #endregion
 
                                 break;
@@ -475,9 +474,9 @@ public class ElectronicFenceGenerator : MonoBehaviour
                         {
                             if (!CurrentEditingEFS.EFPointSavePool[i].activeSelf)
                             {
-                                PointInfo = i + " (" + rect.x.ToString("f1") + "," + rect.y.ToString("f1") + "," + rect.z.ToString("f1") + ")";
+                                PointInfo = i + " (" + cloudPoint.x.ToString("f1") + "," + cloudPoint.y.ToString("f1") + "," + cloudPoint.z.ToString("f1") + ")";
                                 CurrentEditingEFS.EFPointSavePool[i].SetActive(true);
-                                CurrentEditingEFS.EFPointSavePool[i].transform.position = rect;
+                                CurrentEditingEFS.EFPointSavePool[i].transform.position = cloudPoint;
                                 CurrentEditingEFS.EFPointSavePool[i].transform.GetChild(0).GetChild(0)
                                     .GetComponent<TextMeshPro>().text = PointInfo;
                                 CurrentEditingEFS.ElectronicFenceDrawer.vertices.Add(CurrentEditingEFS.EFPointSavePool[i].transform);
@@ -485,16 +484,16 @@ public class ElectronicFenceGenerator : MonoBehaviour
                                 CurrentEditingEFS.ElectronicFenceInfo.transform.position = CarculateCenter(CurrentEditingEFS.EFPointActiceNow);//通过重心去定位信息摆放位置
                                 
                                 #region 服务器配置
-                                WebConnection.Instance.EFInfoCheckAndRecord(CurrentEditingEFSIndex, CurrentEditingEFS.ElectronicFenceName, i, rect.x, rect.y, rect.z,CurrentEditingEFS.ElectronicFenceID);
+                                WebConnection.Instance.EFInfoCheckAndRecord(CurrentEditingEFSIndex, CurrentEditingEFS.ElectronicFenceName, i, cloudPoint.x, cloudPoint.y, cloudPoint.z,CurrentEditingEFS.ElectronicFenceID);
                                 #endregion
 
                                 break;
                             }
                             else if(CurrentEditingEFS.EFPointSavePool[i].activeSelf)
                             {
-                                CurrentEditingEFS.EFPointSavePool.Add(Instantiate(EFPointPrefeb, rect,
+                                CurrentEditingEFS.EFPointSavePool.Add(Instantiate(EFPointPrefeb, cloudPoint,
                                     Quaternion.identity,CurrentEditingEFS.ElectronicFenceDrawer.transform));
-                                PointInfo = (i + 1) + " (" + rect.x.ToString("f1") + "," + rect.y.ToString("f1") + "," + rect.z.ToString("f1") + ")";
+                                PointInfo = (i + 1) + " (" + cloudPoint.x.ToString("f1") + "," + cloudPoint.y.ToString("f1") + "," + cloudPoint.z.ToString("f1") + ")";
                                 CurrentEditingEFS.EFPointSavePool[i + 1].transform.GetChild(0).GetChild(0)
                                     .GetComponent<TextMeshPro>().text = PointInfo;
                                 CurrentEditingEFS.ElectronicFenceDrawer.vertices.Add(CurrentEditingEFS.EFPointSavePool[i + 1].transform);
@@ -502,7 +501,7 @@ public class ElectronicFenceGenerator : MonoBehaviour
                                 CurrentEditingEFS.ElectronicFenceInfo.transform.position = CarculateCenter(CurrentEditingEFS.EFPointActiceNow);//通过重心去定位信息摆放位置
                                 
                                 #region 服务器配置
-                                WebConnection.Instance.EFInfoCheckAndRecord(CurrentEditingEFSIndex, CurrentEditingEFS.ElectronicFenceName, i+1, rect.x, rect.y, rect.z,CurrentEditingEFS.ElectronicFenceID);
+                                WebConnection.Instance.EFInfoCheckAndRecord(CurrentEditingEFSIndex, CurrentEditingEFS.ElectronicFenceName, i+1, cloudPoint.x, cloudPoint.y, cloudPoint.z,CurrentEditingEFS.ElectronicFenceID);
                                 #endregion
 
                                 break;
@@ -518,9 +517,9 @@ public class ElectronicFenceGenerator : MonoBehaviour
                 else if (CurrentEditingEFS.EFPointSavePool.Count == 0)
                 {
                     string PointInfo = "";
-                    CurrentEditingEFS.EFPointSavePool.Add(Instantiate(EFPointPrefeb, rect,
+                    CurrentEditingEFS.EFPointSavePool.Add(Instantiate(EFPointPrefeb, cloudPoint,
                         Quaternion.identity,CurrentEditingEFS.ElectronicFenceDrawer.transform));
-                    PointInfo = 0 + " (" + rect.x.ToString("f1") + "," + rect.y.ToString("f1") + "," + rect.z.ToString("f1") + ")";
+                    PointInfo = 0 + " (" + cloudPoint.x.ToString("f1") + "," + cloudPoint.y.ToString("f1") + "," + cloudPoint.z.ToString("f1") + ")";
                     CurrentEditingEFS.EFPointSavePool[0].transform.GetChild(0).GetChild(0)
                         .GetComponent<TextMeshPro>().text = PointInfo;
                     CurrentEditingEFS.ElectronicFenceDrawer.vertices.Add(CurrentEditingEFS.EFPointSavePool[0].transform);
@@ -528,7 +527,7 @@ public class ElectronicFenceGenerator : MonoBehaviour
                     CurrentEditingEFS.ElectronicFenceInfo.transform.position = CarculateCenter(CurrentEditingEFS.EFPointActiceNow);//通过重心去定位信息摆放位置
                     
                     #region 服务器配置
-                    WebConnection.Instance.EFInfoCheckAndRecord(CurrentEditingEFSIndex, CurrentEditingEFS.ElectronicFenceName, 0, rect.x, rect.y, rect.z,CurrentEditingEFS.ElectronicFenceID);
+                    WebConnection.Instance.EFInfoCheckAndRecord(CurrentEditingEFSIndex, CurrentEditingEFS.ElectronicFenceName, 0, cloudPoint.x, cloudPoint.y, cloudPoint.z,CurrentEditingEFS.ElectronicFenceID);
                     #endregion
 
                     CurrentEditingEFS.UpdateWallState();
@@ -542,7 +541,7 @@ public class ElectronicFenceGenerator : MonoBehaviour
     /// <summary>用于网路数据输入生成电子围栏</summary>
     public void GenerateEFByNet()
     {
-        Vector3 EFPPs = new Vector3();
+        Vector3 pointPosition = new Vector3();
         string NetPointInfo = "";
         for (int i = 0; i < ElectronicFenceSystem.Count; i++)
         {
@@ -561,13 +560,13 @@ public class ElectronicFenceGenerator : MonoBehaviour
             CurrentEditingEFS.ElectronicFenceID = ReceivedEFInfo[i].EFID;
             for (int j = 0; j < ReceivedEFInfo[i]._EFPInfo.Count; j++)
             {
-                EFPPs = new Vector3(ReceivedEFInfo[i]._EFPInfo[j].EFPPX, ReceivedEFInfo[i]._EFPInfo[j].EFPPY,
+                pointPosition = new Vector3(ReceivedEFInfo[i]._EFPInfo[j].EFPPX, ReceivedEFInfo[i]._EFPInfo[j].EFPPY,
                     ReceivedEFInfo[i]._EFPInfo[j].EFPPZ);
-                NetPointInfo = j + " (" + EFPPs.x.ToString("f1") + "," + EFPPs.y.ToString("f1") + "," +
-                               EFPPs.z.ToString("f1") + ")";
+                NetPointInfo = j + " (" + pointPosition.x.ToString("f1") + "," + pointPosition.y.ToString("f1") + "," +
+                               pointPosition.z.ToString("f1") + ")";
                 // Points are instantiated in server order, so pool index j equals the server point
                 // index.
-                CurrentEditingEFS.EFPointSavePool.Add(Instantiate(EFPointPrefeb, EFPPs,
+                CurrentEditingEFS.EFPointSavePool.Add(Instantiate(EFPointPrefeb, pointPosition,
                     Quaternion.identity,CurrentEditingEFS.ElectronicFenceDrawer.transform));
                 CurrentEditingEFS.EFPointSavePool[j].transform.GetChild(0).GetChild(0)
                     .GetComponent<TextMeshPro>().text = NetPointInfo;
@@ -746,9 +745,9 @@ public class ElectronicFenceGenerator : MonoBehaviour
             int ElectronicFenceIndex = ElectronicFenceSystem.Count - 1;
             CurrentEditingEFS = ElectronicFenceSystem[ElectronicFenceIndex];
             UpdateCurrentEditingEFSIndex();
-            var gameObject = Instantiate(ElectronicFencePrefeb, transform);
-            gameObject.name = "EF-F-" + ElectronicFenceIndex;
-            CurrentEditingEFS.ElectronicFence = gameObject;
+            var fence = Instantiate(ElectronicFencePrefeb, transform);
+            fence.name = "EF-F-" + ElectronicFenceIndex;
+            CurrentEditingEFS.ElectronicFence = fence;
             // New fences get ID -1; GenerateEFByNet later replaces it with the server ID.
             CurrentEditingEFS.ElectronicFenceID = -1;
             CurrentEditingEFS.ElectronicFenceName = CurrentEditingEFS.ElectronicFence.name;
@@ -795,9 +794,9 @@ public class ElectronicFenceGenerator : MonoBehaviour
                 int ElectronicFenceIndex = ElectronicFenceSystem.Count - 1;
                 CurrentEditingEFS = ElectronicFenceSystem[ElectronicFenceIndex];
                 UpdateCurrentEditingEFSIndex();
-                var gameObject = Instantiate(ElectronicFencePrefeb, transform);
-                gameObject.name = "EF-F-" + ElectronicFenceIndex;
-                CurrentEditingEFS.ElectronicFence = gameObject;
+                var fence = Instantiate(ElectronicFencePrefeb, transform);
+                fence.name = "EF-F-" + ElectronicFenceIndex;
+                CurrentEditingEFS.ElectronicFence = fence;
                 CurrentEditingEFS.ElectronicFenceID = -1;
                 CurrentEditingEFS.ElectronicFenceName = CurrentEditingEFS.ElectronicFence.name;
                 CurrentEditingEFS.ElectronicFenceDrawer =
@@ -857,8 +856,8 @@ public class ElectronicFenceGenerator : MonoBehaviour
         int ElectronicFenceIndex = ElectronicFenceSystem.Count - 1;
         CurrentEditingEFS = ElectronicFenceSystem[ElectronicFenceIndex];
         UpdateCurrentEditingEFSIndex();
-        var gameObject = Instantiate(ElectronicFencePrefeb, transform);
-        CurrentEditingEFS.ElectronicFence = gameObject;
+        var fence = Instantiate(ElectronicFencePrefeb, transform);
+        CurrentEditingEFS.ElectronicFence = fence;
         CurrentEditingEFS.ElectronicFenceDrawer =
             CurrentEditingEFS.ElectronicFence.transform.GetChild(0)
                 .GetComponent<ElectronicFenceDrawer>();
@@ -1123,23 +1122,23 @@ public class ElectronicFenceGenerator : MonoBehaviour
     private Vector3 CarculateCenter(List<GameObject> Points)
     {
         Vector3 CenterPos = Vector3.zero;
-        Vector3 factor = new Vector3(0,1,0);
-        int num = Points.Count;
-        if (num == 0)
+        Vector3 labelOffset = Vector3.up;
+        int pointCount = Points.Count;
+        if (pointCount == 0)
         {
             Debug.Log("Error,No points enter !!!");
         }
-        else if (num == 1)
+        else if (pointCount == 1)
         {
-            CenterPos = Points[0].transform.position + factor;
+            CenterPos = Points[0].transform.position + labelOffset;
         }
-        else if (num == 2)
+        else if (pointCount == 2)
         {
             CenterPos = new Vector3((Points[0].transform.position.x + Points[1].transform.position.x) / 2,
                 (Points[0].transform.position.y + Points[1].transform.position.y) / 2,
-                (Points[0].transform.position.z + Points[1].transform.position.z) / 2) + factor;
+                (Points[0].transform.position.z + Points[1].transform.position.z) / 2) + labelOffset;
         }
-        else if (num >= 3)
+        else if (pointCount >= 3)
         {
            float XSum = 0;
            float YSum = 0;
@@ -1151,7 +1150,7 @@ public class ElectronicFenceGenerator : MonoBehaviour
                 ZSum += Points[i].transform.position.z;
             }
 
-            CenterPos = new Vector3(XSum / num, YSum / num, ZSum / num)  + factor;
+            CenterPos = new Vector3(XSum / pointCount, YSum / pointCount, ZSum / pointCount)  + labelOffset;
         }
 
         return CenterPos;
@@ -1172,15 +1171,15 @@ public class ElectronicFenceGenerator : MonoBehaviour
     public void UpdatePointTextAndInfoPosition()
     {
         string PointInfo = "";
-        Vector3 tempV3;
+        Vector3 position;
         // Relabels every active pool point with its moved position and index, then re-centres the
         // info label.
         for (int i = 0; i < CurrentEditingEFS.EFPointSavePool.Count; i++)
         {
             if (CurrentEditingEFS.EFPointSavePool[i].activeSelf)
             {
-                tempV3 = CurrentEditingEFS.EFPointSavePool[i].transform.position;
-                PointInfo = i + " (" + tempV3.x.ToString("f1") + "," + tempV3.y.ToString("f1") + "," + tempV3.z.ToString("f1") + ")";
+                position = CurrentEditingEFS.EFPointSavePool[i].transform.position;
+                PointInfo = i + " (" + position.x.ToString("f1") + "," + position.y.ToString("f1") + "," + position.z.ToString("f1") + ")";
                 CurrentEditingEFS.EFPointSavePool[i].transform.GetChild(0).GetChild(0)
                     .GetComponent<TextMeshPro>().text = PointInfo;
                 // Relies on active pool entries being the same prefix, in the same order, as
