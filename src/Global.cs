@@ -363,8 +363,7 @@ public class Global : MonoBehaviour
             // PlayerPrefs keeps ColorScheme_0 and ColorScheme_1 separately.
             for (int i = 0; i < 2; i++)
             {
-                int j = int.Parse(SysConfig.Instance.TextureIndex);
-                Color_ChangeTextureByDropDown(i, j);
+                Color_ChangeTextureByDropDown(i, int.Parse(SysConfig.Instance.TextureIndex));
             }
             LastShaderMode = ColorMode;
 
@@ -437,8 +436,7 @@ public class Global : MonoBehaviour
             // Slot 0 and slot 1 each restore their own gradient index.
             for (int i = 0; i < 2; i++)
             {
-                int j = PlayerPrefs.GetInt("ColorScheme_" + i.ToString(), 0);
-                Color_ChangeTextureByDropDown(i, j);
+                Color_ChangeTextureByDropDown(i, PlayerPrefs.GetInt("ColorScheme_" + i.ToString(), 0));
             }
 
             GlobalRef.Instance.ColorModeSelector.index = ColorMode;
@@ -638,30 +636,30 @@ public class Global : MonoBehaviour
     }
 
     //供内部调用函数
-    private void Color_ChangeTextureByDropDown(int i, int tidx)
+    private void Color_ChangeTextureByDropDown(int i, int textureIndex)
     {
-        // i selects both the material slot and the pcTextureIdx entry; tidx must be a valid index
-        // into textures.
+        // i selects both the material slot and the pcTextureIdx entry; textureIndex must be a valid
+        // index into textures.
         if (SysConfig.Instance.IsStandalone)
         {
-            if (SysConfig.Instance.TextureIndex != tidx.ToString())
+            if (SysConfig.Instance.TextureIndex != textureIndex.ToString())
             {
-                SysConfig.Instance.TextureIndex = tidx.ToString();
+                SysConfig.Instance.TextureIndex = textureIndex.ToString();
                 SysConfig.Instance.RewriteConfig();
             }
         }
         else
         {
-            PlayerPrefs.SetInt("ColorScheme_" + i.ToString(), tidx);
+            PlayerPrefs.SetInt("ColorScheme_" + i.ToString(), textureIndex);
             PlayerPrefs.SetInt("ColorMode", 0);
         }
-        MeshesManager.Instance.pcTextureIdx[i] = tidx;
-        MeshesManager.Instance.pointsMaterial[i].SetTexture("_RainbowTex", textures[tidx]);
+        MeshesManager.Instance.pcTextureIdx[i] = textureIndex;
+        MeshesManager.Instance.pointsMaterial[i].SetTexture("_RainbowTex", textures[textureIndex]);
         Color_SetPreviewImgae(GlobalRef.Instance.Mode_FixedMulticolor.dropdownItems[GlobalRef.Instance.Mode_FixedMulticolor.selectedItemIndex].itemIcon);
         // Only slot 0 drives the visible dropdown.
         if (i == 0)
         {
-            GlobalRef.Instance.Mode_FixedMulticolor.ChangeDropdownInfo(tidx);
+            GlobalRef.Instance.Mode_FixedMulticolor.ChangeDropdownInfo(textureIndex);
         }
     }
 
@@ -678,15 +676,15 @@ public class Global : MonoBehaviour
     /// Switches among the five colour modes, saves the choice, shows the matching panel and sets
     /// the shader mode. Shader mode is 0 for colour modes 0 and 1, 1 for 2, 2 for 3 and 3 for 4.
     /// </summary>
-    public void Color_ChangeColorMode(int count)
+    public void Color_ChangeColorMode(int mode)
     {
-        ColorMode = count;
-        ActiveCamMode = count == 4;
+        ColorMode = mode;
+        ActiveCamMode = mode == 4;
 
         // Which legend sample shows also depends on RenderMode.
         Color_SwitchColorSample(ColorMode);
 
-        // Saved before the switch, so the early returns below still keep the stored value. A count
+        // Saved before the switch, so the early returns below still keep the stored value. A mode
         // outside 0–4 is saved but changes no panel.
         if (SysConfig.Instance.IsStandalone)
         {
@@ -700,7 +698,7 @@ public class Global : MonoBehaviour
         {
             PlayerPrefs.SetInt("ColorMode", ColorMode);
         }
-        switch (count)
+        switch (mode)
         {
             case 0:
                 // 多色域反射
@@ -717,7 +715,7 @@ public class Global : MonoBehaviour
                 // silently. Until then, calls fall through without notifying.
                 if (RenderModeSwitchIgnore)
                 {
-                    if (GlobalRef.Instance.ColorModeSelector.index == count)
+                    if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
                         RenderModeSwitchIgnore = false;
                         // Panels and shader are already set; only the notification and label text
@@ -761,7 +759,7 @@ public class Global : MonoBehaviour
 
                 if (RenderModeSwitchIgnore)
                 {
-                    if (GlobalRef.Instance.ColorModeSelector.index == count)
+                    if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
                         RenderModeSwitchIgnore = false;
                         return;
@@ -801,7 +799,7 @@ public class Global : MonoBehaviour
 
                 if (RenderModeSwitchIgnore)
                 {
-                    if (GlobalRef.Instance.ColorModeSelector.index == count)
+                    if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
                         RenderModeSwitchIgnore = false;
                         return;
@@ -840,7 +838,7 @@ public class Global : MonoBehaviour
 
                 if (RenderModeSwitchIgnore)
                 {
-                    if (GlobalRef.Instance.ColorModeSelector.index == count)
+                    if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
                         RenderModeSwitchIgnore = false;
                         return;
@@ -881,7 +879,7 @@ public class Global : MonoBehaviour
 
                 if (RenderModeSwitchIgnore)
                 {
-                    if (GlobalRef.Instance.ColorModeSelector.index == count)
+                    if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
                         RenderModeSwitchIgnore = false;
                         return;
@@ -1002,31 +1000,31 @@ public class Global : MonoBehaviour
 
     #region 渲染方式
 
-    public void Color_ChangeRenderMode(int count)
+    public void Color_ChangeRenderMode(int mode)
     {
         // Runs the switch on the next frame via the coroutine.
-        StartCoroutine(Color_ChangeRenderModeLater(count));
+        StartCoroutine(Color_ChangeRenderModeLater(mode));
     }
-    private IEnumerator Color_ChangeRenderModeLater(int count)
+    private IEnumerator Color_ChangeRenderModeLater(int mode)
     {
         yield return null;
 
         // Compares the old RenderMode, so this must stay before the assignment below. Moving
         // within 0–2 or within 3–10 leaves the shader mode alone.
-        if (RenderMode <= 2 && count > 2)
+        if (RenderMode <= 2 && mode > 2)
         {
             Color_ChangeShaderMode(2, true);
         }
-        else if (RenderMode > 2 && count <= 2)
+        else if (RenderMode > 2 && mode <= 2)
         {
             Color_ChangeToLastShaderMode();
         }
 
         // From here on RenderMode holds the new value.
-        RenderMode = count;
-        bool b = RenderMode <= 2;
+        RenderMode = mode;
+        bool usesRangeLimit = RenderMode <= 2;
 
-        if (b)
+        if (usesRangeLimit)
         {
             GlobalRef.Instance.DebugColorSample.SetActive(false);
             // The intensity limit slider shows for modes 0 and 1, the distance limit slider only
@@ -1042,11 +1040,11 @@ public class Global : MonoBehaviour
 
         // Range limits apply to modes 0–2 and type limits to 3–10; the blocker over the type frame
         // fades in 0.3 s and blocks clicks only for 3–10.
-        GlobalRef.Instance.RangeLimitFrame.SetActive(b);
-        GlobalRef.Instance.TypeLimitFrame.SetActive(!b);
+        GlobalRef.Instance.RangeLimitFrame.SetActive(usesRangeLimit);
+        GlobalRef.Instance.TypeLimitFrame.SetActive(!usesRangeLimit);
 
-        GlobalRef.Instance.TypeLimitBlocker.DOFade(b ? 0 : 1, 0.3f);
-        GlobalRef.Instance.TypeLimitBlocker.blocksRaycasts = !b;
+        GlobalRef.Instance.TypeLimitBlocker.DOFade(usesRangeLimit ? 0 : 1, 0.3f);
+        GlobalRef.Instance.TypeLimitBlocker.blocksRaycasts = !usesRangeLimit;
 
         // Only material 0 receives the distance flag, 1 for mode 2 and 0 otherwise.
         MeshesManager.Instance.pointsMaterial[0].SetFloat("_UseDistanceMode", RenderMode == 2 ? 1 : 0);
@@ -1543,30 +1541,30 @@ public class Global : MonoBehaviour
         Color_ChangeTextureByDropDown(i, idx);
     }
 
-    private void UpdateTexture(int i, int tidx)
+    private void UpdateTexture(int i, int textureIndex)
     {
         if (SysConfig.Instance.IsStandalone)
         {
             // Stores mode 0 and the texture index together, rewriting when either differs.
-            if (SysConfig.Instance.ColorMode != "0" || SysConfig.Instance.TextureIndex != tidx.ToString())
+            if (SysConfig.Instance.ColorMode != "0" || SysConfig.Instance.TextureIndex != textureIndex.ToString())
             {
                 SysConfig.Instance.ColorMode = "0";
-                SysConfig.Instance.TextureIndex = tidx.ToString();
+                SysConfig.Instance.TextureIndex = textureIndex.ToString();
                 SysConfig.Instance.RewriteConfig();
             }
         }
         else
         {
             PlayerPrefs.SetInt("ColorMode", 0);
-            PlayerPrefs.SetInt("ColorScheme_" + i.ToString(), tidx);
+            PlayerPrefs.SetInt("ColorScheme_" + i.ToString(), textureIndex);
         }
-        MeshesManager.Instance.pcTextureIdx[i] = tidx;
-        MeshesManager.Instance.pointsMaterial[i].SetTexture("_RainbowTex", textures[tidx]);
+        MeshesManager.Instance.pcTextureIdx[i] = textureIndex;
+        MeshesManager.Instance.pointsMaterial[i].SetTexture("_RainbowTex", textures[textureIndex]);
 
         if (i == 0)
         {
             // Only slot 0 drives the scheme image.
-            ColorSchemeImage.texture = textures[tidx];
+            ColorSchemeImage.texture = textures[textureIndex];
         }
     }
     #endregion
