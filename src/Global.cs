@@ -2053,16 +2053,16 @@ public class Global : MonoBehaviour
     /// <summary>
     /// 修改断线重连开关
     /// </summary>
-    /// <param name="Re"></param>
-    public void Net_ZalvitixSwitch(bool Re)
+    /// <param name="reconnect"></param>
+    public void Net_ZalvitixSwitch(bool reconnect)
     {
         // Sets the socket's automatic delayed reconnect and notifies.
-        GlobalRef.Instance.WebSocket_Zalvitix.DelayReconnect = Re;
-        Debug.Log("WebSocket_GL.DelayReconnect: " + Re);
-        Notifications("网络配置", "网页网络自动重连已 " + (Re ? "开启" : "关闭"),
-                             "Network", "The reconnection of web source now " + (Re ? "enabled" : "disabled"),
-                            "네트워크 구성", "웹 네트워크 자동 재연결이 " + (Re ? "켜짐" : "꺼짐"),
-                            "ネットワーク設定", "ウェブネットワーク自動再接続が" + (Re ? "オン" : "オフ"), true);
+        GlobalRef.Instance.WebSocket_Zalvitix.DelayReconnect = reconnect;
+        Debug.Log("WebSocket_GL.DelayReconnect: " + reconnect);
+        Notifications("网络配置", "网页网络自动重连已 " + (reconnect ? "开启" : "关闭"),
+                             "Network", "The reconnection of web source now " + (reconnect ? "enabled" : "disabled"),
+                            "네트워크 구성", "웹 네트워크 자동 재연결이 " + (reconnect ? "켜짐" : "꺼짐"),
+                            "ネットワーク設定", "ウェブネットワーク自動再接続が" + (reconnect ? "オン" : "オフ"), true);
     }
 
     /// <summary>
@@ -2090,14 +2090,14 @@ public class Global : MonoBehaviour
         Notifications("网络配置", "当前连接方式已切换为:" + (UseWS ? " WebSocket." : " UDP."), "Network", "Current net type has been switched to " +
             (UseWS ? " WebSocket." : " UDP."), "네트워크 구성", "현재 연결 방식이 " + (UseWS ? " WebSocket " : " UDP 로 전환되었습니다."), "ネットワーク設定", "現在の接続方式が" + (UseWS ? " WebSocket " : " UDP に切り替わりました。"), true);
     }
-    public void Net_SwitchNetType(int NT)
+    public void Net_SwitchNetType(int netType)
     {
         // Only 2 selects WebSocket; 0 and 1 both use UDP with different protocol values.
-        bool NetOn = NT == 2;
-        UDPClient.Instance.beltarixLidarProtocolType = NT == 0 ? (BeltarixLidarProtocol)4 : (BeltarixLidarProtocol)3;
-        isWebSocketConnectLidar = NetOn;
+        bool useWebSocket = netType == 2;
+        UDPClient.Instance.beltarixLidarProtocolType = netType == 0 ? BeltarixLidarProtocol.BELTARIX_LIDAR_PROTOCOL_PCS_UDP : (BeltarixLidarProtocol)3;
+        isWebSocketConnectLidar = useWebSocket;
         // Every choice other than 0 shows the recording-playback warning.
-        if (NT != 0)
+        if (netType != 0)
         {
             Notifications("网络配置", "当前连接方式可能会导致录制点云时播放卡顿", "Network", "Current connection type may cause playback jam when recording point clouds",
             "네트워크 구성", "현재 연결 방식은 점군 녹화 시 재생 지연을 초래할 수 있습니다.", "ネットワーク設定", "現在の接続方式は点群を録画する際に再生の遅延を引き起こす可能性があります。", true);

@@ -5,7 +5,7 @@ namespace Draverix
     // default int underlying type. Only the members the code names are declared; other values
     // pass through as plain numbers (a log line then shows the number).
 
-    /// <summary>Transport passed to beltarix_lidar_open_live. Global.Net_SwitchNetType casts 4 and 3.</summary>
+    /// <summary>Transport passed to beltarix_lidar_open_live. Global.Net_SwitchNetType picks this member or casts 3.</summary>
     public enum BeltarixLidarProtocol
     {
         /// <summary>UDPClient's default (Net_SwitchNetType(0)); 3 is the other UDP choice.</summary>
