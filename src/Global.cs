@@ -326,7 +326,7 @@ public class Global : MonoBehaviour
     /// <summary>
     /// The gizmo's position captured at drag start and compared at drag end.
     /// </summary>
-    private Vector3 originpos;
+    private Vector3 dragStartPosition;
 
     #endregion
 
@@ -2691,7 +2691,7 @@ public class Global : MonoBehaviour
     #endregion
 
     #region 一帧分析
-    public void Analysis_BoxSelectorHighlightMode(Transform HLB)
+    public void Analysis_BoxSelectorHighlightMode(Transform button)
     {
         // Each call flips highlight mode.
         HightlightMode = !HightlightMode;
@@ -2709,10 +2709,10 @@ public class Global : MonoBehaviour
         // Refreshes the current frame's UV2 after every switch.
         PointCloud.Instance.ResetUV2(PointCloud.Instance.CurrentFramePMI);
 
-        // The first button passed is cached; later calls ignore HLB.
+        // The first button passed is cached; later calls ignore the one they pass.
         if (HighlightButton == null)
         {
-            HighlightButton = HLB;
+            HighlightButton = button;
         }
 
         if (HightlightMode)
@@ -2760,8 +2760,7 @@ public class Global : MonoBehaviour
         // F held plus a left click picks the first point in a 4×4 pixel box around the cursor.
         if (Input.GetKey(KeyCode.F) && Input.GetMouseButtonDown(0))
         {
-            Camera camera = UnityEngine.Camera.main;
-            Vector3 pointPos = MeshesManager.Instance.GetFirstPointsInRect(camera, Input.mousePosition + new Vector3(-2, 2, 0), Input.mousePosition + new Vector3(2, -2, 0));
+            Vector3 pointPos = MeshesManager.Instance.GetFirstPointsInRect(UnityEngine.Camera.main, Input.mousePosition + new Vector3(-2, 2, 0), Input.mousePosition + new Vector3(2, -2, 0));
             // Vector3.zero means no point was found, so no focus tween starts; the panel still
             // opens and shows zeros.
             if (pointPos != Vector3.zero)
@@ -2782,8 +2781,8 @@ public class Global : MonoBehaviour
                     GlobalRef.Instance.Focus_Infos0.text = pointPos.ToString("F2");
                     // Distance from the world origin.
                     GlobalRef.Instance.Focus_Infos1.text = Vector3.Distance(pointPos, Vector3.zero).ToString("F2") + "米";
-                    GlobalRef.Instance.Focus_Infos2.text = (((Vector3)pointPos.ToHV()).x).ToString("F2") + "度";
-                    GlobalRef.Instance.Focus_Infos3.text = (((Vector3)pointPos.ToHV()).y).ToString("F2") + "度";
+                    GlobalRef.Instance.Focus_Infos2.text = pointPos.ToHV().x.ToString("F2") + "度";
+                    GlobalRef.Instance.Focus_Infos3.text = pointPos.ToHV().y.ToString("F2") + "度";
                     GlobalRef.Instance.Focus_Infos4.text = pointPos == Vector3.zero ? "0" : MeshesManager.Instance.SinglePointInformations.SPI_Reflectance.ToString();
                     GlobalRef.Instance.Focus_Infos5.text = pointPos == Vector3.zero ? "0" : MeshesManager.Instance.SinglePointInformations.SPI_FrameIndex.ToString();
 
@@ -2791,8 +2790,8 @@ public class Global : MonoBehaviour
                 case MultiLanguage.PresetLanguage.English:
                     GlobalRef.Instance.Focus_Infos0.text = pointPos.ToString("F2");
                     GlobalRef.Instance.Focus_Infos1.text = Vector3.Distance(pointPos, Vector3.zero).ToString("F2") + " M";
-                    GlobalRef.Instance.Focus_Infos2.text = (((Vector3)pointPos.ToHV()).x).ToString("F2") + " °";
-                    GlobalRef.Instance.Focus_Infos3.text = (((Vector3)pointPos.ToHV()).y).ToString("F2") + " °";
+                    GlobalRef.Instance.Focus_Infos2.text = pointPos.ToHV().x.ToString("F2") + " °";
+                    GlobalRef.Instance.Focus_Infos3.text = pointPos.ToHV().y.ToString("F2") + " °";
                     GlobalRef.Instance.Focus_Infos4.text = pointPos == Vector3.zero ? "0" : MeshesManager.Instance.SinglePointInformations.SPI_Reflectance.ToString();
                     GlobalRef.Instance.Focus_Infos5.text = pointPos == Vector3.zero ? "0" : MeshesManager.Instance.SinglePointInformations.SPI_FrameIndex.ToString();
                     break;
@@ -2804,13 +2803,11 @@ public class Global : MonoBehaviour
 
 
 
-        var camera = UnityEngine.Camera.main;
-        var pointPos = Point;
         // A point exactly at the origin is treated as none and ignored.
-        if (pointPos != Vector3.zero)
+        if (Point != Vector3.zero)
         {
             Focusing = true;
-            DOTween.To(() => GlobalRef.Instance.CameraRViz.focalPoint, x => GlobalRef.Instance.CameraRViz.focalPoint = x, pointPos, 0.3f).OnComplete(() => { Focusing = false; });
+            DOTween.To(() => GlobalRef.Instance.CameraRViz.focalPoint, x => GlobalRef.Instance.CameraRViz.focalPoint = x, Point, 0.3f).OnComplete(() => { Focusing = false; });
         }
     }
     #endregion
@@ -2996,12 +2993,12 @@ public class Global : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             //创建一条射线，它从主摄像头起始位置到鼠标当前位置
-            Ray ray1 = UnityEngine.Camera.main.ScreenPointToRay(Input.mousePosition);
+            Ray ray = UnityEngine.Camera.main.ScreenPointToRay(Input.mousePosition);
             // Drawn only in the Scene view, one unit long since the ray direction is normalised.
-            Debug.DrawRay(ray1.origin, ray1.direction, Color.red);
-            RaycastHit hit3;
+            Debug.DrawRay(ray.origin, ray.direction, Color.red);
+            RaycastHit hit;
             //射出射线
-            Physics.Raycast(ray1, out hit3);
+            Physics.Raycast(ray, out hit);
         }
     }
 
@@ -3647,7 +3644,7 @@ public class Global : MonoBehaviour
 
     public void OnDragStart(Gizmo gizmo)
     {
-        originpos = gizmo.transform.position;
+        dragStartPosition = gizmo.transform.position;
         Debug.Log("DragStart");
 
     }
@@ -3679,7 +3676,7 @@ public class Global : MonoBehaviour
         MouseRViz.Instance.ControlPause = false;
         ElectronicFenceGenerator.Instance.UpdateDataInWebConnection();
 
-        if (originpos != gizmo.transform.position)
+        if (dragStartPosition != gizmo.transform.position)
         {
             WebConnection.Instance.EFChanged = true;
             Debug.Log("EFChanged here!");
