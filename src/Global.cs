@@ -3183,17 +3183,17 @@ public class Global : MonoBehaviour
     /// <summary>
     /// 弹窗管理 By索引
     /// </summary>
-    /// <param name="ModalWindow"></param>
-    public void ModalWindowManagerControl(int ModalWindow)
+    /// <param name="windowIndex"></param>
+    public void ModalWindowManagerControl(int windowIndex)
     {
-        // ModalWindow must be below ModalWindowsGroup.Count or indexing throws.
-        if (!ModalWindowsGroup[ModalWindow].isOn)
+        // windowIndex must be below ModalWindowsGroup.Count or indexing throws.
+        if (!ModalWindowsGroup[windowIndex].isOn)
         {
-            ModalWindowsGroup[ModalWindow].ModalWindowIn();
+            ModalWindowsGroup[windowIndex].ModalWindowIn();
         }
         else
         {
-            ModalWindowsGroup[ModalWindow].ModalWindowOut();
+            ModalWindowsGroup[windowIndex].ModalWindowOut();
         }
 
     }
@@ -3220,20 +3220,20 @@ public class Global : MonoBehaviour
     /// <summary>
     /// 弹窗管理/By索引并修改窗口标题
     /// </summary>
-    /// <param name="ModalWindow"></param>
-    public void ModalWindowManagerControl(int ModalWindow, string titleText, string descriptionText)
+    /// <param name="windowIndex"></param>
+    public void ModalWindowManagerControl(int windowIndex, string titleText, string descriptionText)
     {
         // The texts are set before toggling, so an already open window closes with the new text.
-        ModalWindowsGroup[ModalWindow].titleText = titleText;
-        ModalWindowsGroup[ModalWindow].descriptionText = descriptionText;
+        ModalWindowsGroup[windowIndex].titleText = titleText;
+        ModalWindowsGroup[windowIndex].descriptionText = descriptionText;
 
-        if (!ModalWindowsGroup[ModalWindow].isOn)
+        if (!ModalWindowsGroup[windowIndex].isOn)
         {
-            ModalWindowsGroup[ModalWindow].ModalWindowIn();
+            ModalWindowsGroup[windowIndex].ModalWindowIn();
         }
         else
         {
-            ModalWindowsGroup[ModalWindow].ModalWindowOut();
+            ModalWindowsGroup[windowIndex].ModalWindowOut();
         }
     }
 
@@ -3415,22 +3415,22 @@ public class Global : MonoBehaviour
     public int GetStringBytes(string str)
     {
         //将字符串转换成字符数组
-        byte[] arr = Encoding.Unicode.GetBytes(str);
+        byte[] bytes = Encoding.Unicode.GetBytes(str);
 
         // Encoding.Unicode gives UTF-16 little-endian, two bytes per char with the low byte first.
         // Each char counts 1 for its low byte, plus 1 if its high byte is non-zero.
-        int num = 0;
+        int count = 0;
         // E.g. "ab中" (U+4E2D) is 6 bytes and counts 1 + 1 + 2 = 4. Chars U+0000–U+00FF count 1, a
         // surrogate pair counts 4, an empty string gives 0 and null throws.
-        for (int i = 0; i < arr.GetLength(0); i++)
+        for (int i = 0; i < bytes.GetLength(0); i++)
         {
             if (i % 2 == 0)
-                num = num + 1;
-            else if (arr[i] > 0)
-                num = num + 1;
+                count = count + 1;
+            else if (bytes[i] > 0)
+                count = count + 1;
         }
 
-        return num;
+        return count;
     }
     #endregion
 
@@ -3483,8 +3483,7 @@ public class Global : MonoBehaviour
     {
         for (int i = 0; i < textures.Length; i++)
         {
-            Sprite spr = Sprite.Create(textures[i], new Rect(0, 0, textures[i].width, textures[i].height), new Vector2(0.5f, 0.5f));
-            textures_sprite[i] = spr;
+            textures_sprite[i] = Sprite.Create(textures[i], new Rect(0, 0, textures[i].width, textures[i].height), new Vector2(0.5f, 0.5f));
         }
     }
     /// <summary>
@@ -3510,24 +3509,24 @@ public class Global : MonoBehaviour
     {
         // Size of the current window's first child, used for the container size and the clamp
         // bounds.
-        float Hi = WM.windows[WM.currentWindowIndex].windowObject.transform.GetChild(0).GetComponent<RectTransform>().rect.height;   //获取当前面板高度用于新面板的生成比例
-        float Wi = WM.windows[WM.currentWindowIndex].windowObject.transform.GetChild(0).GetComponent<RectTransform>().rect.width;    //获取当前面板宽度用于新面板的生成比例
+        float panelHeight = WM.windows[WM.currentWindowIndex].windowObject.transform.GetChild(0).GetComponent<RectTransform>().rect.height;   //获取当前面板高度用于新面板的生成比例
+        float panelWidth = WM.windows[WM.currentWindowIndex].windowObject.transform.GetChild(0).GetComponent<RectTransform>().rect.width;    //获取当前面板宽度用于新面板的生成比例
 
         RectTransform UIParentContainer = WM.transform.parent.GetComponent<RectTransform>();
         // Resizes the container over 0.3 s, adding 55 to the height.
-        UIParentContainer.DOSizeDelta(new Vector2(Wi, Hi + 55), 0.3f);
+        UIParentContainer.DOSizeDelta(new Vector2(panelWidth, panelHeight + 55), 0.3f);
 
         RectTransform UIRootContainer = UIParentContainer.parent.parent.GetComponent<RectTransform>();
-        float mpr = Michsky.UI.Shift.CanvasManager.Instance.RealUIScale;
-        float ccw = Michsky.UI.Shift.CanvasManager.Instance.ScaledWidth;
-        float cch = Michsky.UI.Shift.CanvasManager.Instance.ScaleHeight;
+        float canvasWidth = Michsky.UI.Shift.CanvasManager.Instance.ScaledWidth;
+        float canvasHeight = Michsky.UI.Shift.CanvasManager.Instance.ScaleHeight;
 
-        // x is clamped to [0, ccw - 100 - Wi] and y to [Hi + 305 - cch, 0]. E.g. ccw 1920 and Wi
-        // 400 give a max x of 1420; cch 1080 and Hi 500 give a min y of -275.
-        float MaxPosX = ccw - 100 - Wi;
+        // x is clamped to [0, canvasWidth - 100 - panelWidth] and y to
+        // [panelHeight + 305 - canvasHeight, 0]. E.g. canvasWidth 1920 and panelWidth 400 give a max
+        // x of 1420; canvasHeight 1080 and panelHeight 500 give a min y of -275.
+        float MaxPosX = canvasWidth - 100 - panelWidth;
         float MinPosX = 0;
         float MaxPosY = 0;
-        float MinPosY = Hi + 305 - cch;
+        float MinPosY = panelHeight + 305 - canvasHeight;
 
         Vector3 FinalPosValue = UIParentContainer.localPosition;
         bool NeedMove = false;
@@ -3572,29 +3571,22 @@ public class Global : MonoBehaviour
         StringBuilder sb = new StringBuilder();
 
         //系统产品名
-        string temp = "System: " + SystemInfo.operatingSystem;
-        sb.AppendLine(temp);
-        temp = "Device: " + SystemInfo.deviceModel;
-        sb.AppendLine(temp);
+        sb.AppendLine("System: " + SystemInfo.operatingSystem);
+        sb.AppendLine("Device: " + SystemInfo.deviceModel);
 
         //cpu：处理器型号,线程数量
-        temp = "CPU: " + SystemInfo.processorType + " " + SystemInfo.processorCount.ToString() + " Core";
-        sb.AppendLine(temp);
+        sb.AppendLine("CPU: " + SystemInfo.processorType + " " + SystemInfo.processorCount.ToString() + " Core");
 
         //显示卡：显示卡型号, 显卡ID,显存大小
-        temp = "GPU: " + SystemInfo.graphicsDeviceName + " " + SystemInfo.graphicsMemorySize.ToString() + " MB ID - " + SystemInfo.graphicsDeviceID.ToString() ;
-        sb.AppendLine(temp);
+        sb.AppendLine("GPU: " + SystemInfo.graphicsDeviceName + " " + SystemInfo.graphicsMemorySize.ToString() + " MB ID - " + SystemInfo.graphicsDeviceID.ToString());
 
-        temp = "GPU Vendor: " + SystemInfo.graphicsDeviceVendor + " " + SystemInfo.graphicsDeviceVersion;
-        sb.AppendLine(temp);
+        sb.AppendLine("GPU Vendor: " + SystemInfo.graphicsDeviceVendor + " " + SystemInfo.graphicsDeviceVersion);
 
         //系统内存: 系统总的 RAM MB
-        temp = "Memory: " + SystemInfo.systemMemorySize.ToString() + " MB";
-        sb.AppendLine(temp);
+        sb.AppendLine("Memory: " + SystemInfo.systemMemorySize.ToString() + " MB");
 
         // Where Unity cannot read a battery, the level reports -1.
-        temp = "Battery: " + SystemInfo.batteryLevel.ToString() + " " + SystemInfo.batteryStatus.ToString();
-        sb.AppendLine(temp);
+        sb.AppendLine("Battery: " + SystemInfo.batteryLevel.ToString() + " " + SystemInfo.batteryStatus.ToString());
 
         GlobalRef.Instance.DeviceInfoText.text = sb.ToString();
         Debug.Log("DeviceInfo: " + sb.ToString());
@@ -3625,16 +3617,14 @@ public class Global : MonoBehaviour
     {
         // A missing name returns 0, the same as a match at index 0; with duplicate names the first
         // match wins.
-        int Index = 0;
         for (int i = 0; i < WM.windows.Count; i++)
         {
             if (WM.windows[i].windowName == windowname)
             {
-                Index = i;
-                return Index;
+                return i;
             }
         }
-        return Index;
+        return 0;
     }
 
     #endregion
