@@ -318,7 +318,7 @@ public class Global : MonoBehaviour
     /// Starts true. While set, Color_ChangeColorMode skips its notification and ColorModeInfo text.
     /// It clears on the first call whose mode equals the selector index.
     /// </summary>
-    private bool RenderModeSwitchIgnore = true;
+    private bool ColorModeSwitchIgnore = true;
     #endregion
 
     #region 测量组件针对选中物体加入显示
@@ -713,11 +713,11 @@ public class Global : MonoBehaviour
 
                 // The first call whose mode matches the selector index clears the flag and returns
                 // silently. Until then, calls fall through without notifying.
-                if (RenderModeSwitchIgnore)
+                if (ColorModeSwitchIgnore)
                 {
                     if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
-                        RenderModeSwitchIgnore = false;
+                        ColorModeSwitchIgnore = false;
                         // Panels and shader are already set; only the notification and label text
                         // are skipped.
                         return;
@@ -757,11 +757,11 @@ public class Global : MonoBehaviour
                 Color_ChangePureColor(0);
                 Color_ChangeShaderMode(0);
 
-                if (RenderModeSwitchIgnore)
+                if (ColorModeSwitchIgnore)
                 {
                     if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
-                        RenderModeSwitchIgnore = false;
+                        ColorModeSwitchIgnore = false;
                         return;
                     }
                 }
@@ -797,11 +797,11 @@ public class Global : MonoBehaviour
                 ColorManager.Instance.Color_ChangeCustomGradient(GlobalRef.Instance.Mode_CustomGradient.index);
                 Color_ChangeShaderMode(1);
 
-                if (RenderModeSwitchIgnore)
+                if (ColorModeSwitchIgnore)
                 {
                     if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
-                        RenderModeSwitchIgnore = false;
+                        ColorModeSwitchIgnore = false;
                         return;
                     }
                 }
@@ -836,11 +836,11 @@ public class Global : MonoBehaviour
                 GlobalRef.Instance.Mode_CustomMultiType.SetActive(true);
                 Color_ChangeShaderMode(2);
 
-                if (RenderModeSwitchIgnore)
+                if (ColorModeSwitchIgnore)
                 {
                     if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
-                        RenderModeSwitchIgnore = false;
+                        ColorModeSwitchIgnore = false;
                         return;
                     }
                 }
@@ -877,11 +877,11 @@ public class Global : MonoBehaviour
                 Color_ChangeShaderMode(3);
                 CamViewConfig.Instance.NoSignalFirst();
 
-                if (RenderModeSwitchIgnore)
+                if (ColorModeSwitchIgnore)
                 {
                     if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
-                        RenderModeSwitchIgnore = false;
+                        ColorModeSwitchIgnore = false;
                         return;
                     }
                 }
