@@ -318,7 +318,7 @@ public class Global : MonoBehaviour
     /// Starts true. While set, Color_ChangeColorMode skips its notification and ColorModeInfo text.
     /// It clears on the first call whose mode equals the selector index.
     /// </summary>
-    private bool RenderModeSwitchIgnore = true;
+    private bool ColorModeSwitchIgnore = true;
     #endregion
 
     #region 测量组件针对选中物体加入显示
@@ -326,7 +326,7 @@ public class Global : MonoBehaviour
     /// <summary>
     /// The gizmo's position captured at drag start and compared at drag end.
     /// </summary>
-    private Vector3 originpos;
+    private Vector3 dragStartPosition;
 
     #endregion
 
@@ -363,8 +363,7 @@ public class Global : MonoBehaviour
             // PlayerPrefs keeps ColorScheme_0 and ColorScheme_1 separately.
             for (int i = 0; i < 2; i++)
             {
-                int j = int.Parse(SysConfig.Instance.TextureIndex);
-                Color_ChangeTextureByDropDown(i, j);
+                Color_ChangeTextureByDropDown(i, int.Parse(SysConfig.Instance.TextureIndex));
             }
             LastShaderMode = ColorMode;
 
@@ -437,8 +436,7 @@ public class Global : MonoBehaviour
             // Slot 0 and slot 1 each restore their own gradient index.
             for (int i = 0; i < 2; i++)
             {
-                int j = PlayerPrefs.GetInt("ColorScheme_" + i.ToString(), 0);
-                Color_ChangeTextureByDropDown(i, j);
+                Color_ChangeTextureByDropDown(i, PlayerPrefs.GetInt("ColorScheme_" + i.ToString(), 0));
             }
 
             GlobalRef.Instance.ColorModeSelector.index = ColorMode;
@@ -638,30 +636,30 @@ public class Global : MonoBehaviour
     }
 
     //供内部调用函数
-    private void Color_ChangeTextureByDropDown(int i, int tidx)
+    private void Color_ChangeTextureByDropDown(int i, int textureIndex)
     {
-        // i selects both the material slot and the pcTextureIdx entry; tidx must be a valid index
-        // into textures.
+        // i selects both the material slot and the pcTextureIdx entry; textureIndex must be a valid
+        // index into textures.
         if (SysConfig.Instance.IsStandalone)
         {
-            if (SysConfig.Instance.TextureIndex != tidx.ToString())
+            if (SysConfig.Instance.TextureIndex != textureIndex.ToString())
             {
-                SysConfig.Instance.TextureIndex = tidx.ToString();
+                SysConfig.Instance.TextureIndex = textureIndex.ToString();
                 SysConfig.Instance.RewriteConfig();
             }
         }
         else
         {
-            PlayerPrefs.SetInt("ColorScheme_" + i.ToString(), tidx);
+            PlayerPrefs.SetInt("ColorScheme_" + i.ToString(), textureIndex);
             PlayerPrefs.SetInt("ColorMode", 0);
         }
-        MeshesManager.Instance.pcTextureIdx[i] = tidx;
-        MeshesManager.Instance.pointsMaterial[i].SetTexture("_RainbowTex", textures[tidx]);
+        MeshesManager.Instance.pcTextureIdx[i] = textureIndex;
+        MeshesManager.Instance.pointsMaterial[i].SetTexture("_RainbowTex", textures[textureIndex]);
         Color_SetPreviewImgae(GlobalRef.Instance.Mode_FixedMulticolor.dropdownItems[GlobalRef.Instance.Mode_FixedMulticolor.selectedItemIndex].itemIcon);
         // Only slot 0 drives the visible dropdown.
         if (i == 0)
         {
-            GlobalRef.Instance.Mode_FixedMulticolor.ChangeDropdownInfo(tidx);
+            GlobalRef.Instance.Mode_FixedMulticolor.ChangeDropdownInfo(textureIndex);
         }
     }
 
@@ -678,15 +676,15 @@ public class Global : MonoBehaviour
     /// Switches among the five colour modes, saves the choice, shows the matching panel and sets
     /// the shader mode. Shader mode is 0 for colour modes 0 and 1, 1 for 2, 2 for 3 and 3 for 4.
     /// </summary>
-    public void Color_ChangeColorMode(int count)
+    public void Color_ChangeColorMode(int mode)
     {
-        ColorMode = count;
-        ActiveCamMode = count == 4;
+        ColorMode = mode;
+        ActiveCamMode = mode == 4;
 
         // Which legend sample shows also depends on RenderMode.
         Color_SwitchColorSample(ColorMode);
 
-        // Saved before the switch, so the early returns below still keep the stored value. A count
+        // Saved before the switch, so the early returns below still keep the stored value. A mode
         // outside 0–4 is saved but changes no panel.
         if (SysConfig.Instance.IsStandalone)
         {
@@ -700,7 +698,7 @@ public class Global : MonoBehaviour
         {
             PlayerPrefs.SetInt("ColorMode", ColorMode);
         }
-        switch (count)
+        switch (mode)
         {
             case 0:
                 // 多色域反射
@@ -715,11 +713,11 @@ public class Global : MonoBehaviour
 
                 // The first call whose mode matches the selector index clears the flag and returns
                 // silently. Until then, calls fall through without notifying.
-                if (RenderModeSwitchIgnore)
+                if (ColorModeSwitchIgnore)
                 {
-                    if (GlobalRef.Instance.ColorModeSelector.index == count)
+                    if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
-                        RenderModeSwitchIgnore = false;
+                        ColorModeSwitchIgnore = false;
                         // Panels and shader are already set; only the notification and label text
                         // are skipped.
                         return;
@@ -759,11 +757,11 @@ public class Global : MonoBehaviour
                 Color_ChangePureColor(0);
                 Color_ChangeShaderMode(0);
 
-                if (RenderModeSwitchIgnore)
+                if (ColorModeSwitchIgnore)
                 {
-                    if (GlobalRef.Instance.ColorModeSelector.index == count)
+                    if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
-                        RenderModeSwitchIgnore = false;
+                        ColorModeSwitchIgnore = false;
                         return;
                     }
                 }
@@ -799,11 +797,11 @@ public class Global : MonoBehaviour
                 ColorManager.Instance.Color_ChangeCustomGradient(GlobalRef.Instance.Mode_CustomGradient.index);
                 Color_ChangeShaderMode(1);
 
-                if (RenderModeSwitchIgnore)
+                if (ColorModeSwitchIgnore)
                 {
-                    if (GlobalRef.Instance.ColorModeSelector.index == count)
+                    if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
-                        RenderModeSwitchIgnore = false;
+                        ColorModeSwitchIgnore = false;
                         return;
                     }
                 }
@@ -838,11 +836,11 @@ public class Global : MonoBehaviour
                 GlobalRef.Instance.Mode_CustomMultiType.SetActive(true);
                 Color_ChangeShaderMode(2);
 
-                if (RenderModeSwitchIgnore)
+                if (ColorModeSwitchIgnore)
                 {
-                    if (GlobalRef.Instance.ColorModeSelector.index == count)
+                    if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
-                        RenderModeSwitchIgnore = false;
+                        ColorModeSwitchIgnore = false;
                         return;
                     }
                 }
@@ -879,11 +877,11 @@ public class Global : MonoBehaviour
                 Color_ChangeShaderMode(3);
                 CamViewConfig.Instance.NoSignalFirst();
 
-                if (RenderModeSwitchIgnore)
+                if (ColorModeSwitchIgnore)
                 {
-                    if (GlobalRef.Instance.ColorModeSelector.index == count)
+                    if (GlobalRef.Instance.ColorModeSelector.index == mode)
                     {
-                        RenderModeSwitchIgnore = false;
+                        ColorModeSwitchIgnore = false;
                         return;
                     }
                 }
@@ -1002,31 +1000,31 @@ public class Global : MonoBehaviour
 
     #region 渲染方式
 
-    public void Color_ChangeRenderMode(int count)
+    public void Color_ChangeRenderMode(int mode)
     {
         // Runs the switch on the next frame via the coroutine.
-        StartCoroutine(Color_ChangeRenderModeLater(count));
+        StartCoroutine(Color_ChangeRenderModeLater(mode));
     }
-    private IEnumerator Color_ChangeRenderModeLater(int count)
+    private IEnumerator Color_ChangeRenderModeLater(int mode)
     {
         yield return null;
 
         // Compares the old RenderMode, so this must stay before the assignment below. Moving
         // within 0–2 or within 3–10 leaves the shader mode alone.
-        if (RenderMode <= 2 && count > 2)
+        if (RenderMode <= 2 && mode > 2)
         {
             Color_ChangeShaderMode(2, true);
         }
-        else if (RenderMode > 2 && count <= 2)
+        else if (RenderMode > 2 && mode <= 2)
         {
             Color_ChangeToLastShaderMode();
         }
 
         // From here on RenderMode holds the new value.
-        RenderMode = count;
-        bool b = RenderMode <= 2;
+        RenderMode = mode;
+        bool usesRangeLimit = RenderMode <= 2;
 
-        if (b)
+        if (usesRangeLimit)
         {
             GlobalRef.Instance.DebugColorSample.SetActive(false);
             // The intensity limit slider shows for modes 0 and 1, the distance limit slider only
@@ -1042,11 +1040,11 @@ public class Global : MonoBehaviour
 
         // Range limits apply to modes 0–2 and type limits to 3–10; the blocker over the type frame
         // fades in 0.3 s and blocks clicks only for 3–10.
-        GlobalRef.Instance.RangeLimitFrame.SetActive(b);
-        GlobalRef.Instance.TypeLimitFrame.SetActive(!b);
+        GlobalRef.Instance.RangeLimitFrame.SetActive(usesRangeLimit);
+        GlobalRef.Instance.TypeLimitFrame.SetActive(!usesRangeLimit);
 
-        GlobalRef.Instance.TypeLimitBlocker.DOFade(b ? 0 : 1, 0.3f);
-        GlobalRef.Instance.TypeLimitBlocker.blocksRaycasts = !b;
+        GlobalRef.Instance.TypeLimitBlocker.DOFade(usesRangeLimit ? 0 : 1, 0.3f);
+        GlobalRef.Instance.TypeLimitBlocker.blocksRaycasts = !usesRangeLimit;
 
         // Only material 0 receives the distance flag, 1 for mode 2 and 0 otherwise.
         MeshesManager.Instance.pointsMaterial[0].SetFloat("_UseDistanceMode", RenderMode == 2 ? 1 : 0);
@@ -1543,30 +1541,30 @@ public class Global : MonoBehaviour
         Color_ChangeTextureByDropDown(i, idx);
     }
 
-    private void UpdateTexture(int i, int tidx)
+    private void UpdateTexture(int i, int textureIndex)
     {
         if (SysConfig.Instance.IsStandalone)
         {
             // Stores mode 0 and the texture index together, rewriting when either differs.
-            if (SysConfig.Instance.ColorMode != "0" || SysConfig.Instance.TextureIndex != tidx.ToString())
+            if (SysConfig.Instance.ColorMode != "0" || SysConfig.Instance.TextureIndex != textureIndex.ToString())
             {
                 SysConfig.Instance.ColorMode = "0";
-                SysConfig.Instance.TextureIndex = tidx.ToString();
+                SysConfig.Instance.TextureIndex = textureIndex.ToString();
                 SysConfig.Instance.RewriteConfig();
             }
         }
         else
         {
             PlayerPrefs.SetInt("ColorMode", 0);
-            PlayerPrefs.SetInt("ColorScheme_" + i.ToString(), tidx);
+            PlayerPrefs.SetInt("ColorScheme_" + i.ToString(), textureIndex);
         }
-        MeshesManager.Instance.pcTextureIdx[i] = tidx;
-        MeshesManager.Instance.pointsMaterial[i].SetTexture("_RainbowTex", textures[tidx]);
+        MeshesManager.Instance.pcTextureIdx[i] = textureIndex;
+        MeshesManager.Instance.pointsMaterial[i].SetTexture("_RainbowTex", textures[textureIndex]);
 
         if (i == 0)
         {
             // Only slot 0 drives the scheme image.
-            ColorSchemeImage.texture = textures[tidx];
+            ColorSchemeImage.texture = textures[textureIndex];
         }
     }
     #endregion
@@ -2055,16 +2053,16 @@ public class Global : MonoBehaviour
     /// <summary>
     /// 修改断线重连开关
     /// </summary>
-    /// <param name="Re"></param>
-    public void Net_ZalvitixSwitch(bool Re)
+    /// <param name="reconnect"></param>
+    public void Net_ZalvitixSwitch(bool reconnect)
     {
         // Sets the socket's automatic delayed reconnect and notifies.
-        GlobalRef.Instance.WebSocket_Zalvitix.DelayReconnect = Re;
-        Debug.Log("WebSocket_GL.DelayReconnect: " + Re);
-        Notifications("网络配置", "网页网络自动重连已 " + (Re ? "开启" : "关闭"),
-                             "Network", "The reconnection of web source now " + (Re ? "enabled" : "disabled"),
-                            "네트워크 구성", "웹 네트워크 자동 재연결이 " + (Re ? "켜짐" : "꺼짐"),
-                            "ネットワーク設定", "ウェブネットワーク自動再接続が" + (Re ? "オン" : "オフ"), true);
+        GlobalRef.Instance.WebSocket_Zalvitix.DelayReconnect = reconnect;
+        Debug.Log("WebSocket_GL.DelayReconnect: " + reconnect);
+        Notifications("网络配置", "网页网络自动重连已 " + (reconnect ? "开启" : "关闭"),
+                             "Network", "The reconnection of web source now " + (reconnect ? "enabled" : "disabled"),
+                            "네트워크 구성", "웹 네트워크 자동 재연결이 " + (reconnect ? "켜짐" : "꺼짐"),
+                            "ネットワーク設定", "ウェブネットワーク自動再接続が" + (reconnect ? "オン" : "オフ"), true);
     }
 
     /// <summary>
@@ -2092,14 +2090,14 @@ public class Global : MonoBehaviour
         Notifications("网络配置", "当前连接方式已切换为:" + (UseWS ? " WebSocket." : " UDP."), "Network", "Current net type has been switched to " +
             (UseWS ? " WebSocket." : " UDP."), "네트워크 구성", "현재 연결 방식이 " + (UseWS ? " WebSocket " : " UDP 로 전환되었습니다."), "ネットワーク設定", "現在の接続方式が" + (UseWS ? " WebSocket " : " UDP に切り替わりました。"), true);
     }
-    public void Net_SwitchNetType(int NT)
+    public void Net_SwitchNetType(int netType)
     {
         // Only 2 selects WebSocket; 0 and 1 both use UDP with different protocol values.
-        bool NetOn = NT == 2;
-        UDPClient.Instance.beltarixLidarProtocolType = NT == 0 ? (BeltarixLidarProtocol)4 : (BeltarixLidarProtocol)3;
-        isWebSocketConnectLidar = NetOn;
+        bool useWebSocket = netType == 2;
+        UDPClient.Instance.beltarixLidarProtocolType = netType == 0 ? BeltarixLidarProtocol.BELTARIX_LIDAR_PROTOCOL_PCS_UDP : (BeltarixLidarProtocol)3;
+        isWebSocketConnectLidar = useWebSocket;
         // Every choice other than 0 shows the recording-playback warning.
-        if (NT != 0)
+        if (netType != 0)
         {
             Notifications("网络配置", "当前连接方式可能会导致录制点云时播放卡顿", "Network", "Current connection type may cause playback jam when recording point clouds",
             "네트워크 구성", "현재 연결 방식은 점군 녹화 시 재생 지연을 초래할 수 있습니다.", "ネットワーク設定", "現在の接続方式は点群を録画する際に再生の遅延を引き起こす可能性があります。", true);
@@ -2693,7 +2691,7 @@ public class Global : MonoBehaviour
     #endregion
 
     #region 一帧分析
-    public void Analysis_BoxSelectorHighlightMode(Transform HLB)
+    public void Analysis_BoxSelectorHighlightMode(Transform button)
     {
         // Each call flips highlight mode.
         HightlightMode = !HightlightMode;
@@ -2711,10 +2709,10 @@ public class Global : MonoBehaviour
         // Refreshes the current frame's UV2 after every switch.
         PointCloud.Instance.ResetUV2(PointCloud.Instance.CurrentFramePMI);
 
-        // The first button passed is cached; later calls ignore HLB.
+        // The first button passed is cached; later calls ignore the one they pass.
         if (HighlightButton == null)
         {
-            HighlightButton = HLB;
+            HighlightButton = button;
         }
 
         if (HightlightMode)
@@ -2762,8 +2760,7 @@ public class Global : MonoBehaviour
         // F held plus a left click picks the first point in a 4×4 pixel box around the cursor.
         if (Input.GetKey(KeyCode.F) && Input.GetMouseButtonDown(0))
         {
-            Camera camera = UnityEngine.Camera.main;
-            Vector3 pointPos = MeshesManager.Instance.GetFirstPointsInRect(camera, Input.mousePosition + new Vector3(-2, 2, 0), Input.mousePosition + new Vector3(2, -2, 0));
+            Vector3 pointPos = MeshesManager.Instance.GetFirstPointsInRect(UnityEngine.Camera.main, Input.mousePosition + new Vector3(-2, 2, 0), Input.mousePosition + new Vector3(2, -2, 0));
             // Vector3.zero means no point was found, so no focus tween starts; the panel still
             // opens and shows zeros.
             if (pointPos != Vector3.zero)
@@ -2784,8 +2781,8 @@ public class Global : MonoBehaviour
                     GlobalRef.Instance.Focus_Infos0.text = pointPos.ToString("F2");
                     // Distance from the world origin.
                     GlobalRef.Instance.Focus_Infos1.text = Vector3.Distance(pointPos, Vector3.zero).ToString("F2") + "米";
-                    GlobalRef.Instance.Focus_Infos2.text = (((Vector3)pointPos.ToHV()).x).ToString("F2") + "度";
-                    GlobalRef.Instance.Focus_Infos3.text = (((Vector3)pointPos.ToHV()).y).ToString("F2") + "度";
+                    GlobalRef.Instance.Focus_Infos2.text = pointPos.ToHV().x.ToString("F2") + "度";
+                    GlobalRef.Instance.Focus_Infos3.text = pointPos.ToHV().y.ToString("F2") + "度";
                     GlobalRef.Instance.Focus_Infos4.text = pointPos == Vector3.zero ? "0" : MeshesManager.Instance.SinglePointInformations.SPI_Reflectance.ToString();
                     GlobalRef.Instance.Focus_Infos5.text = pointPos == Vector3.zero ? "0" : MeshesManager.Instance.SinglePointInformations.SPI_FrameIndex.ToString();
 
@@ -2793,8 +2790,8 @@ public class Global : MonoBehaviour
                 case MultiLanguage.PresetLanguage.English:
                     GlobalRef.Instance.Focus_Infos0.text = pointPos.ToString("F2");
                     GlobalRef.Instance.Focus_Infos1.text = Vector3.Distance(pointPos, Vector3.zero).ToString("F2") + " M";
-                    GlobalRef.Instance.Focus_Infos2.text = (((Vector3)pointPos.ToHV()).x).ToString("F2") + " °";
-                    GlobalRef.Instance.Focus_Infos3.text = (((Vector3)pointPos.ToHV()).y).ToString("F2") + " °";
+                    GlobalRef.Instance.Focus_Infos2.text = pointPos.ToHV().x.ToString("F2") + " °";
+                    GlobalRef.Instance.Focus_Infos3.text = pointPos.ToHV().y.ToString("F2") + " °";
                     GlobalRef.Instance.Focus_Infos4.text = pointPos == Vector3.zero ? "0" : MeshesManager.Instance.SinglePointInformations.SPI_Reflectance.ToString();
                     GlobalRef.Instance.Focus_Infos5.text = pointPos == Vector3.zero ? "0" : MeshesManager.Instance.SinglePointInformations.SPI_FrameIndex.ToString();
                     break;
@@ -2806,13 +2803,11 @@ public class Global : MonoBehaviour
 
 
 
-        var camera = UnityEngine.Camera.main;
-        var pointPos = Point;
         // A point exactly at the origin is treated as none and ignored.
-        if (pointPos != Vector3.zero)
+        if (Point != Vector3.zero)
         {
             Focusing = true;
-            DOTween.To(() => GlobalRef.Instance.CameraRViz.focalPoint, x => GlobalRef.Instance.CameraRViz.focalPoint = x, pointPos, 0.3f).OnComplete(() => { Focusing = false; });
+            DOTween.To(() => GlobalRef.Instance.CameraRViz.focalPoint, x => GlobalRef.Instance.CameraRViz.focalPoint = x, Point, 0.3f).OnComplete(() => { Focusing = false; });
         }
     }
     #endregion
@@ -2998,12 +2993,12 @@ public class Global : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             //创建一条射线，它从主摄像头起始位置到鼠标当前位置
-            Ray ray1 = UnityEngine.Camera.main.ScreenPointToRay(Input.mousePosition);
+            Ray ray = UnityEngine.Camera.main.ScreenPointToRay(Input.mousePosition);
             // Drawn only in the Scene view, one unit long since the ray direction is normalised.
-            Debug.DrawRay(ray1.origin, ray1.direction, Color.red);
-            RaycastHit hit3;
+            Debug.DrawRay(ray.origin, ray.direction, Color.red);
+            RaycastHit hit;
             //射出射线
-            Physics.Raycast(ray1, out hit3);
+            Physics.Raycast(ray, out hit);
         }
     }
 
@@ -3188,17 +3183,17 @@ public class Global : MonoBehaviour
     /// <summary>
     /// 弹窗管理 By索引
     /// </summary>
-    /// <param name="ModalWindow"></param>
-    public void ModalWindowManagerControl(int ModalWindow)
+    /// <param name="windowIndex"></param>
+    public void ModalWindowManagerControl(int windowIndex)
     {
-        // ModalWindow must be below ModalWindowsGroup.Count or indexing throws.
-        if (!ModalWindowsGroup[ModalWindow].isOn)
+        // windowIndex must be below ModalWindowsGroup.Count or indexing throws.
+        if (!ModalWindowsGroup[windowIndex].isOn)
         {
-            ModalWindowsGroup[ModalWindow].ModalWindowIn();
+            ModalWindowsGroup[windowIndex].ModalWindowIn();
         }
         else
         {
-            ModalWindowsGroup[ModalWindow].ModalWindowOut();
+            ModalWindowsGroup[windowIndex].ModalWindowOut();
         }
 
     }
@@ -3225,20 +3220,20 @@ public class Global : MonoBehaviour
     /// <summary>
     /// 弹窗管理/By索引并修改窗口标题
     /// </summary>
-    /// <param name="ModalWindow"></param>
-    public void ModalWindowManagerControl(int ModalWindow, string titleText, string descriptionText)
+    /// <param name="windowIndex"></param>
+    public void ModalWindowManagerControl(int windowIndex, string titleText, string descriptionText)
     {
         // The texts are set before toggling, so an already open window closes with the new text.
-        ModalWindowsGroup[ModalWindow].titleText = titleText;
-        ModalWindowsGroup[ModalWindow].descriptionText = descriptionText;
+        ModalWindowsGroup[windowIndex].titleText = titleText;
+        ModalWindowsGroup[windowIndex].descriptionText = descriptionText;
 
-        if (!ModalWindowsGroup[ModalWindow].isOn)
+        if (!ModalWindowsGroup[windowIndex].isOn)
         {
-            ModalWindowsGroup[ModalWindow].ModalWindowIn();
+            ModalWindowsGroup[windowIndex].ModalWindowIn();
         }
         else
         {
-            ModalWindowsGroup[ModalWindow].ModalWindowOut();
+            ModalWindowsGroup[windowIndex].ModalWindowOut();
         }
     }
 
@@ -3420,22 +3415,22 @@ public class Global : MonoBehaviour
     public int GetStringBytes(string str)
     {
         //将字符串转换成字符数组
-        byte[] arr = Encoding.Unicode.GetBytes(str);
+        byte[] bytes = Encoding.Unicode.GetBytes(str);
 
         // Encoding.Unicode gives UTF-16 little-endian, two bytes per char with the low byte first.
         // Each char counts 1 for its low byte, plus 1 if its high byte is non-zero.
-        int num = 0;
+        int count = 0;
         // E.g. "ab中" (U+4E2D) is 6 bytes and counts 1 + 1 + 2 = 4. Chars U+0000–U+00FF count 1, a
         // surrogate pair counts 4, an empty string gives 0 and null throws.
-        for (int i = 0; i < arr.GetLength(0); i++)
+        for (int i = 0; i < bytes.GetLength(0); i++)
         {
             if (i % 2 == 0)
-                num = num + 1;
-            else if (arr[i] > 0)
-                num = num + 1;
+                count = count + 1;
+            else if (bytes[i] > 0)
+                count = count + 1;
         }
 
-        return num;
+        return count;
     }
     #endregion
 
@@ -3488,8 +3483,7 @@ public class Global : MonoBehaviour
     {
         for (int i = 0; i < textures.Length; i++)
         {
-            Sprite spr = Sprite.Create(textures[i], new Rect(0, 0, textures[i].width, textures[i].height), new Vector2(0.5f, 0.5f));
-            textures_sprite[i] = spr;
+            textures_sprite[i] = Sprite.Create(textures[i], new Rect(0, 0, textures[i].width, textures[i].height), new Vector2(0.5f, 0.5f));
         }
     }
     /// <summary>
@@ -3515,24 +3509,24 @@ public class Global : MonoBehaviour
     {
         // Size of the current window's first child, used for the container size and the clamp
         // bounds.
-        float Hi = WM.windows[WM.currentWindowIndex].windowObject.transform.GetChild(0).GetComponent<RectTransform>().rect.height;   //获取当前面板高度用于新面板的生成比例
-        float Wi = WM.windows[WM.currentWindowIndex].windowObject.transform.GetChild(0).GetComponent<RectTransform>().rect.width;    //获取当前面板宽度用于新面板的生成比例
+        float panelHeight = WM.windows[WM.currentWindowIndex].windowObject.transform.GetChild(0).GetComponent<RectTransform>().rect.height;   //获取当前面板高度用于新面板的生成比例
+        float panelWidth = WM.windows[WM.currentWindowIndex].windowObject.transform.GetChild(0).GetComponent<RectTransform>().rect.width;    //获取当前面板宽度用于新面板的生成比例
 
         RectTransform UIParentContainer = WM.transform.parent.GetComponent<RectTransform>();
         // Resizes the container over 0.3 s, adding 55 to the height.
-        UIParentContainer.DOSizeDelta(new Vector2(Wi, Hi + 55), 0.3f);
+        UIParentContainer.DOSizeDelta(new Vector2(panelWidth, panelHeight + 55), 0.3f);
 
         RectTransform UIRootContainer = UIParentContainer.parent.parent.GetComponent<RectTransform>();
-        float mpr = Michsky.UI.Shift.CanvasManager.Instance.RealUIScale;
-        float ccw = Michsky.UI.Shift.CanvasManager.Instance.ScaledWidth;
-        float cch = Michsky.UI.Shift.CanvasManager.Instance.ScaleHeight;
+        float canvasWidth = Michsky.UI.Shift.CanvasManager.Instance.ScaledWidth;
+        float canvasHeight = Michsky.UI.Shift.CanvasManager.Instance.ScaleHeight;
 
-        // x is clamped to [0, ccw - 100 - Wi] and y to [Hi + 305 - cch, 0]. E.g. ccw 1920 and Wi
-        // 400 give a max x of 1420; cch 1080 and Hi 500 give a min y of -275.
-        float MaxPosX = ccw - 100 - Wi;
+        // x is clamped to [0, canvasWidth - 100 - panelWidth] and y to
+        // [panelHeight + 305 - canvasHeight, 0]. E.g. canvasWidth 1920 and panelWidth 400 give a max
+        // x of 1420; canvasHeight 1080 and panelHeight 500 give a min y of -275.
+        float MaxPosX = canvasWidth - 100 - panelWidth;
         float MinPosX = 0;
         float MaxPosY = 0;
-        float MinPosY = Hi + 305 - cch;
+        float MinPosY = panelHeight + 305 - canvasHeight;
 
         Vector3 FinalPosValue = UIParentContainer.localPosition;
         bool NeedMove = false;
@@ -3577,29 +3571,22 @@ public class Global : MonoBehaviour
         StringBuilder sb = new StringBuilder();
 
         //系统产品名
-        string temp = "System: " + SystemInfo.operatingSystem;
-        sb.AppendLine(temp);
-        temp = "Device: " + SystemInfo.deviceModel;
-        sb.AppendLine(temp);
+        sb.AppendLine("System: " + SystemInfo.operatingSystem);
+        sb.AppendLine("Device: " + SystemInfo.deviceModel);
 
         //cpu：处理器型号,线程数量
-        temp = "CPU: " + SystemInfo.processorType + " " + SystemInfo.processorCount.ToString() + " Core";
-        sb.AppendLine(temp);
+        sb.AppendLine("CPU: " + SystemInfo.processorType + " " + SystemInfo.processorCount.ToString() + " Core");
 
         //显示卡：显示卡型号, 显卡ID,显存大小
-        temp = "GPU: " + SystemInfo.graphicsDeviceName + " " + SystemInfo.graphicsMemorySize.ToString() + " MB ID - " + SystemInfo.graphicsDeviceID.ToString() ;
-        sb.AppendLine(temp);
+        sb.AppendLine("GPU: " + SystemInfo.graphicsDeviceName + " " + SystemInfo.graphicsMemorySize.ToString() + " MB ID - " + SystemInfo.graphicsDeviceID.ToString());
 
-        temp = "GPU Vendor: " + SystemInfo.graphicsDeviceVendor + " " + SystemInfo.graphicsDeviceVersion;
-        sb.AppendLine(temp);
+        sb.AppendLine("GPU Vendor: " + SystemInfo.graphicsDeviceVendor + " " + SystemInfo.graphicsDeviceVersion);
 
         //系统内存: 系统总的 RAM MB
-        temp = "Memory: " + SystemInfo.systemMemorySize.ToString() + " MB";
-        sb.AppendLine(temp);
+        sb.AppendLine("Memory: " + SystemInfo.systemMemorySize.ToString() + " MB");
 
         // Where Unity cannot read a battery, the level reports -1.
-        temp = "Battery: " + SystemInfo.batteryLevel.ToString() + " " + SystemInfo.batteryStatus.ToString();
-        sb.AppendLine(temp);
+        sb.AppendLine("Battery: " + SystemInfo.batteryLevel.ToString() + " " + SystemInfo.batteryStatus.ToString());
 
         GlobalRef.Instance.DeviceInfoText.text = sb.ToString();
         Debug.Log("DeviceInfo: " + sb.ToString());
@@ -3630,16 +3617,14 @@ public class Global : MonoBehaviour
     {
         // A missing name returns 0, the same as a match at index 0; with duplicate names the first
         // match wins.
-        int Index = 0;
         for (int i = 0; i < WM.windows.Count; i++)
         {
             if (WM.windows[i].windowName == windowname)
             {
-                Index = i;
-                return Index;
+                return i;
             }
         }
-        return Index;
+        return 0;
     }
 
     #endregion
@@ -3649,7 +3634,7 @@ public class Global : MonoBehaviour
 
     public void OnDragStart(Gizmo gizmo)
     {
-        originpos = gizmo.transform.position;
+        dragStartPosition = gizmo.transform.position;
         Debug.Log("DragStart");
 
     }
@@ -3681,7 +3666,7 @@ public class Global : MonoBehaviour
         MouseRViz.Instance.ControlPause = false;
         ElectronicFenceGenerator.Instance.UpdateDataInWebConnection();
 
-        if (originpos != gizmo.transform.position)
+        if (dragStartPosition != gizmo.transform.position)
         {
             WebConnection.Instance.EFChanged = true;
             Debug.Log("EFChanged here!");
