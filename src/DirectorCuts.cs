@@ -1871,15 +1871,14 @@ public class DirectorCuts : MonoBehaviour
 
         // The frame's own path is saved, and the file is named from the frame's position as Load
         // names it. For example, the second frame saves "PathData1.json".
-        string filePath = "PathData" + index.ToString() + ".json";
-        string jsonFilePath = Path.Combine(Application.streamingAssetsPath, filePath);
+        string fileName = "PathData" + index.ToString() + ".json";
+        string jsonFilePath = Path.Combine(Application.streamingAssetsPath, fileName);
 
         recordPegasusManager = new RecordPegasusManager(Array.Find(PathManagers, pm => pm.PathManagerFatherObject == PathManagerFrame).pegasusManager);
 
         // JsonUtility writes only the public serializable fields of RecordPegasusManager and
         // RecordPegasusPoi.
-        string recoedStr = JsonUtility.ToJson(recordPegasusManager, true);
-        File.WriteAllText(jsonFilePath, recoedStr);
+        File.WriteAllText(jsonFilePath, JsonUtility.ToJson(recordPegasusManager, true));
         Global.Instance.Notifications("导演模式", "路径数据已保存至streamingAssets文件夹", "Director",
             "Path data has been saved to the streamingAssets folder", "감독 모드", "경로 데이터가 streamingAssets 폴더에 저장되었습니다.", "ディレクターモード",
             "パスデータがstreamingAssetsフォルダに保存されました。", true);
@@ -1908,14 +1907,14 @@ public class DirectorCuts : MonoBehaviour
         // Loading builds the file name from the frame's sibling index, for example
         // "PathData1.json" for the second frame. The data always loads into
         // CurrentEditingPathManager.
-        string filePath = "PathData" + index.ToString() + ".json";
-        string jsonFilePath = Path.Combine(Application.streamingAssetsPath, filePath);
+        string fileName = "PathData" + index.ToString() + ".json";
+        string jsonFilePath = Path.Combine(Application.streamingAssetsPath, fileName);
 
         if (!File.Exists(jsonFilePath))
         {
-            Global.Instance.Notifications("警告", $"未检测到路径数据文件 {filePath}", "Warning",
-                $"Path data file {filePath} not detected", "경고", $"경로 데이터 파일 {filePath} 이(가) 감지되지 않았습니다.", "警告",
-                $"パスデータファイル{filePath}が検出されませんでした。", true);
+            Global.Instance.Notifications("警告", $"未检测到路径数据文件 {fileName}", "Warning",
+                $"Path data file {fileName} not detected", "경고", $"경로 데이터 파일 {fileName} 이(가) 감지되지 않았습니다.", "警告",
+                $"パスデータファイル{fileName}が検出されませんでした。", true);
             yield break;
         }
 
@@ -1923,7 +1922,7 @@ public class DirectorCuts : MonoBehaviour
         //如果当前地图中有导演模式，先删除所有导演模式
         if (CurrentEditingPathManager.pegasusManager.m_poiList.Count > 0)
         {
-            for (int i = 0, dela = CurrentEditingPathManager.pegasusManager.m_poiList.Count; i < dela; i++)
+            for (int i = 0, count = CurrentEditingPathManager.pegasusManager.m_poiList.Count; i < count; i++)
             {
                 Destroy(CurrentEditingPathManager.pegasusManager.m_poiList[i].gameObject);
             }
@@ -1936,10 +1935,10 @@ public class DirectorCuts : MonoBehaviour
             yield return null;
         }
 
-        string str = File.ReadAllText(jsonFilePath);
+        string json = File.ReadAllText(jsonFilePath);
         // The result becomes the shared recordPegasusManager, which LoadPegasusManager and
         // LoadPegasusPoi read.
-        recordPegasusManager = JsonUtility.FromJson<RecordPegasusManager>(str);
+        recordPegasusManager = JsonUtility.FromJson<RecordPegasusManager>(json);
 
 
         LoadPegasusManager(CurrentEditingPathManager.pegasusManager);
@@ -2008,9 +2007,9 @@ public class DirectorCuts : MonoBehaviour
     //隐藏和显示路径标记
     private void PathManager_HideOrShowPathMaker()
     {
-        for (int i = CurrentEditingPathManager.markerList.Count, dela = 0; dela < i; dela++)
+        for (int count = CurrentEditingPathManager.markerList.Count, i = 0; i < count; i++)
         {
-            CurrentEditingPathManager.markerList[dela].SetActive(false);
+            CurrentEditingPathManager.markerList[i].SetActive(false);
         }
     }
 
@@ -2129,17 +2128,17 @@ public class DirectorCuts : MonoBehaviour
     //加载导演数据
     private void LoadPegasusManagerFromManager()
     {
-        string str = File.ReadAllText(Application.streamingAssetsPath + "/DirectorData.json");
-        Debug.Log(str);
-        JsonData stuJson = JsonMapper.ToObject(str);
+        string json = File.ReadAllText(Application.streamingAssetsPath + "/DirectorData.json");
+        Debug.Log(json);
+        JsonData directorData = JsonMapper.ToObject(json);
     }
 
     //保存导演数据
     private void SavePegasusManagerAndPoiData()
     {
         StreamWriter sw = new StreamWriter(Application.streamingAssetsPath + "/DirectorData.json");
-        string rendererJson = new JsonData().ToJson();
-        sw.Write(rendererJson);
+        string json = new JsonData().ToJson();
+        sw.Write(json);
         sw.Close();
         sw.Dispose();
         Debug.Log("保存数据成功");
