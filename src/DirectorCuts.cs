@@ -175,8 +175,7 @@ public class DirectorCuts : MonoBehaviour
         GameObject poi_go = new GameObject("POI" + index);
         var poi = poi_go.AddComponent<PegasusPoi>();
         poi_go.transform.parent = CurrentEditingPathManager.pegasusManager.transform;
-        Vector3 pos = recordPegasusManager.PoiList[index].m_poiPosition;
-        poi_go.transform.position = pos;
+        poi_go.transform.position = recordPegasusManager.PoiList[index].m_poiPosition;
         poi.m_lookatType = rpp.m_lookatType;
         poi.m_lookatLocation = rpp.m_lookatLocation;
         poi.m_startSpeedType = rpp.m_startSpeedType;
@@ -431,8 +430,7 @@ public class DirectorCuts : MonoBehaviour
     {
         if (PathManagers[index].pegasusManager.m_poiList.Count > 0)
         {
-            int _index = PathManagers[index].pegasusManager.m_poiList.Count - 1;
-            Slider_CurrentKey.mainSlider.value = _index;
+            Slider_CurrentKey.mainSlider.value = PathManagers[index].pegasusManager.m_poiList.Count - 1;
             PathOverview_Slider_CurrentKey();
         }
     }
@@ -488,7 +486,7 @@ public class DirectorCuts : MonoBehaviour
     {
         PathManagers[index].pegasusManager.StartFlythrough(false);
         Playing = true;
-        ButtonManagerIconSwitch(PathManagers[index].PlayPauseButton, Pause);
+        ButtonIconSwitch(PathManagers[index].PlayPauseButton, Pause);
         PathLaser_UpdateLaser(PathManagers[index]);
     }
 
@@ -496,7 +494,7 @@ public class DirectorCuts : MonoBehaviour
     {
         PM.pegasusManager.StartFlythrough(false);
         Playing = true;
-        ButtonManagerIconSwitch(PM.PlayPauseButton, Pause);
+        ButtonIconSwitch(PM.PlayPauseButton, Pause);
         PathLaser_UpdateLaser(PM);
     }
 
@@ -504,7 +502,7 @@ public class DirectorCuts : MonoBehaviour
     {
         PathManagers[index].pegasusManager.PauseFlythrough();
         Playing = false;
-        ButtonManagerIconSwitch(PathManagers[index].PlayPauseButton, Play);
+        ButtonIconSwitch(PathManagers[index].PlayPauseButton, Play);
         PathLaser_UpdateLaser(PathManagers[index]);
     }
 
@@ -512,7 +510,7 @@ public class DirectorCuts : MonoBehaviour
     {
         PM.pegasusManager.PauseFlythrough();
         Playing = false;
-        ButtonManagerIconSwitch(PM.PlayPauseButton, Play);
+        ButtonIconSwitch(PM.PlayPauseButton, Play);
         PathLaser_UpdateLaser(PM);
     }
 
@@ -520,7 +518,7 @@ public class DirectorCuts : MonoBehaviour
     {
         PathManagers[index].pegasusManager.ResumeFlythrough();
         Playing = true;
-        ButtonManagerIconSwitch(PathManagers[index].PlayPauseButton, Pause);
+        ButtonIconSwitch(PathManagers[index].PlayPauseButton, Pause);
         PathLaser_UpdateLaser(PathManagers[index]);
     }
 
@@ -528,7 +526,7 @@ public class DirectorCuts : MonoBehaviour
     {
         PM.pegasusManager.ResumeFlythrough();
         Playing = true;
-        ButtonManagerIconSwitch(PM.PlayPauseButton, Pause);
+        ButtonIconSwitch(PM.PlayPauseButton, Pause);
         PathLaser_UpdateLaser(PM);
     }
 
@@ -537,7 +535,7 @@ public class DirectorCuts : MonoBehaviour
         PathManagers[index].pegasusManager.StopFlythrough();
         Playing = false;
         Slider_Scrubber.mainSlider.value = 0;
-        ButtonManagerIconSwitch(PathManagers[index].PlayPauseButton, Play);
+        ButtonIconSwitch(PathManagers[index].PlayPauseButton, Play);
         PathLaser_UpdateLaser(PathManagers[index]);
         NewPathButtonAndDeleteKeyControl();
     }
@@ -547,7 +545,7 @@ public class DirectorCuts : MonoBehaviour
         PM.pegasusManager.StopFlythrough();
         Playing = false;
         Slider_Scrubber.mainSlider.value = 0;
-        ButtonManagerIconSwitch(PM.PlayPauseButton, Play);
+        ButtonIconSwitch(PM.PlayPauseButton, Play);
         PathLaser_UpdateLaser(PM);
         NewPathButtonAndDeleteKeyControl();
     }
@@ -577,7 +575,7 @@ public class DirectorCuts : MonoBehaviour
                     else if (CurrentEditingPathManager.pegasusManager.m_flythroughEndAction ==
                         PegasusConstants.FlythroughEndAction.PlayNextPegasus)
                     {
-                        ButtonManagerIconSwitch(CurrentEditingPathManager.PlayPauseButton, Play);
+                        ButtonIconSwitch(CurrentEditingPathManager.PlayPauseButton, Play);
                         if (CurrentEditingPathManager.pegasusManager.m_nextPegasus != null)
                         {
                             for (int i = 0; i < PathManagers.Length; i++)
@@ -1283,9 +1281,9 @@ public class DirectorCuts : MonoBehaviour
         return PM.PathManagerFatherObject.GetSiblingIndex();
     }
 
-    private int PathManager_GetPathManagerSiblingIndex(Transform OriginPosition)
+    private int PathManager_GetPathManagerSiblingIndex(Transform OriginTransform)
     {
-        return OriginPosition.GetSiblingIndex();
+        return OriginTransform.GetSiblingIndex();
     }
 
     /// <summary>
@@ -1468,7 +1466,7 @@ public class DirectorCuts : MonoBehaviour
         curPathManager.markerList.Clear();
 
         //按键初始化
-        ButtonManagerIconSwitch(curPathManager.PlayPauseButton, Play);
+        ButtonIconSwitch(curPathManager.PlayPauseButton, Play);
 
         //信息初始化
         curPathManager.DistanceInfo.text = "0.00 M";
@@ -1484,9 +1482,9 @@ public class DirectorCuts : MonoBehaviour
     }
 
     //替换Button的Icon
-    private void ButtonManagerIconSwitch(Button BM, Sprite Sp)
+    private void ButtonIconSwitch(Button button, Sprite icon)
     {
-        BM.transform.GetChild(1).GetComponent<Image>().sprite = Sp;
+        button.transform.GetChild(1).GetComponent<Image>().sprite = icon;
     }
 
     #endregion
