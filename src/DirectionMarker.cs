@@ -57,7 +57,7 @@ public class DirectionMarker : MonoBehaviour
     HoverObject CurrentHoverObject = HoverObject.Nothing;
 
     public Transform C2LDirection;
-    Vector3 A2B;
+    Vector3 MarkerToCamera;
 
     Vector3 projectedVector;
     Vector3 axis;
@@ -100,13 +100,13 @@ public class DirectionMarker : MonoBehaviour
     {
         if (!OrthographicMode)
         {
-            A2B = MarkerCamera.transform.position - transform.position;
-            // Angle between the camera-to-gizmo offset and the camera's backward vector, used as
+            MarkerToCamera = MarkerCamera.transform.position - transform.position;
+            // Angle between the gizmo-to-camera offset and the camera's backward vector, used as
             // the rotation amount below.
-            angle = Vector3.Angle(A2B, -1 * MarkerCamera.transform.forward);
+            angle = Vector3.Angle(MarkerToCamera, -1 * MarkerCamera.transform.forward);
             // Horizontal axis perpendicular to the offset in the XZ plane, so the tilt happens
             // around a level axis.
-            Vector3 axis = new Vector3(-A2B.z, 0, A2B.x);
+            Vector3 axis = new Vector3(-MarkerToCamera.z, 0, MarkerToCamera.x);
             // Reset first so Rotate applies from identity rather than adding to last frame's
             // rotation.
             transform.rotation = Quaternion.identity;
@@ -376,8 +376,8 @@ public class DirectionMarker : MonoBehaviour
 
     void ResetDummyMarker()
     {
-        Quaternion OriginPoint = Quaternion.LookRotation(-(new Vector3(0, 0, -10) - C2LDirection.position), Vector3.up);
-        C2LDirection.rotation = Quaternion.Euler(0, C2LDirection.rotation.eulerAngles.y, 0) * OriginPoint;
+        Quaternion OriginRotation = Quaternion.LookRotation(-(new Vector3(0, 0, -10) - C2LDirection.position), Vector3.up);
+        C2LDirection.rotation = Quaternion.Euler(0, C2LDirection.rotation.eulerAngles.y, 0) * OriginRotation;
     }
 
     public void SetLiDAR(float size)
@@ -393,7 +393,7 @@ public class DirectionMarker : MonoBehaviour
     public void AdjustMarkerByFOV(float FOV, float HFOV = 0)
     {
         float ratio = FOV / 60;
-        Vector2 res = CalculateSidesAB(0.4f / ratio, FOV / 2 - 3.5f * ratio);
+        Vector2 sides = CalculateSidesAB(0.4f / ratio, FOV / 2 - 3.5f * ratio);
         
         // An HFOV of 0 means keep the last recorded value.
         if(HFOV != 0)
@@ -413,7 +413,7 @@ public class DirectionMarker : MonoBehaviour
             HFOVRatio = (90 - HFOVRecord) / 4500;
         }
 
-        transform.localPosition = new Vector3(0, -res.x, res.y);
+        transform.localPosition = new Vector3(0, -sides.x, sides.y);
         transform.localScale = new Vector3(0.1f, 0.1f + HFOVRatio, 0.1f);
 
         SyncLiDARMarker();
