@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class DebugMode : MonoBehaviour
 {
     [HideInInspector] public int DebugType;
-    private int EnterDebugMode = 0;
+    private int BackQuotePressCount = 0;
 
     public GameObject DEBUGButton;
     public GameObject LastDebugModeGameObject;
@@ -145,9 +145,9 @@ public class DebugMode : MonoBehaviour
         {
             // The back-quote key must be pressed five times, with the terminal closed, before the
             // debug button appears; the counter never resets.
-            if (EnterDebugMode < 4)
+            if (BackQuotePressCount < 4)
             {
-                EnterDebugMode++;
+                BackQuotePressCount++;
                 return;
             }
             if (!DEBUGButton.activeSelf) { DEBUGButton.SetActive(true); }
@@ -238,23 +238,23 @@ public class DebugMode : MonoBehaviour
         SysConfig.Instance.RewriteConfig();
     }
 
-    public void Debug_SwitchDebugMode(GameObject DT) {
-        if (LastDebugModeGameObject == DT) { return; }
+    public void Debug_SwitchDebugMode(GameObject DebugModeGameObject) {
+        if (LastDebugModeGameObject == DebugModeGameObject) { return; }
         // The fourth sibling restores the selected colour and render modes; others use the fixed
         // shader mode and derive RenderMode from sibling position minus one.
-        if (DT.transform.GetSiblingIndex() == 3) {
+        if (DebugModeGameObject.transform.GetSiblingIndex() == 3) {
             GlobalRef.Instance.ColorModeSelector.itemList[GlobalRef.Instance.ColorModeSelector.index].onValueChanged.Invoke();
             GlobalRef.Instance.RenderModeSelector.itemList[GlobalRef.Instance.RenderModeSelector.index].onValueChanged.Invoke();
             UseUniversalValue = true;
         } else {
             Global.Instance.Color_ChangeShaderMode(2.0f, false);
             UseUniversalValue = false;
-            Global.Instance.RenderMode = DT.transform.GetSiblingIndex() - 1;
+            Global.Instance.RenderMode = DebugModeGameObject.transform.GetSiblingIndex() - 1;
         }
-        DT.SetActive(true);
+        DebugModeGameObject.SetActive(true);
         // LastDebugModeGameObject must be assigned beforehand or switching throws.
         LastDebugModeGameObject.SetActive(false);
-        LastDebugModeGameObject = DT;
+        LastDebugModeGameObject = DebugModeGameObject;
     }
 
     public void Debug_ChangeUniversal(bool IsMax) {
