@@ -1195,10 +1195,10 @@ public class MultiLanguage: MonoBehaviour
 
         // Whitespace is removed, duplicates are dropped and the result is sorted by UTF-16 code.
         // For example, "设 置" plus "设备" becomes the three characters 备, 设, 置 in code order.
-        char[] fr = RemoveWhitespace(string.Join("", allTexts)).Distinct().ToArray();
-        Array.Sort(fr);
+        char[] fontChars = RemoveWhitespace(string.Join("", allTexts)).Distinct().ToArray();
+        Array.Sort(fontChars);
 
-        Debug.Log(new string(fr));
+        Debug.Log(new string(fontChars));
     }
 
     [ContextMenu("CalculateFontText_JAP")]
@@ -1271,10 +1271,10 @@ public class MultiLanguage: MonoBehaviour
 
         // This works the same way as the Chinese version: no whitespace, each character once,
         // sorted by code.
-        char[] fr = RemoveWhitespace(string.Join("", allTexts)).Distinct().ToArray();
-        Array.Sort(fr);
+        char[] fontChars = RemoveWhitespace(string.Join("", allTexts)).Distinct().ToArray();
+        Array.Sort(fontChars);
 
-        Debug.Log(new string(fr));
+        Debug.Log(new string(fontChars));
     }
 
     [ContextMenu("CalculateFontText_KOR")]
@@ -1347,10 +1347,10 @@ public class MultiLanguage: MonoBehaviour
 
         // This works the same way as the Chinese version: no whitespace, each character once,
         // sorted by code.
-        char[] fr = RemoveWhitespace(string.Join("", allTexts)).Distinct().ToArray();
-        Array.Sort(fr);
+        char[] fontChars = RemoveWhitespace(string.Join("", allTexts)).Distinct().ToArray();
+        Array.Sort(fontChars);
 
-        Debug.Log(new string(fr));
+        Debug.Log(new string(fontChars));
     }
 
     #region 去空格
