@@ -31,11 +31,11 @@ public static class ExtensionMethods
     public static string FormatBytes(this long bytes)
     {
         string[] Suffix = { "GB", "MB", "KB", "Bytes" };
-        long i = (long)Math.Pow(1024, Suffix.Length - 1);
+        long unit = (long)Math.Pow(1024, Suffix.Length - 1);
         foreach (string suffix in Suffix)
         {
-            if (bytes >= i) return string.Format("{0:##.##} {1}", decimal.Divide(bytes, i), suffix);
-            i /= 1024;
+            if (bytes >= unit) return string.Format("{0:##.##} {1}", decimal.Divide(bytes, unit), suffix);
+            unit /= 1024;
         }
         return "0 Bytes";
     }
