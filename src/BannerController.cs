@@ -22,8 +22,8 @@ public class BannerController : MonoBehaviour
     /// The selector index is used directly into colors, so the list needs at least as many entries
     /// as the selector offers.
     /// </summary>
-    public void ChangeBannerColor(Michsky.UI.Shift.HorizontalSelector color)
+    public void ChangeBannerColor(Michsky.UI.Shift.HorizontalSelector colorSelector)
     {
-        BannerText.color = colors[color.index];
+        BannerText.color = colors[colorSelector.index];
     }
 }
