@@ -175,8 +175,7 @@ public class DirectorCuts : MonoBehaviour
         GameObject poi_go = new GameObject("POI" + index);
         var poi = poi_go.AddComponent<PegasusPoi>();
         poi_go.transform.parent = CurrentEditingPathManager.pegasusManager.transform;
-        Vector3 pos = recordPegasusManager.PoiList[index].m_poiPosition;
-        poi_go.transform.position = pos;
+        poi_go.transform.position = recordPegasusManager.PoiList[index].m_poiPosition;
         poi.m_lookatType = rpp.m_lookatType;
         poi.m_lookatLocation = rpp.m_lookatLocation;
         poi.m_startSpeedType = rpp.m_startSpeedType;
@@ -431,8 +430,7 @@ public class DirectorCuts : MonoBehaviour
     {
         if (PathManagers[index].pegasusManager.m_poiList.Count > 0)
         {
-            int _index = PathManagers[index].pegasusManager.m_poiList.Count - 1;
-            Slider_CurrentKey.mainSlider.value = _index;
+            Slider_CurrentKey.mainSlider.value = PathManagers[index].pegasusManager.m_poiList.Count - 1;
             PathOverview_Slider_CurrentKey();
         }
     }
@@ -488,7 +486,7 @@ public class DirectorCuts : MonoBehaviour
     {
         PathManagers[index].pegasusManager.StartFlythrough(false);
         Playing = true;
-        ButtonManagerIconSwitch(PathManagers[index].PlayPauseButton, Pause);
+        ButtonIconSwitch(PathManagers[index].PlayPauseButton, Pause);
         PathLaser_UpdateLaser(PathManagers[index]);
     }
 
@@ -496,7 +494,7 @@ public class DirectorCuts : MonoBehaviour
     {
         PM.pegasusManager.StartFlythrough(false);
         Playing = true;
-        ButtonManagerIconSwitch(PM.PlayPauseButton, Pause);
+        ButtonIconSwitch(PM.PlayPauseButton, Pause);
         PathLaser_UpdateLaser(PM);
     }
 
@@ -504,7 +502,7 @@ public class DirectorCuts : MonoBehaviour
     {
         PathManagers[index].pegasusManager.PauseFlythrough();
         Playing = false;
-        ButtonManagerIconSwitch(PathManagers[index].PlayPauseButton, Play);
+        ButtonIconSwitch(PathManagers[index].PlayPauseButton, Play);
         PathLaser_UpdateLaser(PathManagers[index]);
     }
 
@@ -512,7 +510,7 @@ public class DirectorCuts : MonoBehaviour
     {
         PM.pegasusManager.PauseFlythrough();
         Playing = false;
-        ButtonManagerIconSwitch(PM.PlayPauseButton, Play);
+        ButtonIconSwitch(PM.PlayPauseButton, Play);
         PathLaser_UpdateLaser(PM);
     }
 
@@ -520,7 +518,7 @@ public class DirectorCuts : MonoBehaviour
     {
         PathManagers[index].pegasusManager.ResumeFlythrough();
         Playing = true;
-        ButtonManagerIconSwitch(PathManagers[index].PlayPauseButton, Pause);
+        ButtonIconSwitch(PathManagers[index].PlayPauseButton, Pause);
         PathLaser_UpdateLaser(PathManagers[index]);
     }
 
@@ -528,7 +526,7 @@ public class DirectorCuts : MonoBehaviour
     {
         PM.pegasusManager.ResumeFlythrough();
         Playing = true;
-        ButtonManagerIconSwitch(PM.PlayPauseButton, Pause);
+        ButtonIconSwitch(PM.PlayPauseButton, Pause);
         PathLaser_UpdateLaser(PM);
     }
 
@@ -537,7 +535,7 @@ public class DirectorCuts : MonoBehaviour
         PathManagers[index].pegasusManager.StopFlythrough();
         Playing = false;
         Slider_Scrubber.mainSlider.value = 0;
-        ButtonManagerIconSwitch(PathManagers[index].PlayPauseButton, Play);
+        ButtonIconSwitch(PathManagers[index].PlayPauseButton, Play);
         PathLaser_UpdateLaser(PathManagers[index]);
         NewPathButtonAndDeleteKeyControl();
     }
@@ -547,7 +545,7 @@ public class DirectorCuts : MonoBehaviour
         PM.pegasusManager.StopFlythrough();
         Playing = false;
         Slider_Scrubber.mainSlider.value = 0;
-        ButtonManagerIconSwitch(PM.PlayPauseButton, Play);
+        ButtonIconSwitch(PM.PlayPauseButton, Play);
         PathLaser_UpdateLaser(PM);
         NewPathButtonAndDeleteKeyControl();
     }
@@ -577,7 +575,7 @@ public class DirectorCuts : MonoBehaviour
                     else if (CurrentEditingPathManager.pegasusManager.m_flythroughEndAction ==
                         PegasusConstants.FlythroughEndAction.PlayNextPegasus)
                     {
-                        ButtonManagerIconSwitch(CurrentEditingPathManager.PlayPauseButton, Play);
+                        ButtonIconSwitch(CurrentEditingPathManager.PlayPauseButton, Play);
                         if (CurrentEditingPathManager.pegasusManager.m_nextPegasus != null)
                         {
                             for (int i = 0; i < PathManagers.Length; i++)
@@ -1283,9 +1281,9 @@ public class DirectorCuts : MonoBehaviour
         return PM.PathManagerFatherObject.GetSiblingIndex();
     }
 
-    private int PathManager_GetPathManagerSiblingIndex(Transform OriginPosition)
+    private int PathManager_GetPathManagerSiblingIndex(Transform OriginTransform)
     {
-        return OriginPosition.GetSiblingIndex();
+        return OriginTransform.GetSiblingIndex();
     }
 
     /// <summary>
@@ -1468,7 +1466,7 @@ public class DirectorCuts : MonoBehaviour
         curPathManager.markerList.Clear();
 
         //按键初始化
-        ButtonManagerIconSwitch(curPathManager.PlayPauseButton, Play);
+        ButtonIconSwitch(curPathManager.PlayPauseButton, Play);
 
         //信息初始化
         curPathManager.DistanceInfo.text = "0.00 M";
@@ -1484,9 +1482,9 @@ public class DirectorCuts : MonoBehaviour
     }
 
     //替换Button的Icon
-    private void ButtonManagerIconSwitch(Button BM, Sprite Sp)
+    private void ButtonIconSwitch(Button button, Sprite icon)
     {
-        BM.transform.GetChild(1).GetComponent<Image>().sprite = Sp;
+        button.transform.GetChild(1).GetComponent<Image>().sprite = icon;
     }
 
     #endregion
@@ -1871,15 +1869,14 @@ public class DirectorCuts : MonoBehaviour
 
         // The frame's own path is saved, and the file is named from the frame's position as Load
         // names it. For example, the second frame saves "PathData1.json".
-        string filePath = "PathData" + index.ToString() + ".json";
-        string jsonFilePath = Path.Combine(Application.streamingAssetsPath, filePath);
+        string fileName = "PathData" + index.ToString() + ".json";
+        string jsonFilePath = Path.Combine(Application.streamingAssetsPath, fileName);
 
         recordPegasusManager = new RecordPegasusManager(Array.Find(PathManagers, pm => pm.PathManagerFatherObject == PathManagerFrame).pegasusManager);
 
         // JsonUtility writes only the public serializable fields of RecordPegasusManager and
         // RecordPegasusPoi.
-        string recoedStr = JsonUtility.ToJson(recordPegasusManager, true);
-        File.WriteAllText(jsonFilePath, recoedStr);
+        File.WriteAllText(jsonFilePath, JsonUtility.ToJson(recordPegasusManager, true));
         Global.Instance.Notifications("导演模式", "路径数据已保存至streamingAssets文件夹", "Director",
             "Path data has been saved to the streamingAssets folder", "감독 모드", "경로 데이터가 streamingAssets 폴더에 저장되었습니다.", "ディレクターモード",
             "パスデータがstreamingAssetsフォルダに保存されました。", true);
@@ -1908,14 +1905,14 @@ public class DirectorCuts : MonoBehaviour
         // Loading builds the file name from the frame's sibling index, for example
         // "PathData1.json" for the second frame. The data always loads into
         // CurrentEditingPathManager.
-        string filePath = "PathData" + index.ToString() + ".json";
-        string jsonFilePath = Path.Combine(Application.streamingAssetsPath, filePath);
+        string fileName = "PathData" + index.ToString() + ".json";
+        string jsonFilePath = Path.Combine(Application.streamingAssetsPath, fileName);
 
         if (!File.Exists(jsonFilePath))
         {
-            Global.Instance.Notifications("警告", $"未检测到路径数据文件 {filePath}", "Warning",
-                $"Path data file {filePath} not detected", "경고", $"경로 데이터 파일 {filePath} 이(가) 감지되지 않았습니다.", "警告",
-                $"パスデータファイル{filePath}が検出されませんでした。", true);
+            Global.Instance.Notifications("警告", $"未检测到路径数据文件 {fileName}", "Warning",
+                $"Path data file {fileName} not detected", "경고", $"경로 데이터 파일 {fileName} 이(가) 감지되지 않았습니다.", "警告",
+                $"パスデータファイル{fileName}が検出されませんでした。", true);
             yield break;
         }
 
@@ -1923,7 +1920,7 @@ public class DirectorCuts : MonoBehaviour
         //如果当前地图中有导演模式，先删除所有导演模式
         if (CurrentEditingPathManager.pegasusManager.m_poiList.Count > 0)
         {
-            for (int i = 0, dela = CurrentEditingPathManager.pegasusManager.m_poiList.Count; i < dela; i++)
+            for (int i = 0, count = CurrentEditingPathManager.pegasusManager.m_poiList.Count; i < count; i++)
             {
                 Destroy(CurrentEditingPathManager.pegasusManager.m_poiList[i].gameObject);
             }
@@ -1936,10 +1933,10 @@ public class DirectorCuts : MonoBehaviour
             yield return null;
         }
 
-        string str = File.ReadAllText(jsonFilePath);
+        string json = File.ReadAllText(jsonFilePath);
         // The result becomes the shared recordPegasusManager, which LoadPegasusManager and
         // LoadPegasusPoi read.
-        recordPegasusManager = JsonUtility.FromJson<RecordPegasusManager>(str);
+        recordPegasusManager = JsonUtility.FromJson<RecordPegasusManager>(json);
 
 
         LoadPegasusManager(CurrentEditingPathManager.pegasusManager);
@@ -2008,9 +2005,9 @@ public class DirectorCuts : MonoBehaviour
     //隐藏和显示路径标记
     private void PathManager_HideOrShowPathMaker()
     {
-        for (int i = CurrentEditingPathManager.markerList.Count, dela = 0; dela < i; dela++)
+        for (int count = CurrentEditingPathManager.markerList.Count, i = 0; i < count; i++)
         {
-            CurrentEditingPathManager.markerList[dela].SetActive(false);
+            CurrentEditingPathManager.markerList[i].SetActive(false);
         }
     }
 
@@ -2129,17 +2126,17 @@ public class DirectorCuts : MonoBehaviour
     //加载导演数据
     private void LoadPegasusManagerFromManager()
     {
-        string str = File.ReadAllText(Application.streamingAssetsPath + "/DirectorData.json");
-        Debug.Log(str);
-        JsonData stuJson = JsonMapper.ToObject(str);
+        string json = File.ReadAllText(Application.streamingAssetsPath + "/DirectorData.json");
+        Debug.Log(json);
+        JsonData directorData = JsonMapper.ToObject(json);
     }
 
     //保存导演数据
     private void SavePegasusManagerAndPoiData()
     {
         StreamWriter sw = new StreamWriter(Application.streamingAssetsPath + "/DirectorData.json");
-        string rendererJson = new JsonData().ToJson();
-        sw.Write(rendererJson);
+        string json = new JsonData().ToJson();
+        sw.Write(json);
         sw.Close();
         sw.Dispose();
         Debug.Log("保存数据成功");
