@@ -17,7 +17,7 @@ namespace lordalio
         /// </summary>
         public IEnumerable<beltarix_cframe_pcd> Getcframe_Pcd(string openfile, long offset)
         {
-            long real_timestamp = -1;
+            long currentFrameId = -1;
             frame_id = 0;//真的FrameID
 
             beltarix_cframe_pcd cframe_pcd = new beltarix_cframe_pcd
@@ -28,20 +28,20 @@ namespace lordalio
             //FILE STREAM
             using (FileStream file = new FileStream(openfile, FileMode.Open, FileAccess.Read))
             {
-                StreamReader FS = new StreamReader(file);
+                StreamReader reader = new StreamReader(file);
 
-                int fieldLength = 0;
+                int dataOffset = 0;
                 string[] fields = new string[] { };
-                string[] fileds_size = new string[] { };
+                string[] fields_size = new string[] { };
                 string[] fields_type = new string[] { };
-                string _headlines = "";
-                string[] fields_numb = new string[] { };
+                string countLine = "";
+                string[] fields_count = new string[] { };
                 string data_type = "";
                 string strline = "";
-                int count = 0;
+                int recordLength = 0;
                 bool is_ascii = false;
                 int frame_idIndex = 0;
-                int pointformat = 0;
+                int points = 0;
                 // Raw copy of the first 10000 bytes, used only to see which line ending follows
                 // each header line, since ReadLine strips it. The header must fit in this block or
                 // the lookup below goes out of range.
@@ -55,18 +55,18 @@ namespace lordalio
                 // loop stops.
                 while (!strline.ToUpper().StartsWith("DATA"))
                 {
-                    strline = FS.ReadLine();
-                    // fieldLength ends as the byte offset of the data section. It counts
+                    strline = reader.ReadLine();
+                    // dataOffset ends as the byte offset of the data section. It counts
                     // characters as bytes, so the header must be single-byte text. Example:
                     // "VERSION 0.7\r\n" adds 11, then 2.
-                    fieldLength += strline.Length;
-                    if (header_buff[fieldLength] == 0x0D && header_buff[fieldLength + 1] == 0x0A)
+                    dataOffset += strline.Length;
+                    if (header_buff[dataOffset] == 0x0D && header_buff[dataOffset + 1] == 0x0A)
                     {
-                        fieldLength += 2;
+                        dataOffset += 2;
                     }
-                    else if (header_buff[fieldLength] == 0x0A)
+                    else if (header_buff[dataOffset] == 0x0A)
                     {
-                        fieldLength++;
+                        dataOffset++;
                     }
                     if (strline.ToUpper().Contains("FIELDS"))
                     {
@@ -78,7 +78,7 @@ namespace lordalio
                     {
                         // Split() with no arguments splits on whitespace; element 0 is the
                         // keyword, so values start at index 1.
-                        fileds_size = strline.Trim().Split();
+                        fields_size = strline.Trim().Split();
                     }
                     else if (strline.ToUpper().Contains("TYPE"))
                     {
@@ -86,14 +86,14 @@ namespace lordalio
                     }
                     else if (strline.ToUpper().Contains("COUNT"))
                     {
-                        _headlines = strline;
-                        fields_numb = _headlines.Trim().Split();
+                        countLine = strline;
+                        fields_count = countLine.Trim().Split();
                     }
                     else if (strline.ToUpper().Contains("POINTS"))
                     {
                         // POINTS 0 ends the iteration without yielding any frame.
-                        pointformat = int.Parse(strline.Trim().Split(' ')[1]);
-                        if (pointformat == 0)
+                        points = int.Parse(strline.Trim().Split(' ')[1]);
+                        if (points == 0)
                         {
                             yield break;
                         }
@@ -106,20 +106,20 @@ namespace lordalio
                     }
                 }
                 //创建数组：字段和数据长度
-                int[] l = new int[fields_type.Length - 1];
+                int[] fieldBytes = new int[fields_type.Length - 1];
 
-                // Bytes per field are SIZE times COUNT, and count becomes the record length.
+                // Bytes per field are SIZE times COUNT, and they add up to recordLength.
                 // Example: x y z as 4-byte floats plus a 2-byte intensity give 14 bytes per point.
-                for (int i = 1; i < fileds_size.Length; i++)
+                for (int i = 1; i < fields_size.Length; i++)
                 {
-                    l[i - 1] = int.Parse(fileds_size[i]) * int.Parse(fields_numb[i]);
-                    count += l[i - 1];
+                    fieldBytes[i - 1] = int.Parse(fields_size[i]) * int.Parse(fields_count[i]);
+                    recordLength += fieldBytes[i - 1];
                 }
                 #endregion
                 #region START
                 // Column indices and byte offsets used below; a negative index marks a field the
                 // file does not have.
-                pcdElementIndex eleIndex = Utils.JudgePcdType(fields, l, fields_type);
+                pcdElementIndex eleIndex = Utils.JudgePcdType(fields, fieldBytes, fields_type);
 
                 // Only the multi-file case compares "ascii" without regard to case. Any other data
                 // type leaves is_ascii false and goes to the binary branch.
@@ -153,65 +153,65 @@ namespace lordalio
                 beltarix_point_pcd point = new beltarix_point_pcd
                 {
                 };
-                bool l012 = true;
-                MyBinaryPCDType num5 = new MyBinaryPCDType();
-                string[] array5 = new string[fields.Length - 1];
-                // Each field's SIZE and TYPE form a key such as "4F" for a 4-byte float. array5
+                bool reading = true;
+                MyBinaryPCDType fieldReaders = new MyBinaryPCDType();
+                string[] sizeTypes = new string[fields.Length - 1];
+                // Each field's SIZE and TYPE form a key such as "4F" for a 4-byte float. sizeTypes
                 // keeps that key per field with the same minus-1 indexing as eleIndex.
                 // Combinations not listed get no converter, and a repeated field name with the
                 // same key makes Dictionary.Add throw.
                 for (int j = 1; j < fields.Length; j++)
                 {
-                    string text = fileds_size[j] + fields_type[j];
-                    array5[j - 1] = text;
-                    switch (text)
+                    string sizeType = fields_size[j] + fields_type[j];
+                    sizeTypes[j - 1] = sizeType;
+                    switch (sizeType)
                     {
                         case "1I":
                         case "1U":
-                            num5.byte_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToByte);
+                            fieldReaders.byte_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToByte);
                             break;
                         case "2I":
-                            num5.short_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToInt16);
+                            fieldReaders.short_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToInt16);
                             break;
                         case "2U":
-                            num5.ushort_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToUint16);
+                            fieldReaders.ushort_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToUint16);
                             break;
                         case "4I":
-                            num5.int_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToint32);
+                            fieldReaders.int_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToint32);
                             break;
                         case "4U":
-                            num5.uint_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToUint32);
+                            fieldReaders.uint_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToUint32);
                             break;
                         case "4F":
-                            num5.float_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToFloat);
+                            fieldReaders.float_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToFloat);
                             break;
                         case "8U":
-                            num5.long_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToUint64);
+                            fieldReaders.long_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToUint64);
                             break;
                         case "8D":
                         case "8F":
-                            num5.double_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToDouble);
+                            fieldReaders.double_dataDic.Add(fields[j], Utils.Instance.Beltarix_BitConvertToDouble);
                             break;
                     }
                 }
-                float timespan = 0f;
+                float syntheticTime = 0f;
 
                 if (is_ascii)//判断是不是ascii码文件
                 {
-                    string text2 = "";
-                    string[] array8 = new string[fields.Length - 1];
-                    string text7 = null;
-                    while (l012)
+                    string line = "";
+                    string[] values = new string[fields.Length - 1];
+                    string separator = null;
+                    while (reading)
                     {
                         // End of file or an empty line flushes the frame being built, even one
                         // with no points, and ends the iteration.
-                        if (string.IsNullOrEmpty(text2 = FS.ReadLine()))
+                        if (string.IsNullOrEmpty(line = reader.ReadLine()))
                         {
                             cframe_pcd.pcd_cpoints = pcd_cpoints_pcap_innopc_bag;
                             yield return cframe_pcd;
 
                             cframe_pcd.item_number = 0;
-                            l012 = false;
+                            reading = false;
                             yield break;
                         }
 
@@ -220,54 +220,54 @@ namespace lordalio
                         // The separator is found once from the first data line: non-numeric
                         // characters are collected until a numeric one follows them. Example:
                         // "1.0, 2.0, 3.0" gives ", ".
-                        if (text7 == null)
+                        if (separator == null)
                         {
-                            string text8 = "+-0123456789.";
-                            for (int k = 0; k < text2.Length; k++)
+                            string numberChars = "+-0123456789.";
+                            for (int k = 0; k < line.Length; k++)
                             {
-                                if (text8.Contains(text2[k]))
+                                if (numberChars.Contains(line[k]))
                                 {
-                                    if (text7 != null)
+                                    if (separator != null)
                                     {
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    text7 += text2[k].ToString();
+                                    separator += line[k].ToString();
                                 }
                             }
                             //判断正确的第一行数据
                             if (realFrameid > 1 && offset != 0)
                             {
-                                string text100 = offset.ToString();
-                                bool flag100 = false;
-                                string text101 = null;
-                                while (!flag100)
+                                string offsetText = offset.ToString();
+                                bool found = false;
+                                string lastFrameIdText = null;
+                                while (!found)
                                 {
                                     // Cheap substring test before splitting; the exact match is
                                     // done on the parsed frame id.
-                                    flag100 = text2.Contains(text100);
-                                    if (flag100)
+                                    found = line.Contains(offsetText);
+                                    if (found)
                                     {
-                                        array8 = text2.Split(text7);
-                                        if (text101 != array8[eleIndex.frame_idIndex])//比对上一包是否相等
+                                        values = line.Split(separator);
+                                        if (lastFrameIdText != values[eleIndex.frame_idIndex])//比对上一包是否相等
                                         {
-                                            text101 = array8[eleIndex.frame_idIndex];
-                                            if (Utils.Instance.StringToUintNumber(array8[eleIndex.frame_idIndex]) == offset)
+                                            lastFrameIdText = values[eleIndex.frame_idIndex];
+                                            if (Utils.Instance.StringToUintNumber(values[eleIndex.frame_idIndex]) == offset)
                                             {
                                                 break;
                                             }
-                                            flag100 = false;
+                                            found = false;
                                         }
                                         else
                                         {
-                                            flag100 = false;
+                                            found = false;
                                         }
                                     }
-                                    text2 = FS.ReadLine();
+                                    line = reader.ReadLine();
                                     // The file ended before the start frame was found: nothing is yielded.
-                                    if (text2 == null)
+                                    if (line == null)
                                     {
                                         yield break;
                                     }
@@ -277,46 +277,45 @@ namespace lordalio
 
                         #endregion
 
-                        array8 = text2.Split(text7);
+                        values = line.Split(separator);
                         //开始解析添加数据
-                        point.frame_id = eleIndex.frame_idIndex == -1 ? 0 : Utils.Instance.StringToUintNumber(array8[eleIndex.frame_idIndex]);
+                        point.frame_id = eleIndex.frame_idIndex == -1 ? 0 : Utils.Instance.StringToUintNumber(values[eleIndex.frame_idIndex]);
                         // A value that fails to parse leaves the coordinate at 0.
-                        float.TryParse(array8[eleIndex.xIndex], out point.x);
-                        float.TryParse(array8[eleIndex.yIndex], out point.y);
-                        float.TryParse(array8[eleIndex.zIndex], out point.z);
-                        if (eleIndex.refl_Index >= 0) { point.refl = Utils.Instance.StringToUShortNumber(array8[eleIndex.refl_Index]); }
-                        if (eleIndex.intensity_Index >= 0) { point.intensity = Utils.Instance.StringToUShortNumber(array8[eleIndex.intensity_Index]); }
-                        if (eleIndex.channelIndex >= 0) { point.channel = Utils.Instance.StringToByteNumber(array8[eleIndex.channelIndex]); }
-                        if (eleIndex.roiIndex >= 0) { point.roi = Utils.Instance.StringToByteNumber(array8[eleIndex.roiIndex]); }
-                        if (eleIndex.facetIndex >= 0) { point.facet = Utils.Instance.StringToByteNumber(array8[eleIndex.facetIndex]); }
+                        float.TryParse(values[eleIndex.xIndex], out point.x);
+                        float.TryParse(values[eleIndex.yIndex], out point.y);
+                        float.TryParse(values[eleIndex.zIndex], out point.z);
+                        if (eleIndex.refl_Index >= 0) { point.refl = Utils.Instance.StringToUShortNumber(values[eleIndex.refl_Index]); }
+                        if (eleIndex.intensity_Index >= 0) { point.intensity = Utils.Instance.StringToUShortNumber(values[eleIndex.intensity_Index]); }
+                        if (eleIndex.channelIndex >= 0) { point.channel = Utils.Instance.StringToByteNumber(values[eleIndex.channelIndex]); }
+                        if (eleIndex.roiIndex >= 0) { point.roi = Utils.Instance.StringToByteNumber(values[eleIndex.roiIndex]); }
+                        if (eleIndex.facetIndex >= 0) { point.facet = Utils.Instance.StringToByteNumber(values[eleIndex.facetIndex]); }
                         if (eleIndex.is_2nd_returnIndex >= 0)
                         {
                             // Any value other than exactly "0" counts as a second return;
                             // multi_return is copied from it.
-                            point.is_2nd_return = array8[eleIndex.is_2nd_returnIndex] == "0" ? (byte)0 : (byte)1;
+                            point.is_2nd_return = values[eleIndex.is_2nd_returnIndex] == "0" ? (byte)0 : (byte)1;
                         }
                         else
                         {
                             point.is_2nd_return = 0;
                         }
                         point.multi_return = point.is_2nd_return;
-                        if (eleIndex.confid_levelIndex >= 0) { point.confid_level = Utils.Instance.StringToByteNumber(array8[eleIndex.confid_levelIndex]); }
-                        if (eleIndex.flagIndex >= 0) { point.flag = Utils.Instance.StringToByteNumber(array8[eleIndex.flagIndex]); }
-                        if (eleIndex.elongationIndex >= 0) { point.elongation = Utils.Instance.StringToByteNumber(array8[eleIndex.elongationIndex]); }
-                        if (eleIndex.timestampIndex >= 0) { point.ts_us_start = Utils.Instance.StringToDoubleNumber(array8[eleIndex.timestampIndex]); }
-                        if (eleIndex.scanlineIndex >= 0) { point.scan_id = Utils.Instance.StringToUShortNumber(array8[eleIndex.scanlineIndex]); }
-                        if (eleIndex.scan_idxIndex >= 0) { point.scan_idx = Utils.Instance.StringToUShortNumber(array8[eleIndex.scan_idxIndex]); }
+                        if (eleIndex.confid_levelIndex >= 0) { point.confid_level = Utils.Instance.StringToByteNumber(values[eleIndex.confid_levelIndex]); }
+                        if (eleIndex.flagIndex >= 0) { point.flag = Utils.Instance.StringToByteNumber(values[eleIndex.flagIndex]); }
+                        if (eleIndex.elongationIndex >= 0) { point.elongation = Utils.Instance.StringToByteNumber(values[eleIndex.elongationIndex]); }
+                        if (eleIndex.timestampIndex >= 0) { point.ts_us_start = Utils.Instance.StringToDoubleNumber(values[eleIndex.timestampIndex]); }
+                        if (eleIndex.scanlineIndex >= 0) { point.scan_id = Utils.Instance.StringToUShortNumber(values[eleIndex.scanlineIndex]); }
+                        if (eleIndex.scan_idxIndex >= 0) { point.scan_idx = Utils.Instance.StringToUShortNumber(values[eleIndex.scan_idxIndex]); }
 
-                        // real_timestamp holds the current frame id; -1 means no frame has started
-                        // yet.
-                        if (real_timestamp == -1)
+                        // A currentFrameId of -1 means no frame has started yet.
+                        if (currentFrameId == -1)
                         {
                             cframe_pcd.ts_us_start = point.ts_us_start;
-                            real_timestamp = point.frame_id;
+                            currentFrameId = point.frame_id;
                         }
                         // A new frame id closes the previous frame; the current point is stored
                         // after the yield and becomes the first point of the next frame.
-                        if (real_timestamp != point.frame_id && real_timestamp != -1)//下一个数据
+                        if (currentFrameId != point.frame_id && currentFrameId != -1)//下一个数据
                         {
                             //一帧结束了：一个常规帧，数据序列化传送
                             cframe_pcd.pcd_cpoints = pcd_cpoints_pcap_innopc_bag;
@@ -324,16 +323,16 @@ namespace lordalio
 
                             cframe_pcd.item_number = 0;
                             Array.Clear(pcd_cpoints_pcap_innopc_bag, 0, pcd_cpoints_pcap_innopc_bag.Length);
-                            real_timestamp = point.frame_id;
+                            currentFrameId = point.frame_id;
                         }
                         //添加数据
                         cframe_pcd.frame_id = point.frame_id;
                         // Without a timestamp column, time is synthesized. Here it grows by 0.1
                         // per point, so the third point gets 0.2.
-                        cframe_pcd.ts_us_start = eleIndex.timestampIndex == -1 ? timespan : point.ts_us_start;
+                        cframe_pcd.ts_us_start = eleIndex.timestampIndex == -1 ? syntheticTime : point.ts_us_start;
                         if (eleIndex.timestampIndex == -1)
                         {
-                            timespan += 0.1f;
+                            syntheticTime += 0.1f;
                         }
                         // Points per frame are limited by the shared array length; one more throws
                         // IndexOutOfRangeException.
@@ -347,59 +346,59 @@ namespace lordalio
                 }
                 else if (!is_ascii)
                 {
-                    byte[] buffer = new byte[count];
+                    byte[] buffer = new byte[recordLength];
                     //从数据区开始读
-                    file.Seek(fieldLength + offset, SeekOrigin.Begin);
+                    file.Seek(dataOffset + offset, SeekOrigin.Begin);
 
-                    while (l012)
+                    while (reading)
                     {
                         // A short read drops the incomplete trailing record, flushes the current
                         // frame and ends.
-                        if (file.Read(buffer, 0, count) < count)
+                        if (file.Read(buffer, 0, recordLength) < recordLength)
                         {
                             cframe_pcd.pcd_cpoints = pcd_cpoints_pcap_innopc_bag;
                             yield return cframe_pcd;
 
                             cframe_pcd.item_number = 0;
-                            l012 = false;
+                            reading = false;
                             yield break;
                         }
-                        point.x = num5.GetValue(array5[eleIndex.xIndex], "x", buffer, eleIndex.xOffset, 0f);
-                        point.y = num5.GetValue(array5[eleIndex.yIndex], "y", buffer, eleIndex.yOffset, 0f);
-                        point.z = num5.GetValue(array5[eleIndex.zIndex], "z", buffer, eleIndex.zOffset, 0f);
-                        if (eleIndex.refl_Index >= 0) { point.refl = num5.GetValue(array5[eleIndex.refl_Index], "reflectance", buffer, eleIndex.refl_Offset, (ushort)0); }
-                        if (eleIndex.intensity_Index >= 0) { point.intensity = num5.GetValue(array5[eleIndex.intensity_Index], "intensity", buffer, eleIndex.intensity_Offset, (ushort)0); }
-                        point.channel = eleIndex.channelIndex == -1 ? (byte)0 : num5.GetValue(array5[eleIndex.channelIndex], "channel", buffer, eleIndex.channelOffset, (byte)0);
-                        point.roi = eleIndex.roiIndex == -1 ? (byte)0 : num5.GetValue(array5[eleIndex.roiIndex], "roi", buffer, eleIndex.roiOffset, (byte)0);
-                        point.facet = eleIndex.facetIndex == -1 ? (byte)0 : num5.GetValue(array5[eleIndex.facetIndex], "facet", buffer, eleIndex.facetOffset, (byte)0);
-                        point.is_2nd_return = eleIndex.is_2nd_returnOffset < 0 ? (byte)0 : num5.GetValue(array5[eleIndex.is_2nd_returnIndex], "is_2nd_return", buffer, eleIndex.is_2nd_returnOffset, (byte)0);
-                        point.multi_return = eleIndex.multi_returnOffset < 0 ? (byte)0 : num5.GetValue(array5[eleIndex.multi_returnIndex], "multi_return", buffer, eleIndex.multi_returnOffset, (byte)0);
-                        point.ts_us_start = eleIndex.timestampIndex == -1 ? 0 : num5.GetValue(array5[eleIndex.timestampIndex], "timestamp", buffer, eleIndex.timestampOffset, 0.0);
-                        point.scan_id = eleIndex.scanlineIndex == -1 ? (ushort)0 : num5.GetValue(array5[eleIndex.scanlineIndex], "scanline", buffer, eleIndex.scanlineOffset, (ushort)0);
-                        if (eleIndex.scan_idxIndex >= 0) { point.scan_idx = num5.GetValue(array5[eleIndex.scan_idxIndex], "scan_idx", buffer, eleIndex.scan_idxOffset, (ushort)0); }
-                        if (eleIndex.frame_idIndex >= 0) { point.frame_id = num5.GetValue(array5[eleIndex.frame_idIndex], "frame_id", buffer, eleIndex.frame_idOffset, 0u); }
-                        if (real_timestamp == -1)
+                        point.x = fieldReaders.GetValue(sizeTypes[eleIndex.xIndex], "x", buffer, eleIndex.xOffset, 0f);
+                        point.y = fieldReaders.GetValue(sizeTypes[eleIndex.yIndex], "y", buffer, eleIndex.yOffset, 0f);
+                        point.z = fieldReaders.GetValue(sizeTypes[eleIndex.zIndex], "z", buffer, eleIndex.zOffset, 0f);
+                        if (eleIndex.refl_Index >= 0) { point.refl = fieldReaders.GetValue(sizeTypes[eleIndex.refl_Index], "reflectance", buffer, eleIndex.refl_Offset, (ushort)0); }
+                        if (eleIndex.intensity_Index >= 0) { point.intensity = fieldReaders.GetValue(sizeTypes[eleIndex.intensity_Index], "intensity", buffer, eleIndex.intensity_Offset, (ushort)0); }
+                        point.channel = eleIndex.channelIndex == -1 ? (byte)0 : fieldReaders.GetValue(sizeTypes[eleIndex.channelIndex], "channel", buffer, eleIndex.channelOffset, (byte)0);
+                        point.roi = eleIndex.roiIndex == -1 ? (byte)0 : fieldReaders.GetValue(sizeTypes[eleIndex.roiIndex], "roi", buffer, eleIndex.roiOffset, (byte)0);
+                        point.facet = eleIndex.facetIndex == -1 ? (byte)0 : fieldReaders.GetValue(sizeTypes[eleIndex.facetIndex], "facet", buffer, eleIndex.facetOffset, (byte)0);
+                        point.is_2nd_return = eleIndex.is_2nd_returnOffset < 0 ? (byte)0 : fieldReaders.GetValue(sizeTypes[eleIndex.is_2nd_returnIndex], "is_2nd_return", buffer, eleIndex.is_2nd_returnOffset, (byte)0);
+                        point.multi_return = eleIndex.multi_returnOffset < 0 ? (byte)0 : fieldReaders.GetValue(sizeTypes[eleIndex.multi_returnIndex], "multi_return", buffer, eleIndex.multi_returnOffset, (byte)0);
+                        point.ts_us_start = eleIndex.timestampIndex == -1 ? 0 : fieldReaders.GetValue(sizeTypes[eleIndex.timestampIndex], "timestamp", buffer, eleIndex.timestampOffset, 0.0);
+                        point.scan_id = eleIndex.scanlineIndex == -1 ? (ushort)0 : fieldReaders.GetValue(sizeTypes[eleIndex.scanlineIndex], "scanline", buffer, eleIndex.scanlineOffset, (ushort)0);
+                        if (eleIndex.scan_idxIndex >= 0) { point.scan_idx = fieldReaders.GetValue(sizeTypes[eleIndex.scan_idxIndex], "scan_idx", buffer, eleIndex.scan_idxOffset, (ushort)0); }
+                        if (eleIndex.frame_idIndex >= 0) { point.frame_id = fieldReaders.GetValue(sizeTypes[eleIndex.frame_idIndex], "frame_id", buffer, eleIndex.frame_idOffset, 0u); }
+                        if (currentFrameId == -1)
                         {
-                            real_timestamp = point.frame_id;
+                            currentFrameId = point.frame_id;
                         }
 
-                        if (real_timestamp != point.frame_id)//下一个数据
+                        if (currentFrameId != point.frame_id)//下一个数据
                         {
                             // In the binary branch the synthetic time grows by 0.1 per frame, not
                             // per point.
                             if (eleIndex.timestampIndex == -1)
                             {
-                                timespan += 0.1f;
+                                syntheticTime += 0.1f;
                             }
                             cframe_pcd.pcd_cpoints = pcd_cpoints_pcap_innopc_bag;
                             yield return cframe_pcd;
 
                             cframe_pcd.item_number = 0;
                             Array.Clear(pcd_cpoints_pcap_innopc_bag, 0, pcd_cpoints_pcap_innopc_bag.Length);
-                            real_timestamp = point.frame_id;
+                            currentFrameId = point.frame_id;
                         }
                         cframe_pcd.frame_id = point.frame_id;
-                        cframe_pcd.ts_us_start = eleIndex.timestampIndex == -1 ? timespan : point.ts_us_start;
+                        cframe_pcd.ts_us_start = eleIndex.timestampIndex == -1 ? syntheticTime : point.ts_us_start;
                         // Logs the count reached when the shared array overflows, then rethrows so
                         // the iteration stops.
                         try
