@@ -28,9 +28,9 @@ namespace lordalio
             LocalFileMsg fileMessage = new LocalFileMsg();
             fileMessage.fullPath = openfile;
             Connection[] connections_beltarix = new Connection[1];
-            int j = 0;
+            int targetConn = 0;
             uint frameCount = 0;
-            string frame_id1 = "";
+            string firstFrameId = "";
             using (FileStream fs = new FileStream(openfile, FileMode.Open, FileAccess.Read))
             {
                 //获取当前文件的大小
@@ -227,7 +227,7 @@ namespace lordalio
                         // to count, and the selector logic below is skipped for it.
                         if (isConvert == true && connect_data.connect_topic_value == "/iv_points")
                         {
-                            j = (int)i;
+                            targetConn = (int)i;
                             continue;
                         }
 
@@ -236,7 +236,7 @@ namespace lordalio
                         if (LocalDataConverterUIController.Instance.selectedTopic == "")
                         {
                             LocalDataConverterUIController.Instance.bagTopicSelector.itemList.Clear();
-                            j = (int) i;
+                            targetConn = (int) i;
                             LocalDataConverterUIController.Instance.selectedTopic =
                                 connect_data.connect_topic_value;
                         }
@@ -252,7 +252,7 @@ namespace lordalio
                             if (LocalDataConverterUIController.Instance.bagTopicSelector.itemList[ind].itemTitle ==
                                 connect_data.connect_topic_value)
                             {
-                                j = (int)i;
+                                targetConn = (int)i;
                                 LocalDataConverterUIController.Instance.selectedTopic = connect_data.connect_topic_value;
                             }
                         }
@@ -275,12 +275,12 @@ namespace lordalio
                 }
 
                 //注册chunk区域
-                chunk_info[] chuink_info_s = new chunk_info[ReadableBagLength(fs, bag_header.chunk_count_value)];
+                chunk_info[] chunkInfos = new chunk_info[ReadableBagLength(fs, bag_header.chunk_count_value)];
                 byte[] header_len_s = new byte[4];
                 for (long i = 0; i < bag_header.chunk_count_value; i++)
                 {
                     fs.Read(header_len_s, 0, 4);
-                    chuink_info_s[i].header_len = Utils.Instance.Beltarix_BitConvertToUint32(header_len_s, 0);
+                    chunkInfos[i].header_len = Utils.Instance.Beltarix_BitConvertToUint32(header_len_s, 0);
                     //读chunk头
                     for (int j1 = 0; j1 < 6; j1++)
                     {
@@ -299,10 +299,10 @@ namespace lordalio
                                 //当前索引数据的偏移
                                 break;
                             case "cou":
-                                chuink_info_s[i].header_count_len = field_len;
-                                chuink_info_s[i].header_count_name =
+                                chunkInfos[i].header_count_len = field_len;
+                                chunkInfos[i].header_count_name =
                                     Encoding.Default.GetString(field_name_valueArray, 0, 6);
-                                chuink_info_s[i].header_count_value =
+                                chunkInfos[i].header_count_value =
                                     Utils.Instance.Beltarix_BitConvertToUint32(field_name_valueArray, 6);
                                 break;
                             case "op=":
@@ -322,12 +322,12 @@ namespace lordalio
                                 break;
                             case "chu":
                                 //数据总大小（内容大小  + 内容头的大小）
-                                chuink_info_s[i].header_chunk_pos_len = field_len;
-                                chuink_info_s[i].header_chunk_pos_name =
+                                chunkInfos[i].header_chunk_pos_len = field_len;
+                                chunkInfos[i].header_chunk_pos_name =
                                     Encoding.Default.GetString(field_name_valueArray, 0, 10);
                                 // The chunk position is a 10-byte name followed by an 8-byte
                                 // offset into the file.
-                                chuink_info_s[i].header_chunk_pos_value =
+                                chunkInfos[i].header_chunk_pos_value =
                                     Utils.Instance.Beltarix_BitConvertToUint64(field_name_valueArray, 10);
                                 break;
                         }
@@ -335,13 +335,13 @@ namespace lordalio
 
                     //chunk_info区域数据：
                     fs.Read(header_len_s, 0, 4);
-                    chuink_info_s[i].data_len = Utils.Instance.Beltarix_BitConvertToUint32(header_len_s, 0);
+                    chunkInfos[i].data_len = Utils.Instance.Beltarix_BitConvertToUint32(header_len_s, 0);
                     // Each chunk-info data entry is 8 bytes (a 4-byte connection and a 4-byte
                     // count), so a data length of 24 gives 3 entries.
-                    int size1 = (int) (ReadableBagLength(fs, chuink_info_s[i].data_len) / 8);
-                    chunk_info_data[] chunk_info_datas = new chunk_info_data[size1];
+                    int entryCount = (int) (ReadableBagLength(fs, chunkInfos[i].data_len) / 8);
+                    chunk_info_data[] chunk_info_datas = new chunk_info_data[entryCount];
                     //获取有多少个chunk区域数据（chunk有个count）
-                    for (int j1 = 0; j1 < size1; j1++)
+                    for (int j1 = 0; j1 < entryCount; j1++)
                     {
                         chunk_info_data chunk_info_data = new chunk_info_data();
                         fs.Read(header_len_s, 0, 4);
@@ -352,14 +352,14 @@ namespace lordalio
                         chunk_info_datas[j1] = chunk_info_data;
                     }
 
-                    chuink_info_s[i].chunkInfoDataArray = chunk_info_datas;
+                    chunkInfos[i].chunkInfoDataArray = chunk_info_datas;
                 }
 
                 //找到chunk头和数据区域
-                for (int cc = 0; cc < chuink_info_s.Length; cc++)
+                for (int cc = 0; cc < chunkInfos.Length; cc++)
                 {
                     //从索引中获取到chunk块偏移量
-                    fs.Seek((long) chuink_info_s[cc].header_chunk_pos_value, SeekOrigin.Begin);
+                    fs.Seek((long) chunkInfos[cc].header_chunk_pos_value, SeekOrigin.Begin);
                     Chunk chunk = new Chunk();
                     //chunk头读取
                     byte[] headData = new byte[4];
@@ -398,14 +398,14 @@ namespace lordalio
                     fs.Read(chunk_data_len, 0, 4);
                     // The length of the chunk's data is used only to skip over it; the index
                     // records for the chunk come right after that data.
-                    int return_index = BitConverter.ToInt32(chunk_data_len, 0);
+                    int chunkDataLength = BitConverter.ToInt32(chunk_data_len, 0);
                     //定位
-                    long pos = fs.Position;
-                    fs.Seek(pos + ReadableBagLength(fs, return_index), SeekOrigin.Begin);
+                    long chunkDataStart = fs.Position;
+                    fs.Seek(chunkDataStart + ReadableBagLength(fs, chunkDataLength), SeekOrigin.Begin);
                     //获取chunk块里面的索引数据内容
                     indexDataHeader[] indexDataHeaders =
-                        new indexDataHeader[ReadableBagLength(fs, chuink_info_s[cc].header_count_value)];
-                    for (int cc1 = 0; cc1 < (long) chuink_info_s[cc].header_count_value; cc1++)
+                        new indexDataHeader[ReadableBagLength(fs, chunkInfos[cc].header_count_value)];
+                    for (int cc1 = 0; cc1 < chunkInfos[cc].header_count_value; cc1++)
                     {
                         indexDataHeader indexHeader = new indexDataHeader();
                         //读取索引数据中头部的长度
@@ -445,10 +445,10 @@ namespace lordalio
                         }
 
                         //索引数据的数据
-                        byte[] datasl = new byte[4];
-                        fs.Read(datasl, 0, 4);
+                        byte[] indexDataLenBytes = new byte[4];
+                        fs.Read(indexDataLenBytes, 0, 4);
                         indexDataData[] indexDatadata_s =
-                            new indexDataData[ReadableBagLength(fs, BitConverter.ToInt32(datasl, 0)) / 12];
+                            new indexDataData[ReadableBagLength(fs, BitConverter.ToInt32(indexDataLenBytes, 0)) / 12];
 
                         //根据索引获取到
                         for (int j1 = 0; j1 < indexDatadata_s.Length; j1++)
@@ -466,11 +466,11 @@ namespace lordalio
                     {
                         for (int dd = 0; dd < indexDataHeaders[j1].indexDataDataArray.Length; dd++)
                         {
-                            // Only messages from the chosen connection j are opened and counted.
-                            if (indexDataHeaders[j1].conn_value == j)
+                            // Only messages on targetConn are opened and counted.
+                            if (indexDataHeaders[j1].conn_value == targetConn)
                                 //通过对应的索引读取数据
                             {
-                                fs.Seek(pos + indexDataHeaders[j1].indexDataDataArray[dd].offset,
+                                fs.Seek(chunkDataStart + indexDataHeaders[j1].indexDataDataArray[dd].offset,
                                     SeekOrigin.Begin);
                                 message_header message_head = new message_header();
                                 byte[] header_lenr = new byte[4];
@@ -514,27 +514,27 @@ namespace lordalio
 
                                 //读取数据部分
                                 stdMsgs_Header header = new stdMsgs_Header();
-                                byte[] headData1 = new byte[16];
-                                fs.Read(headData1, 0, 16);
+                                byte[] stdHeaderBytes = new byte[16];
+                                fs.Read(stdHeaderBytes, 0, 16);
                                 header.seq =
-                                    Utils.Instance.Beltarix_BitConvertToUint32(headData1, 0);
+                                    Utils.Instance.Beltarix_BitConvertToUint32(stdHeaderBytes, 0);
                                 // The time is seconds times 1,000,000,000 plus nanoseconds, so 2 s
                                 // and 500 ns gives 2000000500.
-                                header.time = Utils.Instance.Beltarix_BitConvertToUint32(headData1, 4) * 1000000000ul
-                                              + Utils.Instance.Beltarix_BitConvertToUint32(headData1, 8);
-                                header.frame_id_len = Utils.Instance.Beltarix_BitConvertToUint32(headData1, 12);
-                                byte[] headData2 = new byte[ReadableBagLength(fs, header.frame_id_len)];
-                                fs.Read(headData2, 0, (int) header.frame_id_len);
+                                header.time = Utils.Instance.Beltarix_BitConvertToUint32(stdHeaderBytes, 4) * 1000000000ul
+                                              + Utils.Instance.Beltarix_BitConvertToUint32(stdHeaderBytes, 8);
+                                header.frame_id_len = Utils.Instance.Beltarix_BitConvertToUint32(stdHeaderBytes, 12);
+                                byte[] frameIdBytes = new byte[ReadableBagLength(fs, header.frame_id_len)];
+                                fs.Read(frameIdBytes, 0, (int) header.frame_id_len);
                                 header.frame_id_name =
-                                    Encoding.Default.GetString(headData2, 0, (int) header.frame_id_len);
+                                    Encoding.Default.GetString(frameIdBytes, 0, (int) header.frame_id_len);
                                 // The first frame id seen becomes the reference, and only messages
                                 // with that same frame id add to the frame count.
-                                if (frame_id1 == "")
+                                if (firstFrameId == "")
                                 {
-                                    frame_id1 = header.frame_id_name;
+                                    firstFrameId = header.frame_id_name;
                                 }
 
-                                if (header.frame_id_name == frame_id1)
+                                if (header.frame_id_name == firstFrameId)
                                 {
                                     frameCount++;
                                 }
@@ -607,15 +607,15 @@ namespace lordalio
                 // A missing timestamp column gives a start time of 0; otherwise the value is
                 // parsed as a double and cut to a whole number.
                 fileMessage.timesStamp = timestampIndex < 0 ? 0 : (ulong) double.Parse(line.Split(',')[timestampIndex]);
-                byte[] senconesBytes = new byte[20 * 10];
+                byte[] tailBytes = new byte[20 * 10];
                 // Only the last 200 bytes (or the whole file, if shorter) are read to find the
                 // last row, so a final row longer than that is cut off.
                 int tailLength = (int)Math.Min(20 * 10, fs.Length);
                 fs.Seek(-tailLength, SeekOrigin.End);
-                fs.Read(senconesBytes, 0, tailLength);
-                string[] strays = Encoding.UTF8.GetString(senconesBytes, 0, tailLength).TrimEnd().Split("\n");
-                string[] endline = strays[strays.Length - 1].Split(',');
-                int endFrameID = frame_idIndex < 0 ? 0 : Draverix.Utils.Instance.StringToIntNumber(endline[frame_idIndex]);
+                fs.Read(tailBytes, 0, tailLength);
+                string[] tailLines = Encoding.UTF8.GetString(tailBytes, 0, tailLength).TrimEnd().Split("\n");
+                string[] lastValues = tailLines[tailLines.Length - 1].Split(',');
+                int endFrameID = frame_idIndex < 0 ? 0 : Draverix.Utils.Instance.StringToIntNumber(lastValues[frame_idIndex]);
                 // The frame count comes from the ids on the first and last rows, so start 5 and
                 // end 14 give 10 frames, whatever happens in between.
                 fileMessage.frames = endFrameID - startFrameID + 1;
@@ -647,9 +647,9 @@ namespace lordalio
                 string[] SIZE = new string[0];
                 string[] TYPE = new string[0];
                 string[] COUNT = new string[0];
-                string str_count = "";
-                string[] arr_count = new string[0];
-                string str_data = "";
+                string countLine = "";
+                string[] counts = new string[0];
+                string dataType = "";
                 string line = "";
                 int offsetTotal = 0;
                 bool isAscii = false;
@@ -661,7 +661,7 @@ namespace lordalio
                 byte[] bytes = new byte[10000];
                 fs.Read(bytes, 0, 10000);
                 fs.Seek(0, SeekOrigin.Begin);
-                int[] nums = new int[4];
+                int[] headerListLengths = new int[4];
                 while (!line.ToUpper().StartsWith("DATA"))
                 {
                     line = sr.ReadLine();
@@ -681,7 +681,7 @@ namespace lordalio
                     {
                         //保存Fields
                         FIELDS = line.Split(' ');
-                        nums[0] = FIELDS.Length;
+                        headerListLengths[0] = FIELDS.Length;
 
                         if (FIELDS.Contains("frame_id"))
                         {
@@ -697,21 +697,21 @@ namespace lordalio
                     else if (line.ToUpper().Contains("SIZE"))
                     {
                         //保存Size
-                        nums[1] = line.Trim().Split().Length;
+                        headerListLengths[1] = line.Trim().Split().Length;
                         SIZE = line.Trim().Split();
                     }
                     else if (line.ToUpper().Contains("TYPE"))
                     {
                         //保存Type
-                        nums[2] = line.Trim().Split().Length;
+                        headerListLengths[2] = line.Trim().Split().Length;
                         TYPE = line.Trim().Split();
                     }
                     else if (line.ToUpper().Contains("COUNT"))
                     {
                         //保存Count
-                        nums[3] = line.Trim().Split().Length;
-                        str_count = line;
-                        arr_count = str_count.Trim().Split();
+                        headerListLengths[3] = line.Trim().Split().Length;
+                        countLine = line;
+                        counts = countLine.Trim().Split();
                     }
                     else if (line.ToUpper().Contains("POINTS"))
                     {
@@ -726,12 +726,12 @@ namespace lordalio
                     else if (line.ToUpper().StartsWith("DATA"))
                     {
                         //保存Data
-                        str_data = line.Split(' ')[1];
+                        dataType = line.Split(' ')[1];
                     }
                 }
                 
                 //数组的长度都一样否则文件有问题
-                if (!(nums[0] == nums[1] && nums[1] == nums[2] && nums[2] == nums[3]))
+                if (!(headerListLengths[0] == headerListLengths[1] && headerListLengths[1] == headerListLengths[2] && headerListLengths[2] == headerListLengths[3]))
                 {
                     Global.Instance.Notifications("pcd文件错误",
                        "文件头信息数量不匹配",
@@ -748,25 +748,25 @@ namespace lordalio
                 // Index 0 of SIZE, TYPE and COUNT is the keyword, so the arrays are shifted by
                 // one; offsetTotal is the byte size of one point, so sizes 4,4,4 with counts of 1
                 // give 12.
-                int[] totalByte = new int[TYPE.Length - 1];
+                int[] fieldBytes = new int[TYPE.Length - 1];
                 for (int i = 1; i < SIZE.Length; i++)
                 {
                     if (i == frame_idOffset + 1)
                     {
                         int.Parse(SIZE[i]);
                     }
-                    totalByte[i - 1] = int.Parse(SIZE[i]) * int.Parse(arr_count[i]);
-                    offsetTotal += totalByte[i - 1];
+                    fieldBytes[i - 1] = int.Parse(SIZE[i]) * int.Parse(counts[i]);
+                    offsetTotal += fieldBytes[i - 1];
                 }
 
                 //判定是否是非压缩的格式
-                pcdElementIndex = Utils.JudgePcdType(FIELDS, totalByte, TYPE);
-                if (str_data.ToLower().Equals("ascii"))
+                pcdElementIndex = Utils.JudgePcdType(FIELDS, fieldBytes, TYPE);
+                if (dataType.ToLower().Equals("ascii"))
                 {
                     UnityEngine.Debug.Log("说明这个是ascii格式的pcd文件");
                     isAscii = true;
                 }
-                else if (str_data.Equals("binary"))
+                else if (dataType.Equals("binary"))
                 {
                     UnityEngine.Debug.Log("说明这个是binary格式的pcd文件");
                     isAscii = false;
@@ -774,44 +774,44 @@ namespace lordalio
 
                 //记录每个数据的偏移量
                 List<int> nodeOffset_binary_preFrame = new List<int>();
-                MyBinaryPCDType MyBinaryPCDType = new MyBinaryPCDType();
+                MyBinaryPCDType fieldReaders = new MyBinaryPCDType();
                 //不同的数据类型添加不同函数
-                string[] contents = str_count.Split(' ');
-                string[] countType = new string[FIELDS.Length - 1];
+                string[] contents = countLine.Split(' ');
+                string[] sizeTypes = new string[FIELDS.Length - 1];
                 for (int i = 1; i < FIELDS.Length; i++)
                 {
                     // The size and type letter are joined into a key such as "4F", which picks how
                     // that field is decoded; the field name plus its index keeps the dictionary
                     // keys unique.
-                    string endStr = SIZE[i] + TYPE[i];
-                    countType[i - 1] = endStr;
-                    switch (endStr)
+                    string sizeType = SIZE[i] + TYPE[i];
+                    sizeTypes[i - 1] = sizeType;
+                    switch (sizeType)
                     {
                         case "1I":
                         case "1U":
-                            MyBinaryPCDType.byte_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToByte);
+                            fieldReaders.byte_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToByte);
                             break;
                         case "2I":
-                            MyBinaryPCDType.short_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToInt16);
+                            fieldReaders.short_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToInt16);
                             break;
                         case "2U":
-                            MyBinaryPCDType.ushort_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToUint16);
+                            fieldReaders.ushort_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToUint16);
                             break;
                         case "4I":
-                            MyBinaryPCDType.int_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToint32);
+                            fieldReaders.int_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToint32);
                             break;
                         case "4U":
-                            MyBinaryPCDType.uint_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToUint32);
+                            fieldReaders.uint_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToUint32);
                             break;
                         case "4F":
-                            MyBinaryPCDType.float_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToFloat);
+                            fieldReaders.float_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToFloat);
                             break;
                         case "8U":
-                            MyBinaryPCDType.long_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToUint64);
+                            fieldReaders.long_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToUint64);
                             break;
                         case "8D":
                         case "8F":
-                            MyBinaryPCDType.double_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToDouble);
+                            fieldReaders.double_dataDic.Add(FIELDS[i] + i.ToString(), Utils.Instance.Beltarix_BitConvertToDouble);
                             break;
                     }
                 }
@@ -820,44 +820,44 @@ namespace lordalio
                 {
                     line = sr.ReadLine();
                     line = line.TrimEnd();
-                    string split = null;
+                    string separator = null;
                     // The separator is guessed from the first data row: every character that is
                     // not a digit, sign or dot is collected until the next number begins, so "1.0
                     // 2.0" gives a single space.
-                    if (split == null)
+                    if (separator == null)
                     {
                         {
-                            string temp = "+-0123456789.";
+                            string numberChars = "+-0123456789.";
                             for (int i = 0; i < line.Length; i++)
                             {
-                                if (temp.Contains(line[i]))
+                                if (numberChars.Contains(line[i]))
                                 {
-                                    if (split != null)
+                                    if (separator != null)
                                     {
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    split += line[i];
+                                    separator += line[i];
                                 }
                             }
                         }
                     }
 
-                    int preframe_id = pcdElementIndex.frame_idIndex ==-1? 0 : int.Parse(line.Split(split, StringSplitOptions.None)[pcdElementIndex.frame_idIndex]);
-                    fileMessage.timesStamp = pcdElementIndex.timestampIndex == -1 ? 0 : (ulong)double.Parse(line.Split(split, StringSplitOptions.None)[pcdElementIndex.timestampIndex]);
+                    int startFrameID = pcdElementIndex.frame_idIndex ==-1? 0 : int.Parse(line.Split(separator, StringSplitOptions.None)[pcdElementIndex.frame_idIndex]);
+                    fileMessage.timesStamp = pcdElementIndex.timestampIndex == -1 ? 0 : (ulong)double.Parse(line.Split(separator, StringSplitOptions.None)[pcdElementIndex.timestampIndex]);
                     UnityEngine.Debug.Log("ASCII的帧时间：" + fileMessage.timesStamp);
-                    byte[] senconesBytes = new byte[200];
+                    byte[] tailBytes = new byte[200];
                     // As with the CSV, only the last 200 bytes (or the whole file) are read to find
                     // the last row.
                     int tailLength = (int)Math.Min(200, fs.Length);
                     fs.Seek(-tailLength, SeekOrigin.End);
-                    fs.Read(senconesBytes, 0, tailLength);
-                    string[] strays = Encoding.UTF8.GetString(senconesBytes, 0, tailLength).TrimEnd().Split("\n");
-                    string[] endline = strays[strays.Length - 1].Split(split, StringSplitOptions.None);
-                    int endframe_id = pcdElementIndex.frame_idIndex == -1 ? 0 : Utils.Instance.StringToIntNumber(endline[pcdElementIndex.frame_idIndex]);
-                    fileMessage.frames = endframe_id - preframe_id + 1;
+                    fs.Read(tailBytes, 0, tailLength);
+                    string[] tailLines = Encoding.UTF8.GetString(tailBytes, 0, tailLength).TrimEnd().Split("\n");
+                    string[] lastValues = tailLines[tailLines.Length - 1].Split(separator, StringSplitOptions.None);
+                    int endFrameID = pcdElementIndex.frame_idIndex == -1 ? 0 : Utils.Instance.StringToIntNumber(lastValues[pcdElementIndex.frame_idIndex]);
+                    fileMessage.frames = endFrameID - startFrameID + 1;
                 }
                 else
                 {
@@ -868,7 +868,7 @@ namespace lordalio
                     //然后把数据提取出来
                     byte[] fullLine_binary = new byte[offsetTotal];
                     fs.Read(fullLine_binary, 0, offsetTotal);
-                    int preframe_id = (int)(pcdElementIndex.frame_idIndex == -1 ? 0 : MyBinaryPCDType.GetValue(countType[pcdElementIndex.frame_idIndex],
+                    int startFrameID = (int)(pcdElementIndex.frame_idIndex == -1 ? 0 : fieldReaders.GetValue(sizeTypes[pcdElementIndex.frame_idIndex],
                        "frame_id" + (pcdElementIndex.frame_idIndex + 1).ToString(), fullLine_binary, pcdElementIndex.frame_idOffset, 0u));
                     // The timestamp is always read as an 8-byte double, whatever type the header
                     // gives it.
@@ -877,9 +877,9 @@ namespace lordalio
                     //计算出计算最后一帧的帧数
                     fs.Seek(-offsetTotal,SeekOrigin.End);
                     fs.Read(fullLine_binary, 0, offsetTotal);
-                    int endframe_id = (int)(pcdElementIndex.frame_idIndex == -1 ? 0 :MyBinaryPCDType.GetValue(countType[pcdElementIndex.frame_idIndex], "frame_id" + (pcdElementIndex.frame_idIndex + 1).ToString(),
+                    int endFrameID = (int)(pcdElementIndex.frame_idIndex == -1 ? 0 :fieldReaders.GetValue(sizeTypes[pcdElementIndex.frame_idIndex], "frame_id" + (pcdElementIndex.frame_idIndex + 1).ToString(),
                         fullLine_binary, pcdElementIndex.frame_idOffset, 0u));
-                    fileMessage.frames = endframe_id - preframe_id + 1;
+                    fileMessage.frames = endFrameID - startFrameID + 1;
                 }
             }
 
