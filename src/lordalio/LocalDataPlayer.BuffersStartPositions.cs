@@ -189,7 +189,7 @@ namespace lordalio
         /// <summary>Item types that start a point-cloud datagram in a capture.</summary>
         private static bool IsFrameStartItemType(byte itemType)
         {
-            return itemType == 1 || itemType == 5 || itemType == 7 || itemType == 9 || itemType == 11 || itemType == 13 || itemType == 16;
+            return itemType == (byte)ItemType.Cframe_Item || itemType == (byte)ItemType.Cframe_ColorStream_Item || itemType == (byte)ItemType.Cframe_GrayStream_Item || itemType == (byte)ItemType.Cframe_ColorStream_ZW_Item || itemType == (byte)ItemType.Cframe_GrayStream_DW_Item || itemType == (byte)ItemType.Cframe_ColorStream_DW_Item || itemType == (byte)ItemType.Cframe_GrayStream_ZW_Item;
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace lordalio
                         return false;
                     }
                     byte itemType = data_pcap[offset + 38];
-                    return itemType == 1 || itemType == 5 || itemType == 7 || itemType == 9 || itemType == 11 || itemType == 13 || itemType == 16;
+                    return itemType == (byte)ItemType.Cframe_Item || itemType == (byte)ItemType.Cframe_ColorStream_Item || itemType == (byte)ItemType.Cframe_GrayStream_Item || itemType == (byte)ItemType.Cframe_ColorStream_ZW_Item || itemType == (byte)ItemType.Cframe_GrayStream_DW_Item || itemType == (byte)ItemType.Cframe_ColorStream_DW_Item || itemType == (byte)ItemType.Cframe_GrayStream_ZW_Item;
                 }
 
                 bool CanCopy(int sourceOffset, byte[] destination, int destinationOffset, int count)
@@ -182,7 +182,7 @@ namespace lordalio
                     lineID = (ushort)(data_pcap[ipStart + 4] << 8 | data_pcap[ipStart + 5]);
 
                     // UDP only
-                    if (data_pcap[ipStart + 9] != 17)
+                    if (data_pcap[ipStart + 9] != Ethernet.UDP)
                     {
                         continue;
                     }
@@ -290,13 +290,13 @@ namespace lordalio
                     {
                         Debug.Log("第 " + line + " 行长度不对，理论长度为： " + expectedLength + " 实际长度为: " + currentLength);
                         ushort pointSize = (ushort)(usefullDataArrList[0][42] | usefullDataArrList[0][43] << 8);
-                        BeltarixItemType = usefullDataArrList[0][38];
-                        if (pointSize != 0 && (BeltarixItemType == 5 || BeltarixItemType == 7 || BeltarixItemType == 9 || BeltarixItemType == 11 || BeltarixItemType == 13 || BeltarixItemType == 14 || BeltarixItemType == 16))
+                        pcapItemType = usefullDataArrList[0][38];
+                        if (pointSize != 0 && (pcapItemType == 5 || pcapItemType == 7 || pcapItemType == 9 || pcapItemType == 11 || pcapItemType == 13 || pcapItemType == 14 || pcapItemType == 16))
                         {
                             pointCount = (currentLength - 70) / pointSize;
                             fixedLength = pointCount * pointSize + 70;
                         }
-                        else if (pointSize != 0 && BeltarixItemType == 1)
+                        else if (pointSize != 0 && pcapItemType == 1)
                         {
                             pointCount = (currentLength - 54) / pointSize;
                             fixedLength = pointCount * pointSize + 54;

@@ -49,7 +49,6 @@ namespace lordalio
                     short roi_h_angle=0;
                     short roi_v_angle=0;
                     ushort ts_10us=0;
-                    ushort ts_10us2 = 0;
                     ushort scan_idx=0;
                     ushort scan_id=0;
                     byte facet = 0;
@@ -114,13 +113,13 @@ namespace lordalio
                                     yield return cframe;
                                     yield break;
                                 }
-                                ushort size=0;
-                                byte[] tempheaderbuffer2=new byte[item_size];
-                                var tempvalue = (ushort)(headerbuffer[48] | headerbuffer[49] << 8);
-                                var isReflec = (tempvalue >> 1) & 1;
+                                ushort extra_returns=0;
+                                byte[] itembuffer=new byte[item_size];
+                                var status = (ushort)(headerbuffer[48] | headerbuffer[49] << 8);
+                                var isReflec = (status >> 1) & 1;
                                 is_reflec_mode = isReflec == 1;
-                                confid_level = (byte)((tempvalue >> 5) & 3);
-                                int radius_shift = ((tempvalue >> 13) & 1) ^ 1;
+                                confid_level = (byte)((status >> 5) & 3);
+                                int radius_shift = ((status >> 13) & 1) ^ 1;
                                 var is_last_subframe = headerbuffer[50];
                                 byte is_FogDetectEnable = headerbuffer[51];
                                 var FogIntensityLevel = headerbuffer[52];
@@ -178,16 +177,16 @@ namespace lordalio
                                 }
                                 for (uint i = 0; i < item_number; i++)
                                 {
-                                    fs.Read(tempheaderbuffer2, 0, item_size);
+                                    fs.Read(itembuffer, 0, item_size);
                                     const int x = 0;
-                                    short y = (short) (tempheaderbuffer2[0] | tempheaderbuffer2[1] << 8);
-                                    short z = (short) (tempheaderbuffer2[2] | tempheaderbuffer2[3] << 8);
-                                    ts_10us = (ushort) (tempheaderbuffer2[4] | tempheaderbuffer2[5] << 8);
-                                    ts_10us2 = (ushort) (tempheaderbuffer2[6] | tempheaderbuffer2[7] << 8);
-                                    scan_id = (ushort) ((tempheaderbuffer2[8] | tempheaderbuffer2[9] << 8) & 0x01FF);
-                                    long angle = tempheaderbuffer2[9] | tempheaderbuffer2[10] << 8 | (long)tempheaderbuffer2[11] << 16 |
-                                                 (long)tempheaderbuffer2[12] << 24 | (long)tempheaderbuffer2[13] << 32 |
-                                                 (long)tempheaderbuffer2[14] << 40 | (long)tempheaderbuffer2[15] << 48 | (long)tempheaderbuffer2[16] << 56;
+                                    short h_angle = (short) (itembuffer[0] | itembuffer[1] << 8);
+                                    short v_angle = (short) (itembuffer[2] | itembuffer[3] << 8);
+                                    ts_10us = (ushort) (itembuffer[4] | itembuffer[5] << 8);
+                                    scan_idx = (ushort) (itembuffer[6] | itembuffer[7] << 8);
+                                    scan_id = (ushort) ((itembuffer[8] | itembuffer[9] << 8) & 0x01FF);
+                                    long angle = itembuffer[9] | itembuffer[10] << 8 | (long)itembuffer[11] << 16 |
+                                                 (long)itembuffer[12] << 24 | (long)itembuffer[13] << 32 |
+                                                 (long)itembuffer[14] << 40 | (long)itembuffer[15] << 48 | (long)itembuffer[16] << 56;
                                     int h_angle_diff1 = (int)((angle >> 1) & 0x01FF); //h_angle
                                     int h_angle_diff2 = (int)((angle >> 10) & 0x03FF); //h_angle
                                     int h_angle_diff3 = (int)((angle >> 20) & 0x07FF); //h_angle
@@ -226,25 +225,25 @@ namespace lordalio
                                     {
                                         v_angle_diff3 = 0;
                                     }
-                                    angle_h[0] = y;
-                                    angle_h[1] = (short) (y + h_angle_diff1);
-                                    angle_h[2] = (short) (y + h_angle_diff2);
-                                    angle_h[3] = (short) (y + h_angle_diff3);
-                                    angle_v[0] = z;
-                                    angle_v[1] = (short) (z + v_angle_diff1 + angle_v_offset[1]);
-                                    angle_v[2] = (short) (z + v_angle_diff2 + angle_v_offset[2]);
-                                    angle_v[3] = (short) (z + v_angle_diff3 + angle_v_offset[3]);
+                                    angle_h[0] = h_angle;
+                                    angle_h[1] = (short) (h_angle + h_angle_diff1);
+                                    angle_h[2] = (short) (h_angle + h_angle_diff2);
+                                    angle_h[3] = (short) (h_angle + h_angle_diff3);
+                                    angle_v[0] = v_angle;
+                                    angle_v[1] = (short) (v_angle + v_angle_diff1 + angle_v_offset[1]);
+                                    angle_v[2] = (short) (v_angle + v_angle_diff2 + angle_v_offset[2]);
+                                    angle_v[3] = (short) (v_angle + v_angle_diff3 + angle_v_offset[3]);
                                     in_roi = (byte) ((angle >> 57) & 0x03);
                                     facet = (byte) ((angle >> 59) & 0x07);
-                                    size = (ushort) ((item_size - 33) / 16);
+                                    extra_returns = (ushort) ((item_size - 33) / 16);
                                     for (uint cp = 0; cp < 4; cp++)
                                     {
-                                        for (int s = 0; s <= size; s++)
+                                        for (int s = 0; s <= extra_returns; s++)
                                         {
                                             int h = (int) ((17 + (cp * 4)) + (s * 16));
-                                            uint temppoint = (uint) (tempheaderbuffer2[h] | tempheaderbuffer2[h + 1] << 8 |
-                                                                     tempheaderbuffer2[h + 2] << 16 |
-                                                                     tempheaderbuffer2[h + 3] << 24);
+                                            uint temppoint = (uint) (itembuffer[h] | itembuffer[h + 1] << 8 |
+                                                                     itembuffer[h + 2] << 16 |
+                                                                     itembuffer[h + 3] << 24);
                                             radius = (uint) (temppoint & 0x0001FFFF);
                                             refl = (ushort) ((temppoint >> 17) & 0x00FF);
                                             is_2n_return = (byte) ((temppoint >> 25) & 0x0001);
@@ -264,12 +263,12 @@ namespace lordalio
                                                     beltarix_cpoints[index].ts_100us = (ushort) (ts_10us * 0.1 +
                                                         (ts_start_us - cframeheader.ts_us_start) * 0.01);
                                                     beltarix_cpoints[index].scan_id = scan_id;
-                                                    beltarix_cpoints[index].scan_idx = ts_10us2;
+                                                    beltarix_cpoints[index].scan_idx = scan_idx;
                                                     beltarix_cpoints[index].flags = (byte) cp;
                                                     beltarix_cpoints[index].in_roi = in_roi;
-                                                    if (in_roi == 3)
+                                                    if (in_roi == (int)BeltarixGroundMarkType.roi_ground_and_wall)
                                                     {
-                                                        beltarix_cpoints[index].flags |= 1<<3;
+                                                        beltarix_cpoints[index].flags |= (byte)BeltarixFlags.FLAG_MULTI_ECHO;
                                                     }
                                                     if (is_reflec_mode)
                                                         beltarix_cpoints[index].refl = refl;
@@ -289,9 +288,9 @@ namespace lordalio
                                         }
                                     }
 
-                                    Array.Clear(tempheaderbuffer2, 0, tempheaderbuffer2.Length);
+                                    Array.Clear(itembuffer, 0, itembuffer.Length);
                                 }
-                                tempheaderbuffer2 = null;
+                                itembuffer = null;
                                 continue;
                             }
                             else
@@ -383,13 +382,13 @@ namespace lordalio
                 angle_v_offset[3] = 588;
 
                 bool currentcframe = true;
-                BeltarixItemType = 0;
+                pcapItemType = 0;
 
-                var CframeList = new List<Queue<byte[]>>();
+                var frameQueues = new List<Queue<byte[]>>();
                 
-                for (int i = 0; i < 2; i++)  CframeList.Add(new Queue<byte[]>());//拆帧帧队列
-                var  temppreFrame_idx = 18446744073709551615;
-                ulong frame_idx1 = 18446744073709551615;
+                for (int i = 0; i < 2; i++)  frameQueues.Add(new Queue<byte[]>());//拆帧帧队列
+                var  frame_idx0 = ulong.MaxValue;
+                ulong frame_idx1 = ulong.MaxValue;
                 byte[] tempInnodatapacketBytes = new byte[0];//处理比较后的pcap数据
                 foreach (byte[] innodatapacketBytes in Pcap_GetBytesFromReadFiles(FilePath))
                 {
@@ -406,16 +405,16 @@ namespace lordalio
                     }
                     if (packethead == fixhead)
                     {
-                        BeltarixItemType = innodatapacketBytes[38];
-                        if (BeltarixItemType == (byte)ItemType.Cframe_Item || BeltarixItemType == (byte)ItemType.Cframe_ColorStream_Item || BeltarixItemType == (byte)ItemType.Cframe_GrayStream_Item ||BeltarixItemType == (byte)ItemType.Cframe_ColorStream_ZW_Item||BeltarixItemType == (byte)ItemType.Cframe_GrayStream_DW_Item||BeltarixItemType == (byte)ItemType.Cframe_ColorStream_DW_Item||BeltarixItemType == (byte)ItemType.Cframe_GrayStream_ZW_Item) //包含帧头的点云帧
+                        pcapItemType = innodatapacketBytes[38];
+                        if (pcapItemType == (byte)ItemType.Cframe_Item || pcapItemType == (byte)ItemType.Cframe_ColorStream_Item || pcapItemType == (byte)ItemType.Cframe_GrayStream_Item ||pcapItemType == (byte)ItemType.Cframe_ColorStream_ZW_Item||pcapItemType == (byte)ItemType.Cframe_GrayStream_DW_Item||pcapItemType == (byte)ItemType.Cframe_ColorStream_DW_Item||pcapItemType == (byte)ItemType.Cframe_GrayStream_ZW_Item) //包含帧头的点云帧
                         {
                             if (innodatapacketBytes[2] == 10)
                             {
-                                for (int l = 0; l < CframeList.Count; l++)
+                                for (int l = 0; l < frameQueues.Count; l++)
                                 {
-                                    while (CframeList[l].Count > 0)
+                                    while (frameQueues[l].Count > 0)
                                     {
-                                        yield return CframeList[l].Dequeue();
+                                        yield return frameQueues[l].Dequeue();
                                     }
                                 }
 
@@ -429,46 +428,46 @@ namespace lordalio
                             {
                                 continue;
                             }
-                            if (temppreFrame_idx == 18446744073709551615)
+                            if (frame_idx0 == ulong.MaxValue)
                             {
-                                CframeList[0].Enqueue(innodatapacketBytes);
-                                temppreFrame_idx = frame_idx;
+                                frameQueues[0].Enqueue(innodatapacketBytes);
+                                frame_idx0 = frame_idx;
                             }
                             else
                             {
-                                if (temppreFrame_idx == frame_idx)
+                                if (frame_idx0 == frame_idx)
                                 {
-                                    CframeList[0].Enqueue(innodatapacketBytes);
+                                    frameQueues[0].Enqueue(innodatapacketBytes);
                                 }
-                                else if (temppreFrame_idx != frame_idx && frame_idx1 == 18446744073709551615)
+                                else if (frame_idx0 != frame_idx && frame_idx1 == ulong.MaxValue)
                                 {
-                                    CframeList[1].Enqueue(innodatapacketBytes);
+                                    frameQueues[1].Enqueue(innodatapacketBytes);
                                     frame_idx1 = frame_idx;
                                 }
                                 else
                                 {
                                     if (frame_idx1 == frame_idx)
                                     {
-                                        CframeList[1].Enqueue(innodatapacketBytes);
+                                        frameQueues[1].Enqueue(innodatapacketBytes);
                                     }
                                     else
                                     {
-                                        while (CframeList[0].Count > 0)
+                                        while (frameQueues[0].Count > 0)
                                         {
-                                            yield return CframeList[0].Dequeue();
+                                            yield return frameQueues[0].Dequeue();
                                         }
-                                        var tempqueue = CframeList[0];
-                                        CframeList.RemoveAt(0);
-                                        CframeList.Add(tempqueue);
-                                        temppreFrame_idx = frame_idx1;
+                                        var tempqueue = frameQueues[0];
+                                        frameQueues.RemoveAt(0);
+                                        frameQueues.Add(tempqueue);
+                                        frame_idx0 = frame_idx1;
                                         frame_idx1 = frame_idx;
-                                        CframeList[1].Enqueue(innodatapacketBytes);
+                                        frameQueues[1].Enqueue(innodatapacketBytes);
                                     }
                                 }
                             }
                             continue;
                         }
-                        else if (BeltarixItemType == 1) //不包含帧头的点云帧
+                        else if (pcapItemType == (byte)ItemType.Cframe_Item) //不包含帧头的点云帧
                         {
                             frame_idx = (uint)(innodatapacketBytes[26] | innodatapacketBytes[27] << 8 | innodatapacketBytes[28] << 16 | innodatapacketBytes[29] << 24) | (ulong)(innodatapacketBytes[30] | innodatapacketBytes[31] << 8) << 32 | (ulong)(innodatapacketBytes[32] | innodatapacketBytes[33] << 8) << 48; //帧id
                             if (frame_idx < (ulong)offset)
@@ -477,11 +476,11 @@ namespace lordalio
                             }
                             if (innodatapacketBytes[2] == 10)
                             {
-                                for (int l = 0; l < CframeList.Count; l++)
+                                for (int l = 0; l < frameQueues.Count; l++)
                                 {
-                                    while (CframeList[l].Count > 0)
+                                    while (frameQueues[l].Count > 0)
                                     {
-                                        tempInnodatapacketBytes = CframeList[l].Dequeue();
+                                        tempInnodatapacketBytes = frameQueues[l].Dequeue();
                                         foreach (beltarix_cframe cframe2 in GetCframe())
                                         {
                                             yield return cframe2;
@@ -491,45 +490,45 @@ namespace lordalio
                                 yield return innodatapacketBytes;
                             }
 
-                            if (temppreFrame_idx == 18446744073709551615)
+                            if (frame_idx0 == ulong.MaxValue)
                             {
-                                CframeList[0].Enqueue(innodatapacketBytes);
-                                temppreFrame_idx = frame_idx;
+                                frameQueues[0].Enqueue(innodatapacketBytes);
+                                frame_idx0 = frame_idx;
                             }
                             else
                             {
-                                if (temppreFrame_idx == frame_idx)
+                                if (frame_idx0 == frame_idx)
                                 {
-                                    CframeList[0].Enqueue(innodatapacketBytes);
+                                    frameQueues[0].Enqueue(innodatapacketBytes);
                                 }
-                                else if (temppreFrame_idx != frame_idx && frame_idx1 == 18446744073709551615)
+                                else if (frame_idx0 != frame_idx && frame_idx1 == ulong.MaxValue)
                                 {
-                                    CframeList[1].Enqueue(innodatapacketBytes);
+                                    frameQueues[1].Enqueue(innodatapacketBytes);
                                     frame_idx1 = frame_idx;
                                 }
                                 else
                                 {
                                     if (frame_idx1 == frame_idx)
                                     {
-                                        CframeList[1].Enqueue(innodatapacketBytes);
+                                        frameQueues[1].Enqueue(innodatapacketBytes);
                                     }
                                     else
                                     {
-                                        while (CframeList[0].Count > 0)
+                                        while (frameQueues[0].Count > 0)
                                         {
-                                            tempInnodatapacketBytes = CframeList[0].Dequeue();
+                                            tempInnodatapacketBytes = frameQueues[0].Dequeue();
                                             foreach (beltarix_cframe cframe2 in GetCframe())
                                             {
                                                 cframecount = cframecount + 1;
                                                 yield return cframe2;
                                             }
                                         }
-                                        var tempqueue = CframeList[0];
-                                        CframeList.RemoveAt(0);
-                                        CframeList.Add(tempqueue);
-                                        temppreFrame_idx = frame_idx1;
+                                        var tempqueue = frameQueues[0];
+                                        frameQueues.RemoveAt(0);
+                                        frameQueues.Add(tempqueue);
+                                        frame_idx0 = frame_idx1;
                                         frame_idx1 = frame_idx;
-                                        CframeList[1].Enqueue(innodatapacketBytes);
+                                        frameQueues[1].Enqueue(innodatapacketBytes);
                                     }
                                 }
                             }

@@ -730,7 +730,7 @@ namespace lordalio
 
         int LANMsg_len;
 
-        byte BeltarixItemType; //数据块类型
+        byte pcapItemType; //数据块类型
         int snaplen;
         int linkType;
         UInt32 itemNunber; //数据块个数
@@ -1069,13 +1069,13 @@ namespace lordalio
                                     // stops the scan and reports the file as unsupported.
                                     switch (buffer[i + 1 + 36])
                                     {
-                                        case 0 + 1:
-                                        case 0 + 5:
-                                        case 0 + 7:
-                                        case 0 + 9:
-                                        case 0 + 11:
-                                        case 0 + 13:
-                                        case 0 + 16:
+                                        case (byte)ItemType.Cframe_Item:
+                                        case (byte)ItemType.Cframe_ColorStream_Item:
+                                        case (byte)ItemType.Cframe_GrayStream_Item:
+                                        case (byte)ItemType.Cframe_ColorStream_ZW_Item:
+                                        case (byte)ItemType.Cframe_GrayStream_DW_Item:
+                                        case (byte)ItemType.Cframe_ColorStream_DW_Item:
+                                        case (byte)ItemType.Cframe_GrayStream_ZW_Item:
                                             {
                                                 //解析最后一帧ID
                                                 ts_end = (UInt32)((buffer[26 + i - 1] | buffer[27 + i - 1] << 8) | (buffer[28 + i - 1] | buffer[29 + i - 1] << 8) << 16) |
