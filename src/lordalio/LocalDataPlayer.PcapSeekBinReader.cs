@@ -27,7 +27,7 @@ namespace lordalio
         /// Positions fs_ReadPcap shortly before a marker near the target frame, scanning 12000-byte
         /// chunks and recording the marker's offset in index. Frame 1 needs no seek.
         /// </summary>
-        void GotoJumpFrame(ref PcapPlayerStruct playerStruct, ref ReadPcapStruct arg)
+        void GotoJumpFrame(ref PcapPlayerStruct playerStruct, ref ReadPcapStruct pcapInfo)
         {
             if (realFrameid == 1)
                 return;
@@ -54,7 +54,7 @@ namespace lordalio
                     searchStatus = false;
                     break;
                 }
-                if (arg.linkType == 1)
+                if (pcapInfo.linkType == 1)
                 {
                     // Starting at 42 keeps i - 42 inside the buffer, and stopping 34 short keeps
                     // the 8-byte frame id at i + 26 within the bytes read. linkType 1 and 113 are
@@ -132,7 +132,7 @@ namespace lordalio
                         }
                     }
                 }
-                else if (arg.linkType == 113)
+                else if (pcapInfo.linkType == 113)
                 {
                     for (int i = 48; i < readNum - 36; i++)
                     {
@@ -206,16 +206,16 @@ namespace lordalio
         /// </summary>
         IEnumerable<Cframe> GetCframeFromLocalDataFile_bin(string openfile)
         {
-            int ASCII_dataheaderSize = 54;
+            int dataheaderSize = 54;
             int readNum = 0;
             using FileStream fileStream = new FileStream(openfile, FileMode.Open, FileAccess.Read);
 
-            ushort idx_1 = 5994;
-            ulong ts_us_start_1 = 0, frame_idx = 0;
-            uint item_number_1 = 0, data_size_1 = 0;
+            ushort magic_number = 5994;
+            ulong ts_us_start = 0, frame_idx = 0;
+            uint item_number = 0, data_size = 0;
             ushort item_size = 0;
-            byte[] dataheader_bytes_1 = new byte[ASCII_dataheaderSize];
-            int j = 0, k = 0;
+            byte[] dataheader_bytes = new byte[dataheaderSize];
+            int j = 0, blockCount = 0;
             Draverix.beltarix_cframe_header innocframeheader = new beltarix_cframe_header();
             innocframeheader.version = 7;
             innocframeheader.flags = 0;
@@ -230,8 +230,8 @@ namespace lordalio
             innocframeheader.item_number = 0;
             innocframeheader.conf_level = 0xff;
             innocframeheader.source_id = 0;
-            int per_num_1 = 33;
-            byte[] per_num_dataheader_1 = new byte[per_num_1];
+            int itemBufferSize = 33;
+            byte[] itemBuffer = new byte[itemBufferSize];
             short angle_h = 0, angle_v = 0;
             ushort ts_10us = 0, scan_idx = 0, scan_id = 0;
             byte in_roi = 0;
@@ -242,44 +242,44 @@ namespace lordalio
             short[] v_angle = new short[4];
             short[] v_angle_offset = new short[4];
             v_angle_offset[0] = 0;
-            v_angle_offset[1] = (short)196;
-            v_angle_offset[2] = (short)392;
-            v_angle_offset[3] = (short)588;
+            v_angle_offset[1] = 196;
+            v_angle_offset[2] = 392;
+            v_angle_offset[3] = 588;
             Cframe innocframe = new Cframe();
             {
                 // The loop stops when fewer than 54 bytes remain, so a trailing partial header is
                 // ignored.
-                while ((readNum = fileStream.Read(dataheader_bytes_1, 0, ASCII_dataheaderSize)) >= ASCII_dataheaderSize)
+                while ((readNum = fileStream.Read(dataheader_bytes, 0, dataheaderSize)) >= dataheaderSize)
                 {
-                    if (BitConverter.ToUInt16(dataheader_bytes_1, 0) == idx_1)
+                    if (BitConverter.ToUInt16(dataheader_bytes, 0) == magic_number)
                     {
-                        data_size_1 = BitConverter.ToUInt32(dataheader_bytes_1, 10);
-                        ts_us_start_1 = BitConverter.ToUInt64(dataheader_bytes_1, 16);
-                        byte lidar_mode = dataheader_bytes_1[24];
-                        byte lidar_status = dataheader_bytes_1[25];
-                        frame_idx = BitConverter.ToUInt64(dataheader_bytes_1, 26);
-                        ushort sub_idx = BitConverter.ToUInt16(dataheader_bytes_1, 34);
-                        byte data_type = dataheader_bytes_1[38];
+                        data_size = BitConverter.ToUInt32(dataheader_bytes, 10);
+                        ts_us_start = BitConverter.ToUInt64(dataheader_bytes, 16);
+                        byte lidar_mode = dataheader_bytes[24];
+                        byte lidar_status = dataheader_bytes[25];
+                        frame_idx = BitConverter.ToUInt64(dataheader_bytes, 26);
+                        ushort sub_idx = BitConverter.ToUInt16(dataheader_bytes, 34);
+                        byte data_type = dataheader_bytes[38];
                         // On a little-endian host, shifting out byte 38 leaves the item count as
                         // the 24-bit value in bytes 39 to 41. Byte 38 itself is data_type.
-                        item_number_1 = BitConverter.ToUInt32(dataheader_bytes_1, 38) >> 8;
-                        item_size = BitConverter.ToUInt16(dataheader_bytes_1, 42);
-                        ushort status = BitConverter.ToUInt16(dataheader_bytes_1, 48);
-                        ushort roi_h_angle = BitConverter.ToUInt16(dataheader_bytes_1, 50);
-                        ushort roi_v_angle = BitConverter.ToUInt16(dataheader_bytes_1, 52);
+                        item_number = BitConverter.ToUInt32(dataheader_bytes, 38) >> 8;
+                        item_size = BitConverter.ToUInt16(dataheader_bytes, 42);
+                        ushort status = BitConverter.ToUInt16(dataheader_bytes, 48);
+                        ushort roi_h_angle = BitConverter.ToUInt16(dataheader_bytes, 50);
+                        ushort roi_v_angle = BitConverter.ToUInt16(dataheader_bytes, 52);
 
-                        // k counts the blocks in the current frame. The first block of the file
-                        // sets the frame id and start time.
-                        if (k == 0)
+                        // blockCount counts the blocks in the current frame. The first block of the
+                        // file sets the frame id and start time.
+                        if (blockCount == 0)
                         {
                             innocframeheader.idx = frame_idx;
-                            innocframeheader.ts_us_start = ts_us_start_1;
+                            innocframeheader.ts_us_start = ts_us_start;
                         }
                         if (innocframeheader.idx != frame_idx)
                         {
                             // A finished frame ends at the start time of the next frame's first
                             // block.
-                            innocframeheader.ts_us_end = ts_us_start_1;
+                            innocframeheader.ts_us_end = ts_us_start;
                             innocframe.innocframeheaer = innocframeheader;
                             innocframe.cpoints = beltarix_cpoints;
                             yield return innocframe;
@@ -289,34 +289,34 @@ namespace lordalio
                             // asks for the next one. A caller that keeps a frame must copy its
                             // points first.
                             Array.Clear(beltarix_cpoints, 0, beltarix_cpoints.Length);
-                            k = 0;
+                            blockCount = 0;
                             j = 0;
                             innocframeheader.idx = frame_idx;
-                            innocframeheader.ts_us_start = ts_us_start_1;
+                            innocframeheader.ts_us_start = ts_us_start;
                             innocframeheader.item_number = 0;
                         }
 
                         // 遍历所有数据块
-                        k++;
-                        for (uint i = 0; i < item_number_1; i++)
+                        blockCount++;
+                        for (uint i = 0; i < item_number; i++)
                         {
                             // Only the first 33 bytes of an item are kept and any extra bytes are
                             // skipped. A shorter item leaves the rest of the buffer zeroed by the
                             // clear below, so its missing channels read as distance 0 and are
                             // dropped.
-                            fileStream.Read(per_num_dataheader_1, 0, Math.Min(item_size, per_num_1));
-                            if (item_size > per_num_1)
-                                fileStream.Seek(item_size - per_num_1, SeekOrigin.Current);
-                            angle_h = BitConverter.ToInt16(per_num_dataheader_1, 0);
-                            angle_v = BitConverter.ToInt16(per_num_dataheader_1, 2);
-                            ts_10us = BitConverter.ToUInt16(per_num_dataheader_1, 4);
-                            scan_idx = BitConverter.ToUInt16(per_num_dataheader_1, 6);
-                            scan_id = (ushort)(BitConverter.ToUInt16(per_num_dataheader_1, 8) & 0x1FF);
+                            fileStream.Read(itemBuffer, 0, Math.Min(item_size, itemBufferSize));
+                            if (item_size > itemBufferSize)
+                                fileStream.Seek(item_size - itemBufferSize, SeekOrigin.Current);
+                            angle_h = BitConverter.ToInt16(itemBuffer, 0);
+                            angle_v = BitConverter.ToInt16(itemBuffer, 2);
+                            ts_10us = BitConverter.ToUInt16(itemBuffer, 4);
+                            scan_idx = BitConverter.ToUInt16(itemBuffer, 6);
+                            scan_id = (ushort)(BitConverter.ToUInt16(itemBuffer, 8) & 0x1FF);
                             // Bytes 9 to 16 are read as one bit field. Bit 0 of byte 9 already
                             // belongs to scan_id, so the fields start at bit 1: horizontal diffs
                             // at bits 1-9, 10-19 and 20-30, vertical diffs at 31-38, 39-47 and
                             // 48-56, and the ROI mark at 57-58.
-                            long blockheadstatus = BitConverter.ToInt64(per_num_dataheader_1, 9);
+                            long blockheadstatus = BitConverter.ToInt64(itemBuffer, 9);
                             ushort h_angle_diff1 = (ushort)((blockheadstatus >> 1) & 0x1FF);
                             ushort h_angle_diff2 = (ushort)((blockheadstatus >> 10) & 0x3FF);
                             ushort h_angle_diff3 = (ushort)((blockheadstatus >> 20) & 0x7FF);
@@ -343,7 +343,7 @@ namespace lordalio
                                 // Channel words sit at offsets 17, 21, 25 and 29. The last one
                                 // ends at byte 32, the final byte of the 33-byte buffer.
                                 int chpoint_start_pos = 17 + 4 * b;
-                                chpoint = BitConverter.ToUInt32(per_num_dataheader_1, chpoint_start_pos);
+                                chpoint = BitConverter.ToUInt32(itemBuffer, chpoint_start_pos);
                                 distance = chpoint & 0x1FFFF;
                                 intensity = (ushort)((chpoint >> 17) & 0x1FF);
                                 j++;
@@ -363,7 +363,7 @@ namespace lordalio
                                     // Both terms are converted to 100 µs units. Example: ts_10us
                                     // 250 in a block 3000 µs after the frame start gives 25 + 30 =
                                     // 55. The cast drops any fraction.
-                                    beltarix_cpoints[idx].ts_100us = (ushort)(ts_10us * 0.1f + (ts_us_start_1 - innocframeheader.ts_us_start) * 0.01f);
+                                    beltarix_cpoints[idx].ts_100us = (ushort)(ts_10us * 0.1f + (ts_us_start - innocframeheader.ts_us_start) * 0.01f);
                                     beltarix_cpoints[idx].scan_id = scan_id;
                                     beltarix_cpoints[idx].scan_idx = scan_idx;
                                     // The low bits of flags carry the channel index, 0 to 3.
@@ -376,14 +376,14 @@ namespace lordalio
                                     innocframeheader.item_number++;
                                 }
                             }
-                            Array.Clear(per_num_dataheader_1, 0, per_num_dataheader_1.Length);
+                            Array.Clear(itemBuffer, 0, itemBuffer.Length);
                         }
                     }
                     else
                     {
-                        // A header whose first two bytes differ from idx_1 ends the file here.
-                        // Because this exits before the final flush, the frame still being built
-                        // is not yielded.
+                        // A header whose first two bytes differ from magic_number ends the file
+                        // here. Because this exits before the final flush, the frame still being
+                        // built is not yielded.
                         fileStream.Close();
                         yield break;
                     }
@@ -391,9 +391,9 @@ namespace lordalio
             }
             // The last frame is yielded only if it spans more than one block, so a final
             // single-block frame is dropped.
-            if (k > 1)
+            if (blockCount > 1)
             {
-                innocframeheader.ts_us_end = ts_us_start_1;
+                innocframeheader.ts_us_end = ts_us_start;
                 innocframe.innocframeheaer = innocframeheader;
                 innocframe.cpoints = beltarix_cpoints;
                 yield return innocframe;
