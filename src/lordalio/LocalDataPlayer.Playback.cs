@@ -255,28 +255,27 @@ namespace lordalio
                         {
 
                             #region   计算目标点数，创建对应大小的字节数组
-                            int target_idx_0 = 0, target_idx_1 = 0, target_idx_roi = 0;
-                            // In this branch the names are swapped. message1, extra1 and cbf1 hold
-                            // regular points, counted by target_idx_0. message0, extra0 and cbf0
-                            // hold ROI points, counted by target_idx_roi. target_idx_1 here is the
-                            // frame's point count, not a set counter.
-                            target_idx_1 = (int)frame.item_number;
-                            byte[] message1 = new byte[target_idx_1 * 4 * 4];
-                            byte[] message0 = null;
-                            reflectance_POINTs = new int[target_idx_1];
+                            int target_idx_0 = 0, item_number = 0, target_idx_1 = 0;
+                            // As in the branch above, message0, extra0 and cbf0 hold regular
+                            // points, counted by target_idx_0, and message1, extra1 and cbf1 hold
+                            // ROI points, counted by target_idx_1.
+                            item_number = (int)frame.item_number;
+                            byte[] message0 = new byte[item_number * 4 * 4];
+                            byte[] message1 = null;
+                            reflectance_POINTs = new int[item_number];
                             int[] reflectance_POINTs1 = null;
 
-                            int[] extra1 = new int[target_idx_1 * 4];
-                            int[] extra0 = null;
+                            int[] extra0 = new int[item_number * 4];
+                            int[] extra1 = null;
 
                             if (falcon_roi_mode)
                             {
-                                message0 = new byte[target_idx_1 * 4 * 4];
-                                extra0 = new int[target_idx_1 * 4];
-                                reflectance_POINTs1 = new int[target_idx_1];
+                                message1 = new byte[item_number * 4 * 4];
+                                extra1 = new int[item_number * 4];
+                                reflectance_POINTs1 = new int[item_number];
                             }
-                            ConverterByteFloat cbf1 = new ConverterByteFloat { mybytes = message1 };
                             ConverterByteFloat cbf0 = new ConverterByteFloat { mybytes = message0 };
+                            ConverterByteFloat cbf1 = new ConverterByteFloat { mybytes = message1 };
 
                             #endregion
 
@@ -333,7 +332,7 @@ namespace lordalio
                             #region 循环点数数列，对目标点云中的点赋值
                             // The radius is not written in this branch, so the fourth float of
                             // each point stays zero.
-                            for (int i = 0; i < target_idx_1; i++)
+                            for (int i = 0; i < item_number; i++)
                             {
                                 ConverterByteFloat currentbf; int currentIndex; int[] current_extra; int[] current_refl; Draverix.PointAttributes current_attr;
                                 int channel = (int)frame.pcd_cpoints[i].channel;
@@ -343,11 +342,11 @@ namespace lordalio
 
                                 if (falcon_roi_mode && roi!=0)
                                 {
-                                    currentbf = cbf0; currentIndex = target_idx_roi * 4; target_idx_roi++; current_extra = extra0; current_refl = reflectance_POINTs1; current_attr = pointAttribute1;
+                                    currentbf = cbf1; currentIndex = target_idx_1 * 4; target_idx_1++; current_extra = extra1; current_refl = reflectance_POINTs1; current_attr = pointAttribute1;
                                 }
                                 else
                                 {
-                                    currentbf = cbf1; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra1; current_refl = reflectance_POINTs; current_attr = pointAttribute;
+                                    currentbf = cbf0; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra0; current_refl = reflectance_POINTs; current_attr = pointAttribute;
                                 }
                                 uint refl = frame.pcd_cpoints[i].refl;
                                 float x = frame.pcd_cpoints[i].x;
@@ -379,14 +378,14 @@ namespace lordalio
                             {
                                 pointAttribute.timestamp = frame.ts_us_start;
 
-                                PointCloud.Instance.LoadMeshFromWSWithTopic(message1, target_idx_0 * 16, extra1, target_idx_0 * 4, 0, 0, (int)frame.frame_id, reflectance_POINTs, false, pointAttribute, 0);
+                                PointCloud.Instance.LoadMeshFromWSWithTopic(message0, target_idx_0 * 16, extra0, target_idx_0 * 4, 0, 0, (int)frame.frame_id, reflectance_POINTs, false, pointAttribute, 0);
                             }
-                            if (target_idx_roi > 0)
+                            if (target_idx_1 > 0)
                             {
 
                                 pointAttribute1.timestamp = frame.ts_us_start;
 
-                                PointCloud.Instance.LoadMeshFromWSWithTopic(message0, target_idx_roi * 16, extra0, target_idx_roi * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs1, false, pointAttribute1, 0);
+                                PointCloud.Instance.LoadMeshFromWSWithTopic(message1, target_idx_1 * 16, extra1, target_idx_1 * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs1, false, pointAttribute1, 0);
                             }
                             #endregion
                             if (!StepByStepFrame)
@@ -437,7 +436,7 @@ namespace lordalio
                                 Player_Pause();
                                 yield break;
                             }
-                            message1 = null; message0 = null; extra1 = null; extra0 = null;
+                            message0 = null; message1 = null; extra0 = null; extra1 = null;
                         }
                         #endregion
                     }
@@ -702,26 +701,26 @@ namespace lordalio
                             #region 倍速大等于两倍>>跳帧取帧<<//1倍及以下正常读取
                             else
                             {
-                                // The same swapped naming as in Readfiles applies: message1 and
-                                // extra1 hold regular points, message0 and extra0 hold ROI points.
-                                int target_idx_0 = 0, target_idx_1 = 0, target_idx_roi = 0;
-                                target_idx_1 = (int)frame.item_number;
-                                byte[] message1 = new byte[target_idx_1 * 4 * 4];
-                                byte[] message0 = null;
+                                // As in Readfiles, message0 and extra0 hold regular points, message1
+                                // and extra1 hold ROI points.
+                                int target_idx_0 = 0, item_number = 0, target_idx_1 = 0;
+                                item_number = (int)frame.item_number;
+                                byte[] message0 = new byte[item_number * 4 * 4];
+                                byte[] message1 = null;
 
-                                reflectance_POINTs = new int[target_idx_1];
+                                reflectance_POINTs = new int[item_number];
                                 int[] reflectance_POINTs1 = null;
-                                int[] extra1 = new int[target_idx_1 * 4];
-                                int[] extra0 = null;
+                                int[] extra0 = new int[item_number * 4];
+                                int[] extra1 = null;
 
                                 if (falcon_roi_mode)
                                 {
-                                    message0 = new byte[target_idx_1 * 4 * 4];
-                                    extra0 = new int[target_idx_1 * 4];
-                                    reflectance_POINTs1 = new int[target_idx_1];
+                                    message1 = new byte[item_number * 4 * 4];
+                                    extra1 = new int[item_number * 4];
+                                    reflectance_POINTs1 = new int[item_number];
                                 }
-                                ConverterByteFloat cbf1 = new ConverterByteFloat { mybytes = message1 };
                                 ConverterByteFloat cbf0 = new ConverterByteFloat { mybytes = message0 };
+                                ConverterByteFloat cbf1 = new ConverterByteFloat { mybytes = message1 };
 
                                 #region 
                                 if (Beltarix_ts_Old == 0)
@@ -773,7 +772,7 @@ namespace lordalio
 
                                 // The fourth float per point is not written in this branch and
                                 // stays zero.
-                                for (int i = 0; i < target_idx_1; i++)
+                                for (int i = 0; i < item_number; i++)
                                 {
                                     ConverterByteFloat currentbf; int currentIndex; int[] current_extra; int[] current_refl; Draverix.PointAttributes current_attr;
                                     int channel = (int)frame.pcd_cpoints[i].channel;
@@ -785,11 +784,11 @@ namespace lordalio
 
                                     if (falcon_roi_mode && roi!=0)
                                     {
-                                        currentbf = cbf0; currentIndex = target_idx_roi * 4; target_idx_roi++; current_extra = extra0; current_refl = reflectance_POINTs1; current_attr = pointAttribute1;
+                                        currentbf = cbf1; currentIndex = target_idx_1 * 4; target_idx_1++; current_extra = extra1; current_refl = reflectance_POINTs1; current_attr = pointAttribute1;
                                     }
                                     else
                                     {
-                                        currentbf = cbf1; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra1; current_refl = reflectance_POINTs; current_attr = pointAttribute;
+                                        currentbf = cbf0; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra0; current_refl = reflectance_POINTs; current_attr = pointAttribute;
                                     }
                                     uint refl = frame.pcd_cpoints[i].refl;
                                     float x = frame.pcd_cpoints[i].x;
@@ -815,13 +814,13 @@ namespace lordalio
                                 {
                                     pointAttribute.timestamp = frame.ts_us_start;
 
-                                    PointCloud.Instance.LoadMeshFromWSWithTopic(message1, target_idx_0 * 16, extra1, target_idx_0 * 4, 0, 0, (int)frame.frame_id, reflectance_POINTs, false, pointAttribute, 0);
+                                    PointCloud.Instance.LoadMeshFromWSWithTopic(message0, target_idx_0 * 16, extra0, target_idx_0 * 4, 0, 0, (int)frame.frame_id, reflectance_POINTs, false, pointAttribute, 0);
                                 }
-                                if (target_idx_roi > 0)
+                                if (target_idx_1 > 0)
                                 {
                                     pointAttribute1.timestamp = frame.ts_us_start;
 
-                                    PointCloud.Instance.LoadMeshFromWSWithTopic(message0, target_idx_roi * 16, extra0, target_idx_roi * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs1, false, pointAttribute1, 0);
+                                    PointCloud.Instance.LoadMeshFromWSWithTopic(message1, target_idx_1 * 16, extra1, target_idx_1 * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs1, false, pointAttribute1, 0);
                                 }
                                 if (!StepByStepFrame)
                                 {
@@ -864,7 +863,7 @@ namespace lordalio
                                     Player_Pause();
                                     yield break;
                                 }
-                                message1 = null; message0 = null; extra1 = null; extra0 = null;
+                                message0 = null; message1 = null; extra0 = null; extra1 = null;
                             }
                             #endregion
                         }
