@@ -150,7 +150,7 @@ namespace lordalio
                                     // In falcon_roi_mode a point with non-zero roi goes to set 1
                                     // and every other point goes to set 0. Each set is packed
                                     // densely from index 0.
-                                    int roi = (int)frame.pcd_cpoints[i].roi;
+                                    int roi = frame.pcd_cpoints[i].roi;
                                     ConverterByteFloat currentbf; int currentIndex; int[] current_extra; int[] current_refl; Draverix.PointAttributes current_attr;
 
                                     if (falcon_roi_mode && roi!=0)
@@ -161,10 +161,7 @@ namespace lordalio
                                     {
                                         currentbf = cbf0; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra0; current_refl = reflectance_POINTs; current_attr = pointAttribute;
                                     }
-                                    uint refl = frame.pcd_cpoints[i].refl;
-                                    // The cast keeps only the low 16 bits, so a refl of 70000 is
-                                    // stored as 4464.
-                                    current_refl[currentIndex / 4] = (ushort)refl;
+                                    current_refl[currentIndex / 4] = frame.pcd_cpoints[i].refl;
                                     currentbf.myfloats[currentIndex] = frame.pcd_cpoints[i].x;
                                     currentbf.myfloats[currentIndex + 1] = frame.pcd_cpoints[i].y;
                                     currentbf.myfloats[currentIndex + 2] = frame.pcd_cpoints[i].z;
@@ -180,9 +177,9 @@ namespace lordalio
 
 
                                     currentbf.myfloats[currentIndex + 3] = frame.pcd_cpoints[i].radius;
-                                    current_extra[currentIndex] = (int)frame.pcd_cpoints[i].channel;
-                                    current_extra[currentIndex + 1] = (int)frame.pcd_cpoints[i].scan_id;
-                                    current_extra[currentIndex + 2] = (int)frame.pcd_cpoints[i].scan_idx;
+                                    current_extra[currentIndex] = frame.pcd_cpoints[i].channel;
+                                    current_extra[currentIndex + 1] = frame.pcd_cpoints[i].scan_id;
+                                    current_extra[currentIndex + 2] = frame.pcd_cpoints[i].scan_idx;
                                     current_extra[currentIndex + 3] = roi;
                                 }
                                 #endregion
@@ -335,10 +332,10 @@ namespace lordalio
                             for (int i = 0; i < item_number; i++)
                             {
                                 ConverterByteFloat currentbf; int currentIndex; int[] current_extra; int[] current_refl; Draverix.PointAttributes current_attr;
-                                int channel = (int)frame.pcd_cpoints[i].channel;
-                                int roi = (int)frame.pcd_cpoints[i].roi;
-                                int scan_idx = (int)frame.pcd_cpoints[i].scan_idx;
-                                int scan_id = (int)frame.pcd_cpoints[i].scan_id;
+                                int channel = frame.pcd_cpoints[i].channel;
+                                int roi = frame.pcd_cpoints[i].roi;
+                                int scan_idx = frame.pcd_cpoints[i].scan_idx;
+                                int scan_id = frame.pcd_cpoints[i].scan_id;
 
                                 if (falcon_roi_mode && roi!=0)
                                 {
@@ -348,7 +345,6 @@ namespace lordalio
                                 {
                                     currentbf = cbf0; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra0; current_refl = reflectance_POINTs; current_attr = pointAttribute;
                                 }
-                                uint refl = frame.pcd_cpoints[i].refl;
                                 float x = frame.pcd_cpoints[i].x;
                                 float y = frame.pcd_cpoints[i].y;
                                 float z = frame.pcd_cpoints[i].z;
@@ -358,7 +354,7 @@ namespace lordalio
                                 current_attr.intAttributeDic["is_2nd_return"][currentIndex / 4] = frame.pcd_cpoints[i].is_2nd_return;
 
 
-                                current_refl[currentIndex / 4] = (ushort)refl;
+                                current_refl[currentIndex / 4] = frame.pcd_cpoints[i].refl;
                                 currentbf.myfloats[currentIndex] = x;
                                 currentbf.myfloats[currentIndex + 1] = y;
                                 currentbf.myfloats[currentIndex + 2] = z;
@@ -623,7 +619,7 @@ namespace lordalio
 
                                     for (int i = 0; i < item_number; i++)
                                     {
-                                        int roi = (int)frame.pcd_cpoints[i].roi;
+                                        int roi = frame.pcd_cpoints[i].roi;
                                         ConverterByteFloat currentbf; int currentIndex; int[] current_extra; int[] current_refl; Draverix.PointAttributes current_attr;
 
                                         // Non-zero roi goes to set 1 only in falcon_roi_mode. In
@@ -637,8 +633,7 @@ namespace lordalio
                                         {
                                             currentbf = cbf0; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra0; current_refl = reflectance_POINTs; current_attr = pointAttribute;
                                         }
-                                        uint refl = frame.pcd_cpoints[i].refl;
-                                        current_refl[currentIndex / 4] = (ushort)refl;
+                                        current_refl[currentIndex / 4] = frame.pcd_cpoints[i].refl;
                                         currentbf.myfloats[currentIndex] = frame.pcd_cpoints[i].x;
                                         currentbf.myfloats[currentIndex + 1] = frame.pcd_cpoints[i].y;
                                         currentbf.myfloats[currentIndex + 2] = frame.pcd_cpoints[i].z;
@@ -649,9 +644,9 @@ namespace lordalio
 
 
                                         currentbf.myfloats[currentIndex + 3] = frame.pcd_cpoints[i].radius;
-                                        current_extra[currentIndex] = (int)frame.pcd_cpoints[i].channel;
-                                        current_extra[currentIndex + 1] = (int)frame.pcd_cpoints[i].scan_id;
-                                        current_extra[currentIndex + 2] = (int)frame.pcd_cpoints[i].scan_idx;
+                                        current_extra[currentIndex] = frame.pcd_cpoints[i].channel;
+                                        current_extra[currentIndex + 1] = frame.pcd_cpoints[i].scan_id;
+                                        current_extra[currentIndex + 2] = frame.pcd_cpoints[i].scan_idx;
                                         current_extra[currentIndex + 3] = roi;
                                     }
                                     if (target_idx_0 > 0)
@@ -775,11 +770,11 @@ namespace lordalio
                                 for (int i = 0; i < item_number; i++)
                                 {
                                     ConverterByteFloat currentbf; int currentIndex; int[] current_extra; int[] current_refl; Draverix.PointAttributes current_attr;
-                                    int channel = (int)frame.pcd_cpoints[i].channel;
+                                    int channel = frame.pcd_cpoints[i].channel;
 
-                                    int roi = (int)frame.pcd_cpoints[i].roi;
-                                    int scan_idx = (int)frame.pcd_cpoints[i].scan_idx;
-                                    int scan_id = (int)frame.pcd_cpoints[i].scan_id;
+                                    int roi = frame.pcd_cpoints[i].roi;
+                                    int scan_idx = frame.pcd_cpoints[i].scan_idx;
+                                    int scan_id = frame.pcd_cpoints[i].scan_id;
 
 
                                     if (falcon_roi_mode && roi!=0)
@@ -790,7 +785,6 @@ namespace lordalio
                                     {
                                         currentbf = cbf0; currentIndex = target_idx_0 * 4; target_idx_0++; current_extra = extra0; current_refl = reflectance_POINTs; current_attr = pointAttribute;
                                     }
-                                    uint refl = frame.pcd_cpoints[i].refl;
                                     float x = frame.pcd_cpoints[i].x;
                                     float y = frame.pcd_cpoints[i].y;
                                     float z = frame.pcd_cpoints[i].z;
@@ -800,7 +794,7 @@ namespace lordalio
                                     current_attr.intAttributeDic["is_2nd_return"][currentIndex / 4] = frame.pcd_cpoints[i].is_2nd_return;
 
 
-                                    current_refl[currentIndex / 4] = (ushort)refl;
+                                    current_refl[currentIndex / 4] = frame.pcd_cpoints[i].refl;
                                     currentbf.myfloats[currentIndex] = x;
                                     currentbf.myfloats[currentIndex + 1] = y;
                                     currentbf.myfloats[currentIndex + 2] = z;

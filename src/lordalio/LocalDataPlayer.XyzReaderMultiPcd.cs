@@ -495,7 +495,7 @@ namespace lordalio
             // Slider positions are 1-based, and position i plays files[i - 1]. The list ends with
             // an empty entry (the path list ends in ';'), so 10 entries give positions 1 to 9.
             MaxFrameCount = files.Length - 1;
-            Slider_DataPlayer.mainSlider.maxValue = (float)MaxFrameCount;
+            Slider_DataPlayer.mainSlider.maxValue = MaxFrameCount;
             // Zero means nothing has been played yet, so playback starts at position 1.
             if (realFrameid == 0)
             {
@@ -591,10 +591,10 @@ namespace lordalio
 
                     for (int k = 0; k < num; k++)
                     {
-                        int channel_ = (int)N.pcd_cpoints[k].channel;
-                        int roi = (int)N.pcd_cpoints[k].roi;
-                        int scan_idx_ = (int)N.pcd_cpoints[k].scan_idx;
-                        int scan_id_ = (int)N.pcd_cpoints[k].scan_id;
+                        int channel_ = N.pcd_cpoints[k].channel;
+                        int roi = N.pcd_cpoints[k].roi;
+                        int scan_idx_ = N.pcd_cpoints[k].scan_idx;
+                        int scan_id_ = N.pcd_cpoints[k].scan_id;
                         ConverterByteFloat CBF;
                         int n;
                         int[] viewer_XYZ_C;
@@ -624,7 +624,6 @@ namespace lordalio
                             reflectance_C = reflectance_POINTs;
                             pointAttributes_C = pointAttributes_IN;
                         }
-                        uint refl_ = N.pcd_cpoints[k].refl;
                         float x_ = N.pcd_cpoints[k].x;
                         float y_ = N.pcd_cpoints[k].y;
                         float z_ = N.pcd_cpoints[k].z;
@@ -633,7 +632,7 @@ namespace lordalio
                         pointAttributes_C.byteAttributeDic["facet"][n / 4] = N.pcd_cpoints[k].facet;
                         pointAttributes_C.intAttributeDic["intensity"][n / 4] = N.pcd_cpoints[k].intensity;
                         pointAttributes_C.intAttributeDic["is_2nd_return"][n / 4] = N.pcd_cpoints[k].is_2nd_return;
-                        reflectance_C[n / 4] = (ushort)refl_;
+                        reflectance_C[n / 4] = N.pcd_cpoints[k].refl;
                         CBF.myfloats[n] = x_;
                         CBF.myfloats[n + 1] = y_;
                         CBF.myfloats[n + 2] = z_;
