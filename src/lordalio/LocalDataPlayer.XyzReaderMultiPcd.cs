@@ -23,43 +23,43 @@ namespace lordalio
         public IEnumerable<CframeXyz> GetcframeXYZ(string openfile, long offset)
         {
             CframeXyz gframe = default;
-            int innodatapacketheadcount = 70;
+            int packetHeaderLength = 70;
             using (FileStream fs = new FileStream(openfile, FileMode.Open, FileAccess.Read))
             {
                 BeltarixXyzPoint tempcpoint = default;
                 byte[] xyzpoint = new byte[30];
-                byte[] datapacktdata = new byte[40];
+                byte[] firstHeader = new byte[40];
                 // The format is chosen once, from the first 40 bytes at the start of the file,
                 // whatever the offset. Byte 38 is the same slot later read as topic from each
                 // packet header.
-                fs.Read(datapacktdata, 0, 40);
+                fs.Read(firstHeader, 0, 40);
                 // Types 6, 8, 10, 12 and 15 use a 70-byte packet header and 30-byte point records,
                 // and type 4 uses 54 and 26. Any other value, or a file shorter than 40 bytes,
                 // runs neither branch below and yields nothing.
-                switch (datapacktdata[38])
+                switch (firstHeader[38])
                 {
-                    case 6:
-                        innodatapacketheadcount = 70;
+                    case (byte)PointItemType.beltarix_pc_item_type_cartesian:
+                        packetHeaderLength = 70;
                         xyzpoint = new byte[30];
                         break;
-                    case 8:
-                        innodatapacketheadcount = 70;
+                    case (byte)PointItemType.beltarix_pc_item_type_cartesian_ex:
+                        packetHeaderLength = 70;
                         xyzpoint = new byte[30];
                         break;
-                    case 10:
-                        innodatapacketheadcount = 70;
+                    case (byte)PointItemType.beltarix_pc_item_type_cartesian_extend:
+                        packetHeaderLength = 70;
                         xyzpoint = new byte[30];
                         break;
-                    case 12:
-                        innodatapacketheadcount = 70;
+                    case (byte)PointItemType.beltarix_pc_item_type_cartesian_extend_xyz:
+                        packetHeaderLength = 70;
                         xyzpoint = new byte[30];
                         break;
-                    case 15:
-                        innodatapacketheadcount = 70;
+                    case (byte)PointItemType.beltarix_pc_item_type_cartesian_extend_xyz_color:
+                        packetHeaderLength = 70;
                         xyzpoint = new byte[30];
                         break;
-                    case 4:
-                        innodatapacketheadcount = 54;
+                    case (byte)PointItemType.beltarix_pc_item_type_spherical:
+                        packetHeaderLength = 54;
                         xyzpoint = new byte[26];
                         break;
                 }
@@ -75,10 +75,10 @@ namespace lordalio
                 byte isLastFourChannel = 0;
                 ushort hesitation_point = 0;
                 bool is_reflec_mode = false;
-                byte[] innodatapacketheader = new byte[innodatapacketheadcount];
+                byte[] innodatapacketheader = new byte[packetHeaderLength];
                 int read_num;
-                int points_num = 0;
-                int packet_point_num = 0;
+                int framePacketCount = 0;
+                int frameByteCount = 0;
                 beltarix_cframe_header gframeheader = new beltarix_cframe_header
                 {
                     version = 7,
@@ -101,19 +101,19 @@ namespace lordalio
                 beltarix_point[] beltarix_points = new beltarix_point[SysConfig.Instance.MAXPOINTS];
                 fs.Seek(offset, SeekOrigin.Begin);               
                 bool currentcframe = true;
-                if (datapacktdata[38] == 4)
+                if (firstHeader[38] == (byte)PointItemType.beltarix_pc_item_type_spherical)
                 {
                     while (true)
                     {
                         Array.Clear(innodatapacketheader, 0, 54);
-                        read_num = fs.Read(innodatapacketheader, 0, innodatapacketheadcount);
-                        packet_point_num += innodatapacketheadcount;
-                        if (read_num < innodatapacketheadcount)
+                        read_num = fs.Read(innodatapacketheader, 0, packetHeaderLength);
+                        frameByteCount += packetHeaderLength;
+                        if (read_num < packetHeaderLength)
                         {
-                            // points_num counts packets read into the current frame, not points.
-                            // So the tail frame at end of file is yielded only when it came from
-                            // at least two such packets.
-                            if (points_num > 1)
+                            // framePacketCount counts packets read into the current frame, so the
+                            // tail frame at end of file is yielded only when it came from at least
+                            // two such packets.
+                            if (framePacketCount > 1)
                             {
                                 gframeheader.ts_us_end = ts_start_us;
                                 gframe.innocframeheaer = gframeheader;
@@ -136,7 +136,7 @@ namespace lordalio
                         byte topic = innodatapacketheader[38];
                         // 24-bit little-endian count; for example, bytes 0x10, 0x02, 0x00 give
                         // 528.
-                        item_number = (uint)((int)innodatapacketheader[41] << 16 | (int)innodatapacketheader[40] << 8 | innodatapacketheader[39]);
+                        item_number = (uint)(innodatapacketheader[41] << 16 | innodatapacketheader[40] << 8 | innodatapacketheader[39]);
                         item_size = (ushort)(innodatapacketheader[42] | innodatapacketheader[43] << 8);
                         // Bit 1 decides whether the point value goes to refl or intensity, bits 5
                         // and 6 give conf_level, and bit 12 is the last-four-channel flag.
@@ -154,7 +154,7 @@ namespace lordalio
                             frame_id++;
                             preFrame_id = (int)frame_idx;
                         }
-                        if (points_num == 0)
+                        if (framePacketCount == 0)
                         {
                             gframeheader.idx = frame_idx;
                             gframeheader.ts_us_start = ts_start_us;
@@ -191,11 +191,11 @@ namespace lordalio
                                 // This also wipes the frame just handed to the caller, since it
                                 // shares this array.
                                 Array.Clear(beltarix_points, 0, beltarix_points.Length);
-                                points_num = 0;
+                                framePacketCount = 0;
                                 gframeheader.idx = frame_idx;
                                 gframeheader.ts_us_start = ts_start_us;
                                 gframeheader.item_number = 0;
-                                packet_point_num = 0;
+                                frameByteCount = 0;
                             }
                         }
 
@@ -209,47 +209,47 @@ namespace lordalio
                                 // subframe_size includes the header just read, so the header
                                 // length is taken off. For example, subframe_size 1354 with a
                                 // 54-byte header skips the 1300 bytes of points. Skipped packets
-                                // leave points_num at zero, so the boundary branch above never
-                                // yields a skipped frame.
+                                // leave framePacketCount at zero, so the boundary branch above
+                                // never yields a skipped frame.
                                 fs.Seek(fs.Position + subframe_size - 54, SeekOrigin.Begin);
                                 continue;
                             }
                         }
-                        points_num++;
+                        framePacketCount++;
                         for (uint i = 0; i < item_number; i++)
                         {
                             // Reads at most one buffer's worth and seeks past the rest, so records
                             // longer than the buffer keep the stream aligned. For example,
                             // item_size 32 reads 30 bytes and skips 2.
-                            int read_len = Math.Min((int)item_size, xyzpoint.Length);
+                            int read_len = Math.Min(item_size, xyzpoint.Length);
                             fs.Read(xyzpoint, 0, read_len);
                             if (item_size > read_len)
                             {
                                 fs.Seek(item_size - read_len, SeekOrigin.Current);
                             }
-                            packet_point_num += item_size;
+                            frameByteCount += item_size;
                             tempcpoint.x = BitConverter.ToSingle(xyzpoint, 0);
                             tempcpoint.y = BitConverter.ToSingle(xyzpoint, 4);
                             tempcpoint.z = BitConverter.ToSingle(xyzpoint, 8);
                             tempcpoint.radius = BitConverter.ToSingle(xyzpoint, 12);
                             tempcpoint.ts_10us = (ushort)(xyzpoint[16] | xyzpoint[17] << 8);
-                            ushort a = (ushort)(xyzpoint[18] | xyzpoint[19] << 8);
+                            ushort scanIdBits = (ushort)(xyzpoint[18] | xyzpoint[19] << 8);
                             // Type 4 packs scan_id in bits 0 to 8, in_roi in bits 9 and 10, and
                             // facet in bits 11 to 13.
-                            tempcpoint.scan_id = (ushort)(a & 511);
-                            tempcpoint.in_roi = (byte)((a >> 9) & 3);
-                            tempcpoint.facet = (byte)((a >> 11) & 7);
+                            tempcpoint.scan_id = (ushort)(scanIdBits & 511);
+                            tempcpoint.in_roi = (byte)((scanIdBits >> 9) & 3);
+                            tempcpoint.facet = (byte)((scanIdBits >> 11) & 7);
                             // Bit 0 is the second-return flag, bits 1 to 14 scan_idx, 15 to 23
                             // refl, 24 and 25 type, 26 to 29 elongation, and 30 and 31 channel.
-                            uint b = (uint)(xyzpoint[20] | xyzpoint[21] << 8 | xyzpoint[22] << 16 | xyzpoint[23] << 24);
-                            tempcpoint.is_2nd_return = (b & 1);
-                            tempcpoint.scan_idx = (uint)(b >> 1) & 16383;
-                            tempcpoint.refl = (ushort)(b >> 15 & 511);
-                            tempcpoint.type = (byte)(b >> 24 & 3);
-                            tempcpoint.elongation = (byte)(b >> 26 & 15);
+                            uint pointBits = (uint)(xyzpoint[20] | xyzpoint[21] << 8 | xyzpoint[22] << 16 | xyzpoint[23] << 24);
+                            tempcpoint.is_2nd_return = (pointBits & 1);
+                            tempcpoint.scan_idx = (pointBits >> 1) & 16383;
+                            tempcpoint.refl = (ushort)(pointBits >> 15 & 511);
+                            tempcpoint.type = (byte)(pointBits >> 24 & 3);
+                            tempcpoint.elongation = (byte)(pointBits >> 26 & 15);
                             // The two channel bits give 0 to 3, and the header's last-four-channel
                             // flag shifts them to 4 to 7.
-                            tempcpoint.channel = (byte)((int)(b >> 30 & 3) + isLastFourChannel * 4);
+                            tempcpoint.channel = (byte)((int)(pointBits >> 30 & 3) + isLastFourChannel * 4);
                             // Records shorter than 26 bytes carry no ring_id, so tempcpoint keeps
                             // the previous point's value.
                             if (item_size >= 26)
@@ -278,18 +278,18 @@ namespace lordalio
                                     // ts_10us 50 give 1.0005.
                                     beltarix_points[index].ts_us_start = ts_start_us / 1000000 + (double)tempcpoint.ts_10us / 100000;
                                     beltarix_points[index].scan_id = tempcpoint.scan_id;
-                                    beltarix_points[index].scan_idx = (uint)tempcpoint.scan_idx;
+                                    beltarix_points[index].scan_idx = tempcpoint.scan_idx;
                                     // channel only reaches 0 to 7, so it fits in bits 0 to 2 of
                                     // flags, leaving bit 3 free to mark in_roi 3.
-                                    beltarix_points[index].flags = (uint)tempcpoint.channel;
-                                    beltarix_points[index].channel = (byte)tempcpoint.channel;
-                                    beltarix_points[index].facet = (byte)tempcpoint.facet;
+                                    beltarix_points[index].flags = tempcpoint.channel;
+                                    beltarix_points[index].channel = tempcpoint.channel;
+                                    beltarix_points[index].facet = tempcpoint.facet;
                                     beltarix_points[index].multi_return = beltarix_points[index].is_2nd_return = (byte)tempcpoint.is_2nd_return;
-                                    beltarix_points[index].elongation = (byte)tempcpoint.elongation;
-                                    beltarix_points[index].in_roi = (byte)tempcpoint.in_roi;
-                                    if (tempcpoint.in_roi == 3)
+                                    beltarix_points[index].elongation = tempcpoint.elongation;
+                                    beltarix_points[index].in_roi = tempcpoint.in_roi;
+                                    if (tempcpoint.in_roi == (int)BeltarixGroundMarkType.roi_ground_and_wall)
                                     {
-                                        beltarix_points[index].flags |= 8;
+                                        beltarix_points[index].flags |= (uint)BeltarixFlags.FLAG_MULTI_ECHO;
                                     }
 
                                     if (is_reflec_mode)
@@ -317,16 +317,20 @@ namespace lordalio
                     gframe.points = beltarix_points;
                     yield return gframe;
                 }
-                else if (datapacktdata[38] == 6 || datapacktdata[38] == 8 || datapacktdata[38] == 10 || datapacktdata[38] == 12 || datapacktdata[38] == 15)
+                else if (firstHeader[38] == (byte)PointItemType.beltarix_pc_item_type_cartesian ||
+                         firstHeader[38] == (byte)PointItemType.beltarix_pc_item_type_cartesian_ex ||
+                         firstHeader[38] == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend ||
+                         firstHeader[38] == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend_xyz ||
+                         firstHeader[38] == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend_xyz_color)
                 {
                     while (true)
                     {
                         Array.Clear(innodatapacketheader, 0, 70);
-                        read_num = fs.Read(innodatapacketheader, 0, innodatapacketheadcount);
-                        packet_point_num += innodatapacketheadcount;
-                        if (read_num < innodatapacketheadcount)
+                        read_num = fs.Read(innodatapacketheader, 0, packetHeaderLength);
+                        frameByteCount += packetHeaderLength;
+                        if (read_num < packetHeaderLength)
                         {
-                            if (points_num > 1)
+                            if (framePacketCount > 1)
                             {
                                 gframeheader.ts_us_end = ts_start_us;
                                 gframe.innocframeheaer = gframeheader;
@@ -347,7 +351,7 @@ namespace lordalio
                         frame_idx = (uint)(innodatapacketheader[26] | (innodatapacketheader[27] << 8) | ((innodatapacketheader[28] | (innodatapacketheader[29] << 8)) << 16)) | ((ulong)(innodatapacketheader[30] | (innodatapacketheader[31] << 8)) << 32) | ((ulong)(innodatapacketheader[32] | (innodatapacketheader[33] << 8)) << 48); //长度为16bits
                         hesitation_point = (ushort)(innodatapacketheader[34] | (innodatapacketheader[35] << 8));
                         byte topic = innodatapacketheader[38];
-                        item_number = (uint)((int)innodatapacketheader[41] << 16 | (int)innodatapacketheader[40] << 8 | innodatapacketheader[39]);
+                        item_number = (uint)(innodatapacketheader[41] << 16 | innodatapacketheader[40] << 8 | innodatapacketheader[39]);
                         item_size = (ushort)(innodatapacketheader[42] | innodatapacketheader[43] << 8);
                         ushort reflec_mode = (ushort)(innodatapacketheader[48] | innodatapacketheader[49] << 8);
                         is_reflec_mode = ((reflec_mode >> 1) & 1) == 1;
@@ -362,7 +366,7 @@ namespace lordalio
                             frame_id++;
                             preFrame_id = (int)frame_idx;
                         }
-                        if (points_num == 0)
+                        if (framePacketCount == 0)
                         {
                             gframeheader.idx = frame_idx;
                             gframeheader.ts_us_start = ts_start_us;
@@ -392,11 +396,11 @@ namespace lordalio
                                     currentcframe = true;
                                 }
                                 Array.Clear(beltarix_points, 0, beltarix_points.Length);
-                                points_num = 0;
+                                framePacketCount = 0;
                                 gframeheader.idx = frame_idx;
                                 gframeheader.ts_us_start = ts_start_us;
                                 gframeheader.item_number = 0;
-                                packet_point_num = 0;
+                                frameByteCount = 0;
                             }
                         }
 
@@ -408,16 +412,16 @@ namespace lordalio
                                 continue;
                             }
                         }
-                        points_num++;
+                        framePacketCount++;
                         for (uint i = 0; i < item_number; i++)
                         {
-                            int read_len = Math.Min((int)item_size, xyzpoint.Length);
+                            int read_len = Math.Min(item_size, xyzpoint.Length);
                             fs.Read(xyzpoint, 0, read_len);
                             if (item_size > read_len)
                             {
                                 fs.Seek(item_size - read_len, SeekOrigin.Current);
                             }
-                            packet_point_num += item_size;
+                            frameByteCount += item_size;
                             tempcpoint.x = BitConverter.ToSingle(xyzpoint, 0);
                             tempcpoint.y = BitConverter.ToSingle(xyzpoint, 4);
                             tempcpoint.z = BitConverter.ToSingle(xyzpoint, 8);
@@ -425,23 +429,23 @@ namespace lordalio
                             tempcpoint.ts_10us = (ushort)(xyzpoint[16] | xyzpoint[17] << 8);
                             // In these types scan_id takes bits 0 to 9, in_roi bits 10 and 11, and
                             // facet bits 12 to 14, and bit 15 is read as multi_return.
-                            ushort T = (ushort)(xyzpoint[18] | xyzpoint[19] << 8);
-                            tempcpoint.scan_id = (ushort)(T & 1023);
-                            tempcpoint.in_roi = (byte)((T >> 10) & 3);
-                            tempcpoint.facet = (byte)((T >> 12) & 7);
+                            ushort scanIdBits = (ushort)(xyzpoint[18] | xyzpoint[19] << 8);
+                            tempcpoint.scan_id = (ushort)(scanIdBits & 1023);
+                            tempcpoint.in_roi = (byte)((scanIdBits >> 10) & 3);
+                            tempcpoint.facet = (byte)((scanIdBits >> 12) & 7);
                             tempcpoint.multi_return = (byte)(xyzpoint[19] >> 7 & 1);
                             // The low 14 bits are scan_idx and the top 2 the point type.
                             uint scan_idx = (uint)((xyzpoint[20] | (xyzpoint[21] << 8)));
-                            tempcpoint.scan_idx = (ushort)(scan_idx & 16383);
+                            tempcpoint.scan_idx = scan_idx & 16383;
                             tempcpoint.type = (byte)(scan_idx >> 14 & 3);
-                            tempcpoint.refl = (ushort)(Utils.Instance.Beltarix_BitConvertToUint16(xyzpoint, 22));
-                            tempcpoint.intensity = (ushort)(Utils.Instance.Beltarix_BitConvertToUint16(xyzpoint, 24));
+                            tempcpoint.refl = Utils.Instance.Beltarix_BitConvertToUint16(xyzpoint, 22);
+                            tempcpoint.intensity = Utils.Instance.Beltarix_BitConvertToUint16(xyzpoint, 24);
                             // Bit 7 of this byte is the second-return flag, and the low 7 bits are
                             // elongation.
                             tempcpoint.elongation = (byte)(xyzpoint[26] & 127);
                             tempcpoint.is_2nd_return = (byte)(xyzpoint[26] >> 7);
-                            tempcpoint.channel = (byte)((int)(xyzpoint[27] & 3) + isLastFourChannel * 4);
-                            tempcpoint.ring_id = (ushort)Utils.Instance.Beltarix_BitConvertToUint16(xyzpoint, 28);
+                            tempcpoint.channel = (byte)((xyzpoint[27] & 3) + isLastFourChannel * 4);
+                            tempcpoint.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(xyzpoint, 28);
                             if (tempcpoint.radius > 0)
                             {
                                 uint index = gframeheader.item_number;
@@ -454,16 +458,16 @@ namespace lordalio
                                     beltarix_points[index].ts_100us = (uint)(tempcpoint.ts_10us * 0.1f + (ts_start_us - gframeheader.ts_us_start) * 0.01f);
                                     beltarix_points[index].ts_us_start = ts_start_us / 1000000 + (double)tempcpoint.ts_10us / 100000;
                                     beltarix_points[index].scan_id = tempcpoint.scan_id;
-                                    beltarix_points[index].scan_idx = (uint)tempcpoint.scan_idx;
-                                    beltarix_points[index].flags = (uint)tempcpoint.channel;
-                                    beltarix_points[index].channel = (byte)tempcpoint.channel;
-                                    beltarix_points[index].facet = (byte)tempcpoint.facet;
+                                    beltarix_points[index].scan_idx = tempcpoint.scan_idx;
+                                    beltarix_points[index].flags = tempcpoint.channel;
+                                    beltarix_points[index].channel = tempcpoint.channel;
+                                    beltarix_points[index].facet = tempcpoint.facet;
                                     beltarix_points[index].multi_return = beltarix_points[index].is_2nd_return = (byte)tempcpoint.is_2nd_return;
-                                    beltarix_points[index].elongation = (byte)tempcpoint.elongation;
-                                    beltarix_points[index].in_roi = (byte)tempcpoint.in_roi;
-                                    if (tempcpoint.in_roi == 3)
+                                    beltarix_points[index].elongation = tempcpoint.elongation;
+                                    beltarix_points[index].in_roi = tempcpoint.in_roi;
+                                    if (tempcpoint.in_roi == (int)BeltarixGroundMarkType.roi_ground_and_wall)
                                     {
-                                        beltarix_points[index].flags |= 8;
+                                        beltarix_points[index].flags |= (uint)BeltarixFlags.FLAG_MULTI_ECHO;
                                     }
 
                                     beltarix_points[index].refl = tempcpoint.refl;
