@@ -508,28 +508,28 @@ namespace lordalio
             for (int i = realFrameid; i <= MaxFrameCount; i++)
             {
                 FilePath = files[i - 1];
-                foreach (beltarix_cframe_pcd N in Getcframe_Pcd(FilePath, ReadFileOffset))
+                foreach (beltarix_cframe_pcd frame in Getcframe_Pcd(FilePath, ReadFileOffset))
                 {
                     // The frame shown is kept for the single-frame export.
-                    beltarix_cframe_pcd shown = N;
-                    shown.pcd_cpoints = new beltarix_point_pcd[N.item_number];
-                    Array.Copy(N.pcd_cpoints, shown.pcd_cpoints, N.item_number);
+                    beltarix_cframe_pcd shown = frame;
+                    shown.pcd_cpoints = new beltarix_point_pcd[frame.item_number];
+                    Array.Copy(frame.pcd_cpoints, shown.pcd_cpoints, frame.item_number);
                     currentLocalFilesFrame = shown;
                     PointAttributes pointAttributes_IN = new PointAttributes(SysConfig.Instance.MAXPOINTS);
-                    int num = (int)(N.item_number);
-                    byte[] messages = new byte[num * 16];
+                    int item_number = (int)(frame.item_number);
+                    byte[] messages = new byte[item_number * 16];
                     byte[] messages1 = null;
-                    reflectance_POINTs = new int[num];
-                    int[] viewer_XYZ_CustomChanel = new int[num * 4];
+                    reflectance_POINTs = new int[item_number];
+                    int[] viewer_XYZ_CustomChanel = new int[item_number * 4];
                     int[] viewer_XYZ_CustomChanel1 = null;
                     int[] reflectance_POINTs1 = null;
                     PointAttributes pointAttributes_IN1 = null;
                     if (falcon_roi_mode)
                     {
-                        messages1 = new byte[num * 16];
-                        viewer_XYZ_CustomChanel1 = new int[num * 4];
-                        reflectance_POINTs1 = new int[num];
-                        pointAttributes_IN1 = new PointAttributes(num);
+                        messages1 = new byte[item_number * 16];
+                        viewer_XYZ_CustomChanel1 = new int[item_number * 4];
+                        reflectance_POINTs1 = new int[item_number];
+                        pointAttributes_IN1 = new PointAttributes(item_number);
                     }
                     ConverterByteFloat conver_bytes = new ConverterByteFloat
                     {
@@ -546,20 +546,20 @@ namespace lordalio
                     // sets it.
                     if (Beltarix_ts_Old == 0)
                     {
-                        Beltarix_ts_Old = Beltarix_ts_Now = N.ts_us_start;
+                        Beltarix_ts_Old = Beltarix_ts_Now = frame.ts_us_start;
                     }
                     else
                     {
-                        Beltarix_ts_Now = N.ts_us_start;
+                        Beltarix_ts_Now = frame.ts_us_start;
                         Beltarix_ts_Delta = Beltarix_ts_Now - Beltarix_ts_Old;
                         // A gap above 5 is replaced by 0.1 so playback does not stall on the jump.
                         // A backward jump gives a negative gap, and therefore no wait below.
                         if (Beltarix_ts_Delta > 5)    //lidar主机重启情况
                         {
-                            Beltarix_ts_Old = Beltarix_ts_Now = N.ts_us_start;
+                            Beltarix_ts_Old = Beltarix_ts_Now = frame.ts_us_start;
                             Beltarix_ts_Delta = 0.1;
                         }
-                        else { Beltarix_ts_Old = Beltarix_ts_Now = N.ts_us_start; }
+                        else { Beltarix_ts_Old = Beltarix_ts_Now = frame.ts_us_start; }
                     }
 
                     // The gap is zero on the first frame or when two frames share a timestamp; the
@@ -593,12 +593,12 @@ namespace lordalio
                         }
                     }
 
-                    for (int k = 0; k < num; k++)
+                    for (int k = 0; k < item_number; k++)
                     {
-                        int channel_ = N.pcd_cpoints[k].channel;
-                        int roi = N.pcd_cpoints[k].roi;
-                        int scan_idx_ = N.pcd_cpoints[k].scan_idx;
-                        int scan_id_ = N.pcd_cpoints[k].scan_id;
+                        int channel_ = frame.pcd_cpoints[k].channel;
+                        int roi = frame.pcd_cpoints[k].roi;
+                        int scan_idx_ = frame.pcd_cpoints[k].scan_idx;
+                        int scan_id_ = frame.pcd_cpoints[k].scan_id;
                         ConverterByteFloat CBF;
                         int n;
                         int[] viewer_XYZ_C;
@@ -628,15 +628,15 @@ namespace lordalio
                             reflectance_C = reflectance_POINTs;
                             pointAttributes_C = pointAttributes_IN;
                         }
-                        float x_ = N.pcd_cpoints[k].x;
-                        float y_ = N.pcd_cpoints[k].y;
-                        float z_ = N.pcd_cpoints[k].z;
+                        float x_ = frame.pcd_cpoints[k].x;
+                        float y_ = frame.pcd_cpoints[k].y;
+                        float z_ = frame.pcd_cpoints[k].z;
                         // Reflectance and attributes sit at the point's index in its own set, as
                         // its position does.
-                        pointAttributes_C.byteAttributeDic["facet"][n / 4] = N.pcd_cpoints[k].facet;
-                        pointAttributes_C.intAttributeDic["intensity"][n / 4] = N.pcd_cpoints[k].intensity;
-                        pointAttributes_C.intAttributeDic["is_2nd_return"][n / 4] = N.pcd_cpoints[k].is_2nd_return;
-                        reflectance_C[n / 4] = N.pcd_cpoints[k].refl;
+                        pointAttributes_C.byteAttributeDic["facet"][n / 4] = frame.pcd_cpoints[k].facet;
+                        pointAttributes_C.intAttributeDic["intensity"][n / 4] = frame.pcd_cpoints[k].intensity;
+                        pointAttributes_C.intAttributeDic["is_2nd_return"][n / 4] = frame.pcd_cpoints[k].is_2nd_return;
+                        reflectance_C[n / 4] = frame.pcd_cpoints[k].refl;
                         CBF.myfloats[n] = x_;
                         CBF.myfloats[n + 1] = y_;
                         CBF.myfloats[n + 2] = z_;
@@ -649,13 +649,13 @@ namespace lordalio
                     // topic 1 below gets the ROI points. A topic with no points is not sent.
                     if (target_idx_0 > 0)
                     {
-                        pointAttributes_IN.timestamp = N.ts_us_start;
-                        PointCloud.Instance.LoadMeshFromWSWithTopic(messages, target_idx_0 * 16, viewer_XYZ_CustomChanel, target_idx_0 * 4, 0, 0, (int)N.frame_id, reflectance_POINTs, true, pointAttributes_IN, 0);
+                        pointAttributes_IN.timestamp = frame.ts_us_start;
+                        PointCloud.Instance.LoadMeshFromWSWithTopic(messages, target_idx_0 * 16, viewer_XYZ_CustomChanel, target_idx_0 * 4, 0, 0, (int)frame.frame_id, reflectance_POINTs, true, pointAttributes_IN, 0);
                     }
                     if (target_idx_1 > 0)
                     {
-                        pointAttributes_IN1.timestamp = N.ts_us_start;
-                        PointCloud.Instance.LoadMeshFromWSWithTopic(messages1, target_idx_1 * 16, viewer_XYZ_CustomChanel1, target_idx_1 * 4, 0, 1, (int)N.frame_id, reflectance_POINTs1, true, pointAttributes_IN1, 0);
+                        pointAttributes_IN1.timestamp = frame.ts_us_start;
+                        PointCloud.Instance.LoadMeshFromWSWithTopic(messages1, target_idx_1 * 16, viewer_XYZ_CustomChanel1, target_idx_1 * 4, 0, 1, (int)frame.frame_id, reflectance_POINTs1, true, pointAttributes_IN1, 0);
                     }
                     // Set after the meshes are loaded, so the next wait deducts the loading time.
                     Unity_ts_Old = DateTime.Now.Ticks;
