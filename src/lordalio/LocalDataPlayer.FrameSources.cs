@@ -124,9 +124,8 @@ namespace lordalio
         }
         public IEnumerable Set_Rectangular_CoordinateValue()
         {
-            foreach (var s in GetcframeXYZ(FilePath, ReadFileOffset))
+            foreach (CframeXyz c in GetcframeXYZ(FilePath, ReadFileOffset))
             {
-                CframeXyz c = s;
                 innocframepcd.item_number = c.innocframeheaer.item_number;
                 innocframepcd.frame_id = (UInt32)c.innocframeheaer.idx;
                 innocframepcd.ts_us_start = c.innocframeheaer.ts_us_start / 1000000;
@@ -137,8 +136,8 @@ namespace lordalio
                     innocframepcd.pcd_cpoints[i].y = c.points[i].y;
                     innocframepcd.pcd_cpoints[i].z = c.points[i].z;
                     innocframepcd.pcd_cpoints[i].radius = c.points[i].radius;
-                    innocframepcd.pcd_cpoints[i].refl = (ushort)c.points[i].refl;
-                    innocframepcd.pcd_cpoints[i].intensity = (ushort)c.points[i].intensity;
+                    innocframepcd.pcd_cpoints[i].refl = c.points[i].refl;
+                    innocframepcd.pcd_cpoints[i].intensity = c.points[i].intensity;
                     innocframepcd.pcd_cpoints[i].channel = c.points[i].channel;
                     innocframepcd.pcd_cpoints[i].roi = c.points[i].in_roi;
                     innocframepcd.pcd_cpoints[i].facet = c.points[i].facet;
@@ -148,7 +147,7 @@ namespace lordalio
                     innocframepcd.pcd_cpoints[i].flag = (byte)c.points[i].flags;
                     innocframepcd.pcd_cpoints[i].elongation = c.points[i].elongation;
                     innocframepcd.pcd_cpoints[i].ts_us_start = c.points[i].ts_100us;
-                    innocframepcd.pcd_cpoints[i].scan_id = (ushort)c.points[i].scan_id;
+                    innocframepcd.pcd_cpoints[i].scan_id = c.points[i].scan_id;
                     innocframepcd.pcd_cpoints[i].scan_idx = (ushort)c.points[i].scan_idx;
                     innocframepcd.pcd_cpoints[i].frame_id = (UInt32)c.innocframeheaer.idx;
                     innocframepcd.pcd_cpoints[i].ts_us_start = c.points[i].ts_us_start;
@@ -160,7 +159,7 @@ namespace lordalio
         public IEnumerable Set_Spherical_CoordinateValue()
         {
             var dstBytes = new byte[65535];
-            var BeltarixItemType = (byte)0;
+            var itemType = (byte)0;
             UInt32 newFrameID = 0;
             UInt32 item_number = 0;
             innocframepcd = new beltarix_cframe_pcd();
@@ -168,11 +167,11 @@ namespace lordalio
             preFrameID = ReadFileOffset - 1;
             bool fileIsBeltarixPC = FilePath.EndsWith(".beltarix_pc");
             bool GenericHVTableTip = true;
-            foreach (var _out_ in Getcframe_Velnovik(FilePath, ReadFileOffset))
+            foreach (var frameOrPacket in Getcframe_Velnovik(FilePath, ReadFileOffset))
             {
-                if (_out_ is Draverix.beltarix_cframe)
+                if (frameOrPacket is Draverix.beltarix_cframe)
                 {
-                    var c = (Draverix.beltarix_cframe)_out_;
+                    var c = (Draverix.beltarix_cframe)frameOrPacket;
                     innocframepcd.item_number = c.innocframeheaer.item_number;
                     innocframepcd.frame_id = (UInt32)c.innocframeheaer.idx;
                     innocframepcd.ts_us_start = c.innocframeheaer.ts_us_start / 1000000;
@@ -187,8 +186,8 @@ namespace lordalio
                         float xy = fRadius * (float)Math.Cos(iVAngle * 0.000383495197);
                         float x = xy * (float)Math.Sin(iHAngle * 0.000383495197);
                         float y = xy * (float)Math.Cos(iHAngle * 0.000383495197);
-                        innocframepcd.pcd_cpoints[i].refl = (ushort)c.cpoints[i].refl;
-                        innocframepcd.pcd_cpoints[i].intensity = (ushort)c.cpoints[i].intensity;
+                        innocframepcd.pcd_cpoints[i].refl = c.cpoints[i].refl;
+                        innocframepcd.pcd_cpoints[i].intensity = c.cpoints[i].intensity;
                         innocframepcd.pcd_cpoints[i].channel = (byte)((c.cpoints[i].flags & 0x03) + (c.cpoints[i].isLastFourChannel * 4));
                         int vertical_neighbor = iVAngle / 512;
                         int horizontal_neighbor = iHAngle / 512;
@@ -211,8 +210,8 @@ namespace lordalio
                         innocframepcd.pcd_cpoints[i].flag = c.cpoints[i].flags;
                         innocframepcd.pcd_cpoints[i].elongation = c.cpoints[i].elongation;
                         innocframepcd.pcd_cpoints[i].ts_us_start = c.cpoints[i].ts_100us;
-                        innocframepcd.pcd_cpoints[i].scan_id = (ushort)c.cpoints[i].scan_id;
-                        innocframepcd.pcd_cpoints[i].scan_idx = (ushort)c.cpoints[i].scan_idx;
+                        innocframepcd.pcd_cpoints[i].scan_id = c.cpoints[i].scan_id;
+                        innocframepcd.pcd_cpoints[i].scan_idx = c.cpoints[i].scan_idx;
                         innocframepcd.pcd_cpoints[i].frame_id = (UInt32)c.innocframeheaer.idx;
                         innocframepcd.pcd_cpoints[i].ts_us_start = c.cpoints[i].ts_us_start;
                     }
@@ -279,7 +278,7 @@ namespace lordalio
                 }
                 else
                 {
-                    var srcBytes = (byte[])_out_;
+                    var srcBytes = (byte[])frameOrPacket;
                     if (srcBytes.Length == 70)
                     {
                         if (srcBytes[2] == 0x0A)
@@ -321,7 +320,7 @@ namespace lordalio
                     if (Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, 0) == 0x176A)
                     {
                         var IsNewEn = true;
-                        BeltarixItemType = dstBytes[38];
+                        itemType = dstBytes[38];
                         newFrameID = (UInt32)Utils.Instance.Beltarix_BitConvertToUint64(dstBytes, 26);
                         if (newFrameID != innocframepcd.frame_id && innocframepcd.frame_id != 0)
                         {
@@ -397,11 +396,11 @@ namespace lordalio
                         innocframepcd.ts_us_start = BitConverter.ToDouble(dstBytes, 16) / 1000000;
                         innocframepcd.size += Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, 10);
                         int pcdByteOffset = 70;
-                        if (BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_cartesian ||
-                           BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_ex ||
-                           BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend ||
-                           BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend_xyz ||
-                           BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend_xyz_color)
+                        if (itemType == (byte)PointItemType.beltarix_pc_item_type_cartesian ||
+                           itemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_ex ||
+                           itemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend ||
+                           itemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend_xyz ||
+                           itemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend_xyz_color)
                         {
 
 
@@ -411,23 +410,23 @@ namespace lordalio
                                 {
                                     if (item_number >= pcd_cpoints_pcap_innopc_bag.Length || pcdByteOffset + 40 > dstBytes.Length)
                                         break;
-                                    beltarix_point_pcd beltarix_point_pcd = new beltarix_point_pcd();
-                                    beltarix_point_pcd.x = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset);
-                                    beltarix_point_pcd.y = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 4);
-                                    beltarix_point_pcd.z = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 8);
-                                    beltarix_point_pcd.radius = BitConverter.ToSingle(dstBytes, pcdByteOffset + 12);
+                                    beltarix_point_pcd point = new beltarix_point_pcd();
+                                    point.x = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset);
+                                    point.y = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 4);
+                                    point.z = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 8);
+                                    point.radius = BitConverter.ToSingle(dstBytes, pcdByteOffset + 12);
                                     // End_EN pointcloud item is cartesian coordinates.
-                                    beltarix_point_pcd.scan_id = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 18);
-                                    beltarix_point_pcd.scan_idx = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 20);
-                                    beltarix_point_pcd.refl = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 30);
-                                    beltarix_point_pcd.intensity = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 32);
-                                    beltarix_point_pcd.facet = dstBytes[pcdByteOffset + 34];
-                                    beltarix_point_pcd.channel = dstBytes[pcdByteOffset + 35];
-                                    beltarix_point_pcd.roi = dstBytes[pcdByteOffset + 37];
-                                    beltarix_point_pcd.is_2nd_return = dstBytes[pcdByteOffset + 38];
-                                    beltarix_point_pcd.multi_return = dstBytes[pcdByteOffset + 39];
-                                    beltarix_point_pcd.frame_id = innocframepcd.frame_id;
-                                    pcd_cpoints_pcap_innopc_bag[item_number] = beltarix_point_pcd;
+                                    point.scan_id = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 18);
+                                    point.scan_idx = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 20);
+                                    point.refl = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 30);
+                                    point.intensity = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 32);
+                                    point.facet = dstBytes[pcdByteOffset + 34];
+                                    point.channel = dstBytes[pcdByteOffset + 35];
+                                    point.roi = dstBytes[pcdByteOffset + 37];
+                                    point.is_2nd_return = dstBytes[pcdByteOffset + 38];
+                                    point.multi_return = dstBytes[pcdByteOffset + 39];
+                                    point.frame_id = innocframepcd.frame_id;
+                                    pcd_cpoints_pcap_innopc_bag[item_number] = point;
                                     item_number++;
                                     pcdByteOffset += item_size;
                                 }
@@ -438,29 +437,29 @@ namespace lordalio
                                 {
                                     if (item_number >= pcd_cpoints_pcap_innopc_bag.Length || pcdByteOffset + 30 > dstBytes.Length)
                                         break;
-                                    beltarix_point_pcd beltarix_point_pcd = new beltarix_point_pcd();
-                                    beltarix_point_pcd.x = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset);
-                                    beltarix_point_pcd.y = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 4);
-                                    beltarix_point_pcd.z = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 8);
-                                    beltarix_point_pcd.radius = BitConverter.ToSingle(dstBytes, pcdByteOffset + 12);
+                                    beltarix_point_pcd point = new beltarix_point_pcd();
+                                    point.x = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset);
+                                    point.y = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 4);
+                                    point.z = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 8);
+                                    point.radius = BitConverter.ToSingle(dstBytes, pcdByteOffset + 12);
                                     // bit 0-9:scanner_num, bit 10-11:ROI, bit 12-14:Facet
-                                    ushort tmp16_0 = (ushort)(dstBytes[pcdByteOffset + 18] | (dstBytes[pcdByteOffset + 19] << 8));
-                                    beltarix_point_pcd.scan_id = (ushort)(tmp16_0 & 0x3FF);
-                                    beltarix_point_pcd.roi = (byte)((tmp16_0 >> 10) & 0x3);
-                                    beltarix_point_pcd.facet = (byte)((tmp16_0 >> 12) & 0x7);
-                                    beltarix_point_pcd.multi_return = (byte)((dstBytes[pcdByteOffset + 19] >> 7) & 1);
+                                    ushort scanIdBits = (ushort)(dstBytes[pcdByteOffset + 18] | (dstBytes[pcdByteOffset + 19] << 8));
+                                    point.scan_id = (ushort)(scanIdBits & 0x3FF);
+                                    point.roi = (byte)((scanIdBits >> 10) & 0x3);
+                                    point.facet = (byte)((scanIdBits >> 12) & 0x7);
+                                    point.multi_return = (byte)((dstBytes[pcdByteOffset + 19] >> 7) & 1);
                                     // bit 0-13:scanner_dex, bit14-15:Type
-                                    UInt32 tmp32_0 = (UInt32)(dstBytes[pcdByteOffset + 20] | (dstBytes[pcdByteOffset + 21] << 8));
-                                    beltarix_point_pcd.scan_idx = (ushort)(tmp32_0 & 0x3FFF);
-                                    beltarix_point_pcd.type = (byte)((tmp32_0 >> 14) & 0x3);
-                                    beltarix_point_pcd.refl = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 22);
-                                    beltarix_point_pcd.intensity = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 24);
-                                    beltarix_point_pcd.elongation = (byte)(dstBytes[pcdByteOffset + 26] & 0x7F);
-                                    beltarix_point_pcd.is_2nd_return = (byte)(dstBytes[pcdByteOffset + 26] >> 7);
-                                    beltarix_point_pcd.channel = (byte)(dstBytes[pcdByteOffset + 27] & 0x7);
-                                    beltarix_point_pcd.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 28);
-                                    beltarix_point_pcd.frame_id = innocframepcd.frame_id;
-                                    pcd_cpoints_pcap_innopc_bag[item_number] = beltarix_point_pcd;
+                                    UInt32 pointBits = (UInt32)(dstBytes[pcdByteOffset + 20] | (dstBytes[pcdByteOffset + 21] << 8));
+                                    point.scan_idx = (ushort)(pointBits & 0x3FFF);
+                                    point.type = (byte)((pointBits >> 14) & 0x3);
+                                    point.refl = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 22);
+                                    point.intensity = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 24);
+                                    point.elongation = (byte)(dstBytes[pcdByteOffset + 26] & 0x7F);
+                                    point.is_2nd_return = (byte)(dstBytes[pcdByteOffset + 26] >> 7);
+                                    point.channel = (byte)(dstBytes[pcdByteOffset + 27] & 0x7);
+                                    point.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 28);
+                                    point.frame_id = innocframepcd.frame_id;
+                                    pcd_cpoints_pcap_innopc_bag[item_number] = point;
                                     item_number++;
                                     pcdByteOffset += item_size;
                                 }
@@ -480,8 +479,8 @@ namespace lordalio
                 bool canread = true;
                 byte[] srcBytes = new byte[0];
                 byte[] dstBytes = new byte[65535];
-                ushort itmp16;
-                UInt32 tmp32;
+                ushort scanIdBits;
+                UInt32 pointBits;
                 UInt32 item_number = 0;
                 byte lidarType = 0;
                 UInt32 newFrameID = 0;
@@ -502,7 +501,7 @@ namespace lordalio
                     }
                     UInt32 data_size = Utils.Instance.Beltarix_BitConvertToUint32(headerBytes, 0xa);
                     srcBytes = new byte[data_size];
-                    fs.Seek(fs.Position - 0x46, SeekOrigin.Begin);
+                    fs.Seek(fs.Position - HeaderLength, SeekOrigin.Begin);
                     fs.Read(srcBytes, 0, srcBytes.Length);           //读取报文信息
                     UDPClient.beltarix_lidar_convert_to_xyz_pointcloud(srcBytes, dstBytes, dstBytes.Length, false);
                     UInt32 ui32Tmp = Utils.Instance.Beltarix_BitConvertToUint32(dstBytes, 0xa);
@@ -510,7 +509,7 @@ namespace lordalio
                     {
                         bool IsNewEn = true;
                         lidarType = dstBytes[15];
-                        byte BeltarixItemType = dstBytes[38];
+                        byte itemType = dstBytes[38];
                         newFrameID = (UInt32)Utils.Instance.Beltarix_BitConvertToUint64(dstBytes, 26);
                         if (newFrameID != innocframepcd.frame_id && innocframepcd.frame_id != 0)
                         {
@@ -522,17 +521,17 @@ namespace lordalio
                             item_number = 0;
                         }
                         innocframepcd.frame_id = newFrameID;
-                        beltarix_point_pcd beltarix_point_pcd;
+                        beltarix_point_pcd point;
                         UInt32 frame_total_item = (UInt32)((dstBytes[41] << 16) | (dstBytes[40] << 8) | (dstBytes[39]));
                         item_size = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, 42);
                         innocframepcd.ts_us_start = BitConverter.ToDouble(dstBytes, 16) / 1000000;
                         innocframepcd.size += Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, 10);
                         pcdByteOffset = 70;
-                        if (BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_cartesian ||
-                           BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_ex ||
-                           BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend ||
-                           BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend_xyz ||
-                           BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend_xyz_color)
+                        if (itemType == (byte)PointItemType.beltarix_pc_item_type_cartesian ||
+                           itemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_ex ||
+                           itemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend ||
+                           itemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend_xyz ||
+                           itemType == (byte)PointItemType.beltarix_pc_item_type_cartesian_extend_xyz_color)
                         {
 
 
@@ -542,23 +541,23 @@ namespace lordalio
                                 {
                                     if (item_number >= pcd_cpoints_pcap_innopc_bag.Length || pcdByteOffset + 40 > dstBytes.Length)
                                         break;
-                                    beltarix_point_pcd = new beltarix_point_pcd();
-                                    beltarix_point_pcd.x = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset);
-                                    beltarix_point_pcd.y = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 4);
-                                    beltarix_point_pcd.z = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 8);
-                                    beltarix_point_pcd.radius = BitConverter.ToSingle(dstBytes, pcdByteOffset + 12);
+                                    point = new beltarix_point_pcd();
+                                    point.x = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset);
+                                    point.y = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 4);
+                                    point.z = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 8);
+                                    point.radius = BitConverter.ToSingle(dstBytes, pcdByteOffset + 12);
                                     // End_EN pointcloud item is cartesian coordinates.
-                                    beltarix_point_pcd.scan_id = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 18);
-                                    beltarix_point_pcd.scan_idx = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 20);
-                                    beltarix_point_pcd.refl = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 30);
-                                    beltarix_point_pcd.intensity = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 32);
-                                    beltarix_point_pcd.facet = dstBytes[pcdByteOffset + 34];
-                                    beltarix_point_pcd.channel = dstBytes[pcdByteOffset + 35];
-                                    beltarix_point_pcd.roi = dstBytes[pcdByteOffset + 37];
-                                    beltarix_point_pcd.is_2nd_return = dstBytes[pcdByteOffset + 38];
-                                    beltarix_point_pcd.multi_return = dstBytes[pcdByteOffset + 39];
-                                    beltarix_point_pcd.frame_id = innocframepcd.frame_id;
-                                    pcd_cpoints_pcap_innopc_bag[item_number] = beltarix_point_pcd;
+                                    point.scan_id = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 18);
+                                    point.scan_idx = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 20);
+                                    point.refl = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 30);
+                                    point.intensity = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 32);
+                                    point.facet = dstBytes[pcdByteOffset + 34];
+                                    point.channel = dstBytes[pcdByteOffset + 35];
+                                    point.roi = dstBytes[pcdByteOffset + 37];
+                                    point.is_2nd_return = dstBytes[pcdByteOffset + 38];
+                                    point.multi_return = dstBytes[pcdByteOffset + 39];
+                                    point.frame_id = innocframepcd.frame_id;
+                                    pcd_cpoints_pcap_innopc_bag[item_number] = point;
                                     item_number++;
                                     pcdByteOffset += item_size;
                                 }
@@ -569,64 +568,64 @@ namespace lordalio
                                 {
                                     if (item_number >= pcd_cpoints_pcap_innopc_bag.Length || pcdByteOffset + 30 > dstBytes.Length)
                                         break;
-                                    beltarix_point_pcd = new beltarix_point_pcd();
-                                    beltarix_point_pcd.x = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset);
-                                    beltarix_point_pcd.y = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 4);
-                                    beltarix_point_pcd.z = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 8);
-                                    beltarix_point_pcd.radius = BitConverter.ToSingle(dstBytes, pcdByteOffset + 12);
+                                    point = new beltarix_point_pcd();
+                                    point.x = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset);
+                                    point.y = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 4);
+                                    point.z = Utils.Instance.Beltarix_BitConvertToFloat(dstBytes, pcdByteOffset + 8);
+                                    point.radius = BitConverter.ToSingle(dstBytes, pcdByteOffset + 12);
                                     // bit 0-9:scanner_num, bit 10-11:ROI, bit 12-14:Facet
-                                    itmp16 = (ushort)(dstBytes[pcdByteOffset + 18] | (dstBytes[pcdByteOffset + 19] << 8));
-                                    beltarix_point_pcd.scan_id = (ushort)(itmp16 & 0x3FF);
-                                    beltarix_point_pcd.roi = (byte)((itmp16 >> 10) & 0x3);
-                                    beltarix_point_pcd.facet = (byte)((itmp16 >> 12) & 0x7);
-                                    beltarix_point_pcd.multi_return = (byte)((dstBytes[pcdByteOffset + 19] >> 7) & 1);
+                                    scanIdBits = (ushort)(dstBytes[pcdByteOffset + 18] | (dstBytes[pcdByteOffset + 19] << 8));
+                                    point.scan_id = (ushort)(scanIdBits & 0x3FF);
+                                    point.roi = (byte)((scanIdBits >> 10) & 0x3);
+                                    point.facet = (byte)((scanIdBits >> 12) & 0x7);
+                                    point.multi_return = (byte)((dstBytes[pcdByteOffset + 19] >> 7) & 1);
                                     // bit 0-13:scanner_dex, bit14-15:Type
-                                    tmp32 = (UInt32)(dstBytes[pcdByteOffset + 20] | (dstBytes[pcdByteOffset + 21] << 8));
-                                    beltarix_point_pcd.scan_idx = (ushort)(tmp32 & 0x3FFF);
-                                    beltarix_point_pcd.type = (byte)((tmp32 >> 14) & 0x3);
-                                    beltarix_point_pcd.refl = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 22);
-                                    beltarix_point_pcd.intensity = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 24);
-                                    beltarix_point_pcd.elongation = (byte)(dstBytes[pcdByteOffset + 26] & 0x7F);
-                                    beltarix_point_pcd.is_2nd_return = (byte)(dstBytes[pcdByteOffset + 26] >> 7);
-                                    beltarix_point_pcd.channel = (byte)(dstBytes[pcdByteOffset + 27] & 0x7);
-                                    beltarix_point_pcd.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 28);
-                                    beltarix_point_pcd.frame_id = innocframepcd.frame_id;
-                                    pcd_cpoints_pcap_innopc_bag[item_number] = beltarix_point_pcd;
+                                    pointBits = (UInt32)(dstBytes[pcdByteOffset + 20] | (dstBytes[pcdByteOffset + 21] << 8));
+                                    point.scan_idx = (ushort)(pointBits & 0x3FFF);
+                                    point.type = (byte)((pointBits >> 14) & 0x3);
+                                    point.refl = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 22);
+                                    point.intensity = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 24);
+                                    point.elongation = (byte)(dstBytes[pcdByteOffset + 26] & 0x7F);
+                                    point.is_2nd_return = (byte)(dstBytes[pcdByteOffset + 26] >> 7);
+                                    point.channel = (byte)(dstBytes[pcdByteOffset + 27] & 0x7);
+                                    point.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 28);
+                                    point.frame_id = innocframepcd.frame_id;
+                                    pcd_cpoints_pcap_innopc_bag[item_number] = point;
                                     item_number++;
                                     pcdByteOffset += item_size;
                                 }
                             }
                         }
-                        else if (lidarType == 0 && BeltarixItemType == (byte)PointItemType.beltarix_pc_item_type_spherical)
+                        else if (lidarType == 0 && itemType == (byte)PointItemType.beltarix_pc_item_type_spherical)
                         {
                             for (int j = 0; j < frame_total_item; j++)
                             {
                                 if (item_number >= pcd_cpoints_pcap_innopc_bag.Length || pcdByteOffset + 26 > dstBytes.Length)
                                     break;
-                                beltarix_point_pcd = new beltarix_point_pcd();
-                                beltarix_point_pcd.x = BitConverter.ToSingle(dstBytes, pcdByteOffset);
-                                beltarix_point_pcd.y = BitConverter.ToSingle(dstBytes, pcdByteOffset + 4);
-                                beltarix_point_pcd.z = BitConverter.ToSingle(dstBytes, pcdByteOffset + 8);
-                                beltarix_point_pcd.radius = BitConverter.ToSingle(dstBytes, pcdByteOffset + 12);
+                                point = new beltarix_point_pcd();
+                                point.x = BitConverter.ToSingle(dstBytes, pcdByteOffset);
+                                point.y = BitConverter.ToSingle(dstBytes, pcdByteOffset + 4);
+                                point.z = BitConverter.ToSingle(dstBytes, pcdByteOffset + 8);
+                                point.radius = BitConverter.ToSingle(dstBytes, pcdByteOffset + 12);
 
                                 // bit 0-8:scanner_num, bit 9-10:ROI, bit 11-13:Facet, bit 14:multi_return
-                                itmp16 = (ushort)(dstBytes[pcdByteOffset + 18] | (dstBytes[pcdByteOffset + 19] << 8));
-                                beltarix_point_pcd.scan_id = (ushort)(itmp16 & 0x1FF);
-                                beltarix_point_pcd.roi = (byte)((itmp16 >> 9) & 0x3);
-                                beltarix_point_pcd.facet = (byte)((itmp16 >> 11) & 0x7);
-                                beltarix_point_pcd.multi_return = (byte)((dstBytes[pcdByteOffset + 19] >> 6) & 1);
+                                scanIdBits = (ushort)(dstBytes[pcdByteOffset + 18] | (dstBytes[pcdByteOffset + 19] << 8));
+                                point.scan_id = (ushort)(scanIdBits & 0x1FF);
+                                point.roi = (byte)((scanIdBits >> 9) & 0x3);
+                                point.facet = (byte)((scanIdBits >> 11) & 0x7);
+                                point.multi_return = (byte)((dstBytes[pcdByteOffset + 19] >> 6) & 1);
                                 // bit 0:2nd return, bit 1-14:scanner_dex, bit 15-23:Reflectance, bit 24-25:Type, bit 26-29:Elongation, bit 30-31:Channel
-                                tmp32 = (UInt32)(dstBytes[pcdByteOffset + 20] | (dstBytes[pcdByteOffset + 21] << 8) | (dstBytes[pcdByteOffset + 22] << 16) | (dstBytes[pcdByteOffset + 23] << 24));
-                                beltarix_point_pcd.is_2nd_return = (byte)(tmp32 & 0x01);
-                                beltarix_point_pcd.scan_idx = (ushort)((tmp32 >> 1) & 0x3FFF);
-                                beltarix_point_pcd.refl = (ushort)((tmp32 >> 15) & 0x1ff);
-                                beltarix_point_pcd.type = (byte)((tmp32 >> 24) & 0x3);
-                                beltarix_point_pcd.elongation = (byte)((tmp32 >> 26) & 0xF);
-                                beltarix_point_pcd.channel = (byte)((tmp32 >> 30) & 0x3);
+                                pointBits = (UInt32)(dstBytes[pcdByteOffset + 20] | (dstBytes[pcdByteOffset + 21] << 8) | (dstBytes[pcdByteOffset + 22] << 16) | (dstBytes[pcdByteOffset + 23] << 24));
+                                point.is_2nd_return = (byte)(pointBits & 0x01);
+                                point.scan_idx = (ushort)((pointBits >> 1) & 0x3FFF);
+                                point.refl = (ushort)((pointBits >> 15) & 0x1ff);
+                                point.type = (byte)((pointBits >> 24) & 0x3);
+                                point.elongation = (byte)((pointBits >> 26) & 0xF);
+                                point.channel = (byte)((pointBits >> 30) & 0x3);
 
-                                beltarix_point_pcd.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 24);
-                                beltarix_point_pcd.frame_id = innocframepcd.frame_id;
-                                pcd_cpoints_pcap_innopc_bag[item_number] = beltarix_point_pcd;
+                                point.ring_id = Utils.Instance.Beltarix_BitConvertToUint16(dstBytes, pcdByteOffset + 24);
+                                point.frame_id = innocframepcd.frame_id;
+                                pcd_cpoints_pcap_innopc_bag[item_number] = point;
                                 item_number++;
                                 pcdByteOffset += 26;
                             }
