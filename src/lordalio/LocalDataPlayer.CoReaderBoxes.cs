@@ -37,8 +37,8 @@ public partial class LocalDataPlayer : MonoBehaviour
 
 
 
-            ushort buf16;
-            uint buf32;
+            ushort scanIdBits;
+            uint pointBits;
             uint idx = 0;
 
             byte lidarType = 0;
@@ -107,7 +107,7 @@ public partial class LocalDataPlayer : MonoBehaviour
                 {
                     bool IsNewEn = true;
                     lidarType = xyz_frame[15];
-                    byte BeltarixItemType = xyz_frame[38];
+                    byte itemType = xyz_frame[38];
 
                     // The 64-bit id at byte 26 is cut to 32 bits.
                     newFrameID = (uint)Draverix.Utils.Instance.Beltarix_BitConvertToUint64(xyz_frame, 26);     // 注意 此數值請以 xyz_frame取得
@@ -151,7 +151,11 @@ public partial class LocalDataPlayer : MonoBehaviour
                     offset = BELTARIX_HEADER_LEN; // zyx = field bytes
 
 
-                    if (BeltarixItemType == 6 || BeltarixItemType == 8 || BeltarixItemType == 10 || BeltarixItemType == 12 || BeltarixItemType == 15)//船端真實範例檔 - 20200330
+                    if (itemType == (byte)Draverix.PointItemType.beltarix_pc_item_type_cartesian ||
+                        itemType == (byte)Draverix.PointItemType.beltarix_pc_item_type_cartesian_ex ||
+                        itemType == (byte)Draverix.PointItemType.beltarix_pc_item_type_cartesian_extend ||
+                        itemType == (byte)Draverix.PointItemType.beltarix_pc_item_type_cartesian_extend_xyz ||
+                        itemType == (byte)Draverix.PointItemType.beltarix_pc_item_type_cartesian_extend_xyz_color)//船端真實範例檔 - 20200330
                     {
                         if (IsNewEn)
                         {
@@ -201,16 +205,16 @@ public partial class LocalDataPlayer : MonoBehaviour
 
 
                                 // Bits 0–9 scan_id, 10–11 roi, 12–14 facet, 15 multi_return.
-                                buf16 = (ushort)((xyz_frame[offset + 18] | (xyz_frame[offset + 19] << 8))); //combine 2 bytes
-                                beltarix_pcd.scan_id = (ushort)(buf16 & 0x03FF);
-                                beltarix_pcd.roi = (byte)((buf16 >> 10) & 0x03);
-                                beltarix_pcd.facet = (byte)((buf16 >> 12) & 0x07);
+                                scanIdBits = (ushort)((xyz_frame[offset + 18] | (xyz_frame[offset + 19] << 8))); //combine 2 bytes
+                                beltarix_pcd.scan_id = (ushort)(scanIdBits & 0x03FF);
+                                beltarix_pcd.roi = (byte)((scanIdBits >> 10) & 0x03);
+                                beltarix_pcd.facet = (byte)((scanIdBits >> 12) & 0x07);
                                 beltarix_pcd.multi_return = (byte)((xyz_frame[offset + 19] >> 7) & 0x01);
 
                                 // Low 14 bits scan_idx, top 2 bits type.
-                                buf32 = (uint)(xyz_frame[offset + 20] | (xyz_frame[offset + 21] << 8)); //combine 2 bytes
-                                beltarix_pcd.scan_idx = (ushort)(buf32 & 0x3FFF);
-                                beltarix_pcd.type = (byte)((buf32 >> 14) & 0x03);
+                                pointBits = (uint)(xyz_frame[offset + 20] | (xyz_frame[offset + 21] << 8)); //combine 2 bytes
+                                beltarix_pcd.scan_idx = (ushort)(pointBits & 0x3FFF);
+                                beltarix_pcd.type = (byte)((pointBits >> 14) & 0x03);
 
                                 beltarix_pcd.refl = Draverix.Utils.Instance.Beltarix_BitConvertToUint16(xyz_frame, offset + 22);
                                 beltarix_pcd.intensity = Draverix.Utils.Instance.Beltarix_BitConvertToUint16(xyz_frame, offset + 24);
@@ -227,7 +231,7 @@ public partial class LocalDataPlayer : MonoBehaviour
                             }//end of for
                         }//end of else
                     }
-                    else if (lidarType == 0 && BeltarixItemType == 4)
+                    else if (lidarType == 0 && itemType == (byte)Draverix.PointItemType.beltarix_pc_item_type_spherical)
                     {
                         // The bound of 26 covers ring_id read at bytes 24–25.
                         for (int i = 0; i < pointCount && idx < pcd_cpoints_pcap_innopc_bag.Length && offset + 26 <= xyz_frame.Length; i++)
@@ -242,21 +246,21 @@ public partial class LocalDataPlayer : MonoBehaviour
 
                             // This layout packs scan_id in 9 bits, roi in bits 9–10, facet in
                             // 11–13 and multi_return in bit 14 (bit 6 of byte 19).
-                            buf16 = (ushort)((xyz_frame[offset + 18] | (xyz_frame[offset + 19] << 8))); //combine 2 bytes
-                            beltarix_pcd.scan_id = (ushort)(buf16 & 0x01FF);
-                            beltarix_pcd.roi = (byte)((buf16 >> 9) & 0x03);
-                            beltarix_pcd.facet = (byte)((buf16 >> 11) & 0x07);
+                            scanIdBits = (ushort)((xyz_frame[offset + 18] | (xyz_frame[offset + 19] << 8))); //combine 2 bytes
+                            beltarix_pcd.scan_id = (ushort)(scanIdBits & 0x01FF);
+                            beltarix_pcd.roi = (byte)((scanIdBits >> 9) & 0x03);
+                            beltarix_pcd.facet = (byte)((scanIdBits >> 11) & 0x07);
                             beltarix_pcd.multi_return = (byte)((xyz_frame[offset + 19] >> 6) & 0x01);
 
                             // Little-endian bytes 20–23: bit 0 second return, 1–14 scan_idx, 15–23
                             // refl, 24–25 type, 26–29 elongation, 30–31 channel.
-                            buf32 = (uint)(xyz_frame[offset + 20] | (xyz_frame[offset + 21] << 8)) | ((uint)(xyz_frame[offset + 22] | (xyz_frame[offset + 23] << 8)) << 16); //combine 4 bytes
-                            beltarix_pcd.is_2nd_return = (byte)((buf32) & 0x01);
-                            beltarix_pcd.scan_idx = (ushort)((buf32 >> 1) & 0x3FFF); //等同 buf32  = buf32 >> 1 & 0x3FFF;
-                            beltarix_pcd.refl = (ushort)((buf32 >> 15) & 0x1FF);
-                            beltarix_pcd.type = (byte)((buf32 >> 24) & 0x03);
-                            beltarix_pcd.elongation = (byte)((buf32 >> 26) & 0x0F);
-                            beltarix_pcd.channel = (byte)((buf32 >> 30) & 0x03);
+                            pointBits = (uint)(xyz_frame[offset + 20] | (xyz_frame[offset + 21] << 8)) | ((uint)(xyz_frame[offset + 22] | (xyz_frame[offset + 23] << 8)) << 16); //combine 4 bytes
+                            beltarix_pcd.is_2nd_return = (byte)((pointBits) & 0x01);
+                            beltarix_pcd.scan_idx = (ushort)((pointBits >> 1) & 0x3FFF); //等同 pointBits  = pointBits >> 1 & 0x3FFF;
+                            beltarix_pcd.refl = (ushort)((pointBits >> 15) & 0x1FF);
+                            beltarix_pcd.type = (byte)((pointBits >> 24) & 0x03);
+                            beltarix_pcd.elongation = (byte)((pointBits >> 26) & 0x0F);
+                            beltarix_pcd.channel = (byte)((pointBits >> 30) & 0x03);
                             beltarix_pcd.ring_id = Draverix.Utils.Instance.Beltarix_BitConvertToUint16(xyz_frame, offset + 24);
 
                             beltarix_pcd.frame_id = innocframepcd.frame_id;
