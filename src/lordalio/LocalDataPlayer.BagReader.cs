@@ -51,10 +51,10 @@ namespace lordalio
             using (FileStream fs = new FileStream(openfile, FileMode.Open, FileAccess.Read))
             {
                 //文件头
-                byte[] hBytes = new byte[13];
+                byte[] preamble = new byte[13];
                 // The 13-byte file preamble is read only to move past it; its contents are never
                 // checked.
-                fs.Read(hBytes, 0, hBytes.Length);
+                fs.Read(preamble, 0, preamble.Length);
                 //bag_header
                 bag_header = new Draverix.bag_header();
                 fs.Read(headerLenArray, 0, 4);
@@ -112,7 +112,7 @@ namespace lordalio
                 }
                 //connect
                 fs.Seek((long)bag_header.index_pos_value, SeekOrigin.Begin);
-                string first7_char;
+                string first5_char;
                 for (i = 0; i < bag_header.conn_count_value; i++)
                 {
                     connect_Header = new Draverix.Connect_header();
@@ -164,9 +164,9 @@ namespace lordalio
                         fs.Read(field_name_valueArray, 0, (int)field_len);
                         // The first five characters are enough to tell the known data fields
                         // apart; unknown names are skipped by the switch.
-                        first7_char = Encoding.Default.GetString(field_name_valueArray, 0, 5);
+                        first5_char = Encoding.Default.GetString(field_name_valueArray, 0, 5);
                         alreadyLen = alreadyLen + field_len + 4;
-                        switch (first7_char)
+                        switch (first5_char)
                         {
                             case "calle":
                                 connectdata.connect_callerid_len = field_len;
@@ -353,7 +353,7 @@ namespace lordalio
                         }
                     }
                     fs.Read(message_lenArrayx, 0, 4);
-                    messageLen = (int)BitConverter.ToInt32(message_lenArrayx, 0);
+                    messageLen = BitConverter.ToInt32(message_lenArrayx, 0);
                     // fs_pos marks the start of the chunk's message data. Every message offset in
                     // the index records below is relative to it.
                     fs_pos = fs.Position;
@@ -407,7 +407,7 @@ namespace lordalio
                         }
                         //index_data_time;
                         fs.Read(indexDataTimeArray, 0, 4);
-                        timeOffset_len = (int)Draverix.Utils.Instance.Beltarix_BitConvertToint32(indexDataTimeArray,0);
+                        timeOffset_len = Draverix.Utils.Instance.Beltarix_BitConvertToint32(indexDataTimeArray,0);
 
                         //time_offset
                         indexDataDataArray = new Draverix.indexDataData[ReadableLength(fs, timeOffset_len) / 12];
@@ -453,10 +453,10 @@ namespace lordalio
                                             // Seconds are scaled to nanoseconds so that seconds
                                             // and nanoseconds combine into one ulong. For example,
                                             // 3 s and 500 ns give 3000000500.
-                                            time1 = BitConverter.ToUInt32(field_name_valueArray, 5) * 1000000000UL;
+                                            secondsAsNs = BitConverter.ToUInt32(field_name_valueArray, 5) * 1000000000UL;
 
-                                            destimalTime = (ulong)BitConverter.ToInt32(field_name_valueArray, 9);//sec prefix 4
-                                            message_header.header_time_value = time1 + destimalTime;//sec and nsec
+                                            nanoseconds = (ulong)BitConverter.ToInt32(field_name_valueArray, 9);//sec prefix 4
+                                            message_header.header_time_value = secondsAsNs + nanoseconds;//sec and nsec
 
                                             break;
                                         case "con":
@@ -493,7 +493,7 @@ namespace lordalio
                                 //开始读jpg格式
                                 fs.Read(img_format_lenArr, 0, 4);
                                 img_format_len = BitConverter.ToInt32(img_format_lenArr,0);
-                                if (img_formatArr.Length < (int)img_format_len)//如果写的数组小于要读的数组
+                                if (img_formatArr.Length < img_format_len)//如果写的数组小于要读的数组
                                 {
                                     img_formatArr = new byte[ReadableLength(fs, img_format_len)];
                                 }
@@ -641,10 +641,10 @@ namespace lordalio
 
                                 //读indexData_data
                                 stdMsgs = new Draverix.StdMsgs();
-                                fs.Read(indexDataData_array, 0, 12);
-                                stdMsgs.height = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(indexDataData_array, 0);
-                                stdMsgs.width = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(indexDataData_array, 4);
-                                stdMsgs.pointfield_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(indexDataData_array, 8);
+                                fs.Read(pointCloudSizeArray, 0, 12);
+                                stdMsgs.height = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(pointCloudSizeArray, 0);
+                                stdMsgs.width = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(pointCloudSizeArray, 4);
+                                stdMsgs.pointfield_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(pointCloudSizeArray, 8);
                                 // The PointCloud2 field list describes each point: a name, a byte
                                 // offset within the point, a datatype and a count. Points are
                                 // decoded by name using those offsets.
@@ -689,7 +689,7 @@ namespace lordalio
                                 // The message time in seconds is the fallback for points without a
                                 // usable "timestamp" field. stdMsgPoint is created once per frame,
                                 // so any value not overwritten stays from the previous point.
-                                stdMsgPoint.timestamp = (double)message_header.header_time_value / (double)1000000000;//结构体要自己清空
+                                stdMsgPoint.timestamp = (double)message_header.header_time_value / 1000000000;//结构体要自己清空
 
                                 // arrayLength only grows and tracks the largest point count per
                                 // frame seen so far. For example, 90000 bytes with a point_step of
@@ -798,45 +798,44 @@ namespace lordalio
                                     // per-field values are used.
                                     if (stdMsgPoint.flags != 0)
                                     {
-                                        beltarix_point_pcd.channel = (byte)(stdMsgPoint.flags & 0x03);
-                                        beltarix_point_pcd.roi = (stdMsgPoint.flags & 0x04) == 4 ? (byte)1 : (byte)0;
-                                        beltarix_point_pcd.facet = (byte)((stdMsgPoint.flags >> 3) & 0x07);
+                                        bagPoint.channel = (byte)(stdMsgPoint.flags & 0x03);
+                                        bagPoint.roi = (stdMsgPoint.flags & 0x04) == 4 ? (byte)1 : (byte)0;
+                                        bagPoint.facet = (byte)((stdMsgPoint.flags >> 3) & 0x07);
                                     }
                                     else
                                     {
-                                        beltarix_point_pcd.channel = stdMsgPoint.channel;
-                                        beltarix_point_pcd.roi = stdMsgPoint.roi;
-                                        beltarix_point_pcd.facet = stdMsgPoint.facet;
+                                        bagPoint.channel = stdMsgPoint.channel;
+                                        bagPoint.roi = stdMsgPoint.roi;
+                                        bagPoint.facet = stdMsgPoint.facet;
                                     }
-                                    beltarix_point_pcd.x = stdMsgPoint.x;
-                                    beltarix_point_pcd.y = stdMsgPoint.y;
-                                    beltarix_point_pcd.z = stdMsgPoint.z;
-                                    beltarix_point_pcd.intensity = stdMsgPoint.intensity;
-                                    beltarix_point_pcd.refl = stdMsgPoint.reflectance;
+                                    bagPoint.x = stdMsgPoint.x;
+                                    bagPoint.y = stdMsgPoint.y;
+                                    bagPoint.z = stdMsgPoint.z;
+                                    bagPoint.intensity = stdMsgPoint.intensity;
+                                    bagPoint.refl = stdMsgPoint.reflectance;
                                     if (!has_is_2nd_return)
                                     {
-                                        byte zero = 0;
-                                        beltarix_point_pcd.is_2nd_return = beltarix_point_pcd.multi_return = zero;
+                                        bagPoint.is_2nd_return = bagPoint.multi_return = 0;
                                     }
                                     else
                                     {
-                                        beltarix_point_pcd.is_2nd_return = beltarix_point_pcd.multi_return = stdMsgPoint.is_2nd_return;
+                                        bagPoint.is_2nd_return = bagPoint.multi_return = stdMsgPoint.is_2nd_return;
                                     }
                                     // These output fields have no source in the cloud and are
                                     // always written as 0.
-                                    beltarix_point_pcd.confid_level = 0;
-                                    beltarix_point_pcd.flag = stdMsgPoint.flags;
-                                    beltarix_point_pcd.elongation = 0;
-                                    beltarix_point_pcd.ts_us_start = stdMsgPoint.timestamp;
-                                    beltarix_point_pcd.scan_id = stdMsgPoint.scan_id;
-                                    beltarix_point_pcd.scan_idx = stdMsgPoint.scan_idx;
-                                    beltarix_point_pcd.frame_id = frame_id;
+                                    bagPoint.confid_level = 0;
+                                    bagPoint.flag = stdMsgPoint.flags;
+                                    bagPoint.elongation = 0;
+                                    bagPoint.ts_us_start = stdMsgPoint.timestamp;
+                                    bagPoint.scan_id = stdMsgPoint.scan_id;
+                                    bagPoint.scan_idx = stdMsgPoint.scan_idx;
+                                    bagPoint.frame_id = frame_id;
                                     // item_number is both the write index into the shared buffer
                                     // and the frame's point count. The buffer must be large enough
                                     // for the frame's points.
-                                    pcd_cpoints_pcap_innopc_bag[(int)innocframepcd.item_number] = beltarix_point_pcd;
+                                    pcd_cpoints_pcap_innopc_bag[(int)innocframepcd.item_number] = bagPoint;
                                     pointCount++;
-                                    innocframepcd.ts_us_start = beltarix_point_pcd.ts_us_start;
+                                    innocframepcd.ts_us_start = bagPoint.ts_us_start;
                                     innocframepcd.frame_id = frame_id;
                                     innocframepcd.item_number++;
                                 }

@@ -137,7 +137,7 @@ namespace lordalio
             img_format_lenArr = new byte[4];
             img_formatArr = new byte[0];
             imgByteLenArr = new byte[4];
-            indexDataData_array = new byte[12];
+            pointCloudSizeArray = new byte[12];
             name_len_array = new byte[4];
             offset_len_array = new byte[4];
             datatype_len_array = new byte[1];

@@ -658,8 +658,8 @@ namespace lordalio
         byte[] indexDataTimeArray;
         int timeOffset_len;
         indexDataData[] indexDataDataArray;
-        UInt64 time1;
-        UInt64 destimalTime;
+        UInt64 secondsAsNs;
+        UInt64 nanoseconds;
         byte[] stdMsg_header_LenArray;
         UInt32 stdMsg_header_len;
         stdMsgs_Header stdmsg_header;
@@ -674,7 +674,7 @@ namespace lordalio
         int imgByteLen;
         byte[] imgByteArr;
         StdMsgs stdMsgs;
-        byte[] indexDataData_array;
+        byte[] pointCloudSizeArray;
         stdMsgsPointField[] stdMsgsPointFields;
         byte[] name_len_array;
         byte[] name_array;
@@ -696,7 +696,7 @@ namespace lordalio
 
         stdMsgPoint stdMsgPoint;
         bool has_is_2nd_return;
-        beltarix_point_pcd beltarix_point_pcd;
+        beltarix_point_pcd bagPoint;
         bool has_flags;
 
         byte[] time_offset_Array;
