@@ -96,7 +96,7 @@ public partial class LocalDataPlayer : MonoBehaviour
             fs.Seek((long)bag_header.index_pos_value, SeekOrigin.Begin);
             List<string> topiclist =new List<string>();
             List<string> imgtopiclist = new List<string>();
-            for (int j = 0; j < (long)bag_header.conn_count_value; j++)
+            for (int j = 0; j < bag_header.conn_count_value; j++)
             {
                 Draverix.Connect_header connectheader = new Draverix.Connect_header();
                 byte[] lenArray = new byte[4];
@@ -143,11 +143,11 @@ public partial class LocalDataPlayer : MonoBehaviour
                 conn_data_lenArray = new byte[4];
                 fs.Read(conn_data_lenArray, 0, 4);
                 connectdata.connect_data_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(conn_data_lenArray, 0);//data_len：after index_pos the data_len
-                 uint padding_num = 0;
-                // padding_num counts the bytes consumed, 4 for each length plus the field itself,
-                // until connect_data_len is used up. If a field runs past that length, the loop
-                // still ends because the next comparison fails.
-                while (padding_num < connectdata.connect_data_len)
+                 uint connect_data_used = 0;
+                // connect_data_used counts the bytes consumed, 4 for each length plus the field
+                // itself, until connect_data_len is used up. If a field runs past that length, the
+                // loop still ends because the next comparison fails.
+                while (connect_data_used < connectdata.connect_data_len)
                 {
                     byte[] field_lenArray2 = new byte[4];
                     fs.Read(field_lenArray2, 0, 4);
@@ -159,7 +159,7 @@ public partial class LocalDataPlayer : MonoBehaviour
                     // Fields are matched on their first five characters. Any field shorter than 5
                     // bytes makes GetString throw.
                     string first5_char = Encoding.Default.GetString(field_name_value_bytes, 0, 5);
-                    padding_num += field_len2 + 4;
+                    connect_data_used += field_len2 + 4;
 
                     switch (first5_char)
                     {
@@ -300,7 +300,7 @@ public partial class LocalDataPlayer : MonoBehaviour
             // The chunk-info records come right after the connection records, so this relies on
             // the file position left by the loop above.
             chun_info_Array = new Draverix.chunk_info[(int)bag_header.chunk_count_value];//chunk count 
-            for (int i = 0; i < (long)bag_header.chunk_count_value; i++)
+            for (int i = 0; i < bag_header.chunk_count_value; i++)
             {
                 fs.Read(lenArray, 0, 4);
                 chun_info_Array[i].header_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray, 0);//header_len :after this field the lengh of header
@@ -411,7 +411,7 @@ public partial class LocalDataPlayer : MonoBehaviour
                 // this chunk.
                 EnsureBagLength(fs, chun_info_Array[i].header_count_value);
                 indexDataheaderArray = new Draverix.indexDataHeader[(int)chun_info_Array[i].header_count_value];
-                for (int j = 0; j < (long)chun_info_Array[i].header_count_value; j++)
+                for (int j = 0; j < chun_info_Array[i].header_count_value; j++)
                 {
                     indexDataheader = new Draverix.indexDataHeader();
                     fs.Read(index_data_lenArray, 0, 4);
@@ -506,28 +506,28 @@ public partial class LocalDataPlayer : MonoBehaviour
                             fs.Read(msgLenArray, 0, 4);
                             uint varMessageLen = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(msgLenArray, 0);//varMessage len ：after message header，the lenth of message
 
-                            Draverix.stdMsgs_Header h = new Draverix.stdMsgs_Header();
-                            byte[] lenArray1 = new byte[16];
+                            Draverix.stdMsgs_Header stdHeader = new Draverix.stdMsgs_Header();
+                            byte[] stdHeaderBytes = new byte[16];
                             // These 16 bytes are the std_msgs header at the start of the message:
                             // seq, seconds, nanoseconds, and the frame_id length.
-                            fs.Read(lenArray1, 0, 16);
-                            h.seq = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray1, 0);
+                            fs.Read(stdHeaderBytes, 0, 16);
+                            stdHeader.seq = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(stdHeaderBytes, 0);
                             // Seconds are widened to ulong before multiplying, so the nanosecond
                             // total does not overflow 32 bits. For example, 2 s and 500 ns give
                             // 2000000500.
-                            h.time = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray1, 4) * (ulong)(1000000000) +
-                               Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray1, 8);
-                            h.frame_id_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray1, 12);
-                            EnsureBagLength(fs, h.frame_id_len);
-                            byte[] c = new byte[h.frame_id_len];
-                            fs.Read(c, 0, (int)h.frame_id_len);
-                            h.frame_id_name = Encoding.Default.GetString(c, 0, (int)h.frame_id_len);
+                            stdHeader.time = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(stdHeaderBytes, 4) * (ulong)(1000000000) +
+                               Draverix.Utils.Instance.Beltarix_BitConvertToUint32(stdHeaderBytes, 8);
+                            stdHeader.frame_id_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(stdHeaderBytes, 12);
+                            EnsureBagLength(fs, stdHeader.frame_id_len);
+                            byte[] frameIdBytes = new byte[stdHeader.frame_id_len];
+                            fs.Read(frameIdBytes, 0, (int)stdHeader.frame_id_len);
+                            stdHeader.frame_id_name = Encoding.Default.GetString(frameIdBytes, 0, (int)stdHeader.frame_id_len);
 
                             if (firstPointCloudframeid == "")
                             {
-                                firstPointCloudframeid = h.frame_id_name;
+                                firstPointCloudframeid = stdHeader.frame_id_name;
                             }
-                            if (h.frame_id_name == firstPointCloudframeid)
+                            if (stdHeader.frame_id_name == firstPointCloudframeid)
                             {
                                 msgCount++;
                             }
@@ -548,7 +548,7 @@ public partial class LocalDataPlayer : MonoBehaviour
     private void OutputSinglePCD(string openfile, int seq)
         {
         // For example, seq 1 maps to id 0 and seq 5 maps to id 4. seq 0 would map to -1.
-        int device_id = seq == 1 ? 0 : seq - 1;
+        int singleId = seq == 1 ? 0 : seq - 1;
 
         bool fexist = File.Exists(openfile);
         string ext = Path.GetExtension(openfile);
@@ -556,15 +556,15 @@ public partial class LocalDataPlayer : MonoBehaviour
         // path. A name with no dot gives -1, and Remove then throws.
         int idx = openfile.LastIndexOf(".");
         string direcpath = Path.GetFullPath(openfile).Remove(idx);
-        string file_name = direcpath + "_Single_id" + device_id.ToString() + ".pcd";
+        string file_name = direcpath + "_Single_id" + singleId.ToString() + ".pcd";
         // Path.GetExtension returns null only for a null path, so this check almost always passes
         // once the file exists.
         if (fexist&&ext!=null)
         {
             // The cast throws if the current frame is not this PCD frame type.
-            Draverix.beltarix_cframe_pcd m = (Draverix.beltarix_cframe_pcd)currentLocalFilesFrame;
-            int item_num = (int)m.item_number;
-            string frame_id = m.frame_id.ToString();
+            Draverix.beltarix_cframe_pcd frame = (Draverix.beltarix_cframe_pcd)currentLocalFilesFrame;
+            int item_num = (int)frame.item_number;
+            string frame_id = frame.frame_id.ToString();
             using (FileStream fs = new FileStream(file_name, FileMode.Create, FileAccess.Write))
             {
 
@@ -583,28 +583,28 @@ public partial class LocalDataPlayer : MonoBehaviour
                 sw.WriteLine("POINTS {0}", item_num);
                 sw.WriteLine("DATA ascii");
                
-                for (uint i = 0; i < (long)(ulong)item_num; i++)
+                for (uint i = 0; i < item_num; i++)
                 {
-                    double pt_ts = m.pcd_cpoints[(int)i].ts_us_start;
+                    double pt_ts = frame.pcd_cpoints[i].ts_us_start;
                     // The column order here must follow the FIELDS header line. The 14th column is
                     // the start timestamp, written in fixed notation with 5 decimals.
                     string point_line = string.Format("{0:F3} {1:F3} {2:F3} {3} {4} {5} {6} {7} {8} {9} {10} {11} {12} {13:F5} {14} {15} {16}",
-                        m.pcd_cpoints[(int)i].x,
-                        m.pcd_cpoints[(int)i].y,
-                        m.pcd_cpoints[(int)i].z,
-                        m.pcd_cpoints[(int)i].refl,
-                        m.pcd_cpoints[(int)i].intensity,
-                        m.pcd_cpoints[(int)i].channel,
-                        m.pcd_cpoints[(int)i].roi,
-                        m.pcd_cpoints[(int)i].facet,
-                        m.pcd_cpoints[(int)i].is_2nd_return,
-                        m.pcd_cpoints[(int)i].multi_return,
-                        m.pcd_cpoints[(int)i].confid_level,
-                        m.pcd_cpoints[(int)i].flag,
-                        m.pcd_cpoints[(int)i].elongation, pt_ts
-                        , m.pcd_cpoints[(int)i].scan_id,
-                        m.pcd_cpoints[(int)i].scan_idx,
-                        m.pcd_cpoints[(int)i].frame_id);
+                        frame.pcd_cpoints[i].x,
+                        frame.pcd_cpoints[i].y,
+                        frame.pcd_cpoints[i].z,
+                        frame.pcd_cpoints[i].refl,
+                        frame.pcd_cpoints[i].intensity,
+                        frame.pcd_cpoints[i].channel,
+                        frame.pcd_cpoints[i].roi,
+                        frame.pcd_cpoints[i].facet,
+                        frame.pcd_cpoints[i].is_2nd_return,
+                        frame.pcd_cpoints[i].multi_return,
+                        frame.pcd_cpoints[i].confid_level,
+                        frame.pcd_cpoints[i].flag,
+                        frame.pcd_cpoints[i].elongation, pt_ts
+                        , frame.pcd_cpoints[i].scan_id,
+                        frame.pcd_cpoints[i].scan_idx,
+                        frame.pcd_cpoints[i].frame_id);
                     sw.WriteLine(point_line);
                 }
                 // Closing the writer flushes the buffered text before the using block disposes the
@@ -629,9 +629,9 @@ public partial class LocalDataPlayer : MonoBehaviour
     /// Splits the value into 4 bytes, least significant first. For example, 0x01020304 gives 04 03
     /// 02 01.
     /// </summary>
-    byte[] ConvertHex(uint vel)
+    byte[] ConvertHex(uint value)
     {
-        UInt32 x = vel;
+        UInt32 x = value;
         byte[] b = new byte[4];
         b[0] = (byte)(x & 0xFF);
         b[1] = (byte)((x >> 8) & 0xFF);
