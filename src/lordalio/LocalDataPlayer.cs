@@ -89,7 +89,7 @@ namespace lordalio
 
         private object currentLocalFilesFrame;
 
-        private float aa = 0;
+        private float frameTimer = 0;
         private bool IsPCDorCSV;// true读帧 后面回滚回来 会保留这次读的帧框
         private int Frame;
         private beltarix_cpoint[] beltarix_cpoints;
@@ -107,7 +107,7 @@ namespace lordalio
         private double Beltarix_Unity_Delta;
         private WaitForSeconds WFS;
 
-        private Coroutine test0;
+        private Coroutine multiPcdReader;
         private string[] mutipleFiles;
         private int[] reflectance_POINTs;
 
@@ -115,10 +115,10 @@ namespace lordalio
         {
             // Frame is cleared once per second of accumulated time, so it counts frames within the
             // current second.
-            aa += Time.deltaTime;
-            if (aa >= 1)
+            frameTimer += Time.deltaTime;
+            if (frameTimer >= 1)
             {
-                aa = 0;
+                frameTimer = 0;
                 Frame = 0;
             }
         }
@@ -133,7 +133,7 @@ namespace lordalio
             // reload them from the selected file details.
             if (LocalDataController.Instance.currentPlayingFilesType != PlayingFilesType.multiRecord)
             {
-                Slider_DataPlayer.mainSlider.maxValue = (float)(MaxFrameCount = LocalDataController.Instance.selectedPointCloudFileDetails.PointCloudFrameCount);
+                Slider_DataPlayer.mainSlider.maxValue = MaxFrameCount = LocalDataController.Instance.selectedPointCloudFileDetails.PointCloudFrameCount;
                 // Several PCD files keep the file shown (set by their reader), beside which the
                 // single-frame export is written.
                 if (LocalDataController.Instance.currentPlayingFilesType != PlayingFilesType.multiPcd)
@@ -191,7 +191,7 @@ namespace lordalio
                     mutipleFiles[i] = Path.Combine(LocalDataController.Instance.selectedPointCloudFileDetails.PointCloudFilePath.text, mutipleFiles[i]);
                 }
                 // Kept in ReadFile too, so Player_Pause and Stop end this reader as well.
-                ReadFile = test0 = StartCoroutine(Readfile_MultiPcd_(mutipleFiles));
+                ReadFile = multiPcdReader = StartCoroutine(Readfile_MultiPcd_(mutipleFiles));
                 Debug.Log($"+++++++++++++++++++++++");
             }
             else if (LocalDataController.Instance.currentPlayingFilesType == PlayingFilesType.multiRecord)
@@ -465,31 +465,31 @@ namespace lordalio
         /// by content as an Apollo record. Anything else returns an empty LocalFileMsg after a
         /// notification.
         /// </summary>
-        public LocalFileMsg GetLocalFileMsg(string format, string FilePath)
+        public LocalFileMsg GetLocalFileMsg(string format, string path)
         {
             if (format == "pcd")
             {
-                return GetFilesMsg_PCD(FilePath);
+                return GetFilesMsg_PCD(path);
             }
             else if (format == "csv")
             {
-                return GetFileMsg_CSV(FilePath);
+                return GetFileMsg_CSV(path);
             }
             else if (format == "beltarix_pc" || format == "beltarix_pc_xyz")
             {
-                return GetFilesMsg_innopc_innopcxyz(FilePath);
+                return GetFilesMsg_innopc_innopcxyz(path);
             }
             else if (format == "pcap")
             {
-                return GetFileMsg_Pcap(FilePath);
+                return GetFileMsg_Pcap(path);
             }
             else if (format == "bag")
             {
-                return GetFileMsg_BAG(FilePath, false);
+                return GetFileMsg_BAG(path, false);
             }
-            else if (JudgeFileIsApollo(FilePath))
+            else if (JudgeFileIsApollo(path))
             {
-                return GetFileMsg_Apollo(FilePath);
+                return GetFileMsg_Apollo(path);
             }
 
             Global.Instance.Notifications("警告", "未支持的点云文件", "Attention:", "Unsupported file!", "경고", "지원되지 않는 점군 파일", "警告", "サポートされていない点群ファイル", true);
@@ -512,11 +512,11 @@ namespace lordalio
                 localFileMsg.size = fs.Length;
 
                 UInt16 magic_number = 5994;
-                UInt64 tsEnd;
+                UInt64 frameIndex;
                 byte[] lidarHeaderByte = new byte[Galrania_header_length];
                 bool firstPc = true;
-                UInt64 ts_end = 0;
-                UInt64 ts_start = 0;
+                UInt64 lastFrameIndex = 0;
+                UInt64 firstFrameIndex = 0;
                 bool headerMismatch = false;
                 fs.Read(lidarHeaderByte, 0, Galrania_header_length);
                 byte compress_method;
@@ -561,7 +561,7 @@ namespace lordalio
                     // is filled.
                     fs.Read(messageByte, 0, (int)bytes - Galrania_header_length);
 
-                    tsEnd = (UInt32)((lidarHeaderByte[26] | lidarHeaderByte[27] << 8) | (lidarHeaderByte[28] | lidarHeaderByte[29] << 8) << 16) |
+                    frameIndex = (UInt32)((lidarHeaderByte[26] | lidarHeaderByte[27] << 8) | (lidarHeaderByte[28] | lidarHeaderByte[29] << 8) << 16) |
                                           (UInt64)(lidarHeaderByte[30] | lidarHeaderByte[31] << 8) << 32 |
                                           (UInt64)(lidarHeaderByte[32] | lidarHeaderByte[33] << 8) << 48;
 
@@ -571,23 +571,23 @@ namespace lordalio
                         // at offset 16, truncated to whole seconds.
                         localFileMsg.timesStamp = (UInt64)BitConverter.ToDouble(lidarHeaderByte, 16) / 1000000;
                         Debug.Log("beltarix_pc或者inno_pc_xyz的时间：" + localFileMsg.timesStamp);
-                        ts_start = tsEnd;
+                        firstFrameIndex = frameIndex;
                         firstPc = false;
                     }
                     else
                     {
-                        ts_end = tsEnd;
+                        lastFrameIndex = frameIndex;
                     }
                 }
                 if (headerMismatch)
                 {
-                    long fsPostion = fs.Position;
-                    Debug.Log("已读长度: " + fsPostion + " | " + ExtensionMethods.FormatBytes(fsPostion));
+                    long fsPosition = fs.Position;
+                    Debug.Log("已读长度: " + fsPosition + " | " + ExtensionMethods.FormatBytes(fsPosition));
                 }
                 // Frames are the inclusive id span between the first and last records. For
-                // example, ids 10 to 19 give 10. With a single record, ts_end stays 0, so the
-                // unsigned subtraction wraps before the cast.
-                localFileMsg.frames = (int)(ts_end - ts_start + 1);
+                // example, ids 10 to 19 give 10. With a single record, lastFrameIndex stays 0, so
+                // the unsigned subtraction wraps before the cast.
+                localFileMsg.frames = (int)(lastFrameIndex - firstFrameIndex + 1);
                 return localFileMsg;
             }
         }
@@ -825,7 +825,7 @@ namespace lordalio
             LocalFileMsg localFileMsg = new LocalFileMsg();
             localFileMsg.fullPath = openfile;
             bool firstPacket = true;
-            UInt64 ts_start = 0, ts_end = 0;
+            UInt64 firstFrameId = 0, lastFrameId = 0;
             using (FileStream fs = new FileStream(openfile, FileMode.Open, FileAccess.Read))
             {
                 localFileMsg.size = allLength = fs.Length;
@@ -900,11 +900,11 @@ namespace lordalio
                                             ushort sequence = (ushort)(data_pcap[54] | ((data_pcap[55]) << 8));
                                             if (body_size != 0)// 前提是读到rag的通用头的头部 data size不为 0
                                             {
-                                                // ts_start is the frame id of the first packet.
+                                                // firstFrameId is taken from the first packet.
                                                 // timesStamp is a double in microseconds at a
                                                 // different offset, converted to whole seconds by
                                                 // dividing the truncated value by 1000000.
-                                                ts_start = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(data_pcap, 68);
+                                                firstFrameId = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(data_pcap, 68);
                                                 localFileMsg.timesStamp = (UInt64)BitConverter.ToDouble(data_pcap, 58) / 1000000;
                                                 Debug.Log("pcap的时间：" + localFileMsg.timesStamp);
                                                 firstPacket = false;
@@ -930,7 +930,7 @@ namespace lordalio
                                             if (body_size != 0)
                                             {
 
-                                                ts_start = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(data_pcap, 72);
+                                                firstFrameId = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(data_pcap, 72);
                                                 localFileMsg.timesStamp = (UInt64)BitConverter.ToDouble(data_pcap, 62) / 1000000;
                                                 Debug.Log("pcap的时间：" + localFileMsg.timesStamp);
                                                 firstPacket = false;
@@ -999,7 +999,7 @@ namespace lordalio
                                     ushort sequence = (ushort)(data_pcap[56 + ipHeader_offset] | ((data_pcap[57 + ipHeader_offset]) << 8));
                                     if (body_size != 0)
                                     {
-                                        ts_start = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(data_pcap, 70 + ipHeader_offset);
+                                        firstFrameId = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(data_pcap, 70 + ipHeader_offset);
                                         localFileMsg.timesStamp = (UInt64)BitConverter.ToDouble(data_pcap, 60 + ipHeader_offset) / 1000000;
                                         Debug.Log("pcap的时间：" + localFileMsg.timesStamp);
                                         firstPacket = false;
@@ -1010,12 +1010,12 @@ namespace lordalio
                         }
                     }
                 }
-                // ts_start stays 0 when no matching header was found in the forward scan. The
+                // firstFrameId stays 0 when no matching header was found in the forward scan. The
                 // frame count then becomes the last id plus one.
-                firstFrameID_Pcap = ts_start;
+                firstFrameID_Pcap = firstFrameId;
                 
-                int packetNum = 1;
-                bool lastPacket = true;
+                int window = 1;
+                bool scanning = true;
                 byte[] buffer = new byte[20000];
                 // A VLAN tag puts the header 4 bytes further from the MAC.
                 int linkOffset = (linkType == 113 ? 39 : 37) + ipHeader_offset + (isVLAN ? 4 : 0);
@@ -1023,11 +1023,11 @@ namespace lordalio
                 // frame header. Window 1 covers the final 20000 bytes, window 2 ends 40000 bytes
                 // before the end, and so on. Windows do not overlap, so a header split across a
                 // window boundary is missed in both.
-                while (lastPacket)
+                while (scanning)
                 {
                     // A negative offset from SeekOrigin.End. It is clamped to -fs.Length so the
                     // last window starts at byte 0, not before the file.
-                    long pos = -20000 * packetNum;
+                    long pos = -20000 * window;
                     if (fs.Length + pos < 0)
                     {
                         pos = -fs.Length;
@@ -1039,7 +1039,7 @@ namespace lordalio
                     // frames left at its default.
                     if (readLength < 37)
                     {
-                        lastPacket = false;
+                        scanning = false;
                         break;
                     }
                     //如果读的长度是通用头部，批量过滤不识别数据包：innodatapacket
@@ -1078,19 +1078,19 @@ namespace lordalio
                                         case (byte)ItemType.Cframe_GrayStream_ZW_Item:
                                             {
                                                 //解析最后一帧ID
-                                                ts_end = (UInt32)((buffer[26 + i - 1] | buffer[27 + i - 1] << 8) | (buffer[28 + i - 1] | buffer[29 + i - 1] << 8) << 16) |
+                                                lastFrameId = (UInt32)((buffer[26 + i - 1] | buffer[27 + i - 1] << 8) | (buffer[28 + i - 1] | buffer[29 + i - 1] << 8) << 16) |
                                                            (UInt64)(buffer[30 + i - 1] | buffer[31 + i - 1] << 8) << 32 |
                                                            (UInt64)(buffer[32 + i - 1] | buffer[33 + i - 1] << 8) << 48;
                                                 // The frame count is the id span, inclusive. For
                                                 // example, a first id of 100 and a last id of 149
                                                 // give 50 frames. Ids skipped in the recording are
                                                 // still counted.
-                                                localFileMsg.frames = (int)(ts_end - ts_start + 1);
+                                                localFileMsg.frames = (int)(lastFrameId - firstFrameId + 1);
                                                 return localFileMsg;
                                             }
                                         default:
                                             {
-                                                lastPacket = false;
+                                                scanning = false;
                                                 Global.Instance.Notifications("不支持的文件", "该文件存在不支持的结构", "Unsupported files", "There is an unsupported structure in the file", "지원되지 않는 파일", "이 파일에는 지원되지 않는 구조가 있습니다.", "サポートされていないファイル", "このファイルにはサポートされていない構造があります。", true);
                                                 break;
                                             }
@@ -1103,9 +1103,9 @@ namespace lordalio
                     // earlier data is left, so the loop ends.
                     if (pos == -fs.Length)
                     {
-                        lastPacket = false;
+                        scanning = false;
                     }
-                    packetNum++;
+                    window++;
                 }
             }
             return localFileMsg;
