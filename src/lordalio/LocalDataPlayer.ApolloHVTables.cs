@@ -190,7 +190,7 @@ namespace lordalio
                                                     float y = z_temp * (float)Math.Sin(hAngle * cpoint_angle_uint_c_32);
                                                     float z = z_temp * (float)Math.Cos(hAngle * cpoint_angle_uint_c_32);
 
-                                                    // 从计算出的值和原始值创建一个inno_point_pcd对象。
+                                                    // 从计算出的值和原始值创建一个beltarix_point_pcd对象。
                                                     beltarix_point_pcd pcdPoint = new beltarix_point_pcd();
                                                     pcdPoint.x = x;
                                                     pcdPoint.y = y;
@@ -278,7 +278,7 @@ namespace lordalio
                                                     beltarix_point_pcd[] pcdPoints = new beltarix_point_pcd[points.Count];
                                                     for (int i = 0; i < points.Count; i++)
                                                     {
-                                                        // 从PointXYZITL创建inno_point_pcd。
+                                                        // 从PointXYZITL创建beltarix_point_pcd。
                                                         zalvitix.drivers.galrania.PointXYZITL point = points[i];
                                                         beltarix_point_pcd pcdPoint = new beltarix_point_pcd
                                                         {

@@ -299,11 +299,11 @@ public partial class LocalDataPlayer : MonoBehaviour
             EnsureBagLength(fs, bag_header.chunk_count_value);
             // The chunk-info records come right after the connection records, so this relies on
             // the file position left by the loop above.
-            chun_info_Array = new Draverix.chunk_info[(int)bag_header.chunk_count_value];//chunk count 
+            chunk_info_Array = new Draverix.chunk_info[(int)bag_header.chunk_count_value];//chunk count 
             for (int i = 0; i < bag_header.chunk_count_value; i++)
             {
                 fs.Read(lenArray, 0, 4);
-                chun_info_Array[i].header_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray, 0);//header_len :after this field the lengh of header
+                chunk_info_Array[i].header_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray, 0);//header_len :after this field the lengh of header
                 // Each chunk-info header is assumed to have exactly six fields. Only the chunk
                 // position and count are kept.
                 for (int j = 0; j < 6; j++)
@@ -318,14 +318,14 @@ public partial class LocalDataPlayer : MonoBehaviour
                     switch (first3_char)
                     {
                         case "chu":
-                            chun_info_Array[i].header_chunk_pos_len = field_len;
-                            chun_info_Array[i].header_chunk_pos_name = Encoding.Default.GetString(field_name_valueArray, 0, 10);
-                            chun_info_Array[i].header_chunk_pos_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(field_name_valueArray, 10);
+                            chunk_info_Array[i].header_chunk_pos_len = field_len;
+                            chunk_info_Array[i].header_chunk_pos_name = Encoding.Default.GetString(field_name_valueArray, 0, 10);
+                            chunk_info_Array[i].header_chunk_pos_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(field_name_valueArray, 10);
                             break;
                         case "cou":
-                            chun_info_Array[i].header_count_len = field_len;
-                            chun_info_Array[i].header_count_name = Encoding.Default.GetString(field_name_valueArray, 0, 6);
-                            chun_info_Array[i].header_count_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(field_name_valueArray, 6);
+                            chunk_info_Array[i].header_count_len = field_len;
+                            chunk_info_Array[i].header_count_name = Encoding.Default.GetString(field_name_valueArray, 0, 6);
+                            chunk_info_Array[i].header_count_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(field_name_valueArray, 6);
                             break;
 
                         case "op=":
@@ -338,12 +338,12 @@ public partial class LocalDataPlayer : MonoBehaviour
                 }
 
                 fs.Read(lenArray, 0, 4);
-                chun_info_Array[i].data_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray, 0);
+                chunk_info_Array[i].data_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray, 0);
                 //begin of chunkInfoData
-                EnsureBagLength(fs, chun_info_Array[i].data_len);
+                EnsureBagLength(fs, chunk_info_Array[i].data_len);
                 // Each chunk-info data entry is 8 bytes: a uint32 connection and a uint32 count.
                 // For example, data_len 24 gives 3 entries. Any trailing bytes are ignored.
-                int data_num= (int)chun_info_Array[i].data_len / 8;
+                int data_num= (int)chunk_info_Array[i].data_len / 8;
                 Draverix.chunk_info_data[] chunkInfoDataArray = new Draverix.chunk_info_data[data_num];
                 for (int j = 0; j < data_num; j++)
                 {
@@ -354,14 +354,14 @@ public partial class LocalDataPlayer : MonoBehaviour
                     chunkInfoData.count = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray, 0);
                     chunkInfoDataArray[j] = chunkInfoData;
                 }
-                chun_info_Array[i].chunkInfoDataArray = chunkInfoDataArray;
+                chunk_info_Array[i].chunkInfoDataArray = chunkInfoDataArray;
             }
 
-            for (int i = 0; i < chun_info_Array.Length; i++)
+            for (int i = 0; i < chunk_info_Array.Length; i++)
             {
                 // Jumps to each chunk's start as given by its chunk-info record.
                 // header_chunk_pos_value stays 0 if no "chu" field was present.
-                fs.Seek((long)chun_info_Array[i].header_chunk_pos_value, SeekOrigin.Begin);
+                fs.Seek((long)chunk_info_Array[i].header_chunk_pos_value, SeekOrigin.Begin);
                 Draverix.Chunk chunk = new Draverix.Chunk();
                 byte[] lenArray = new byte[4];
                 fs.Read(lenArray, 0, 4);
@@ -409,9 +409,9 @@ public partial class LocalDataPlayer : MonoBehaviour
 
                 // The count from chunk info is taken as the number of index records that follow
                 // this chunk.
-                EnsureBagLength(fs, chun_info_Array[i].header_count_value);
-                indexDataheaderArray = new Draverix.indexDataHeader[(int)chun_info_Array[i].header_count_value];
-                for (int j = 0; j < chun_info_Array[i].header_count_value; j++)
+                EnsureBagLength(fs, chunk_info_Array[i].header_count_value);
+                indexDataheaderArray = new Draverix.indexDataHeader[(int)chunk_info_Array[i].header_count_value];
+                for (int j = 0; j < chunk_info_Array[i].header_count_value; j++)
                 {
                     indexDataheader = new Draverix.indexDataHeader();
                     fs.Read(index_data_lenArray, 0, 4);

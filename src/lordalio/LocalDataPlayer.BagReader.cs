@@ -243,11 +243,11 @@ namespace lordalio
                     connectionArray[i].connectData = connectdata;
                 }
                 //chunk_info
-                chun_info_Array = new Draverix.chunk_info[ReadableLength(fs, bag_header.chunk_count_value)];
+                chunk_info_Array = new Draverix.chunk_info[ReadableLength(fs, bag_header.chunk_count_value)];
                 for (i = 0; i < bag_header.chunk_count_value; i++)
                 {
                     fs.Read(lenArray, 0, 4);
-                    chun_info_Array[i].header_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray, 0);
+                    chunk_info_Array[i].header_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray, 0);
                     for (int j = 0; j < 6; j++)
                     {
                         fs.Read(lenArray, 0, 4);
@@ -258,43 +258,43 @@ namespace lordalio
                         switch (first3_char)
                         {
                             case "cou":
-                                chun_info_Array[i].header_count_len = field_len;
-                                chun_info_Array[i].header_count_name = Encoding.Default.GetString(field_name_valueArray, 0, 6);
-                                chun_info_Array[i].header_count_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(field_name_valueArray, 6);
+                                chunk_info_Array[i].header_count_len = field_len;
+                                chunk_info_Array[i].header_count_name = Encoding.Default.GetString(field_name_valueArray, 0, 6);
+                                chunk_info_Array[i].header_count_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(field_name_valueArray, 6);
                                 break;
                             case "ver":
-                                chun_info_Array[i].header_ver_len = field_len;
-                                chun_info_Array[i].header_ver_name = Encoding.Default.GetString(field_name_valueArray, 0, 4);
-                                chun_info_Array[i].header_ver_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(field_name_valueArray, 4);
+                                chunk_info_Array[i].header_ver_len = field_len;
+                                chunk_info_Array[i].header_ver_name = Encoding.Default.GetString(field_name_valueArray, 0, 4);
+                                chunk_info_Array[i].header_ver_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(field_name_valueArray, 4);
                                 break;
                             case "sta":
-                                chun_info_Array[i].header_start_time_len = field_len;
-                                chun_info_Array[i].header_start_time_name = Encoding.Default.GetString(field_name_valueArray, 0, 11);
-                                chun_info_Array[i].header_start_time_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(field_name_valueArray, 11);
+                                chunk_info_Array[i].header_start_time_len = field_len;
+                                chunk_info_Array[i].header_start_time_name = Encoding.Default.GetString(field_name_valueArray, 0, 11);
+                                chunk_info_Array[i].header_start_time_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(field_name_valueArray, 11);
                                 break;
                             case "chu":
-                                chun_info_Array[i].header_chunk_pos_len = field_len;
-                                chun_info_Array[i].header_chunk_pos_name = Encoding.Default.GetString(field_name_valueArray, 0, 10);
-                                chun_info_Array[i].header_chunk_pos_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(field_name_valueArray, 10);
+                                chunk_info_Array[i].header_chunk_pos_len = field_len;
+                                chunk_info_Array[i].header_chunk_pos_name = Encoding.Default.GetString(field_name_valueArray, 0, 10);
+                                chunk_info_Array[i].header_chunk_pos_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(field_name_valueArray, 10);
                                 break;
                             case "end":
-                                chun_info_Array[i].header_end_time_len = field_len;
-                                chun_info_Array[i].header_end_time_name = Encoding.Default.GetString(field_name_valueArray, 0, 9);
-                                chun_info_Array[i].header_end_time_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(field_name_valueArray, 9);
+                                chunk_info_Array[i].header_end_time_len = field_len;
+                                chunk_info_Array[i].header_end_time_name = Encoding.Default.GetString(field_name_valueArray, 0, 9);
+                                chunk_info_Array[i].header_end_time_value = Draverix.Utils.Instance.Beltarix_BitConvertToUint64(field_name_valueArray, 9);
                                 break;
                             case "op=":
-                                chun_info_Array[i].header_op_len = field_len;
-                                chun_info_Array[i].header_op_name = Encoding.Default.GetString(field_name_valueArray, 0, 3);
-                                chun_info_Array[i].header_op_value = field_name_valueArray[3];
+                                chunk_info_Array[i].header_op_len = field_len;
+                                chunk_info_Array[i].header_op_name = Encoding.Default.GetString(field_name_valueArray, 0, 3);
+                                chunk_info_Array[i].header_op_value = field_name_valueArray[3];
                                 break;
                         }
                     }
 
                     fs.Read(lenArray, 0, 4);
-                    chun_info_Array[i].data_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray, 0);
+                    chunk_info_Array[i].data_len = Draverix.Utils.Instance.Beltarix_BitConvertToUint32(lenArray, 0);
                     // data_len is divided by 8 because each pair is two uint32 values. For
                     // example, data_len 24 gives 3 pairs.
-                    chunk_info_dataCount = ReadableLength(fs, chun_info_Array[i].data_len) / 8;
+                    chunk_info_dataCount = ReadableLength(fs, chunk_info_Array[i].data_len) / 8;
                     chunkInfoDataArray = new Draverix.chunk_info_data[chunk_info_dataCount];
                     //每一个chunk_info_data，是根据data_len的长度分出来的
                     for (int j = 0; j < chunk_info_dataCount; j++)
@@ -307,17 +307,17 @@ namespace lordalio
                         chunkInfoDataArray[j] = tempchunkdata;
                     }
                     //把所有的chunk_info_data放入chun_info
-                    chun_info_Array[i].chunkInfoDataArray = chunkInfoDataArray;
+                    chunk_info_Array[i].chunkInfoDataArray = chunkInfoDataArray;
                 }//chunk_info一个循环结束
 
                 // This starts as a 128-byte scratch buffer and is only reallocated when a field is
                 // longer.
                 field_name_valueArray = new byte[128];
-                for (i = 0; i < chun_info_Array.Length; i++)
+                for (i = 0; i < chunk_info_Array.Length; i++)
                 {
                     // Each chunk is reached by its absolute chunk_pos, so chunks are read in
                     // chunk_info order, not in file order.
-                    fs.Seek((long)chun_info_Array[i].header_chunk_pos_value, SeekOrigin.Begin);
+                    fs.Seek((long)chunk_info_Array[i].header_chunk_pos_value, SeekOrigin.Begin);
                     
                     chunk = new Draverix.Chunk();
                     fs.Read(chunk_header_lenArray, 0, 4);
@@ -363,10 +363,10 @@ namespace lordalio
                     fs.Seek(fs_pos + messageLen, SeekOrigin.Begin);
                     // There is one index header per connection that appears in the chunk, as
                     // counted by the chunk_info 'count' field.
-                    indexDataheaderArray = new Draverix.indexDataHeader[ReadableLength(fs, chun_info_Array[i].header_count_value)];
+                    indexDataheaderArray = new Draverix.indexDataHeader[ReadableLength(fs, chunk_info_Array[i].header_count_value)];
                     int x;
                     int y;
-                    for (x = 0; x < (int)chun_info_Array[i].header_count_value; x++)
+                    for (x = 0; x < (int)chunk_info_Array[i].header_count_value; x++)
                     {
                         indexDataheader = new Draverix.indexDataHeader();
                         fs.Read(index_data_lenArray, 0, 4);

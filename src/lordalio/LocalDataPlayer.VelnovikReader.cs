@@ -12,7 +12,7 @@ namespace lordalio
         {
             var path = FilePath.Split('.');
             var preFrame_id = 0;
-            if (path[path.Length - 1] == "beltarix_pc")//从本地inno_pc文件中获取点云数据
+            if (path[path.Length - 1] == "beltarix_pc")//从本地beltarix_pc文件中获取点云数据
             {
                 beltarix_cframe cframe = new beltarix_cframe();
                 beltarix_cframe_header cframeheader = new beltarix_cframe_header();

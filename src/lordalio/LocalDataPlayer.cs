@@ -496,7 +496,7 @@ namespace lordalio
             return new LocalFileMsg();
         }
 
-        #region beltarix_pc和inno_pc_xyz
+        #region beltarix_pc和beltarix_pc_xyz
 
         /// <summary>
         /// Reads only headers, not points, to collect size, start time and frame count for beltarix_pc
@@ -640,7 +640,7 @@ namespace lordalio
         Connect_data connectdata;
         byte[] conn_data_lenArray;
         UInt32 alreadyLen;
-        chunk_info[] chun_info_Array;
+        chunk_info[] chunk_info_Array;
 
         byte[] lenArray;
         byte[] message_lenArrayx;
