@@ -366,18 +366,18 @@ namespace lordalio
 
                                             for (int i = 0; i < boxList.Count; i++)
                                             {
-                                                var x = boxList[i];
+                                                var box = boxList[i];
                                                 var bbox = new ApolloBBOX();
 
-                                                bbox.boxtype = (int)x.ObjectType;//  0, BBOXClass; 1, LaneLineClass
+                                                bbox.boxtype = (int)box.ObjectType;//  0, BBOXClass; 1, LaneLineClass
 
-                                                bbox.boxid = (int)x.TrackId;
+                                                bbox.boxid = (int)box.TrackId;
 
-                                                bbox.position = new Vector3(x.PositionX, x.PositionY, x.PositionZ);
-                                                bbox.rotation = new Quaternion(x.PoseX, x.PoseY, x.PoseZ, x.PoseW);
+                                                bbox.position = new Vector3(box.PositionX, box.PositionY, box.PositionZ);
+                                                bbox.rotation = new Quaternion(box.PoseX, box.PoseY, box.PoseZ, box.PoseW);
                                                 // Width, Height and Length map to x, y and z of
                                                 // size.
-                                                bbox.size = new Vector3(x.Width, x.Height, x.Length);//与PCD的接口值定义数据一致
+                                                bbox.size = new Vector3(box.Width, box.Height, box.Length);//与PCD的接口值定义数据一致
 
                                                 bbox.color = 0;
                                                 bbox.frame_id = (int)boxes.Idx;
