@@ -190,7 +190,7 @@ namespace lordalio
                                                     float y = z_temp * (float)Math.Sin(hAngle * cpoint_angle_uint_c_32);
                                                     float z = z_temp * (float)Math.Cos(hAngle * cpoint_angle_uint_c_32);
 
-                                                    // 从计算出的值和原始值创建一个inno_point_pcd对象。
+                                                    // 从计算出的值和原始值创建一个beltarix_point_pcd对象。
                                                     beltarix_point_pcd pcdPoint = new beltarix_point_pcd();
                                                     pcdPoint.x = x;
                                                     pcdPoint.y = y;
@@ -278,7 +278,7 @@ namespace lordalio
                                                     beltarix_point_pcd[] pcdPoints = new beltarix_point_pcd[points.Count];
                                                     for (int i = 0; i < points.Count; i++)
                                                     {
-                                                        // 从PointXYZITL创建inno_point_pcd。
+                                                        // 从PointXYZITL创建beltarix_point_pcd。
                                                         zalvitix.drivers.galrania.PointXYZITL point = points[i];
                                                         beltarix_point_pcd pcdPoint = new beltarix_point_pcd
                                                         {
@@ -366,18 +366,18 @@ namespace lordalio
 
                                             for (int i = 0; i < boxList.Count; i++)
                                             {
-                                                var x = boxList[i];
+                                                var box = boxList[i];
                                                 var bbox = new ApolloBBOX();
 
-                                                bbox.boxtype = (int)x.ObjectType;//  0, BBOXClass; 1, LaneLineClass
+                                                bbox.boxtype = (int)box.ObjectType;//  0, BBOXClass; 1, LaneLineClass
 
-                                                bbox.boxid = (int)x.TrackId;
+                                                bbox.boxid = (int)box.TrackId;
 
-                                                bbox.position = new Vector3(x.PositionX, x.PositionY, x.PositionZ);
-                                                bbox.rotation = new Quaternion(x.PoseX, x.PoseY, x.PoseZ, x.PoseW);
+                                                bbox.position = new Vector3(box.PositionX, box.PositionY, box.PositionZ);
+                                                bbox.rotation = new Quaternion(box.PoseX, box.PoseY, box.PoseZ, box.PoseW);
                                                 // Width, Height and Length map to x, y and z of
                                                 // size.
-                                                bbox.size = new Vector3(x.Width, x.Height, x.Length);//与PCD的接口值定义数据一致
+                                                bbox.size = new Vector3(box.Width, box.Height, box.Length);//与PCD的接口值定义数据一致
 
                                                 bbox.color = 0;
                                                 bbox.frame_id = (int)boxes.Idx;

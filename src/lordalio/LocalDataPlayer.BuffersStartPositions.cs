@@ -137,7 +137,7 @@ namespace lordalio
             img_format_lenArr = new byte[4];
             img_formatArr = new byte[0];
             imgByteLenArr = new byte[4];
-            indexDataData_array = new byte[12];
+            pointCloudSizeArray = new byte[12];
             name_len_array = new byte[4];
             offset_len_array = new byte[4];
             datatype_len_array = new byte[1];
@@ -189,7 +189,7 @@ namespace lordalio
         /// <summary>Item types that start a point-cloud datagram in a capture.</summary>
         private static bool IsFrameStartItemType(byte itemType)
         {
-            return itemType == 1 || itemType == 5 || itemType == 7 || itemType == 9 || itemType == 11 || itemType == 13 || itemType == 16;
+            return itemType == (byte)ItemType.Cframe_Item || itemType == (byte)ItemType.Cframe_ColorStream_Item || itemType == (byte)ItemType.Cframe_GrayStream_Item || itemType == (byte)ItemType.Cframe_ColorStream_ZW_Item || itemType == (byte)ItemType.Cframe_GrayStream_DW_Item || itemType == (byte)ItemType.Cframe_ColorStream_DW_Item || itemType == (byte)ItemType.Cframe_GrayStream_ZW_Item;
         }
 
         /// <summary>
